@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CatHouse : MonoBehaviour {
+
+	void Start () {
+	}
+	
+	void Update () {
+	
+	}
+}

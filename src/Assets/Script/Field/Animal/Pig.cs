@@ -1,0 +1,6 @@
+using UnityEngine;
+using DayOff;
+
+public class Pig : AnimalAction 
+{
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class GameServiceModel
+{
+	public Dictionary<string, bool> hasTracked = new Dictionary<string, bool>();
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class NewsModel
+{
+	public int latestNewsId;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SerialButtonEnabledModel : BaseModel<SerialButtonEnabledModel>
+{
+	public bool isEnabled;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UserSettingCheckPasswordModel : BaseModel<UserSettingCheckPasswordModel> {
+
+    public string status;
+}

@@ -1,0 +1,71 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class TutorialSkipController : EL_Singleton<TutorialSkipController>
+{
+	private const int ALL_USER_SKIP = -99999;
+	
+	public bool m_HasServerParamLoaded = false;
+	public bool m_IsServerRequestSuccess = false;
+	public Dictionary<string, HashSet<int>> m_SkipLists = new Dictionary<string, HashSet<int>>();
+	
+    public static TutorialSkipController I
+    {
+        get
+        {
+            return GetInstance();
+        }
+    }
+	
+    protected override void Initialize()
+    {
+    }
+	
+	void Start()
+	{
+		if (Application.loadedLevelName.Equals("Boot"))
+		{
+			StartCoroutine(StartLoadTutorialRepairer());
+		}
+	}
+	
+	public bool IsTutorialSkip(string tutorialLineName, int userId)
+	{
+		if (m_HasServerParamLoaded && m_IsServerRequestSuccess && m_SkipLists.ContainsKey(tutorialLineName) && 0 < m_SkipLists[tutorialLineName].Count)
+		{
+			if (m_SkipLists[tutorialLineName].Contains(ALL_USER_SKIP) ||
+				m_SkipLists[tutorialLineName].Contains(userId))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+	
+	IEnumerator StartLoadTutorialRepairer ()
+	{
+		yield return null;
+		WebRequest.sInstance.GetTutorialSkipNote(
+			result=>
+			{
+				result.elements.ForEach(element=>
+				{
+					HashSet<int> tmp = new HashSet<int>();
+					element.userIds.ForEach(userId=>
+					{
+						tmp.Add(userId);
+					});
+					m_SkipLists.Add(element.tutorialName, tmp);
+				});
+				
+				m_HasServerParamLoaded = true;
+				m_IsServerRequestSuccess = true;
+			},
+			()=>
+			{
+				m_HasServerParamLoaded = true;
+				m_IsServerRequestSuccess = false;
+			});
+	}
+}

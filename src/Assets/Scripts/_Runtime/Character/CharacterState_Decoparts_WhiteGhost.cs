@@ -1,0 +1,39 @@
+using System.Collections;
+
+public class CharacterState_Decoparts_WhiteGhost : CharacterState_DecopartsBase
+{
+    private WhiteGhost.RoutineParam routineParam;
+
+    public CharacterState_Decoparts_WhiteGhost(Character chara, CharacterAnimeManager anime)
+        : base(chara, anime, CharacterState.Decoparts_WhiteGhost)
+    {
+    }
+
+    public override void OnFinished()
+    {
+        base.OnFinished();
+    }
+
+    protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
+    {
+        if (UnityEngine.Random.Range(0, 100) < 70)
+        {
+            animeManager.PlayLoop(CharaAnime.Wait);
+            SetLookDirection(decoparts.GetCenter());
+            WaitForSecond(0.5f);
+            yield return null;
+        }
+
+        Shudder(1.6f, 0.07f, 0.08f);
+        yield return null;
+
+        Escape(decoparts.GetCenter(), 3);
+        yield return null;
+
+        if (UnityEngine.Random.Range(0, 100) < 30)
+        {
+            PlayAnimeAsync(CharaAnime.FarmCare);
+            yield return null;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TutorialAnime_Banana : TutorialAnimeBase
+{
+
+  void Action()
+  {
+    SoundManager.GetInstance().Play(SoundManager.SE.Seeding);
+  }
+
+}

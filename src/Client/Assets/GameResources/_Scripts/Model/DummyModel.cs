@@ -1,0 +1,4 @@
+public class DummyModel : BaseModel<DummyModel> {
+	public DummyModel() {
+	}
+}

@@ -1,0 +1,3 @@
+public class EmptyModel : BaseModel<EmptyModel> {
+    public EmptyModel() { }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+//店のスキル管理
+public class ShopManager : MonoBehaviour {
+
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CampaignDecoPartsModel
+{
+	public int id;
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class DropPerItemModel
+{
+	public int per;
+	public int item;
+	public int quantity;
+}

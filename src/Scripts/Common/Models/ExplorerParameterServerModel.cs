@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ExplorerParameterServerModel
+{
+	public int itemId;
+	public int count;
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class ExplorerPointEventModel
+{
+	public string key;
+    public string url;
+    public float e_remaining;
+	public float b_remaining;
+    public int[] targets;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FishBlock : MonoBehaviour
+{
+	void OnTriggerEnter(Collider collider)
+	{
+		var head = collider.gameObject.GetComponent<FishHead>();
+		if (head == null) return;
+		head.fish.CollideBlock();
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using line.Constant;
+
+public class Tutorial_BeeComplete : TutorialBase2<Tutorial_BeeComplete>
+{
+	enum StateList
+	{
+		DUMMY,
+	}
+	
+	public void DUMMY()
+	{
+	}
+	
+	//チュートリアルを中止するか？
+	public override bool IsAbort()
+	{
+		return true;
+	}
+}

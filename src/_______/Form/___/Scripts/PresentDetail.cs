@@ -1,0 +1,4 @@
+public class PresentDetail : UnityEngine.MonoBehaviour
+{
+    public PresentDetailModel m_PresentDetail;
+}

@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class CanInviteInfoModel : BaseModel<CanInviteInfoModel> {
+	public bool canInvite;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CheckRubyModel : BaseModel<CheckRubyModel> {
+	public MyModel my;
+	public int useRubyCount;
+}

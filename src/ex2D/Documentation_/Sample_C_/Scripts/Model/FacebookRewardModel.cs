@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class FacebookRewardModel : BaseModel<FacebookRewardModel> { 
+	public FacebookRewardModel() {
+	}
+}

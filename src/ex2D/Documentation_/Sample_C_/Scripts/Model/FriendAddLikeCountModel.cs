@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class FriendAddLikeCountModel : BaseModel<FriendAddLikeCountModel> {
+	public FriendListInfoModel friendIsland;
+}

@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class FriendChangeNameModel : BaseModel<FriendChangeNameModel> {
+	public FriendListInfoModel myIsland;
+}

@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class FriendFollowModel : BaseModel<FriendFollowModel> {
+	public bool alreadyFriend;
+}

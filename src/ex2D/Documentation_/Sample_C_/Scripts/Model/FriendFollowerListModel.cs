@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+using GsonFx;
+	
+[Serializable]
+public class FriendFollowerListModel : BaseModel<FriendFollowerListModel> {
+	public List<FriendListInfoModel> friends;
+	public bool hasNext;
+	public int followerCount;
+}

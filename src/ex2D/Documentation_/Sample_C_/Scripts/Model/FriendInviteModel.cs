@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class FriendInviteModel : BaseModel<FriendInviteModel> {
+	public int FriendUserId;
+}

@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class FriendIslandCreateModel : BaseModel<FriendIslandCreateModel> {
+	public bool success;
+}

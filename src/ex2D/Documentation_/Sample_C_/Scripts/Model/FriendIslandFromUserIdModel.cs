@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class FriendIslandFromUserIdModel : BaseModel<FriendIslandFromUserIdModel> {
+	public FriendListInfoModel friendIsland;
+}

@@ -1,0 +1,5 @@
+using System;
+
+[Serializable]
+public class FriendQuickPermitModel : BaseModel<FriendQuickPermitModel> {
+}

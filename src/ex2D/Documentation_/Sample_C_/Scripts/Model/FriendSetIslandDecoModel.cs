@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class FriendSetIslandDecoModel : BaseModel<FriendSetIslandDecoModel> {
+	public MyModel my;
+	public FriendListInfoModel myIsland;
+}

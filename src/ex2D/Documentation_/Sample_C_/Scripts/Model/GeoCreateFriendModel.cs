@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class GeoCreateFriendModel : BaseModel<GeoCreateFriendModel> {
+	public bool success;
+}

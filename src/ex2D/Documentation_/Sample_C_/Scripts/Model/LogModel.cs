@@ -1,0 +1,3 @@
+using GsonFx;
+
+public class LogModel : BaseModel<LogModel> { public LogModel() {} }

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+using GsonFx;
+
+[Serializable]
+public class PurchaseItemListModel : BaseModel<PurchaseItemListModel> {
+	public List<PurchaseItemModel> goldItems;
+}
+
+[Serializable]
+public class PurchaseItemModel {
+	public string productId;
+	public int goldCount;
+	public int price;
+	public int priceTaxInclude;
+	public int exchangeRate;
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+using GsonFx;
+
+[Serializable]
+public class RecommendUserListModel : BaseModel<RecommendUserListModel> {
+	public List<FriendListInfoModel> randomUsers;
+	public List<FriendListInfoModel> topUsers;
+}

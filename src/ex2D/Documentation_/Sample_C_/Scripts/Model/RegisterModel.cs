@@ -1,0 +1,10 @@
+using System;
+
+using GsonFx;
+
+[Serializable]
+public class RegisterModel : BaseModel<RegisterModel> {
+	public string result;
+	public int userId;
+	public bool isRecommendedAdvancedUser;
+}
