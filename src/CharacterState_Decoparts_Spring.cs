@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_Spring : CharacterState_DecopartsBase
 		PlayJumpMotionAsync( basePosition + routineParam.jumpPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT );
 		yield return null;
 		
-		if( routineParam.actionType == Spring.ActionType.Left ) {
+		if( routineParam.actionType == Spring.ActionType.Sit ) {
 			playing = true;
 			SetDirection (true);
 			Character.DIRECTION	sitDirection = (Character.DIRECTION)(((fromPosition.x < toPosition.x) ? (int)Character.DIRECTION.LEFT : (int)Character.DIRECTION.RIGHT) | (int)Character.DIRECTION.FRONT);

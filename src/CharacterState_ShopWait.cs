@@ -4,7 +4,7 @@ using UnityEngine;
 public class CharacterState_ShopWait : CharacterStateBase
 {
 	public CharacterState_ShopWait(Character chara, CharacterAnimeManager anime)
-		: base(chara, anime, CharacterState.WaitShop, CharacterStateType.Play)
+		: base(chara, anime, CharacterState.ShopWait, CharacterStateType.Play)
 	{
 		RoutineTraits =
 			Character.ROUTINE_TRAITS.CanTouching |

@@ -136,7 +136,7 @@ public class CharacterState_TreeGrow : CharacterStateBase
 	private static bool _IsGrowingState(TreeManager tree)
 	{
 		TreeManager.TreeState state = tree.m_State;
-		return (TreeManager.TreeState.GROWING_TREE <= state && state <= TreeManager.TreeState.TOFELL);
+		return (TreeManager.TreeState.Step1 <= state && state <= TreeManager.TreeState.Step3);
 	}
 
 	private ItemList targetItem;

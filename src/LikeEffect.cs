@@ -112,7 +112,7 @@ public class LikeEffect : MonoBehaviour {
 	List< CUpdate > m_Update = new List< CUpdate >();
 	
 	void Start() {
-		if ((int)Property.LanguageIndex != (int)Language.Index.JAPANESE)
+		if ((int)Property.LanguageIndex != (int)Property.LANGUAGES.JP)
 		{
 			if(this.FriendAtlas != null)
 			{

@@ -86,7 +86,7 @@ public class OrderAddMoney : MonoBehaviour
             m_MoneyFrontNormal.SetActive(false);
             m_MoneyFrontCampaign.SetActive(true);
             m_Billing.SetActive(true);
-            SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, false, to: 0.8f);
+            SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, false, -1, 0.8f);
             Debug.Log("Parent is " + transform.parent.gameObject.activeSelf);
 
             if (gameObject.activeSelf)
@@ -197,6 +197,6 @@ public class OrderAddMoney : MonoBehaviour
 
     public void PlaySE()
     {
-        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, false, to: 0.8f);
+        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, false, -1, 0.8f);
     }
 }

@@ -255,7 +255,7 @@ public class FriendIslandMenuDialog : DialogBase
 		m_FriendIslandIcon.transform.parent = m_IslandIconLocater;
 		m_FriendIslandIcon.transform.localPosition = Vector3.zero;
 		m_FriendIslandIcon.transform.localScale = Vector3.one;
-        m_FriendIslandIcon.SetupIconOnly(m_Model);
+        m_FriendIslandIcon.SetupIconOnly(m_Model, false);
 		m_FriendIslandIcon.gameObject.SetActive(true);
 	}
 

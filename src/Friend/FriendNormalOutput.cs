@@ -129,7 +129,7 @@ public class FriendNormalOutput : DialogBase
 	/// </summary>
 	protected override void StartOpen()
 	{ 
-		if( Property.LanguageIndex != LanguageIndex.JAPANESE )
+		if( Property.LanguageIndex != Property.LANGUAGES.JP )
 		{
 			m_SNSJP.SetActive( false );
 			m_SNSUS.SetActive( true );
@@ -309,7 +309,7 @@ public class FriendNormalOutput : DialogBase
 	/// </summary>
 	public void SNSCheck()
 	{
-		if( Property.LanguageIndex == LanguageIndex.JAPANESE )
+		if( Property.LanguageIndex == Property.LANGUAGES.JP )
 		{
 			m_MailButton.SetActive(false);
 			m_TwitterButton.SetActive(false);
@@ -320,7 +320,7 @@ public class FriendNormalOutput : DialogBase
 		m_LineButton.SetActive(Native.checkInstallPackage("jp.naver.line.android"));
 
 		// FaceBookは端末チェックしない。
-		if( Property.LanguageIndex != LanguageIndex.JAPANESE )
+		if( Property.LanguageIndex != Property.LANGUAGES.JP )
 		{
 			m_WhatsappButton.SetActive( Native.checkInstallPackage( "com.whatsapp" ) );
 			m_FaceBookButton.SetActive( true );

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Nyanko;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using UnityEngine;
 public class CharacterState_Decoparts_Rickhaw : CharacterState_DecopartsBase {
 	public CharacterState_Decoparts_Rickhaw (Character chara, CharacterAnimeManager anime) : base(chara, anime, CharacterState.Decoparts_Rickhaw) {}
 	

@@ -112,7 +112,7 @@ public class Tutorial_LetsFlower : TutorialBase2<Tutorial_LetsFlower>
 			}
 			foreach (FlowerBedManager flowerbed in m_Flowerbeds)
 			{
-				if (flowerbed.m_GrowState == FlowerBedManager.GrowState.NOTHING || flowerbed.m_GrowState == FlowerBedManager.GrowState.FINISH)
+				if (flowerbed.m_GrowState == FlowerBedManager.GrowState.NONE || flowerbed.m_GrowState == FlowerBedManager.GrowState.FINISH)
 				{
 					NextTutorial(0f);
 					break;

@@ -81,7 +81,7 @@ public class TutorialMeteorite : MonoBehaviour {
 			if (objManager != null) {
 				objManager.m_MapId = mapID;
 				objManager.m_Item = ItemList.ROCK;
-				objManager.m_ObjectType = Types.TYPE_ROCK;
+				objManager.m_ObjectType = (int)ItemList.ROCK;
 				objManager.m_OldMapId = -1;
 				objManager.SetOnMap(mapID);
 				MapController.SetEmptyMapId();

@@ -405,7 +405,7 @@ public class SearchMeowingDialog : DialogBase
 
     void OnSuccessGEORequest(GeoCreateFriendModel result)
     {
-        if (result.GetErrorCode() != WebRequest.ErrorCode.None)
+        if (result.GetErrorCode() != ErrorCode.NONE)
         {
             return;
         }
@@ -430,7 +430,7 @@ public class SearchMeowingDialog : DialogBase
 
     void OnSuccessNearList(GeoSearchFriendModel result)
     {
-        if (result.GetErrorCode() != WebRequest.ErrorCode.None)
+        if (result.GetErrorCode() != ErrorCode.NONE)
         {
             return;
         }

@@ -116,7 +116,7 @@ public class AddMoneyDialog : DialogBase
 			m_CoinCountText[i].SetText(m_CoinCount[i].ToString());
 			m_RubyCountText[i].SetText(m_RubyCount[i].ToString());
 		}
-		m_TitleText.SetTextByKeyString("COINSHOP", isNeedCommonJP: true);
+		m_TitleText.SetTextByKeyString("COINSHOP");
 	}
 
 	public override bool IsMoneyEnable()

@@ -52,7 +52,7 @@ public class AddRubyDialog : DialogBase
 
 	protected override void StartOpen()
 	{
-		if (Property.LanguageIndex != Property.Language.JP)
+		if (Property.LanguageIndex != Property.LANGUAGES.JP)
 		{
 			if (m_RubyButton != null)
 			{
@@ -69,8 +69,8 @@ public class AddRubyDialog : DialogBase
 		}
 		NetworkNative.setHost();
 		NetworkNative.setSidToken(Singleton<CookieManager>.I.MainToken);
-		Native.RestorePurchasedItem(isRestore: false);
-		m_TitleText.SetTextByKeyString("RUBYSHOP", isNeedCommonJP: true);
+		Native.RestorePurchasedItem(false);
+		m_TitleText.SetTextByKeyString("RUBYSHOP");
 		m_Item01NedanFont.text = m_LoadingText;
 		m_Item02NedanFont.text = m_LoadingText;
 		m_Item03NedanFont.text = m_LoadingText;
@@ -87,7 +87,7 @@ public class AddRubyDialog : DialogBase
 		WebRequest.sInstance.GetPurchaseItemList(delegate(PurchaseItemListModel result)
 		{
 			m_ItemList = result;
-			if (Property.LanguageIndex == Property.Language.JP)
+			if (Property.LanguageIndex == Property.LANGUAGES.JP)
 			{
 				m_Item01NedanFont.text = GameString.GetString("DENOMINATION") + m_ItemList.goldItems[0].priceTaxInclude;
 				m_Item02NedanFont.text = GameString.GetString("DENOMINATION") + m_ItemList.goldItems[1].priceTaxInclude;
@@ -122,7 +122,7 @@ public class AddRubyDialog : DialogBase
 			UIController.OpenNetworkErrorDialog();
 		});
 		WebRequest.sInstance.GetUserData();
-		Native.RestorePurchasedItem(isRestore: false);
+		Native.RestorePurchasedItem(false);
 		SwitchEmmitter(visible: true, base.transform);
 	}
 
@@ -313,7 +313,7 @@ public class AddRubyDialog : DialogBase
 		if (limitYen < userAge.thisMonthYen + item.priceTaxInclude)
 		{
 			string text = string.Empty;
-			if (Property.LanguageIndex == Property.Language.JP)
+			if (Property.LanguageIndex == Property.LANGUAGES.JP)
 			{
 				text = string.Format(GameString.GetString("STOPPER_SHOP_BODY"), limitYen);
 				if (userAge.thisMonthYen < limitYen)

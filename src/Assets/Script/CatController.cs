@@ -76,7 +76,7 @@ public class CatController : MonoBehaviour
 		return sInstance._Work( CharacterState.Explorer, explorer.transform.localPosition, explorer, true );
 	}
 
-	public static void WatchFishing( Character chara, CharacterState_WatchFishing.ab param ) {
+	public static void WatchFishing( Character chara, CharacterState_WatchFishing.WatchFishingInitOffset_t param ) {
 		chara.ChangeState( CharacterState.WatchFishing, param );
 	}
 

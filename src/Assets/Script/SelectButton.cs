@@ -1,5 +1,4 @@
 using UnityEngine;
-using CatLog;
 using ex2D;
 
 #region MAP_ID

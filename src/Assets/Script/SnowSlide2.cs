@@ -202,7 +202,9 @@ public class SnowSlide2 : DecopartsManager
         _NormalizeRoutes(rp.reverse2);
         ++useCount;
 
-        return CreateParam(CharacterState.Decoparts_SnowSlide2, rp);
+        return CreateParam(ChangeState, rp);
+    }
+    protected virtual CharacterState ChangeState { get { return CharacterState.Decoparts_SnowSlide2; }
     }
 
     /// <summary>

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using ServerDataDefine;
 using System;
-using ServerParam;
-using DialogDefine;
 
 //チュートリアル.コントローラとしてあらかじめ設定しておいてくさい
 public class TutorialController : MonoBehaviour

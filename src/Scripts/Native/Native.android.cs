@@ -392,7 +392,7 @@ public static class Native {
 	/// <param name="Title">題名</param>
 	/// <param name="ShowText">SMSに予めテーブルされるテキスト</param>
 	/// <param name="Address">空白の場合でも存在する必要がある</param>
-	public static void OpenMail(string Title, string ShowText, string Address)
+	public static void OpenMail(string Title, string ShowText, string Address = "")
 	{
 		if( !Property.release ){ return; }
 		AndroidJavaClass ajc = new AndroidJavaClass( Property.BundleIdentifier + ".AppHelper" );

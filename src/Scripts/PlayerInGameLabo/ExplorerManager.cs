@@ -24,6 +24,7 @@ public class ExplorerManager : MonoBehaviour
 		NONE = -1,
 		EXPLORING,
 		FINISH,
+		TRUCK_MOVE = EXPLORING,
 	}
 	public ExplorerState m_ExplorerState = ExplorerState.NONE;
 

@@ -299,7 +299,7 @@ public class Tutorial_AddCat : TutorialBase2<Tutorial_AddCat>
         {
             tTransform = cat.transform;
         }
-        StartCameraTracking(tTransform);
+        StartCameraTracking(tTransform, Vector2.zero);
 	}
 
 	void _TrackingCamera()

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using line.Constant;
+using static Tutorial;
 
 public class Tutorial_Bee : TutorialBase2<Tutorial_Bee>
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using line.Constant;
 
 public class Tutorial_BeeComplete2 : TutorialBase2<Tutorial_BeeComplete2>
 {

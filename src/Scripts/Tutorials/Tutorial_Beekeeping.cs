@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using line.Constant;
+using static Tutorial;
 
 public class Tutorial_Beekeeping : TutorialBase2<Tutorial_Beekeeping>
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using line.Constant;
 
 public class Tutorial_Cut : TutorialBase2<Tutorial_Cut>
 {

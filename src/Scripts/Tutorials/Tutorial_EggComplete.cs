@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using line.Constant;
 
 public class Tutorial_EggComplete : TutorialBase2<Tutorial_EggComplete>
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using line.Constant;
+using static Tutorial;
 
 /*******
  * 空いてるスロットに
@@ -39,7 +39,7 @@ public class Tutorial_ExtendsOrder : TutorialBase2<Tutorial_ExtendsOrder>
 	public static void SetOrder(OrderShopCharaManager cat)
     {
 		if(FriendIslandController.In()) return;
-		foreach( line.OrderShopModel.SpecialPresent present in cat.m_SpecialItemList )
+		foreach( OrderShopModel.SpecialPresent present in cat.m_SpecialItemList )
 		{
 			if(present.ItemId == (int)ItemList.SHEEP)
             {

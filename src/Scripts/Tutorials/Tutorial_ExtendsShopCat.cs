@@ -1,5 +1,4 @@
 using UnityEngine;
-using line.Constant;
 
 /*******
  * 空いてるスロットに

@@ -1,5 +1,5 @@
 using UnityEngine;
-using line.Constant;
+using static Tutorial;
 
 public class Tutorial_Feedstuff : TutorialBase2<Tutorial_Feedstuff>
 {

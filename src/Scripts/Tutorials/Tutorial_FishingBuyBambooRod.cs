@@ -1,5 +1,5 @@
 using UnityEngine;
-using line.Constant;
+using static Tutorial;
 
 public class Tutorial_FishingBuyBambooRod : TutorialBase2<Tutorial_FishingBuyBambooRod>
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using line.Constant;
+using static Tutorial;
 
 public class Tutorial_FishingBuyRod : TutorialBase2<Tutorial_FishingBuyRod>
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using line.Constant;
+using static Tutorial;
 
 public class Tutorial_FishingCreateBait : TutorialBase2<Tutorial_FishingCreateBait>
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DynamicAtlas;
-using UI;
 
 
 public class FishingRodDialog : MonoBehaviour {

@@ -336,6 +336,7 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 			_SetTutorial(num);
 		}
 	}
+	protected void MoveTutorial(Enum num, float nextTutorialDelay = 0.0f) { MoveTutorial(Convert.ToInt32(num), nextTutorialDelay); }
 
 	// 次のチュートリアル
 	protected void NextTutorial(float nextTutorialDelay = 0.0f)

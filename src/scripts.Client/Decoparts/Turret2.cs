@@ -1,5 +1,4 @@
 using UnityEngine;
-using Parts = BodyPartsController.Arrangement.Parts;
 
 public class Turret2 :DecopartsManager
 {

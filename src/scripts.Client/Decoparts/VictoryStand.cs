@@ -36,7 +36,7 @@ public class VictoryStand : DecopartsManager
 
 	public enum ActionType
 	{
-		First,
+		Toss,
 		Second,
 		Third,
 		Audience,

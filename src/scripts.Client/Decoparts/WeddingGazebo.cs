@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Parts = BodyPartsController.Arrangement.Parts;
 
 public class WeddingGazebo : DecopartsManager
 {

@@ -156,7 +156,7 @@ public class ShutterNormalBoxManager : MonoBehaviour
     {
         if (IsShopType(ShopType.FISH))
         {
-            m_ItemSpriteBig.anchor = exPlane.Anchor.LOWER_CENTER;
+            m_ItemSpriteBig.anchor = exPlane.Anchor.BotCenter;
             m_ItemSpriteBig.transform.localPosition = new Vector3(0, -70f, -1f);
         }
     }

@@ -355,7 +355,7 @@ public partial class TouchController : MonoBehaviour
 				if (m_HitUI.transform.name == "PICKAX" && m_HitObj == hitObj.transform.gameObject) {
 					RockManager hitRock = hitObj.transform.GetComponent<RockManager> ();
 
-					if (hitRock != null && hitRock.GetState () == RockManager.RockState.IN_FIELD) {
+					if (hitRock != null && hitRock.GetState () == RockManager.RockState.NONE) {
 						if (PlayerController.GetItemCount (ItemList.PICKAX) > 0 && PlayerController.GetFreeCatCount () > 0) {
 							PlayerController.AddItemCount (ItemList.PICKAX, -1);
 

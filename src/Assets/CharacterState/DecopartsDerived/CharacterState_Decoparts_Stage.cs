@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using obdavia.Build2D;
 
 public class CharacterState_Decoparts_Stage :
 	CharacterState_DecopartsBase

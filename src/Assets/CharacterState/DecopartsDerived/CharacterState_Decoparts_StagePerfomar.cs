@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using obdavia.Build2D;
 
 public class CharacterState_Decoparts_StagePerfomer :
 	CharacterState_DecopartsBase
@@ -16,6 +15,8 @@ public class CharacterState_Decoparts_StagePerfomer :
 		EndPerformance	= 1 <<  4,
 		Move			= 1 <<  5,
 		Abort			= 1 <<  6,
+		Stanby_WalkToStageStart = StartPerformance, Stanby_WaitToPerformance = StandBy,
+		Any_PerformanceMask = StartPerformance | StandBy | NowPerformance | EndPerformance,
 	}
 
 	Stage stage;

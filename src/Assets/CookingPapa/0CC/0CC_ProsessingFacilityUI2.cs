@@ -852,7 +852,7 @@ public class ProcessingFacilityUI2 : MonoBehaviour {
 			this.m_FacilityManager.SendSkipTimeActionLog( isSkipAll, useRuby, useRubyType );
 	}
 
-	private string ConvertTimer(int time, bool languageFlag=false){
+	public static string ConvertTimer(int time, bool languageFlag=false){
 		int hour = time/3600;
 		int min = (time-(hour*3600))/60;
 		int sec = (time-(hour*3600)-(min*60));
@@ -879,7 +879,7 @@ public class ProcessingFacilityUI2 : MonoBehaviour {
 		return timer;
 	}
 	
-	private string ZeroCheck(int num){
+	private static string ZeroCheck(int num){
 		if(num < 10){
 			return "0"+num.ToString();
 		}else{
@@ -887,7 +887,7 @@ public class ProcessingFacilityUI2 : MonoBehaviour {
 		}
 	}
 	
-	private string GetMinutesType(int m){
+	private static string GetMinutesType(int m){
 		int targetNum = m-((m/10)*10);
 		switch(targetNum){
 		case 2:

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DayOff;
 
 /// <summary>
 /// 他の関係なく動物単体で動く制御処理を行う。

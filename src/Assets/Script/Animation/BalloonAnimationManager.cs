@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using DayOff;
 
 public class BalloonAnimationManager : MonoBehaviour 
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ModestTree;
 
 public partial class TouchController : MonoBehaviour {
 
@@ -380,7 +379,7 @@ public partial class TouchController : MonoBehaviour {
 							m_HitUI.transform.localPosition = m_MoveUIBeganPos;
 							m_HitUI.animation.Play("ReleaseObjectAnimation");
 
-							if (rManager.GetState() == ObjectManager.ObjectState.WAIT)
+							if (rManager.GetState() == RockManager.RockState.NONE)
 							{
 								if (PlayerController.GetItemCount(ItemList.PICKAX) > 0 &&
 									PlayerController.GetFreeCatCount() > 0)
@@ -588,7 +587,7 @@ public partial class TouchController : MonoBehaviour {
 								exManager.OnTap();
 							}
 						}
-						else if(exManager.m_ExplorerState == ExplorerManager.ExplorerState.MOVE) {
+						else if(exManager.m_ExplorerState == ExplorerManager.ExplorerState.EXPLORING) {
 							if(m_HitUI != null) {
 								m_HitUI.transform.localPosition = m_MoveUIBeganPos;
 								m_HitUI.animation.Play("ReleaseObjectAnimation");

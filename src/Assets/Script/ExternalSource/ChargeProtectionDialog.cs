@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using AccessorGeneratedTypes;
 
 public class ChargeProtectionDialog : DialogBase
 {

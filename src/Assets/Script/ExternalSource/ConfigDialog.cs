@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AccessorGeneratedTypes;
 
 public class ConfigDialog : DialogBase {
     public OnOffButton m_SEButton;
@@ -57,7 +56,7 @@ public class ConfigDialog : DialogBase {
             },true
         );
         
-        if( Property.LanguageIndex != Property.Language.JP ){
+        if( Property.LanguageIndex != Property.LANGUAGES.JP ){
             if( m_ParentSprite != null ){
                 m_ParentSprite.SetActive(false);
             }

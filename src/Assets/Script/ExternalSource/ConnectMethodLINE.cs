@@ -1,4 +1,3 @@
-using AccessorGeneratedTypes;
 using UnityEngine;
 
 public class ConnectMethodLINE : DialogBase {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using DayOff;
 
 public class AddPointManager : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using ControllerExtension;
 using ex2D;
 using UnityEngine;
 
@@ -384,7 +383,7 @@ public class WebRequest : MonoBehaviour
         }
     }
 
-    public void GetUserData(Action<UserMyModel> successAct, Action failedAct, bool sound = false)
+    public void GetUserData(Action<UserMyModel> successAct = null, Action failedAct = null, bool sound = false)
     {
         m_VisibleConnectingPanel = UIController.sInstance.m_NetworkConnectPanel.activeSelf;
         Singleton<HTTPRequest2>.I.RequestAPI<UserMyModel>("/user/my", delegate (UserMyModel result)
@@ -1580,7 +1579,7 @@ public class WebRequest : MonoBehaviour
         });
     }
 
-    public void GetAdvancedStatus(Action<AdvancedModel> onSuccessd, bool isOpen = true)
+    public void GetAdvancedStatus(Action<AdvancedModel> onSuccessd = null, bool isOpen = true)
     {
         m_VisibleConnectingPanel = false;
         Singleton<HTTPRequest2>.I.RequestAPI<AdvancedModel>("/advanced/checkstatus", delegate (AdvancedModel result)

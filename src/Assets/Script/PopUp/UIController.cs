@@ -654,7 +654,7 @@ public class UIController : MonoBehaviour
         }
     }
 
-    public static void CloseDialog(DialogBase panel, string animationName) {
+    public static void CloseDialog(DialogBase panel, string animationName = "CloseDialog") {
         if (panel != null) {
             panel.PlayCloseAnimation(animationName);
         }
@@ -867,7 +867,7 @@ public class UIController : MonoBehaviour
         }
     }
 
-	public static void OpenOkDialogStartCoroutine (string title, string message, Action act, DialogBase nextPanel = null, bool autoLineFeed = false)
+	public static void OpenOkDialogStartCoroutine (string title, string message, Action act = null, DialogBase nextPanel = null, bool autoLineFeed = false)
 	{
 	    if (sInstance != null)
 	    {
@@ -894,7 +894,7 @@ public class UIController : MonoBehaviour
         }
     }
 
-    public static IEnumerator OpenOkDialog(string title, string message, Action act, DialogBase nextPanel = null, bool autoLineFeed = false)
+    public static IEnumerator OpenOkDialog(string title, string message, Action act = null, DialogBase nextPanel = null, bool autoLineFeed = false)
     {
         if (nextPanel != null)
         {
@@ -1268,7 +1268,7 @@ public class UIController : MonoBehaviour
 	/// <summary>
 	/// 簡易招き猫用
 	/// </summary>
-	public static void OpenInviteDialogStartCoroutine (string title, string message, Action act, DialogBase nextPanel = null, bool autoLineFeed = false)
+	public static void OpenInviteDialogStartCoroutine (string title, string message = "", Action act = null, DialogBase nextPanel = null, bool autoLineFeed = false)
 	{
 		if (sInstance != null)
 		{

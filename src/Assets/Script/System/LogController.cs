@@ -30,7 +30,7 @@ public class LogController : MonoBehaviour
 	/// <param name="param">Parameter.</param>
 	/// <param name="count">Count.</param>
 	/// <param name="detail">Detail.</param>
-	public static string GenerateLogDataJson(int type, int param, int count, string detail, string actedAt)
+	public static string GenerateLogDataJson(int type, int param, int count = 0, string detail = "", string actedAt = null)
 	{
 		int unixTime = 0;
 		if ( !string.IsNullOrEmpty(actedAt) )
@@ -49,6 +49,22 @@ public class LogController : MonoBehaviour
 
 		return logJson;
 	}
+
+	public enum LOGTYPE { ADCLICK = (int)LogType.BUTTON + 1 }
+	public enum LogTableType { Click = (int)LogType.BUTTON }
+	public enum LogFromType { None }
+	public enum LogToType { None }
+
+	public static string GenerateLogDataJson(LOGTYPE type, int param, int count, string detail)
+	{
+		return GenerateLogDataJson((int)type, param, count, detail);
+	}
+
+	public static string GenerateLogDataJson(LogTableType table, LogFromType from, LogToType to, string detail)
+	{
+		return GenerateLogDataJson((int)table, (int)from, (int)to, detail);
+	}
+
 	/// <summary>
 	/// 日時情報が不要なログ.
 	/// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Env = EnvironmentSetting;
 
 public class CharacterState_Decoparts_IceStagePerfomer:CharacterState_DecopartsBase
 {
@@ -20,6 +19,7 @@ public class CharacterState_Decoparts_IceStagePerfomer:CharacterState_DecopartsB
         EndPerformance		= (1<<4),
         Move				= (1<<5),
         Abort				= (1<<6),
+        Done				= StartPerformance | StandBy | NowPerformance | EndPerformance,
     }
     private bool[]			wipeouted = new bool[10];
     private Character		leaveChara;

@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_NyankoIgloo : CharacterState_DecopartsBase
 			SetPosition(Vector3.Lerp(fromPosition, middlePosition, t / time));
 			yield return null;
 		}
-		igloo.SetLight(isActive: true);
+		igloo.SetLight(true);
 		Character.DIRECTION sitDirection = (((!(middlePosition.x < toPosition.x)) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((!(middlePosition.y < toPosition.y)) ? Character.DIRECTION.Back : Character.DIRECTION.Front));
 		character.Direction = sitDirection;
 		animeManager.Play(CharaAnime.Sitdown);
@@ -69,7 +69,7 @@ public class CharacterState_Decoparts_NyankoIgloo : CharacterState_DecopartsBase
 		SetPosition(toPosition);
 		WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(routineParam.minSitTime, routineParam.maxSitTime));
 		yield return null;
-		SetLookDirectionLR(fromPosition, toRight: false);
+		SetLookDirectionLR(fromPosition, false);
 		animeManager.Play(CharaAnime.Situp);
 		t = 0f;
 		time = routineParam.situpTime;
@@ -80,7 +80,7 @@ public class CharacterState_Decoparts_NyankoIgloo : CharacterState_DecopartsBase
 			yield return null;
 		}
 		SetPosition(middlePosition);
-		igloo.SetLight(isActive: false);
+		igloo.SetLight(false);
 		animeManager.PlayLoop(CharaAnime.CrawlFront);
 		t = 0f;
 		time = routineParam.crawlTime;

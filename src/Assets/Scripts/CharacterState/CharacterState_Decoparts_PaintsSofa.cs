@@ -55,7 +55,7 @@ public class CharacterState_Decoparts_PaintsSofa : CharacterState_DecopartsBase
 		SetPosition(toPosition);
 		WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(routineParam.minSitTime, routineParam.maxSitTime));
 		yield return null;
-		SetLookDirectionLR(fromPosition, toRight: false);
+		SetLookDirectionLR(fromPosition, false);
 		animeManager.Play(CharaAnime.Situp);
 		float t2 = 0f;
 		float time2 = routineParam.situpTime;

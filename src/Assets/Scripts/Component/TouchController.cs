@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DeckBuilding;
-using EL_Enviroment;
-using CreateStage;
 
 public partial class TouchController : MonoBehaviour
 {
@@ -109,7 +106,7 @@ public partial class TouchController : MonoBehaviour
                                                 }
                                         }
                                         ButtonOnGame button = hit.transform.GetComponent<ButtonOnGame>();
-                                        if ((button != null) && (button.touchType == ButtonOnGame.TouchType.Began)) {
+                                        if ((button != null) && (button.touchType == ButtonOnGame.TouchType.Begin)) {
                                                 button.Touch(touchPos);
                                         }
                                 }
@@ -452,7 +449,7 @@ public partial class TouchController : MonoBehaviour
                                         else if (explorer.m_ExplorerState == ExplorerManager.ExplorerState.FINISH) {
                                                 explorer.OnTap();
                                         }
-                                        else if (explorer.m_ExplorerState == ExplorerManager.ExplorerState.UPDATE) {
+                                        else if (explorer.m_ExplorerState == ExplorerManager.ExplorerState.EXPLORING) {
                                                 Vector3 addPos = new Vector3(popPos.x, (popPos.y + (50f * (20f / this.m_GameCamera.orthographicSize))), -50f);
                                                 UIController.GrowMeterActiveOn(explorer, addPos);
                                         }
@@ -511,7 +508,7 @@ public partial class TouchController : MonoBehaviour
                                                                 if (aniManager.m_State == AnimalManager.AnimalState.NONE) {
                                                                         empty++;
                                                                 }
-                                                                else if (aniManager.m_State == AnimalManager.AnimalState.UPDATE) {
+                                                                else if (aniManager.m_State == AnimalManager.AnimalState.GROWING) {
                                                                         incomplete = aniManager;
                                                                 }
                                                         }

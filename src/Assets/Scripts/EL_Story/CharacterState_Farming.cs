@@ -57,7 +57,7 @@ public class CharacterState_Farming : CharacterStateBase
             for(int i = 0; i < nonWateredField.Count; i++)
             {
                 FieldManager field = nonWateredField[i];
-                if(field.m_State != FieldManager.STATE.FARMING)
+                if(field.m_State != FieldManager.FieldState.GROWING)
                 {
                     nonWateredField.RemoveAt(i--);
                     continue;
@@ -102,7 +102,7 @@ public class CharacterState_Farming : CharacterStateBase
 
             yield return null;
 
-            if (currentTargetField.m_State == FieldManager.STATE.FARMING)
+            if (currentTargetField.m_State == FieldManager.FieldState.GROWING)
             {
                 RunAsyncAndBlockedResume(Watering(currentTargetField));
                 yield return null;
@@ -110,7 +110,7 @@ public class CharacterState_Farming : CharacterStateBase
 
             UnregisterMoveTarget();
 
-            if (currentTargetField.m_State == FieldManager.STATE.FARMING && fieldSet.Count == 1)
+            if (currentTargetField.m_State == FieldManager.FieldState.GROWING && fieldSet.Count == 1)
             {
                 var basePosition = currentTargetField.transform.localPosition;
                 var up = basePosition + new Vector3(0f, 2f);

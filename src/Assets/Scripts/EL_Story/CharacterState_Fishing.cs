@@ -44,7 +44,7 @@ public class CharacterState_Fishing : CharacterStateBase
         // notify arrival pier point
         point.Pier.NotifyArrival(point, character);
 
-        GameCamera.StartTrackingWithDetail(point.Pier.Circle.transform, new Vector2(4, 1), 10, target_day: 6.5f);
+        GameCamera.StartTrackingWithDetail(point.Pier.Circle.transform, new Vector2(4, 1), 10, size: 6.5f);
 
         while (catState == CatState.Waiting)
         {

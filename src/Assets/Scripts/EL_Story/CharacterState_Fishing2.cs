@@ -79,7 +79,7 @@ GOTO_NEXT1:
                 var callback = new CharacterAnimeManager.CALLBACK_INFO(5, _ThrowFloat);
 
                 Rod.Mode = FishingRod.MODE.SyncObjectAnimation;
-                PlayAnimeAsync(CharaAnime.FishingStart, callback);
+                PlayAnimeAsync(CharaAnime.FishingStart, new[] { callback });
                 yield return null;
 
                 point.NotifyFinishStartAnimation();

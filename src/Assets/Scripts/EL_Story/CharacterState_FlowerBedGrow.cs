@@ -56,7 +56,7 @@ public class CharacterState_FlowerBedGrow : CharacterStateBase
             for (int i = 0; i < nonWateredField.Count; i++)
             {
                 FlowerBedManager field = nonWateredField[i];
-                if (field.m_GrowState != FlowerBedManager.STATE.FARMING)
+                if (field.m_GrowState != FlowerBedManager.GrowState.GROWING)
                 {
                     nonWateredField.RemoveAt(i--);
                     continue;
@@ -101,7 +101,7 @@ public class CharacterState_FlowerBedGrow : CharacterStateBase
 
             yield return null;
 
-            if (m_CurrentTargetField.m_GrowState == FlowerBedManager.STATE.FARMING)
+            if (m_CurrentTargetField.m_GrowState == FlowerBedManager.GrowState.GROWING)
             {
                 RunAsyncAndBlockedResume(Watering(m_CurrentTargetField));
                 yield return null;
@@ -109,7 +109,7 @@ public class CharacterState_FlowerBedGrow : CharacterStateBase
 
             UnregisterMoveTarget();
 
-            if (m_CurrentTargetField.m_GrowState == FlowerBedManager.STATE.FARMING && m_FieldSet.Count == 1)
+            if (m_CurrentTargetField.m_GrowState == FlowerBedManager.GrowState.GROWING && m_FieldSet.Count == 1)
             {
                 var basePosition = m_CurrentTargetField.transform.localPosition;
                 var up = basePosition + new Vector3(0f, 2f);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Item = InventoryItemList.Type;
 
 //フィッシングのEXP獲得表示
 public class UIExpFishingAnimation : MonoBehaviour {

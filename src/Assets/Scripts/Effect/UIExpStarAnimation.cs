@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Item = InventoryItemList.Type;
 
 public class UIExpStarAnimation : MonoBehaviour {
 	public int m_AddExpPoint;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Item = InventoryItemList.Type;
 
 public class UIGetItemAnimation : MonoBehaviour {
 	

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Rare = InventoryItemList.Rare;
 
 public class UIGetRubyAnimation : MonoBehaviour {
 	

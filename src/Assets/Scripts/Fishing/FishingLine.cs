@@ -42,13 +42,13 @@ public class FishingLine : MonoBehaviour {
 		return lineRenderer;
 	}
 	
-	public void SetBeginPoint( Transform beginTransform, Vector3 beginOffset )
+	public void SetBeginPoint( Transform beginTransform, Vector3 beginOffset = default(Vector3) )
 	{
 		this.beginTransform = beginTransform;
 		this.beginOffset    = beginOffset;
 	}
 	
-	public void SetEndPoint( Transform endTransform, Vector3 endOffset )
+	public void SetEndPoint( Transform endTransform, Vector3 endOffset = default(Vector3) )
 	{
 		this.endTransform = endTransform;
 		this.endOffset    = endOffset;

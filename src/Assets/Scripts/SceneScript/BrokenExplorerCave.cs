@@ -9,11 +9,11 @@ public class BrokenExplorerCave : MonoBehaviour {
 
 		if (PlayerController.sInstance.m_Level < GameController.sInstance.m_ItemList.Param[(int)ItemList.BROKENEXPLORERCAVE].UnLockLevel) {
 			// 地震アイコンを表示
-			TouchController.sInstance.CreateFieldCaution(transform, string.Format(GameString.GetString("FIELDCAUTION0"), GameController.sInstance.m_ItemList.Param[(int)ItemList.BROKENEXPLORERCAVE].UnLockLevel));
+			TouchController.sInstance.CreateFieldCaution(transform, string.Format(GameString.GetString("FIELDCAUTION0"), GameController.sInstance.m_ItemList.Param[(int)ItemList.BROKENEXPLORERCAVE].UnLockLevel), Color.black, -1);
 		}
 		else if (!MapController.sInstance.m_BrokenBridge.HasOpenedBridge()) {
             // 橋がない場合
-            TouchController.sInstance.CreateFieldCaution(transform, GameString.GetString("HINT17"));
+            TouchController.sInstance.CreateFieldCaution(transform, GameString.GetString("HINT17"), Color.black, -1);
         }
         else {
 			// 設置物を調べる

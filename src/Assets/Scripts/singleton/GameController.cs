@@ -136,7 +136,7 @@ public class GameController : MonoBehaviour
     public static void Restore(string userId, System.Action onSuccessed, System.Action<List<string>> onFaild)
     {
         Debug.Log("restore");
-        Singleton<HTTPRequest2>.I.RequestAPI<FriendIslandGetIslandModel>("/friendisland/getisland",Nyanko.HTTP.MakePostParams2("id", userId), (result) =>
+        Singleton<HTTPRequest2>.I.RequestAPI<FriendIslandGetIslandModel>("/friendisland/getisland",HTTP.MakePostParams2("id", userId), (result) =>
         {
             var isSucceed = false;
             if (result.GetErrorCode() == ErrorCode.Success)
@@ -255,7 +255,7 @@ public class GameController : MonoBehaviour
         bool finished = false;
         try
         {
-            Singleton<HTTPRequest2>.I.RequestAPI<EmptyModel>("/save/errorbackuplog", Nyanko.HTTP.MakePostParams2("data", jsonData, "msg", errMsg), (result) =>
+            Singleton<HTTPRequest2>.I.RequestAPI<EmptyModel>("/save/errorbackuplog", HTTP.MakePostParams2("data", jsonData, "msg", errMsg), (result) =>
             {
                 finished = true;
             }, () =>
@@ -3797,6 +3797,7 @@ public class GameController : MonoBehaviour
         }
         return ruby;
     }
+    public enum EventId { CLOWN = (int)EventCurrencyCounterManager.EventId.PEARFUNASSYI }
     public static int GetEventId(ItemList item)
     {
         ItemListParam.InnerClass itemList = sInstance.m_ItemList.Param[(int)item];

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using EL;
 
 public class CharacterState_Decoparts_FunassyiFountain : CharacterState_DecopartsBase
 {

@@ -5,6 +5,7 @@ using DynamicAtlas;
 using System.Linq;
 
 public class ProcessingFacilityManager : MonoBehaviour {
+	public enum CookingFlag { Wait }
 	public exSprite m_ThisSprite;
 	public List<ItemList> m_ItemMenuList = new List<ItemList>();
 	public int m_ProcessingFacilityId;

@@ -28,6 +28,11 @@ public class Character : MonoBehaviour
 		BackRight	= Back | Right,
 
 		Normal		= FrontRight,
+
+		NONE = 0, LEFT = Left, RIGHT = Right, FRONT = Front, BACK = Back, BACKWARDS = Back, NORMALIZED = Normal,
+		UP = Back, Up = Back, DOWN = Front, DIR_UP = Back, DIR_DOWN = Front, DIR_LEFT = Left, DIR_RIGHT = Right,
+		BACK_LEFT = BackLeft, BACK_RIGHT = BackRight, LEFTBACK = BackLeft, RIGHTBACK = BackRight, LeftBack = BackLeft, RightBack = BackRight,
+		LEFTFRONT = FrontLeft, RIGHTFRONT = FrontRight,
 	}
 
 	/// <summary>
@@ -48,6 +53,10 @@ public class Character : MonoBehaviour
 		/// 中断チェックをしない
 		/// </summary>	
 		NoCheckInterrupt		= 1 << 2,
+		AllState				= LowLayerTapReactionNotUsed | DelayMovedState | NoCheckInterrupt,
+		CanTouching				= 1 << 3,
+		CanMoving				= 1 << 4,
+		CanLocked				= 1 << 5,
 	}
 
 	class CONTEXT
@@ -139,7 +148,7 @@ public class Character : MonoBehaviour
 	/// <summary>
 	/// ルーチンを1ステップ実行した後に呼ばれるイベント
 	/// </summary>
-	public event System.Action OnAfterExecuteRoutine;
+	public System.Action OnAfterExecuteRoutine;
 	
 	class STATE_PARAM
 	{
@@ -522,7 +531,7 @@ public class Character : MonoBehaviour
 	/// ルーチン（シーケンス）を処理スタックに突っ込む
 	/// </summary>
 	/// <param name='context'>コルーチンルーチンを指定する</param>
-	public void PushRoutine(IEnumerator context, ROUTINE_TRAITS traits, TapReactionContext tapReaction, System.Action onCompleted = null)
+	public void PushRoutine(IEnumerator context, ROUTINE_TRAITS traits = ROUTINE_TRAITS.None, TapReactionContext tapReaction = null, System.Action onCompleted = null)
 	{
 		_PushRoutine(context, traits, tapReaction, onCompleted);
 	}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using ElephantCommon;
 using System.Collections.Generic;
 
 public class CharacterState_Decoparts_Trampoline : CharacterState_DecopartsBase

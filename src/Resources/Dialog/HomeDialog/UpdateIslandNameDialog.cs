@@ -34,7 +34,7 @@ public class UpdateIslandNameDialog : DialogBase
 
 	protected void Awake()
 	{	
-		if (Property.LanguageIndex != GameDefine.LanguageIndex.JP)
+		if (Property.LanguageIndex != Property.LANGUAGES.JP)
 		{
 			NAME_MAX_LENGTH = US_NAME_MAX_LENGTH;
 		}
@@ -225,7 +225,7 @@ public class UpdateIslandNameDialog : DialogBase
 		string sHeadText = string.Empty;
 		string sTailText = string.Empty;
 	
-		if (Property.LanguageIndex != GameDefine.LanguageIndex.JP)
+		if (Property.LanguageIndex != Property.LANGUAGES.JP)
 		{
 			List<string> tempList = new List<string>();
 

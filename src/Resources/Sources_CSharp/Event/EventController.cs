@@ -1,4 +1,5 @@
 using System;
+using Nyanko;
 using System.Collections;
 using System.Collections.Generic;
 

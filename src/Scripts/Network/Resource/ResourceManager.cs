@@ -703,7 +703,7 @@ public class ResourceManager : Singleton<ResourceManager>
                                );
     }
 
-    public bool RequestLoad(string path, System.Action<ResourceHolder> oncomplete, System.Action<bool> onfailed, int version, PRIORITY priority, bool isStoreLocal)
+    public bool RequestLoad(string path, System.Action<ResourceHolder> oncomplete, System.Action<bool> onfailed, int version, PRIORITY priority, bool isStoreLocal = false)
     {
         AssetBundleModel assetBundle = null;
         if (DownloadUndispensableAssetist != null && DownloadUndispensableAssetist.TryGetValue(path, out assetBundle))

@@ -54,16 +54,16 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 		Vector3 exitPosition = basePosition + this.routineParam.exitPoint;
 		Vector3 toPosition = basePosition + this.routineParam.actionPoint;
 		if (rockingReindeer.IsTurned ()) {
-			character.Direction = ((fromPosition.x > jumpPosition.x ? DIRECTION.LEFT : DIRECTION.RIGHT) | (fromPosition.x > jumpPosition.x ? DIRECTION.BACK : DIRECTION.FRONT));
+			character.Direction = ((fromPosition.x > jumpPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | (fromPosition.x > jumpPosition.x ? Character.DIRECTION.BACK : Character.DIRECTION.FRONT));
 		} else {
-			character.Direction = ((fromPosition.x > jumpPosition.x ? DIRECTION.LEFT : DIRECTION.RIGHT) | (fromPosition.x > jumpPosition.x ? DIRECTION.FRONT : DIRECTION.BACK));
+			character.Direction = ((fromPosition.x > jumpPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | (fromPosition.x > jumpPosition.x ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK));
 		}
 		animeManager.SetActiveShadow (false);
 		PlayJumpMotionAsync (jumpPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;
 
 		if (this.routineParam.actionType == RockingReindeer.ActionType.RIDING) {
-			Character.DIRECTION sitDirection = ((fromPosition.x < toPosition.x ? DIRECTION.LEFT : DIRECTION.RIGHT) | DIRECTION.FRONT);
+			Character.DIRECTION sitDirection = ((fromPosition.x < toPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.FRONT);
 			character.Direction = sitDirection;
 			animeManager.Play(CharaAnime.Ride);
 			yield return null;
@@ -85,9 +85,9 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 		SetPosition(toPosition);
 		SetRotate(0f);
 		if (rockingReindeer.IsTurned()) {
-			character.Direction = ((fromPosition.x > jumpPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | (fromPosition.x > jumpPosition.x ? DIRECTION.FRONT : DIRECTION.BACK));
+			character.Direction = ((fromPosition.x > jumpPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | (fromPosition.x > jumpPosition.x ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK));
 		} else {
-			character.Direction = ((fromPosition.x > jumpPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | (fromPosition.x > jumpPosition.x ? DIRECTION.BACK : DIRECTION.FRONT));
+			character.Direction = ((fromPosition.x > jumpPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | (fromPosition.x > jumpPosition.x ? Character.DIRECTION.BACK : Character.DIRECTION.FRONT));
 		}
 		PlayJumpMotionAsync(exitPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;

@@ -114,17 +114,17 @@ public class CharacterState_Decoparts_SalarDeUyuni : CharacterState_DecopartsBas
 	private IEnumerator _ReflectionJumpTo () {
 		Bezier2 bezier = new Bezier2 (middlePosition, (middlePosition + actionPosition) * 0.5f + Character.JumpVector * 2f, actionPosition);
 		if (uyuni.IsTurned ()) {
-			character.Direction = ((middlePosition.x > actionPosition.x ? DIRECTION.LEFT : DIRECTION.RIGHT) | DIRECTION.BACK);
+			character.Direction = ((middlePosition.x > actionPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.BACK);
 		} else {
-			character.Direction = ((middlePosition.x < actionPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | DIRECTION.BACK);
+			character.Direction = ((middlePosition.x < actionPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.BACK);
 		}
 		PlayAnimeAsync (CharaAnime.Jump1, false);
 		yield return null;
 
 		if (uyuni.IsTurned()) {
-			character.Direction = ((middlePosition.x > actionPosition.x ? DIRECTION.LEFT : DIRECTION.RIGHT) | DIRECTION.BACK);
+			character.Direction = ((middlePosition.x > actionPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.BACK);
 		} else {
-			character.Direction = ((middlePosition.x < actionPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | DIRECTION.BACK);
+			character.Direction = ((middlePosition.x < actionPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.BACK);
 		}
 		animeManager.Play (CharaAnime.Jump2);
 		float limit = animeManager.GetAnimeLength (CharaAnime.Jump2);
@@ -152,9 +152,9 @@ public class CharacterState_Decoparts_SalarDeUyuni : CharacterState_DecopartsBas
 	private IEnumerator _ReflectionJumpFrom () {
 		Bezier2 bezier = new Bezier2 (actionPosition, (actionPosition + fromPosition) * 0.5f + Character.JumpVector * 2f, fromPosition);
 		if(uyuni.IsTurned ()) {
-			character.Direction = ((fromPosition.x > actionPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | DIRECTION.FRONT);
+			character.Direction = ((fromPosition.x > actionPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT);
 		} else {
-			character.Direction = ((fromPosition.x < actionPosition.x ? DIRECTION.LEFT : DIRECTION.RIGHT) | DIRECTION.FRONT);
+			character.Direction = ((fromPosition.x < actionPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.FRONT);
 		}
 		animeManager.Play (CharaAnime.ReflectionJumpFront1);
 		float alphaSpeed = this.routineParam.colorAlphaSpeed;
@@ -165,9 +165,9 @@ public class CharacterState_Decoparts_SalarDeUyuni : CharacterState_DecopartsBas
 			yield return null;
 		}
 		if(uyuni.IsTurned ()) {
-			character.Direction = ((fromPosition.x > actionPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | DIRECTION.FRONT);
+			character.Direction = ((fromPosition.x > actionPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT);
 		} else {
-			character.Direction = ((fromPosition.x < actionPosition.x ? DIRECTION.LEFT : DIRECTION.RIGHT) | DIRECTION.FRONT);
+			character.Direction = ((fromPosition.x < actionPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.FRONT);
 		}
 		animeManager.Play (CharaAnime.Jump2);
 		float limit = animeManager.GetAnimeLength (CharaAnime.Jump2);

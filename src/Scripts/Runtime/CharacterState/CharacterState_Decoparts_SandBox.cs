@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_SandBox : CharacterState_DecopartsBase
 		yield return null;
 
 		playing = true;
-		character.Direction = ((entryPosition.x < jumpPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | DIRECTION.BACK);
+		character.Direction = ((entryPosition.x < jumpPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.BACK);
 		animeManager.Play (CharaAnime.Jump1);
 
 		// 移動モーションを一旦待ち受ける
@@ -112,7 +112,7 @@ public class CharacterState_Decoparts_SandBox : CharacterState_DecopartsBase
 		}
 		RestoreShadow ();
 
-		character.Direction = ((entryPosition.x < jumpPosition.x ? DIRECTION.RIGHT : DIRECTION.LEFT) | DIRECTION.FRONT);
+		character.Direction = ((entryPosition.x < jumpPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT);
 		
 		// アクションが指定された分回る
 		for (int index = 0; index < routineParam.actionType.Length; index++) {

@@ -69,7 +69,7 @@ public class LoginBonusDialog : DialogBase
 				SetDialog();
 				SoundManager.GetInstance().PlayJingle(SoundManager.JINGLE.DailyBonus);
 				// Englishならタイトル画像差し替え
-				if (Config.LanguageList.Japan != Property.LanguageIndex) {
+				if (Property.LANGUAGES.JP != Property.LanguageIndex) {
 						m_TitleSprite.SetSprite( m_UIAtlas, m_UIAtlas.GetIndexByName("bonus_logo_en"), true );
 				}
 		}
@@ -156,7 +156,7 @@ public class LoginBonusDialog : DialogBase
 				UIController.CloseDialog(gameObject.name);
 				break;
 			case "Stamp":
-				LoginBonusPopupDialog dialog = UIController.GetDialog<LoginBonusPopupDialog>();
+				LoginBonusPopupDialog dialog = UIController.GetDialog<LoginBonusPopupDialog>("DialogLoginBonusPopup");
 				if(dialog != null)
 				{
 					dialog.m_LoginBonusModel = this.m_LoginBonusModel;

@@ -255,7 +255,7 @@ public class DomesticAnimalManager : MonoBehaviour
 				AnimalManager animalChild = child.GetComponent<AnimalManager>();
 				if ( animalChild != null )
 				{
-					if ( animalChild.m_State == AnimalManager.AnimalState.ITEMFINISH )
+					if ( animalChild.m_State == AnimalManager.AnimalState.FINISH )
 					{
 						cnt++;
 					}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DayOff;
 
 /// <summary>
 /// 飼料置いていれば成長 置いていなければ空腹 

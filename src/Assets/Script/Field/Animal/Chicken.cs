@@ -1,5 +1,4 @@
 using UnityEngine;
-using DayOff;
 
 public class Chicken : AnimalAction 
 {

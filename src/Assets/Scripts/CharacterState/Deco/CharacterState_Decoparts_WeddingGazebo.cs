@@ -36,7 +36,7 @@ public class CharacterState_Decoparts_WeddingGazebo : CharacterState_DecopartsBa
 		KeepGotoNoNormalize( middlePosition );
 		yield return null;
 
-		if( routineParam.actionType  == WeddingGazebo.ActionType.Sitting )
+		if( routineParam.actionType  == WeddingGazebo.ActionType.Sit )
 		{
 			// 座り
 			Character.DIRECTION sitDirection = (fromPosition.x < toPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.BACKWARDS;

@@ -29,6 +29,7 @@ public class FishingModel
 		public int achieve2_state;
 		public int achieve3_state;
 		public bool isNew;
+		public enum AchievementState { NON, COMPLATE }
 	}
 	
 	[Serializable]

@@ -66,10 +66,10 @@ public class CharacterState_Decoparts_SnowBrickHouse : CharacterState_DecopartsB
 		yield return null;
 		Vector3 jumpPos = decoHouse.GetRoofPoint();
 		character.Direction = ((!(character.transform.localPosition.x < jumpPos.x)) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT);
-		animeManager.SetActiveShadow(activeFlag: false);
+		animeManager.SetActiveShadow(false);
 		PlayJumpMotionAsync(jumpPos, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;
-		animeManager.SetActiveShadow(activeFlag: true);
+		animeManager.SetActiveShadow(true);
 		RunAsyncAndBlockedResume(LetsSliding());
 		yield return null;
 		Vector3 exitPosition = decoHouse.GetExitPoint();

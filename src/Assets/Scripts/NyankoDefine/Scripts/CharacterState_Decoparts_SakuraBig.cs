@@ -1,5 +1,4 @@
 using System.Collections;
-using GalrozaDefine;
 using System.Collections.Generic;
 using ex2D;
 using UnityEngine;

@@ -429,7 +429,7 @@ public class TextMeshHelper : MonoBehaviour {
 		int lineNum = 1;
 		string lineFeed = "\n";
 		
-		if(Property.LanguageIndex == Property.LANGUAGE_ENGLISH) {
+		if(Property.LanguageIndex == Property.LANGUAGES.EN) {
 			return text;
 		}
 		

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Extensions;
 public class Cup : MonoBehaviour {
 	public float firstAngle;
 
@@ -101,7 +100,7 @@ public class Cup : MonoBehaviour {
 		sitBits = 0;
 		allSitBits = (1 << Limits) -  1;
 		sitAngleOffset = UnityEngine.Random.Range(0, 360);
-		velocity = coffeecup.CupVelocity.RandomElement() * (new int[] { 1, -1 }).SelectRandom();
+		velocity = coffeecup.CupVelocity.RandomElement() * (new int[] { 1, -1 }).RandomElement();
 
 
 		HandshakeEnable = Mathf.Abs(velocity) <= 30 && Util.Percent(coffeecup.handShakePersent1);
@@ -316,7 +315,7 @@ public class Cup : MonoBehaviour {
 				image.transform.localPosition = def.position[i];
 
 				image.CancelLoad();
-				Extensions.SpriteUtility.SetSpriteFromName( image , def.imageName[i] , ItemMaterialType.Default);
+				SpriteUtility.SetSpriteFromName( image , def.imageName[i] , ItemMaterialType.Default);
 				image.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.Default);
 				DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete(image);
 			}

@@ -118,7 +118,7 @@ public class CharacterState_Decoparts_HalloweenCastle : CharacterState_Decoparts
 							yield return null;
 							break;
 					}
-					if (action.gimik != HalloweenCastle.Gimik.None) {
+					if (action.gimik != HalloweenCastle.GimikType.None) {
 						castle.PlayGimik(action.gimik);
 						WaitAsync(0.3f);
 						yield return null;

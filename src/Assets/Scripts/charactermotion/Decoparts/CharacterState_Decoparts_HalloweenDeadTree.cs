@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_HalloweenDeadTree : CharacterState_Decopar
 
 		SetDirection(true);
 		character.SetBack();
-		PlayJumpMotionAsync(jumpPosition,Character.DEFAULT_JUMP_SPEED,jumpHeight);
+		PlayJumpMotionAsync(jumpPosition,DEFAULT_JUMP_SPEED,jumpHeight);
 		yield return null;
 		yield return null;
 		

@@ -46,6 +46,8 @@ public enum ShopType{
 	NONE = -1,
 	
 	CROP = 0,//野菜・果物
+	CROPS = CROP,
+	DEFAULT = CROP,
 	BUILDING = 1,//施設
 	ANIMAL = 2,//動物
 	DECORATION = 3,//デコレーション
@@ -72,6 +74,7 @@ public enum ShopType{
 };
 public enum ScrollState{
 	NONE =  0,
+	NULL = NONE,
 	WIDTH = 1,
 	HEIGHT = 2,
 }

@@ -790,7 +790,7 @@ public class MoveFriendIslandDialog : DialogBase
 		{
 			yield return null;
 		}
-		islandBox.SetNewFriendIsland(info);
+		islandBox.SetNewFriendIsland(info, false);
 	}
 
 	public static FriendIslandIcon GetMyIsland()

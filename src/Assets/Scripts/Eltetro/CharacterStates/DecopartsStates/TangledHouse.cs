@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CharacterExtensions;
-using Eltetro;
 
 public class CharacterState_Decoparts_TangledHouse : CharacterState_DecopartsBase
 {

@@ -434,7 +434,7 @@ NEXT_PERFORMANCE:
 		if (sm.IsPlayingSE(select) == false) { sm.Play(select, -1); }
 	}
 
-	public void startEffectInterval(float t){
+	public void startEffectInterval(float t = 3f){
 		StartCoroutine (EnableEffectInterval(t));
 	}
 

@@ -217,7 +217,7 @@ public class FishingPoint : MonoBehaviour
 
                 if (state == FishingPoint.State.Fighting){
                     _UseItems();
-                    fishManager.OtherFishEscape(targetFish);
+                    fishManager.OtherFishEscape(targetFish, true);
                     targetFish.SetCenterToHead();
                     fightController.Setup(targetFish, cat, fishingCat, fishingCollider, fishingCircle, fishingRod);
                     m_ResumeTime = GameController.GetNowTime();

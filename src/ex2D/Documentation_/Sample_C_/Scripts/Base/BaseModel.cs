@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using GsonFx;
+using Nyanko;
 
 /// <summary>
 /// JSONをデシリアライズするためのデータモデル基底クラス.

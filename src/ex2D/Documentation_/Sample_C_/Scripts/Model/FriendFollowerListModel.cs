@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using GsonFx;
 	
 [Serializable]
 public class FriendFollowerListModel : BaseModel<FriendFollowerListModel> {

@@ -1,6 +1,5 @@
 using System;
 
-using GsonFx;
 
 //花友リスト表示に使うデータ.
 [Serializable]

@@ -1,3 +1,2 @@
-using GsonFx;
 
 public class LogModel : BaseModel<LogModel> { public LogModel() {} }

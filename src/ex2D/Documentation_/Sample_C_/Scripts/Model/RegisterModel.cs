@@ -1,6 +1,5 @@
 using System;
 
-using GsonFx;
 
 [Serializable]
 public class RegisterModel : BaseModel<RegisterModel> {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ObjectPool;
 
 public class CharacterState_Decoparts_BalancoDouble : CharacterState_DecopartsBase
 {

@@ -292,7 +292,7 @@ public partial class TouchController : MonoBehaviour
 						}
 					}
                     ButtonOnGame button = hitObj.transform.GetComponent<ButtonOnGame>();
-                    if (button != null && button.touchType == ButtonOnGame.TouchType.Began)
+                    if (button != null && button.touchType == ButtonOnGame.TouchType.Begin)
                     {
                         button.Touch(touchPosition);
 			        }

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// ドラムセットと挨拶
@@ -102,7 +101,7 @@ public class CharacterState_Decoparts_Drum : CharacterState_DecopartsBase {
         KeepGotoNoNormalize( m_WayPos );
         yield return null;
 
-        animeManager.Play( Amuse.CharaAnime.Sitdown );
+        animeManager.Play( CharaAnime.Sitdown );
         {
             float now = 0;
             float time = m_Param.sitDownTime;
@@ -114,7 +113,7 @@ public class CharacterState_Decoparts_Drum : CharacterState_DecopartsBase {
         }
         character.SetFront();
         character.SetLeftOrRight( decoparts.IsTurned() );
-        animeManager.PlayLoop( Amuse.CharaAnime.DrumSet_Pause );
+        animeManager.PlayLoop( CharaAnime.DrumSet_Pause );
 
         {
             float now = 0;
@@ -130,27 +129,27 @@ public class CharacterState_Decoparts_Drum : CharacterState_DecopartsBase {
         m_Decoparts.PlaySound( roopCount );
         for( int rc = 0; rc < roopCount; ++rc )
         for( int ac = 0; ac < actions.Count; ++ac ) {
-            var anime = Amuse.CharaAnime.None;
+            var anime = CharaAnime.None;
             switch( actions[ac].state ) {
             case DrumSet.DrumState.CloseHighHat:
-                anime = Amuse.CharaAnime.DrumSet_HH;
+                anime = CharaAnime.DrumSet_HH;
                 m_Decoparts.BlowBass();
                 break;
             case DrumSet.DrumState.HighHatSnare:
-                anime = Amuse.CharaAnime.DrumSet_HHSN;
+                anime = CharaAnime.DrumSet_HHSN;
                 break;
             case DrumSet.DrumState.Move:
-                anime = Amuse.CharaAnime.DrumSet_Move;
+                anime = CharaAnime.DrumSet_Move;
                 break;
             case DrumSet.DrumState.Fill:
-                anime = Amuse.CharaAnime.DrumSet_Fill;
+                anime = CharaAnime.DrumSet_Fill;
                 break;
             case DrumSet.DrumState.Flam:
-                anime = Amuse.CharaAnime.DrumSet_Flam;
+                anime = CharaAnime.DrumSet_Flam;
                 m_Decoparts.BlowBass();
                 break;
             case DrumSet.DrumState.OpenHighHat:
-                anime = Amuse.CharaAnime.DrumSet_HH;
+                anime = CharaAnime.DrumSet_HH;
                 m_Decoparts.BlowBass();
                 m_Decoparts.OpenShot();
                 break;
@@ -166,7 +165,7 @@ public class CharacterState_Decoparts_Drum : CharacterState_DecopartsBase {
             yield return null;
         }
 
-        animeManager.PlayLoop( Amuse.CharaAnime.DrumSet_Pause );
+        animeManager.PlayLoop( CharaAnime.DrumSet_Pause );
         yield return null;
 
         {
@@ -180,7 +179,7 @@ public class CharacterState_Decoparts_Drum : CharacterState_DecopartsBase {
 
         character.SetFront();
         character.SetLeftOrRight( !decoparts.IsTurned() );
-        animeManager.Play( Amuse.CharaAnime.Situp );
+        animeManager.Play( CharaAnime.Situp );
         {
             float now = 0;
             float time = m_Param.sitUpTime;
@@ -191,7 +190,7 @@ public class CharacterState_Decoparts_Drum : CharacterState_DecopartsBase {
             }
         }
 
-        PlayAnimeAsync( Amuse.CharaAnime.FarmCare );
+        PlayAnimeAsync( CharaAnime.FarmCare );
         yield return null;
 
         GotoWalkLinerNoNormalize( m_ExitPos );

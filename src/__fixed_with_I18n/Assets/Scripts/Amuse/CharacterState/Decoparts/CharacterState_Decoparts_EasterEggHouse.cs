@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// EasterHouse キャラ管理ステートクラス
@@ -77,7 +76,7 @@ public class CharacterState_Decoparts_EasterEggHouse : CharacterState_DecopartsB
 
 		// ドア横で待機
 		// アニメーション待ち
-		animeManager.Play( Amuse.CharaAnime.Wait );
+		animeManager.Play( CharaAnime.Wait );
 		yield return new WaitForSeconds( 0.5f );
 		// 開く～キャラクター入場まで操作無効
 		decoHouse.RequestLockAnimation( true );
@@ -129,7 +128,7 @@ public class CharacterState_Decoparts_EasterEggHouse : CharacterState_DecopartsB
 
 		playing = true;
 
-		animeManager.Play( Amuse.CharaAnime.Sit );
+		animeManager.Play( CharaAnime.Sit );
 
 		// 表示順
 		Vector3 sitDownPosition = character.transform.localPosition;
@@ -178,17 +177,17 @@ public class CharacterState_Decoparts_EasterEggHouse : CharacterState_DecopartsB
 		// 退場モーションそれぞれで登校リスライン再生するので記載なし
 		switch( UnityEngine.Random.Range( 0, 4 ) ) {
 			case 0:
-				PlayAnimeAsync( Amuse.CharaAnime.Glad );
+				PlayAnimeAsync( CharaAnime.Glad );
 				yield return null;
 				break;
 			case 1:
-				PlayAnimeAsync( Amuse.CharaAnime.FarmCare );
+				PlayAnimeAsync( CharaAnime.FarmCare );
 				yield return null;
 				break;
 			case 2:
-				PlayAnimeAsync( Amuse.CharaAnime.Tumble );
+				PlayAnimeAsync( CharaAnime.Tumble );
 				yield return null;
-				PlayAnimeAsync( Amuse.CharaAnime.Surprise );
+				PlayAnimeAsync( CharaAnime.Surprise );
 				yield return null;
 				break;
 		}

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// 袋入り卵　キャラ管理ステートクラス
@@ -111,17 +110,17 @@ public class CharacterState_Decoparts_EasterEggInTheBag : CharacterState_Decopar
 		// 寝る
 		if( sleep ) {
 			//----------重なる最初のモーション
-			animeManager.PlayLoop( Amuse.CharaAnime.Wait );
+			animeManager.PlayLoop( CharaAnime.Wait );
 			SetDirection( true );
 			character.SetFront();
 			yield return null;
 			SetDirection( true );
 			character.SetFront();
-			PlayAnimeAsync( Amuse.CharaAnime.SleepBegin );
+			PlayAnimeAsync( CharaAnime.SleepBegin );
 			yield return null;
 
 			//----------寝るモーション
-			animeManager.PlayLoop( Amuse.CharaAnime.Sleeping );
+			animeManager.PlayLoop( CharaAnime.Sleeping );
 			var time_sleep = sleepTime;
 			var t_sleep = 0f;
 			while( time_sleep > t_sleep ) {
@@ -131,18 +130,18 @@ public class CharacterState_Decoparts_EasterEggInTheBag : CharacterState_Decopar
 			yield return null;
 
 			//----------起きるモーション
-			PlayAnimeAsync( Amuse.CharaAnime.SleepEnd );
+			PlayAnimeAsync( CharaAnime.SleepEnd );
 			yield return null;
 		}
 		// 座る
 		else {
 			//----------椅子に座る
-			animeManager.PlayLoop( Amuse.CharaAnime.Wait );
+			animeManager.PlayLoop( CharaAnime.Wait );
 			SetLookDirection( entryPosition );
 			yield return null;
-			PlayAnimeAsync( Amuse.CharaAnime.HalfSitting );
+			PlayAnimeAsync( CharaAnime.HalfSitting );
 			yield return null;
-			animeManager.PlayLoop( Amuse.CharaAnime.Sit );
+			animeManager.PlayLoop( CharaAnime.Sit );
 			SetPosition( actionPosition[ 1 ] );
 			var time_sleep = sleepTime;
 			var t_sleep = 0f;
@@ -153,14 +152,14 @@ public class CharacterState_Decoparts_EasterEggInTheBag : CharacterState_Decopar
 			yield return null;
 
 			//----------重なる最後のモーション
-			PlayAnimeAsync( Amuse.CharaAnime.HalfSitting );
+			PlayAnimeAsync( CharaAnime.HalfSitting );
 			yield return null;
 		}
 		
 		//----------別のやつまで待つ
 		SetPosition( actionPosition[ 0 ] );
 		SetLookDirection( exitPosition );
-		animeManager.PlayLoop( Amuse.CharaAnime.Wait );
+		animeManager.PlayLoop( CharaAnime.Wait );
 		float time_wait = 0.5f;
 		float t_wait = 0f;
 		while( time_wait > t_wait ) {

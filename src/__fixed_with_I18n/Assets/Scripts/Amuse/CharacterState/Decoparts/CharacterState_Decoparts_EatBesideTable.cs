@@ -109,7 +109,7 @@ public class CharacterState_Decoparts_EatBesideTable : CharacterState_DecopartsB
 				//食べる
 				SetDirection( false );
 				// エサ無くなりそう訪問者「2秒待つ」
-				PlayAnimeAsync( Amuse.CharaAnime.Wait );
+				PlayAnimeAsync( CharaAnime.Wait );
 				yield return null;
 				// 食べているフレームが0からだったり、止まっているフレームから再生されたりしないように対処
 				m_Food.animation.Stop();
@@ -121,42 +121,42 @@ public class CharacterState_Decoparts_EatBesideTable : CharacterState_DecopartsB
 				m_Food.shadow.SetActive( false );
 				// 食べる
 				m_Food.animation.Play( ( m_ObjManager.TurnFlag ? ( m_Food.EatAnimNames[ 0 ] + "___turn" ) : m_Food.EatAnimNames[ 0 ] ) );
-				PlayAnimeAsync( Amuse.CharaAnime.EatFood );
+				PlayAnimeAsync( CharaAnime.EatFood );
 				yield return null;
-				PlayLoop( Amuse.CharaAnime.EatFoodWait );
+				PlayLoop( CharaAnime.EatFoodWait );
 				WaitForSecondWithRequestingAbort( Random.Range( m_Param.minEatInterval, m_Param.maxEatInterval ) );
 				yield return null;
 
 				// 食べているスプライトを再生
 				m_Food.animation.Play( ( m_ObjManager.TurnFlag ? ( m_Food.EatAnimNames[ 1 ] + "___turn" ) : m_Food.EatAnimNames[ 1 ] ) );
-				PlayAnimeAsync( Amuse.CharaAnime.EatFood );
+				PlayAnimeAsync( CharaAnime.EatFood );
 				yield return null;
-				PlayLoop( Amuse.CharaAnime.EatFoodWait );
+				PlayLoop( CharaAnime.EatFoodWait );
 				WaitForSecondWithRequestingAbort( Random.Range( m_Param.minEatInterval, m_Param.maxEatInterval ) );
 				yield return null;
 
 				// 食べているスプライトを再生
 				m_Food.animation.Play( ( m_ObjManager.TurnFlag ? ( m_Food.EatAnimNames[ 2 ] + "___turn" ) : m_Food.EatAnimNames[ 2 ] ) );
-				PlayAnimeAsync( Amuse.CharaAnime.EatFood );
+				PlayAnimeAsync( CharaAnime.EatFood );
 				yield return null;
-				PlayLoop( Amuse.CharaAnime.EatFoodWait );
+				PlayLoop( CharaAnime.EatFoodWait );
 				WaitForSecondWithRequestingAbort( Random.Range( m_Param.minEatInterval, m_Param.maxEatInterval ) );
 				yield return null;
 
 				// 食べているスプライトを再生
 				m_Food.animation.Play( ( m_ObjManager.TurnFlag ? ( m_Food.EatAnimNames[ 3 ] + "___turn" ) : m_Food.EatAnimNames[ 3 ] ) );
-				PlayAnimeAsync( Amuse.CharaAnime.EatFood );
+				PlayAnimeAsync( CharaAnime.EatFood );
 				yield return null;
-				PlayLoop( Amuse.CharaAnime.EatFoodWait );
+				PlayLoop( CharaAnime.EatFoodWait );
 				WaitForSecondWithRequestingAbort( Random.Range( m_Param.minEatInterval, m_Param.maxEatInterval ) );
 				yield return null;
 
 				// 食べ終わったスプライトを再生(影を表示する)
 				m_Food.animation.Play( ( m_ObjManager.TurnFlag ? ( m_Food.VanishAnimName + "___turn" ) : m_Food.VanishAnimName ) );
-				PlayLoop( Amuse.CharaAnime.Wait );
+				PlayLoop( CharaAnime.Wait );
 				WaitForSecondWithRequestingAbort( Random.Range( m_Param.minEatInterval, m_Param.maxEatInterval ) );
 				yield return null;
-				PlayAnimeAsync( Amuse.CharaAnime.FarmCare );
+				PlayAnimeAsync( CharaAnime.FarmCare );
 				yield return null;
 				break;
 			}
@@ -168,20 +168,20 @@ public class CharacterState_Decoparts_EatBesideTable : CharacterState_DecopartsB
 				//----------待機モーション
 				SetDirection( false );
 				character.SetFront();
-				PlayAnimeAsync( Amuse.CharaAnime.Wait );
+				PlayAnimeAsync( CharaAnime.Wait );
 				yield return null;
 
 				//-----「食事ありモード」じゃなく「食事台の前に待機中」もしくは「普通に次へ進めるフラグ」が立ってないうちは待機する
 				//「次へ進む」無しのときにリストの越える方向のインデックスのバニーがある場合は待たされる
 				if( m_Param.nextIndex == 0 ) {
 					while( m_Deco.IsMeat0Eaten() ) {
-						PlayAnimeAsync( Amuse.CharaAnime.Wait );
+						PlayAnimeAsync( CharaAnime.Wait );
 						yield return null;
 					}
 				}
 				else if( m_Param.nextIndex == 1 ) {
 					while( m_Deco.IsMeat1Eaten() ) {
-						PlayAnimeAsync( Amuse.CharaAnime.Wait );
+						PlayAnimeAsync( CharaAnime.Wait );
 						yield return null;
 					}
 				}
@@ -189,9 +189,9 @@ public class CharacterState_Decoparts_EatBesideTable : CharacterState_DecopartsB
 				//訪問者「怒る」（食事のたり無さ)
 				if( m_Param.isAngryMode ) {
 					yield return null;
-					PlayAnimeAsync( Amuse.CharaAnime.Glad, 2 );
+					PlayAnimeAsync( CharaAnime.Glad, 2 );
 					yield return null;
-					PlayAnimeAsync( Amuse.CharaAnime.Angry );
+					PlayAnimeAsync( CharaAnime.Angry );
 					yield return null;
 					break;
 				}

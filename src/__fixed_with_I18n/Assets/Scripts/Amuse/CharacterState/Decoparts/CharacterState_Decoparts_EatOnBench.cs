@@ -106,7 +106,7 @@ public class CharacterState_Decoparts_EatOnBench : CharacterState_DecopartsBase
 	}
 
 	private IEnumerator _SitDownToPos() {
-		animeManager.Play( Amuse.CharaAnime.Sitdown );
+		animeManager.Play( CharaAnime.Sitdown );
 
 		float total = 0f;
 		float limit = m_Param.sitTime;
@@ -127,41 +127,41 @@ public class CharacterState_Decoparts_EatOnBench : CharacterState_DecopartsBase
 				// 肉の出現開始
 				WaitForSecond( 2f );
 				yield return null;
-				PlayAnimeAsync( Amuse.CharaAnime.EatBegin );
-				m_Deco.PlayAnime( m_Index, 0, Amuse.CharaAnime.EatBegin );
+				PlayAnimeAsync( CharaAnime.EatBegin );
+				m_Deco.PlayAnime( m_Index, 0, CharaAnime.EatBegin );
 				yield return null;
 				// 肉を食べて待機
-				PlayLoop( Amuse.CharaAnime.EatWait );
-				m_Deco.PlayAnime( m_Index, 0, Amuse.CharaAnime.EatWait );
+				PlayLoop( CharaAnime.EatWait );
+				m_Deco.PlayAnime( m_Index, 0, CharaAnime.EatWait );
 				yield return null;
 				// 肉がなくなりそう
 				WaitForSecond( Random.Range( 1f, 3f ) );
 				yield return null;
-				PlayAnimeAsync( Amuse.CharaAnime.EatMiddle );
-				m_Deco.PlayAnime( m_Index, 1, Amuse.CharaAnime.EatMiddle );
+				PlayAnimeAsync( CharaAnime.EatMiddle );
+				m_Deco.PlayAnime( m_Index, 1, CharaAnime.EatMiddle );
 				yield return null;
 				// 肉を食べて待機
-				PlayLoop( Amuse.CharaAnime.EatWait );
-				m_Deco.PlayAnime( m_Index, 0, Amuse.CharaAnime.EatWait );
+				PlayLoop( CharaAnime.EatWait );
+				m_Deco.PlayAnime( m_Index, 0, CharaAnime.EatWait );
 				yield return null;
 				// 肉がなくなりそう
 				WaitForSecond( Random.Range( 1f, 3f ) );
 				yield return null;
-				PlayAnimeAsync( Amuse.CharaAnime.EatMiddle );
-				m_Deco.PlayAnime( m_Index, 2, Amuse.CharaAnime.EatMiddle );
+				PlayAnimeAsync( CharaAnime.EatMiddle );
+				m_Deco.PlayAnime( m_Index, 2, CharaAnime.EatMiddle );
 				yield return null;
 				// 肉を食べて待機
-				PlayLoop( Amuse.CharaAnime.EatWait );
-				m_Deco.PlayAnime( m_Index, 0, Amuse.CharaAnime.EatWait );
+				PlayLoop( CharaAnime.EatWait );
+				m_Deco.PlayAnime( m_Index, 0, CharaAnime.EatWait );
 				yield return null;
 				// 肉がなくなりそう
 				WaitForSecond( Random.Range( 1f, 3f ) );
 				yield return null;
-				PlayAnimeAsync( Amuse.CharaAnime.EatEnd );
-				m_Deco.PlayAnime( m_Index, 0, Amuse.CharaAnime.EatEnd );
+				PlayAnimeAsync( CharaAnime.EatEnd );
+				m_Deco.PlayAnime( m_Index, 0, CharaAnime.EatEnd );
 				yield return null;
 				// 退場前のお尻のシワ伸ばし(本体は立っているため、表示順で遊び表現)
-				PlayLoop( Amuse.CharaAnime.Sit );
+				PlayLoop( CharaAnime.Sit );
 				m_Deco.VanishDangoAll( m_Index );
 				yield return null;
 				WaitForSecond( 1f );
@@ -174,7 +174,7 @@ public class CharacterState_Decoparts_EatOnBench : CharacterState_DecopartsBase
 			}
 			else {
 				// 待機モーション
-				animeManager.PlayLoop( Amuse.CharaAnime.Sit );
+				animeManager.PlayLoop( CharaAnime.Sit );
 
 				WaitForSecondWithRequestingAbort( Random.Range( m_Param.minSittingTime, m_Param.maxSittingTime ) );
 				yield return null;
@@ -186,7 +186,7 @@ public class CharacterState_Decoparts_EatOnBench : CharacterState_DecopartsBase
 
 	private IEnumerator _SitUpToPos() {
 		// 立ち上がり
-		animeManager.Play( Amuse.CharaAnime.Situp );
+		animeManager.Play( CharaAnime.Situp );
 		float total = 0f;
 		float limit = m_Param.sitTime;
 

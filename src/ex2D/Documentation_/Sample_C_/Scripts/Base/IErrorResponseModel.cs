@@ -1,0 +1,10 @@
+/// <summary>
+/// サーバーのエラーを持つ応答モデル
+/// </summary>
+public interface IErrorResponseModel {
+	bool IsError();
+
+	ErrorCode GetErrorCode();
+
+	string GetErrorNumber();
+}

@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public class UserMyModel : BaseModel<UserMyModel> {
+	public MyModel my;
+}

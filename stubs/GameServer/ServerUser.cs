@@ -1,0 +1,28 @@
+// Stands in for the game's server: one user as the stand-in keeps it in memory.
+using System.Collections.Generic;
+
+public class ServerUser
+{
+	public int Id;
+	public string DeviceId;
+	public string Token;
+	public int Gold;
+	public int Level = 1;
+	public int Exp;
+	public int Money;
+	public string Field;
+	public string Seed;
+	public string SaveData;
+	public string IslandName = "";
+	public int LikeCount;
+	public string Email;
+	public string Password;
+	public string SettingPassword;
+	public string Stopper = "0";
+	public string Birthday;
+	public bool TwitterDeposited;
+	public readonly HashSet<int> Follows = new HashSet<int>();
+	public readonly HashSet<int> Liked = new HashSet<int>();
+	public readonly HashSet<int> Achievements = new HashSet<int>();
+	public readonly List<ServerPresent> Presents = new List<ServerPresent>();
+}

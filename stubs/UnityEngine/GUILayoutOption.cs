@@ -1,0 +1,7 @@
+// Stands in for the Unity engine: GUILayoutOption, a size given to a laid-out control.
+namespace UnityEngine
+{
+	public class GUILayoutOption
+	{
+	}
+}

@@ -1,0 +1,32 @@
+// Stands in for the Unity engine: form fields sent by a WWW post, url-encoded.
+using System;
+using System.Collections;
+using System.Text;
+
+namespace UnityEngine
+{
+	public sealed class WWWForm
+	{
+		readonly StringBuilder m_Fields = new StringBuilder();
+
+		public void AddField(string fieldName, string value)
+		{
+			if (m_Fields.Length > 0) m_Fields.Append('&');
+			m_Fields.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
+		}
+
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+
+		public byte[] data { get { return Encoding.UTF8.GetBytes(m_Fields.ToString()); } }
+
+		public Hashtable headers
+		{
+			get
+			{
+				Hashtable h = new Hashtable();
+				h["Content-Type"] = "application/x-www-form-urlencoded";
+				return h;
+			}
+		}
+	}
+}
