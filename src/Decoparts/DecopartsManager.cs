@@ -214,14 +214,14 @@ public class DecopartsManager : MonoBehaviour
         return System.Array.ConvertAll(points, TransformPoint);
     }
 
-    public List<Vector3> TransformPoint(List<Vector3> points)
+    public Vector3[] TransformPoint(List<Vector3> points)
     {
-        return points.ConvertAll(TransformPoint);
+        return TransformPoint(points.ToArray());
     }
 
     public List<Vector3> TransformPointList(List<Vector3> points)
     {
-        return TransformPoint(points);
+        return points.ConvertAll(TransformPoint);
     }
 
     public Vector3 GetCenter()

@@ -24,6 +24,8 @@ public class UITests : IDisposable
 		cam.transform.position = new Vector3(0f, 0f, -1000f);
 		cam.AddComponent<UICamera>();
 		m_UI = new GameObject("UI").transform;
+		foreach (string name in new[] { "Ruby", "Money", "EventCurrency" })
+			new GameObject(name).transform.parent = m_UI;
 		GameObject bg = new GameObject("BackGround");
 		bg.AddComponent<MeshRenderer>();
 		exSpriteBorder border = new GameObject("Bg").AddComponent<exSpriteBorder>();

@@ -34,7 +34,7 @@ public class ObjectManager : MonoBehaviour
     private const float BLINK_INTERVAL = 0.5f;
     private static readonly Color DARK_COLOR = new Color(0.5f, 0.5f, 0.5f, 1f);
 
-    private bool m_Fixed;
+    private bool m_Lifted;
     private bool m_Ready;
     private Vector3 m_DefaultScale = Vector3.one;
     private float m_BlinkTime;
@@ -101,7 +101,7 @@ public class ObjectManager : MonoBehaviour
     /// </summary>
     public bool IsFixed()
     {
-        return m_Fixed;
+        return !m_Lifted && m_MovingObject != this;
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ public class ObjectManager : MonoBehaviour
     /// </summary>
     public void IsLifted()
     {
-        m_Fixed = false;
+        m_Lifted = true;
     }
 
     public void SetOnMap(int mapId)
@@ -130,7 +130,7 @@ public class ObjectManager : MonoBehaviour
         transform.localPosition = new Vector3(p.x, p.y - 1, p.y - 10);
         MapController.SetObjectType(mapId, EdgeLength(), objectType, this);
 
-        m_Fixed = true;
+        m_Lifted = false;
         if (m_MovingObject == this) {
             m_MovingObject = null;
         }
@@ -154,7 +154,6 @@ public class ObjectManager : MonoBehaviour
 
     public void Destroy()
     {
-        m_Fixed = false;
         GameObject.Destroy(gameObject);
     }
 
@@ -195,7 +194,7 @@ public class ObjectManager : MonoBehaviour
     /// </summary>
     public void SetBuySelectFlag()
     {
-        m_Fixed = false;
+        m_Lifted = true;
     }
 
     public void SetDefaultScale()

@@ -47,7 +47,7 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase {
 
 		playing = true;
 
-		if (routineParam.actionType == Fountain3.ActionType.SIT) {
+		if (routineParam.actionType == Fountain3.ActionType.SitAround) {
 			KeepGotoNoNormalize(middlePosition);
 			yield return null;
 

@@ -61,7 +61,7 @@ public class CharacterState_Decoparts_BallPool
         //////////////////
         //動作処理
         //////////////////
-        if (routineParam.actionType == BallPool.ActionType.Tsumetai)
+        if (routineParam.actionType == BallPool.ActionType.Jump)
         {
             //動作のパラメータ算出
             int jumpCountMax = routineParam.jumpCountMax;

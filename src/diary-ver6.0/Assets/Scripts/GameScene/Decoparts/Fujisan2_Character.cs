@@ -7,6 +7,7 @@ using UnityEngine;
 public class Fujisan2 : DecopartsManager {
 	public enum MoveType{
 		Slide,
+		DefaultOrPrevMoveType,
 	}
 	[System.Serializable]
 	public class Route : System.ICloneable{

@@ -43,7 +43,7 @@ public class CharacterState_Decoparts_ChocolateFountain : CharacterState_Decopar
 
 		playing = true;
 
-		if( routineParam.actionType == ChocolateFountain.ActionType.Sit ) {
+		if( routineParam.actionType == ChocolateFountain.ActionType.SitAround ) {
 
 			// poll state sit
 			KeepGotoNoNormalize( middlePosition );

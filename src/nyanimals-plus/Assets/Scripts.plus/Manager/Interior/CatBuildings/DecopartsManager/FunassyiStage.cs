@@ -442,7 +442,7 @@ public class FunassyiStage : DecopartsManager
 
 
 			//パフォーマンス状態となる
-			var performanceState = CharacterState_Decoparts_FunassyiStagePerfomer.ac.Performance;
+			var performanceState = CharacterState_Decoparts_FunassyiStagePerfomer.ac.NowPerformance;
 			var performerStates = this.performers.Select(performer =>
 				{
 					return performer.state;
@@ -662,7 +662,7 @@ public class FunassyiStage : DecopartsManager
 	//-------------------------------------------------------------------------
 	public bool IsAllStandby()
 	{
-		return this._IsAll(CharacterState_Decoparts_FunassyiStagePerfomer.ac.PerformanceEnd);
+		return this._IsAll(CharacterState_Decoparts_FunassyiStagePerfomer.ac.StandBy);
 	}
 	//-------------------------------------------------------------------------
 	private bool _IsAllWait()
