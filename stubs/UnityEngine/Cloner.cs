@@ -39,6 +39,7 @@ namespace UnityEngine
 			dst.tag = src.tag;
 			dst.layer = src.layer;
 			dst.m_Active = src.m_Active;
+			dst.m_Placeholder = src.m_Placeholder;
 			Transform t = dst.transform;
 			t.localPosition = src.transform.localPosition;
 			t.localRotation = src.transform.localRotation;

@@ -73,7 +73,7 @@ namespace UnityEngine
 			if (s_QuitAsked) Quit();
 		}
 
-		// Destroys every object, forgets timers, input and the frame count.
+		// Destroys every object, forgets timers, input, the frame count and the frame time.
 		public static void Reset()
 		{
 			foreach (GameObject go in s_GameObjects.ToArray())
@@ -85,6 +85,7 @@ namespace UnityEngine
 			s_InputSteps.Clear();
 			s_PendingLevel = null;
 			HasQuit = s_QuitAsked = false;
+			FrameTime = 1f / 30f;
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.Forget();

@@ -9,6 +9,10 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_Active = true;
+		// Placeholder behaviour (see Resources.Load): GetComponent adds a missing concrete component and hands it to
+		// PlaceholderAdded, for the host to set its fields.
+		internal bool m_Placeholder;
+		public static Action<Component> PlaceholderAdded;
 		Transform m_Transform;
 
 		public GameObject() : this("New Game Object") { }
@@ -59,19 +63,32 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
+			// Placed before its required components are added, so that two components requiring each other are added once.
 			m_Components.Add(c);
-			if (c is MonoBehaviour && activeInHierarchy) ((MonoBehaviour)c).Activate();
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (req != null && Has(req) == null) AddComponent(req);
+			m_Components.Remove(c);
+			m_Components.Add(c);
+			if (c is MonoBehaviour && activeInHierarchy && Engine.s_GameObjects.Contains(this)) ((MonoBehaviour)c).Activate();
 			return c;
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		public Component GetComponent(Type type)
+		{
+			Component c = Has(type);
+			if (c != null) return c;
+			if (!m_Placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
+			Component added = AddComponent(type);
+			if (PlaceholderAdded != null) PlaceholderAdded(added);
+			return added;
+		}
+
+		Component Has(Type type)
 		{
 			foreach (Component c in m_Components)
 				if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;

@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: assets loaded by path from the folder that UNITY_RESOURCES_PATH names, as text assets.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -8,7 +9,27 @@ namespace UnityEngine
 	{
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
+		// Placeholder behaviour: a prefab that is not here loads as a blank GameObject outside the scene, one per path,
+		// whose GetComponent adds the asked component on first ask (set UNITY_PLACEHOLDER_PREFABS to use it).
+		static readonly Dictionary<string, GameObject> s_Placeholders = new Dictionary<string, GameObject>();
+
 		public static Object Load(string path, Type type)
+		{
+			Object found = LoadText(path, type);
+			if (found != null || Environment.GetEnvironmentVariable("UNITY_PLACEHOLDER_PREFABS") == null) return found;
+			if (type != typeof(Object) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return null;
+			GameObject go;
+			if (!s_Placeholders.TryGetValue(path, out go))
+			{
+				go = new GameObject(Path.GetFileName(path));
+				Engine.s_GameObjects.Remove(go);
+				go.m_Placeholder = true;
+				s_Placeholders[path] = go;
+			}
+			return typeof(Component).IsAssignableFrom(type) ? (Object)go.GetComponent(type) : go;
+		}
+
+		static Object LoadText(string path, Type type)
 		{
 			string root = Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH");
 			if (string.IsNullOrEmpty(root) || !type.IsAssignableFrom(typeof(TextAsset))) return null;

@@ -22,9 +22,16 @@ public class TutorialTests : IDisposable
 		UnityEngine.Engine.Reset();
 		UnityEngine.Engine.FrameTime = 0.1f;
 		UnityEngine.Engine.SetScreenSize(640, 960);
+		NewProcess();
+	}
+
+	// What a new start of the game begins with: the statics as the island switch resets them, no tutorial data loaded.
+	static void NewProcess()
+	{
 		TutorialBase.ResetStaticValues();
 		TutorialLine.ResetStaticValues();
 		TutorialLine.StopTutorialByNews = false;
+		SpeechManager.ResetStaticValues();
 		TutorialSaveManager.SetSaveData(new TutorialModel());
 	}
 
@@ -58,29 +65,33 @@ public class TutorialTests : IDisposable
 		return go;
 	}
 
-	static T Inactive<T>(string name) where T : Component
+	static GameObject Inactive(string name)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
-		return go.AddComponent<T>();
+		return go;
 	}
 
 	// The main scene's parts that the tutorial touches, and the controller with one line of the given steps.
 	static TutorialLine StartLine(params string[] steps)
 	{
 		new GameObject("WebRequest").AddComponent<WebRequest>();
-		UIController.sInstance = Inactive<UIController>("UI");
-		UIController.sInstance.m_FacilityPopUp = new GameObject("FacilityPopUp");
-		PlayerController.sInstance = Inactive<PlayerController>("Player");
+		UIController.sInstance = Inactive("UI").AddComponent<UIController>();
+		foreach (string popup in new[] { "m_FacilityPopUp", "m_HarvestPopUp", "m_AnimalPopUp", "m_TreePopUp", "m_AXPopUp", "m_PickaxPopUp", "m_FlowerBedPopUp", "m_ExplorerPopUp" })
+			Set(UIController.sInstance, popup, Inactive(popup));
+		UIController.sInstance.m_Crackers = new GameObject("Crackers").transform;
+		TouchController.sInstance = Inactive("TouchController").AddComponent<TouchController>();
+		PlayerController.sInstance = Inactive("Player").AddComponent<PlayerController>();
 		PlayerController.sInstance.m_Level = PlayerController.sInstance.m_DummyLevel = 1;
 		new GameObject("ShopLevel").AddComponent<ShopLevelController>();
-		ShipController ship = Inactive<ShipController>("ShipController");
+		ShipController ship = Inactive("ShipController").AddComponent<ShipController>();
 		SailorCatLoopAnimation sailor = Child(ship.gameObject, "Sailor").AddComponent<SailorCatLoopAnimation>();
 		sailor.m_CatAnimation = Child(sailor.gameObject, "Cat").AddComponent<exSpriteAnimation>();
 		Set(sailor, "m_SailorFuku", Child(sailor.gameObject, "Fuku").AddComponent<exSpriteAnimation>());
 		Set(sailor, "m_SailorHat", Child(sailor.gameObject, "Hat").AddComponent<exSpriteAnimation>());
 		Set(ship, "m_ShipObject", Child(ship.gameObject, "Ship"));
 		Set(ship, "m_SailorCat", sailor);
+		ship.gameObject.AddComponent<Animation>();
 		ship.gameObject.SetActive(true);
 
 		Camera uiCamera = new GameObject("UICamera").AddComponent<Camera>();
@@ -98,6 +109,8 @@ public class TutorialTests : IDisposable
 		text.AddComponent<TextMesh>();
 		speechManager.m_SpeechTextMesh = text.AddComponent<TextMeshHelper>();
 		speechManager.m_NextButton = Child(speech, "NextButton");
+		// The stand-in has no Shader to make a material from: a blank one copied.
+		speechManager.m_ShopOrderAtlasMat = new Material((Material)RuntimeHelpers.GetUninitializedObject(typeof(Material)));
 		GameObject box = Child(speech, "ColliderBox");
 		box.AddComponent<BoxCollider>().size = new Vector3(640f, 960f, 1f);
 		ButtonManager button = box.AddComponent<ButtonManager>();
@@ -135,7 +148,7 @@ public class TutorialTests : IDisposable
 	static SpeechManager ShownSpeech(string key)
 	{
 		for (int i = 0; i < 200; i++) {
-			SpeechManager speech = UnityEngine.Object.FindObjectsOfType<SpeechManager>().SingleOrDefault();
+			SpeechManager speech = (SpeechManager)UnityEngine.Object.FindObjectOfType(typeof(SpeechManager));
 			if (speech != null && speech.m_NextButton.activeSelf) {
 				Assert.Equal(GameString.GetString(key, false, true), speech.m_SpeechTextMesh.GetComponent<TextMesh>().text);
 				return speech;
@@ -187,6 +200,7 @@ public class TutorialTests : IDisposable
 		PlayerPrefs.Save();
 
 		UnityEngine.Engine.Reset();
+		NewProcess();
 		TutorialSaveManager.SetSaveData(SaveDataManager.read().tutorial);
 		TutorialLine line = StartLine("Opening", "Speech5");
 		Assert.IsType<Tutorial_Speech5>(line.CurrentTutorial);

@@ -1,7 +1,11 @@
 // The ui part: dialogs opened through UIController/DialogManager as the game opens them and closed by their
 // buttons, tapped through the UI camera on the engine stand-in.
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +16,8 @@ public class UITests : IDisposable
 
 	public UITests()
 	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "ui-tests-" + Environment.ProcessId));
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
 		UnityEngine.Engine.Reset();
 		UnityEngine.Engine.FrameTime = 0.1f;
 		UnityEngine.Engine.SetScreenSize(640, 960);
@@ -36,8 +42,74 @@ public class UITests : IDisposable
 
 	public void Dispose()
 	{
+		GameServer.Stop();
 		BackGroundAnimation.sInstance = null;
 		UnityEngine.Engine.Reset();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+	}
+
+	static string SrcDir([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src"));
+	}
+
+	// The game scene's UIController, the shutter it closes, and a user made on the server stand-in.
+	static ServerUser Online()
+	{
+		GameServer.Start();
+		Singleton<HTTP>.I.HttpHostType = HTTP_HOST.LOCALHOST;
+		Singleton<HTTP>.I.Start();
+		GameObject holder = new GameObject("UIController");
+		holder.SetActive(false);
+		UIController.sInstance = holder.AddComponent<UIController>();
+		UIController.sInstance.m_NetworkConnectPanel = new GameObject("NetworkConnectPanel");
+		UIController.sInstance.m_FacilityPopUp = new GameObject("FacilityPopUp");
+		UIController.sInstance.m_FacilityPopUp.SetActive(false);
+		UIController.sInstance.m_PresentIcon = new GameObject("PresentIcon");
+		UIController.sInstance.RubyCount = new GameObject("RubyCount").AddComponent<TextMeshHelper>();
+		UIController.sInstance.RubyCount.gameObject.AddComponent<TextMesh>();
+		ShutterParentManager.sInstance = holder.AddComponent<ShutterParentManager>();
+		ShutterParentManager.sInstance.m_ItemInformation = new GameObject("ItemInformation").transform;
+		ShutterParentManager.sInstance.m_ItemInformation.gameObject.SetActive(false);
+		ShutterParentManager.sInstance.m_SortFrames = new Transform[0];
+		ProcessingFacilityUI2 facility = UIController.sInstance.m_FacilityPopUp.AddComponent<ProcessingFacilityUI2>();
+		facility.m_ReserveAnimation = facility.gameObject.AddComponent<FacilityReserveAnimation>();
+		facility.m_Infos = new System.Collections.Generic.List<ProcessingFacilityUI2.Informations>();
+		for (int i = 0; i < 4; i++)
+			facility.m_Infos.Add(new ProcessingFacilityUI2.Informations { m_GoodsInfromation = new GameObject("GoodsInformation") });
+		WebRequest web = new GameObject("WebRequest").AddComponent<WebRequest>();
+		web.CreateUserData();
+		RunUntil(() => web.m_CreateFlag);
+		return GameServer.Users.Last();
+	}
+
+	// The game scene's GameController and PlayerController with the item table from Resources.
+	static void Game()
+	{
+		ItemListParam items = DataClassBase.Load<ItemListParam>("ItemListParam.param");
+		GameObject holder = new GameObject("GameController");
+		holder.SetActive(false);
+		GameController.sInstance = holder.AddComponent<GameController>();
+		GameController.sInstance.m_ItemList = items;
+		GameController.sInstance.itemAtlasList = new exAtlas[0];
+		GameObject player = new GameObject("PlayerController");
+		player.SetActive(false);
+		PlayerController controller = player.AddComponent<PlayerController>();
+		controller.m_ItemList = items;
+		controller.m_AcceptedPresentIds = new System.Collections.Generic.List<int>();
+		controller.m_LvController = GameController.sInstance.m_LevelController = DataClassBase.Load<LevelController>("LevelController.param");
+		player.SetActive(true);
+	}
+
+	// Runs the player loop until the server's answer has been handled.
+	static void RunUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++) {
+			UnityEngine.Engine.RunFrames(1);
+			Thread.Sleep(5);
+		}
+		Assert.True(done());
 	}
 
 	// A serialized field of a prefab, set as the scene file would.
@@ -46,12 +118,15 @@ public class UITests : IDisposable
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 
-	// A dialog prefab in the UI root, inactive until opened, as the scene holds it.
+	// A dialog prefab in the UI root, inactive until opened, in UIController's dialog list as the scene holds it.
 	T AddDialog<T>(string name) where T : DialogBase
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = m_UI;
-		go.AddComponent<Animation>();
+		UIController.AddDialog(go);
+		Animation animation = go.AddComponent<Animation>();
+		animation.AddClip(new AnimationClip { length = 0.3f }, "OpenDialog");
+		animation.AddClip(new AnimationClip { length = 0.3f }, "CloseDialog");
 		go.SetActive(false);
 		T dialog = go.AddComponent<T>();
 		dialog.m_usedMaterial = new Material[0];
@@ -70,7 +145,11 @@ public class UITests : IDisposable
 	// A button of the dialog at a screen point: a collider tagged Button whose release calls ButtonReleased.
 	static Vector2 AddButton(DialogBase dialog, string name, float x)
 	{
-		GameObject go = new GameObject(name);
+		return AddButtonTo(new GameObject(name), dialog, x);
+	}
+
+	static Vector2 AddButtonTo(GameObject go, DialogBase dialog, float x)
+	{
 		go.tag = "Button";
 		go.transform.parent = dialog.transform;
 		go.transform.localPosition = new Vector3(x, 0f, 0f);
@@ -81,9 +160,49 @@ public class UITests : IDisposable
 		return new Vector2(320f + x, 480f);
 	}
 
-	static void Frames(int n = 5)
+	static void Frames(int n = 10)
 	{
 		UnityEngine.Engine.RunFrames(n);
+	}
+
+	static string Text(TextMeshHelper text)
+	{
+		return text.GetComponent<TextMesh>().text;
+	}
+
+	// A field that opens the device keyboard, which gives back what is typed.
+	static Keyboard AddKeyboard(DialogBase dialog, string name, float x, bool secure)
+	{
+		Keyboard keyboard = AddText(dialog, name).gameObject.AddComponent<Keyboard>();
+		keyboard.info = new Keyboard.OpenInfo { text_length_max = 16, secure = secure };
+		AddButtonTo(keyboard.gameObject, dialog, x);
+		return keyboard;
+	}
+
+	OkDialog AddOkDialog()
+	{
+		OkDialog ok = AddDialog<OkDialog>("DialogOk");
+		ok.Text = AddText(ok, "Text");
+		AddButton(ok, "CloseButton", 250f);
+		return ok;
+	}
+
+	static void Type(Keyboard keyboard, string text)
+	{
+		keyboard.InputText = text;
+		UnityEngine.Engine.Tap(Screen(keyboard.transform));
+		Frames();
+	}
+
+	static void Tap(Vector2 at)
+	{
+		UnityEngine.Engine.Tap(at);
+		Frames();
+	}
+
+	static Vector2 Screen(Transform button)
+	{
+		return new Vector2(320f + button.localPosition.x, 480f);
 	}
 
 	[Fact]
@@ -108,5 +227,342 @@ public class UITests : IDisposable
 		Assert.False(DialogManager.I.IsShowingDialog());
 		Assert.Equal(1, yesCount);
 		Assert.Equal(0, noCount);
+	}
+
+	[Fact]
+	public void PasswordIsCheckedByTheServerAndAWrongOneShowsItsError()
+	{
+		ServerUser user = Online();
+		user.SettingPassword = "1234";
+		PasswordDialog dialog = AddDialog<PasswordDialog>("DialogPassword");
+		dialog.m_Password = AddKeyboard(dialog, "InputPassword", -200f, true);
+		Vector2 ok = AddButton(dialog, "OKButton", 0f);
+		OkDialog error = AddOkDialog();
+		int passed = 0;
+
+		UIController.OpenPasswordDialog(() => passed++);
+		Frames();
+		Type(dialog.m_Password, "9999");
+		Assert.Equal("****", dialog.m_Password.GetComponent<TextMesh>().text);
+		Tap(ok);
+		RunUntil(() => error.GetState() == PanelState.OPENED);
+		Assert.Equal(GameString.GetString("SAFETY_ERROR_PASSWORD_COMPARE"), Text(error.Text));
+		Assert.True(DialogManager.I.IsForefront(error));
+		Assert.Equal(0, passed);
+
+		Tap(Screen(error.transform.Find("CloseButton")));
+		Assert.False(error.gameObject.activeSelf);
+		Assert.True(DialogManager.I.IsForefront(dialog));
+		Type(dialog.m_Password, "");
+		Tap(ok);
+		RunUntil(() => error.GetState() == PanelState.OPENED);
+		Assert.Equal(0, passed);
+
+		Tap(Screen(error.transform.Find("CloseButton")));
+		Type(dialog.m_Password, "1234");
+		Tap(ok);
+		RunUntil(() => passed == 1);
+		Frames();
+		Assert.False(dialog.gameObject.activeSelf);
+		Assert.False(DialogManager.I.IsShowingDialog());
+	}
+
+	[Fact]
+	public void SerialCodeIsSentAndAWrongOrEmptyOneShowsTheServersError()
+	{
+		Online();
+		SerialInputDialog dialog = AddDialog<SerialInputDialog>("DialogSerialInput");
+		dialog.m_SerialTitle = AddText(dialog, "Title");
+		dialog.m_InputSubTitle = AddText(dialog, "SubTitle");
+		dialog.m_FailureText = AddText(dialog, "Failure");
+		dialog.m_InputText = AddText(dialog, "Input");
+		dialog.m_InstructionsText = AddText(dialog, "Instructions");
+		dialog.m_InputButton = AddKeyboard(dialog, "InputButton", -200f, false);
+		Vector2 ok = AddButton(dialog, "OkButton", 0f);
+		NetworkErrorDialog error = AddDialog<NetworkErrorDialog>("DialogNetworkError");
+		error.m_MainText = AddText(error, "MainText");
+		error.m_ErrorCordText = AddText(error, "ErrorCode");
+		error.m_IconAnimation = error.gameObject.AddComponent<exSpriteAnimation>();
+		Vector2 close = AddButton(error, "CloseButton", 250f);
+
+		UIController.OpenDialog("DialogSerialInput");
+		Frames();
+		Assert.Equal(PanelState.OPENED, dialog.GetState());
+		Assert.Equal(GameString.GetString("INPUT_SERIAL_TITLE"), Text(dialog.m_SerialTitle));
+
+		foreach (string code in new[] { "NOT-A-CODE", "" }) {
+			Type(dialog.m_InputButton, code);
+			Assert.Equal(code, dialog.m_InputButton.GetText());
+			Tap(ok);
+			RunUntil(() => error.GetState() == PanelState.OPENED);
+			Assert.Equal("invalid serial code", Text(error.m_MainText));
+			Tap(close);
+			Assert.False(error.gameObject.activeSelf);
+			Assert.True(DialogManager.I.IsForefront(dialog));
+		}
+	}
+
+	static GameObject Child(DialogBase dialog, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = dialog.transform;
+		return go;
+	}
+
+	static OnOffButton AddSwitch(DialogBase dialog, string name, OnOffButton.ButtonType type, float x)
+	{
+		GameObject go = Child(dialog, name);
+		OnOffButton button = go.AddComponent<OnOffButton>();
+		button.m_ButtonType = type;
+		button.m_Button = Child(dialog, name + "Knob").AddComponent<exSprite>();
+		button.m_Icon = Child(dialog, name + "Icon").AddComponent<exSprite>();
+		button.m_Icon.atlas = new exAtlas();
+		button.m_OnGroup = Child(dialog, name + "On");
+		button.m_OffGroup = Child(dialog, name + "Off");
+		button.m_OnPosition = new Vector3(30f, 0f, 0f);
+		button.m_OffPosition = new Vector3(-30f, 0f, 0f);
+		AddButtonTo(go, dialog, x);
+		return button;
+	}
+
+	[Fact]
+	public void ConfigDialogSwitchesASettingAndKeepsIt()
+	{
+		Online();
+		ConfigDialog config = AddDialog<ConfigDialog>("DialogConfig");
+		config.m_SEButton = AddSwitch(config, "SEButton", OnOffButton.ButtonType.SE, -250f);
+		config.m_BGMButton = AddSwitch(config, "BGMButton", OnOffButton.ButtonType.BGM, -125f);
+		config.m_PushButton = AddSwitch(config, "PushButton", OnOffButton.ButtonType.PUSH, 0f);
+		config.m_StopperButton = AddSwitch(config, "StopperButton", OnOffButton.ButtonType.STOPPER, 125f);
+		config.m_SecurityButton = AddSwitch(config, "SecurityButton", OnOffButton.ButtonType.SECURITY, 250f);
+		config.m_SEButtonUS = AddSwitch(config, "SEButtonUS", OnOffButton.ButtonType.SE, 2000f);
+		config.m_BGMButtonUS = AddSwitch(config, "BGMButtonUS", OnOffButton.ButtonType.BGM, 2000f);
+		config.m_PushButtonUS = AddSwitch(config, "PushButtonUS", OnOffButton.ButtonType.PUSH, 2000f);
+		foreach (string name in new[] { "m_BackButton", "m_TopGroup", "m_TopGroupUS", "m_StopperOnMessage", "m_StopperOffMessage",
+			"m_SecurityGroup", "m_PresentBoxButton", "m_PresentBoxButtonUS", "m_AchievementButton", "m_AdvancedButton", "m_AdvancedButtonUS" })
+			Wire(config, name, Child(config, name));
+		Vector2 close = AddButton(config, "CloseButton", 0f);
+		close.y -= 200f;
+		config.transform.Find("CloseButton").localPosition += new Vector3(0f, -200f, 0f);
+
+		UIController.OpenDialog("DialogConfig");
+		Frames();
+		Assert.Equal(PanelState.OPENED, config.GetState());
+		Assert.True(config.m_SEButton.m_IsOn);
+		Assert.True(config.m_TopGroup.activeSelf);
+
+		Tap(Screen(config.m_SEButton.transform));
+		Assert.False(config.m_SEButton.m_IsOn);
+		Assert.True(config.m_SEButton.m_OffGroup.activeSelf);
+		Assert.False(PrefsAccessor.GetUseSE());
+		Assert.True(PrefsAccessor.GetUseBGM());
+
+		Tap(close);
+		Assert.False(config.gameObject.activeSelf);
+		UIController.OpenDialog("DialogConfig");
+		Frames();
+		Assert.Equal(PanelState.OPENED, config.GetState());
+		Assert.False(config.m_SEButton.m_IsOn);
+		Assert.False(config.m_SEButtonUS.m_IsOn);
+		Assert.True(config.m_BGMButton.m_IsOn);
+
+		PlayerPrefs.Save();
+		UnityEngine.Engine.Reset();
+		Assert.False(PrefsAccessor.GetUseSE());
+	}
+
+	[Fact]
+	public void BirthDialogRejectsAnInvalidBirthdayAndSendsAValidOne()
+	{
+		ServerUser user = Online();
+		BirthDialog birth = AddDialog<BirthDialog>("DialogBirth");
+		birth.m_BirthYear = AddKeyboard(birth, "InputYear", -200f, false);
+		birth.m_BirthMonth = AddKeyboard(birth, "InputMonth", -50f, false);
+		birth.m_OKText = AddText(birth, "OKText");
+		birth.m_BirthTitle = AddText(birth, "Title");
+		birth.m_BirthSubTitle = AddText(birth, "SubTitle");
+		birth.m_FailureText = AddText(birth, "Failure");
+		birth.m_YearText = AddText(birth, "YearText");
+		birth.m_MonthText = AddText(birth, "MonthText");
+		birth.m_YearObject = Child(birth, "Year");
+		birth.m_MonthObject = Child(birth, "Month");
+		Vector2 ok = AddButton(birth, "OKButton", 100f);
+		OkDialog done = AddOkDialog();
+
+		UIController.OpenDialog("DialogBirth");
+		Frames();
+		Assert.Equal(PanelState.OPENED, birth.GetState());
+		Assert.False(birth.m_FailureText.gameObject.activeSelf);
+
+		foreach (string[] input in new[] { new[] { "1899", "5" }, new[] { "2000", "13" }, new[] { "2000", "" }, new[] { "year", "4" } }) {
+			Type(birth.m_BirthYear, input[0]);
+			Type(birth.m_BirthMonth, input[1]);
+			Tap(ok);
+			Assert.True(birth.m_FailureText.gameObject.activeSelf);
+			Assert.Equal("", birth.m_BirthYear.GetText());
+			Assert.True(birth.gameObject.activeSelf);
+		}
+		Assert.Null(user.Birthday);
+
+		Type(birth.m_BirthYear, "2000");
+		Type(birth.m_BirthMonth, "4");
+		Tap(ok);
+		RunUntil(() => done.GetState() == PanelState.OPENED);
+		Assert.False(birth.gameObject.activeSelf);
+		Assert.StartsWith("2000-04-01", user.Birthday);
+		Assert.Equal(GameString.GetString("PURCHASE_AGE_AUTH_OK_BODY", false, true), Text(done.Text));
+	}
+
+	[Fact]
+	public void PresentIsReceivedFromThePresentBox()
+	{
+		ServerUser user = Online();
+		Game();
+		PresentBoxDialog box = AddDialog<PresentBoxDialog>("DialogPresentBox");
+		box.m_ButtonList = new GameObject[2];
+		for (int i = 0; i < 2; i++) {
+			GameObject button = Child(box, "Present" + i);
+			button.AddComponent<PresentDetail>();
+			AddText(box, "PresentName").transform.parent = button.transform;
+			AddText(box, "PresentDetail").transform.parent = button.transform;
+			AddButtonTo(button, box, -200f + 200f * i);
+			box.m_ButtonList[i] = button;
+		}
+		box.m_AcceptAllButton = Child(box, "AcceptMultiple");
+		box.m_TitleText = AddText(box, "Title");
+		box.m_AcceptAllText = AddText(box, "AcceptAllText");
+		box.m_EmptyText = AddText(box, "EmptyText");
+		box.m_PageText = AddText(box, "PageText");
+		PresentGetDialog got = AddDialog<PresentGetDialog>("DialogPresentGet");
+		got.m_ItemText = AddText(got, "ItemText");
+		got.m_GetText = AddText(got, "GetText");
+		Vector2 close = AddButton(got, "CloseButton", 250f);
+		Assert.Equal(0, PlayerController.GetRuby());
+
+		UIController.OpenDialog("DialogPresentBox");
+		RunUntil(() => box.GetState() == PanelState.OPENED);
+		Assert.True(box.m_ButtonList[0].activeSelf);
+		Assert.False(box.m_ButtonList[1].activeSelf);
+		Assert.Equal("Ruby x10", Text(box.m_ButtonList[0].transform.Find("PresentName").GetComponent<TextMeshHelper>()));
+		Assert.False(box.m_EmptyText.gameObject.activeSelf);
+		Assert.True(UIController.m_HasPresent);
+
+		Tap(Screen(box.m_ButtonList[0].transform));
+		RunUntil(() => got.GetState() == PanelState.OPENED);
+		Assert.Equal(10, PlayerController.GetRuby());
+		Assert.Equal("10", Text(UIController.sInstance.RubyCount));
+		Assert.Equal(10, user.Gold);
+		Assert.Empty(user.Presents);
+		Assert.Equal(GameString.GetString("RUBY") + " x10\n", Text(got.m_ItemText));
+		Assert.False(box.m_ButtonList[0].activeSelf);
+		Assert.True(box.m_EmptyText.gameObject.activeSelf);
+		Assert.False(UIController.m_HasPresent);
+
+		Tap(close);
+		Assert.False(got.gameObject.activeSelf);
+		Assert.True(DialogManager.I.IsForefront(box));
+	}
+
+	[Fact]
+	public void RubyPurchaseGoesToTheStoreAndStaysUnpaid()
+	{
+		ServerUser user = Online();
+		Game();
+		AddRubyDialog shop = AddDialog<AddRubyDialog>("DialogAddRuby");
+		shop.m_PanalProtect2 = Child(shop, "Protect");
+		shop.m_PanalProtect2.SetActive(false);
+		PurchaseItemModel item = new PurchaseItemModel { productId = Property.BundleIdentifier + ".ruby10", goldCount = 10, priceTaxInclude = 120 };
+		Property.release = true;
+		try {
+			AddRubyDialog.Purchase(item);
+			Assert.True(shop.m_PanalProtect2.activeSelf);
+			Frames(30);
+		}
+		finally {
+			Property.release = false;
+		}
+		Assert.Equal(0, PlayerController.GetRuby());
+		Assert.Equal(0, user.Gold);
+	}
+
+	[Fact]
+	public void EffectsPlayAndEnd()
+	{
+		Online();
+		GameObject rubyIcon = new GameObject("RubyIcon");
+		rubyIcon.AddComponent<Animation>().AddClip(new AnimationClip { length = 0.5f }, "CoinShake");
+		UIController.sInstance.m_RubyIcon = rubyIcon;
+		GameObject ruby = new GameObject("GetRuby");
+		exSprite sprite = ruby.AddComponent<exSprite>();
+		ruby.AddComponent<UIGetRubyAnimation>().m_AddRubyCount = 100;
+		ruby.transform.localPosition = new Vector3(3f, 3f, 0f);
+		Frames(2);
+		Assert.Equal(new Vector2(1.5f, 1.5f), sprite.scale);
+		Assert.NotEqual(new Vector3(3f, 3f, 0f), ruby.transform.localPosition);
+		Assert.False(rubyIcon.animation.isPlaying);
+		for (int i = 0; i < 20 && !rubyIcon.animation.isPlaying; i++) UnityEngine.Engine.RunFrames(1);
+		Assert.True(rubyIcon.animation.IsPlaying("CoinShake"));
+		Assert.Equal(Color.clear, sprite.color);
+		Frames(20);
+		Assert.True(ruby == null);
+
+		ShakeFontAnimation shake = new GameObject("AddNumber").AddComponent<ShakeFontAnimation>();
+		Frames(1);
+		Assert.False(shake.gameObject.activeSelf);
+		shake.StartShakeAnimation(3);
+		Frames(30);
+		Assert.True(shake.gameObject.activeSelf);
+		Frames(40);
+		Assert.False(shake.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void CoinsAreBoughtInTheCoinShopWithRubies()
+	{
+		ServerUser user = Online();
+		Game();
+		user.Gold = 30;
+		TextMeshHelper hud = new GameObject("MoneyCount").AddComponent<TextMeshHelper>();
+		hud.gameObject.AddComponent<TextMesh>();
+		hud.gameObject.AddComponent<MoneyCounterManager>();
+		AddMoneyDialog shop = AddDialog<AddMoneyDialog>("DialogAddMoney");
+		for (int i = 0; i < 6; i++) {
+			shop.m_CoinCountText[i] = AddText(shop, "Coin" + i);
+			shop.m_RubyCountText[i] = AddText(shop, "Ruby" + i);
+		}
+		shop.m_TitleText = AddText(shop, "Title");
+		Vector2 item01 = AddButton(shop, "Button_money01", -200f);
+		UseRubyDialog use = AddDialog<UseRubyDialog>("DialogUseRuby");
+		use.m_DescriptionFont = AddText(use, "Description");
+		use.m_DescriptionFont.gameObject.AddComponent<MeshRenderer>();
+		use.m_NormalCountFont = AddText(use, "Count");
+		use.m_CoinCountText = AddText(use, "CoinCount");
+		use.m_TextRubyIcon = Child(use, "TextRubyIcon").transform;
+		use.m_UISprite = Child(use, "Icon").AddComponent<exSprite>();
+		use.m_NormalButtonList = Child(use, "NormalButtons");
+		Wire(use, "m_SkipTimeButtonList", Child(use, "SkipTimeButtons"));
+		Wire(use, "m_SkipTimeSingleButtonList", Child(use, "SkipTimeSingleButtons"));
+		use.m_GrowMeter = Child(use, "GrowMeter");
+		use.m_ShortageItemSprites = Child(use, "ShortageItems");
+		use.m_TargetItemList = new System.Collections.Generic.List<ItemList>();
+		Vector2 ok = AddButton(use, "ButtonOK", 200f);
+
+		UIController.OpenDialog("DialogAddMoney");
+		Frames();
+		Assert.Equal("10000", Text(shop.m_CoinCountText[0]));
+		Assert.Equal("10", Text(shop.m_RubyCountText[0]));
+		Tap(item01);
+		Assert.Equal(PanelState.OPENED, use.GetState());
+		Assert.True(DialogManager.I.HasOpenedDialog(shop));
+		Assert.Equal(string.Format(GameString.GetString("USE_RUBY_TEXT_6"), "10"), Text(use.m_DescriptionFont));
+		Assert.Equal("10000 " + GameString.GetString("COIN_COUNT"), Text(use.m_CoinCountText));
+
+		Tap(ok);
+		RunUntil(() => user.Gold == 20);
+		Assert.Equal(10000, PlayerController.GetMoney());
+		Frames(15);
+		Assert.Equal("10000", Text(hud));
+		Assert.False(use.gameObject.activeSelf);
+		Assert.True(DialogManager.I.IsForefront(shop));
 	}
 }

@@ -19,7 +19,7 @@ public class BallPool : DecopartsManager
     [SerializeField]
     private Vector3 m_ExitPoint;
     [SerializeField]
-    private CharacterState changeState = CharacterState.Decoparts_PlasticPool;
+    private CharacterState changeState = CharacterState.Decoparts_BallPool;
     [SerializeField]
     private GameObject m_BallParticle;
     [SerializeField]

@@ -29,7 +29,7 @@ public class WhiteBench : DecopartsManager {
     private int sits;
 
     [SerializeField]
-    private CharacterState changeState = CharacterState.Decoparts_Bench;
+    private CharacterState changeState = CharacterState.Decoparts_WhiteBench;
 
     /// <summary>
     /// 座る時間.

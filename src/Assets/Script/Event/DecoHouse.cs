@@ -68,7 +68,7 @@ public class DecoHouse : DecopartsManager{
 	
 	
 	[SerializeField]
-	protected CharacterState changeState = CharacterState.Decoparts_DecoHouse;
+	protected CharacterState changeState = CharacterState.Decoparts_DecoHouseRunning;
 	
 	
 	public override Vector3[] GetEntryPoints()

@@ -104,7 +104,7 @@ public class DecoHouse2: DecoHouse{
 				m_IsSitting[i2] = true;
 			}
 
-			return CreateParam (CharacterState.Decoparts_DecoHouse, param);
+			return CreateParam (CharacterState.Decoparts_DecoHouseRunning, param);
 		}
 		return null;
 	}

@@ -103,7 +103,7 @@ public class DecoHouseWithChimney: DecoHouse{
 				m_IsSitting[i2] = true;
 			}
 			
-			return CreateParam (CharacterState.Decoparts_DecoHouse, param);
+			return CreateParam (CharacterState.Decoparts_DecoHouseRunning, param);
 		}
 		return null;
 	}

@@ -110,7 +110,7 @@ public class CharacterState_Decoparts_NyankoCupidStatue : CharacterState_Decopar
 			{
 				if (decoparts.GetGotoDecopartsChara() == 0)
 				{
-					CatController.GotoFreeCatToDecoparts(objManager, random: false, 1);
+					CatController.GotoFreeCatToDecoparts(objManager, false, 1);
 				}
 				else
 				{

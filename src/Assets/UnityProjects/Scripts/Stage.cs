@@ -750,7 +750,7 @@ public class Stage : DecopartsManager
             transform.localPosition,
             64,
             exceptCharas.ToArray(),
-            useLeadFoll: true
+            true
         );
         foreach (var chara in nearCharas)
         {
@@ -775,7 +775,7 @@ public class Stage : DecopartsManager
             transform.localPosition,
             UnityEngine.Random.Range(2, 4),
             exceptCharas.ToArray(),
-            useLeadFoll: true
+            true
         );
         if (nearCharas.Length <= 0)
         {

@@ -17,7 +17,7 @@ public class NorthEuroHouse : DecopartsManager
     [SerializeField]
     protected Vector3 m_StayPoint;
     [SerializeField]
-    protected CharacterState changeState = CharacterState.Decoparts_DecoHouse;
+    protected CharacterState changeState = CharacterState.Decoparts_NorthEuroHouse;
     //到着までの時間
     [SerializeField]
     protected float m_ThresholdPointReachTime = 0.8f;

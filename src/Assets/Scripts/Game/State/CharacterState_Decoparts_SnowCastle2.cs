@@ -152,24 +152,24 @@ public class CharacterState_Decoparts_SnowCastle2 : CharacterState_DecopartsBase
 					yield return null;
 					break;
 				case SnowCastle2.ActionType.Sit:
-					PlayAnimeAndWaitTime(CharaAnime.Sitdown2, wait: false);
+					PlayAnimeAndWaitTime(CharaAnime.Sitdown2);
 					yield return null;
 					animeManager.PlayLoop(CharaAnime.Sit2);
 					WaitForSecondWithRequestingAbort(randomParam);
 					yield return null;
-					PlayAnimeAndWaitTime(CharaAnime.Situp2, wait: false);
+					PlayAnimeAndWaitTime(CharaAnime.Situp2);
 					yield return null;
 					break;
 				case SnowCastle2.ActionType.Pose:
 				{
 					Vector3 basePosition = character.transform.localPosition;
 					SetPosition(action.paramPoint + basePosition);
-					PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, wait: false);
+					PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve);
 					yield return null;
 					animeManager.PlayLoop(CharaAnime.SigPose);
 					WaitForSecondWithRequestingAbort(randomParam);
 					yield return null;
-					PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, wait: false);
+					PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve);
 					yield return null;
 					break;
 				}

@@ -20,7 +20,7 @@ public class CharacterState_Decoparts_Rafflesia : CharacterState_DecopartsBase
         base.OnFinished();
         if (decoparts != null)
         {
-            ((Flower)decoparts).Finish();
+            ((Rafflesia)decoparts).Finish();
         }
     }
 

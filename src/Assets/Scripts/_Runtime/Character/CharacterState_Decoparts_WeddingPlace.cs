@@ -121,7 +121,7 @@ public class CharacterState_Decoparts_WeddingPlace : CharacterState_DecopartsBas
                 oneSecAction = 0;
                 if (m_Decoparts.m_BrideChara == null || m_Decoparts.m_PriestChara   == null || m_Decoparts.m_GuestCharas.Count < 12)
                 {
-                   CatController.GotoFreeCatToDecoparts(this.objManager, includePlayableFreeCat: false, numPlayableCat: 10);
+                   CatController.GotoFreeCatToDecoparts(this.objManager, false, 10);
                 }
                 this.character.SetLeftOrRight(Random.Range(0, 2) == 0);
                 this.character.SetFrontOrBack(Random.Range(0, 2) == 0);
@@ -222,7 +222,7 @@ public class CharacterState_Decoparts_WeddingPlace : CharacterState_DecopartsBas
                 oneSecAction = 0;
                 if (m_Decoparts.m_GroomChara == null || m_Decoparts.m_PriestChara == null || m_Decoparts.m_GuestCharas.Count < 12)
                 {
-                    CatController.GotoFreeCatToDecoparts(this.objManager, includePlayableFreeCat: false, numPlayableCat: 10);
+                    CatController.GotoFreeCatToDecoparts(this.objManager, false, 10);
                 }
             }
 

@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_Sing : CharacterState_DecopartsBase
 		// 目標位置
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 toPosition = basePosition + routineParam.actionPoint;
-		KeepGotoNoNormalize( toPosition, false );
+		KeepGotoNoNormalize( toPosition );
 		yield return null;
 
 		// 待機モーション

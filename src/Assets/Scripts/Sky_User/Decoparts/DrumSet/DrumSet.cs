@@ -247,7 +247,7 @@ public class DrumSet : DecopartsManager
 		return null;
 	}
 	[SerializeField]
-	private CharacterState	m_ChangeState = CharacterState.Decoparts_Shower;
+	private CharacterState	m_ChangeState = CharacterState.Decoparts_Drum;
 	
 
 

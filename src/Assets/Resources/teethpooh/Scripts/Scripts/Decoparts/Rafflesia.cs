@@ -83,7 +83,7 @@ public class Rafflesia : DecopartsManager
             param.wateringPoint = RevisionTurn(wateringPoints[i]);
             param.entryPoint = entryPoint;
 
-            return CreateParam(CharacterState.Decoparts_Flower, param);
+            return CreateParam(CharacterState.Decoparts_Rafflesia, param);
         }
 
         return null;

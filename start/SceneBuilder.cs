@@ -1,0 +1,181 @@
+// The host's part of a Unity scene: makes its objects with the project's components and sets their fields as the scene file would.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public class SceneBuilder
+{
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+	static readonly Assembly s_Game = typeof(GameController).Assembly;
+	// Every component the scenes made, so that a field of a project type gets the scene's one.
+	static readonly List<Component> s_Made = new List<Component>();
+	static readonly FieldInfo s_Placeholder = typeof(GameObject).GetField("m_Placeholder", Fields);
+	readonly List<GameObject> m_Roots = new List<GameObject>();
+
+	// A component that a blank object's GetComponent added gets its fields set as well.
+	static SceneBuilder()
+	{
+		SceneBuilder late = new SceneBuilder();
+		GameObject.PlaceholderAdded = c => {
+			s_Made.Add(c);
+			if (c.GetType().Assembly == s_Game) late.Wire(c, 1);
+		};
+	}
+
+	// A root object, inactive until Activate, or a child of parent.
+	public GameObject Obj(string name, Transform parent, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		if (parent == null) {
+			go.SetActive(false);
+			m_Roots.Add(go);
+		} else {
+			go.transform.parent = parent;
+		}
+		foreach (Type t in components) {
+			s_Made.Add(go.AddComponent(t));
+		}
+		// Objects that are not touched are blank ones: what the code asks of them, they have.
+		s_Placeholder.SetValue(go, go.GetComponent<Collider>() == null);
+		return go;
+	}
+
+	public T Add<T>(string name, Transform parent) where T : Component
+	{
+		return Obj(name, parent, typeof(T)).GetComponent<T>();
+	}
+
+	// A button as the game's are made: a collider at a point of its camera's plane, sending method(button) to target when touched.
+	public ButtonManager Button(string name, Transform parent, GameObject target, Vector3 position, Vector2 size, string tag = "Button")
+	{
+		GameObject go = Obj(name, parent, typeof(BoxCollider), typeof(ButtonManager));
+		go.tag = tag;
+		go.transform.position = position;
+		go.GetComponent<BoxCollider>().size = new Vector3(size.x, size.y, 1f);
+		ButtonManager button = go.GetComponent<ButtonManager>();
+		button.CallBackClass = target;
+		button.MethodToEnded = "ButtonReleased";
+		return button;
+	}
+
+	public static void Set(object target, string field, object value)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType) {
+			FieldInfo f = t.GetField(field, Fields);
+			if (f != null) {
+				f.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	public static T Get<T>(object target, string field)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType) {
+			FieldInfo f = t.GetField(field, Fields);
+			if (f != null) {
+				return (T)f.GetValue(target);
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	// Sets what the scene file sets and nobody set above: serialized fields left empty get the scene's object of their type,
+	// or a blank child object holding it; arrays, lists and strings get empty ones, as Unity deserializes them.
+	public void WireAll()
+	{
+		for (int i = 0; i < s_Made.Count; i++) {
+			Component c = s_Made[i];
+			if (c != null && c.GetType().Assembly == s_Game && m_Roots.Contains(c.transform.root.gameObject)) {
+				Wire(c, Depth(c));
+			}
+		}
+	}
+
+	static int Depth(Component c)
+	{
+		int depth = 0;
+		for (Transform t = c.transform; t.parent != null; t = t.parent) {
+			if (t.name.EndsWith("*")) depth++;
+		}
+		return depth;
+	}
+
+	void Wire(Component c, int depth)
+	{
+		for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(Fields)) {
+				if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.GetCustomAttribute<HideInInspector>() != null
+					|| !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+				Array items = f.GetValue(c) as Array;
+				if (items != null && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType())) {
+					for (int i = 0; i < items.Length; i++)
+						if (items.GetValue(i) == null) items.SetValue(Make(f.FieldType.GetElementType(), f.Name + i, c.transform, depth), i);
+				}
+				if (f.GetValue(c) != null) continue;
+				object value = Make(f.FieldType, f.Name, c.transform, depth);
+				if (value != null) f.SetValue(c, value);
+			}
+		}
+	}
+
+	object Make(Type type, string name, Transform parent, int depth)
+	{
+		if (type == typeof(string)) return "";
+		if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+		if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType) return Activator.CreateInstance(type);
+		if (typeof(DataClassBase).IsAssignableFrom(type)) {
+			MethodInfo load = typeof(DataClassBase).GetMethod("Load").MakeGenericMethod(type);
+			object table = load.Invoke(null, new object[] { type.Name + ".param" });
+			if (table != null) return table;
+		}
+		if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) {
+			object data = typeof(ScriptableObject).GetMethod("CreateInstance").MakeGenericMethod(type).Invoke(null, null);
+			Defaults(data);
+			return data;
+		}
+		// A prefab is an asset, not an object of the scene: a blank one.
+		if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) {
+			return Resources.Load("start/" + name, type);
+		}
+		string child = (name.StartsWith("m_") ? name.Substring(2) : name) + "*";
+		if (type == typeof(GameObject)) return Obj(child, parent);
+		if (type == typeof(Transform)) return Obj(child, parent).transform;
+		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
+			return !typeof(Object).IsAssignableFrom(type) && type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+		}
+		if (type.Assembly == s_Game || type == typeof(Camera)) {
+			Component found = s_Made.Find(m => m != null && type.IsInstanceOfType(m));
+			if (found != null) return found;
+			if (depth >= 2) return null;
+		}
+		return Obj(child, parent, type).GetComponent(type);
+	}
+
+	// Unity's values for the serialized fields of data that nobody set: empty arrays, lists and strings, inner classes.
+	static void Defaults(object data)
+	{
+		for (Type t = data.GetType(); t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(Fields)) {
+				if (f.IsInitOnly || f.GetValue(data) != null || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+				Type ft = f.FieldType;
+				if (ft == typeof(string)) f.SetValue(data, "");
+				else if (ft.IsArray) f.SetValue(data, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && typeof(IList).IsAssignableFrom(ft)) f.SetValue(data, Activator.CreateInstance(ft));
+			}
+		}
+	}
+
+	// Wakes the roots in the order they were made, as the scene's objects are woken on load.
+	public void Activate()
+	{
+		foreach (GameObject go in m_Roots) {
+			go.SetActive(true);
+		}
+		m_Roots.Clear();
+	}
+}

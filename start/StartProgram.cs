@@ -1,0 +1,116 @@
+// The start: the host's part of running the game on the engine stand-in. Starts the game server stand-in, builds the
+// boot scene and, when the game loads it, the game scene, then runs frames and feeds the player's typed input.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class StartProgram
+{
+	const int ScreenWidth = 960, ScreenHeight = 640;
+	const int FramesWithoutInput = 600;
+
+	public static int Main(string[] args)
+	{
+		string repo = FindRepo();
+		Default("UNITY_RESOURCES_PATH", Path.Combine(repo, "src", "Resources"));
+		Default("UNITY_PERSISTENT_DATA_PATH", args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "cat-island-start"));
+		Default("UNITY_PLACEHOLDER_PREFABS", "1");
+		Directory.CreateDirectory(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"));
+		try {
+			Console.WriteLine("[start] game server stand-in at " + GameServer.Start());
+		} catch (System.Net.HttpListenerException e) {
+			Console.WriteLine("[start] game server stand-in not started (" + e.Message + "): the game talks to the one already at its port");
+		}
+
+		Engine.SetScreenSize(ScreenWidth, ScreenHeight);
+		Engine.SceneLoader = name => {
+			Console.WriteLine("[start] loading scene " + name);
+			if (name == "Boot") Scenes.Boot();
+			if (name == "game") Scenes.Game();
+		};
+		Application.LoadLevel("Boot");
+		Run(2);
+
+		bool typed = false;
+		string line;
+		while (!Engine.HasQuit && (line = Console.ReadLine()) != null) {
+			typed = true;
+			string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) continue;
+			try {
+				Command(w);
+			} catch (FormatException) {
+				Console.WriteLine("[start] bad command: " + line + " (help lists them)");
+			} catch (ArgumentException) {
+				Console.WriteLine("[start] bad command: " + line + " (help lists them)");
+			}
+		}
+		if (!typed) Run(FramesWithoutInput);
+		if (!Engine.HasQuit) Engine.Quit();
+		GameServer.Stop();
+		return 0;
+	}
+
+	static void Command(string[] w)
+	{
+		Func<int, float> f = i => float.Parse(w[i], System.Globalization.CultureInfo.InvariantCulture);
+		switch (w[0]) {
+		case "tap":
+			Engine.Tap(new Vector2(f(1), f(2)));
+			Run(4);
+			break;
+		case "drag":
+			Vector2 from = new Vector2(f(1), f(2)), to = new Vector2(f(3), f(4));
+			Engine.Press(from);
+			for (int i = 1; i <= 10; i++) Engine.Press(Vector2.Lerp(from, to, i / 10f));
+			Engine.Release(to);
+			Run(14);
+			break;
+		case "key":
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+			Engine.PressKey(key);
+			Engine.ReleaseKey(key);
+			Run(4);
+			break;
+		case "frames":
+			Run(int.Parse(w[1]));
+			break;
+		case "wait":
+			Run((int)Math.Ceiling(f(1) / Engine.FrameTime));
+			break;
+		case "quit":
+			Engine.Quit();
+			break;
+		case "help":
+			Console.WriteLine("tap X Y | drag X1 Y1 X2 Y2 | key NAME (a KeyCode, e.g. Escape) | frames N | wait SECONDS | quit"
+				+ " -- screen points in pixels from the bottom left of " + ScreenWidth + "x" + ScreenHeight);
+			break;
+		default:
+			throw new FormatException();
+		}
+	}
+
+	// Frames run at the pace of the game's clock, so that the server's answers come in the game's time as on a device.
+	static void Run(int frames)
+	{
+		DateTime start = DateTime.UtcNow;
+		for (int i = 1; i <= frames && !Engine.HasQuit; i++) {
+			Engine.RunFrames(1);
+			TimeSpan ahead = start.AddSeconds(i * Engine.FrameTime) - DateTime.UtcNow;
+			if (ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
+		}
+	}
+
+	static void Default(string name, string value)
+	{
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name))) Environment.SetEnvironmentVariable(name, value);
+	}
+
+	static string FindRepo()
+	{
+		foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+				if (Directory.Exists(Path.Combine(d.FullName, "src", "Resources"))) return d.FullName;
+		return Directory.GetCurrentDirectory();
+	}
+}

@@ -1,0 +1,184 @@
+// Tests of issue 13 (part core): a cat changes state on the engine's frames, a tap reaches the object under it through TouchController, GameController saves on pause.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using ex2D;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class CoreTests : IDisposable
+{
+	readonly StringWriter m_Log = new StringWriter();
+	readonly TextWriter m_Out = Console.Out;
+	readonly MapController m_Map;
+
+	public CoreTests()
+	{
+		Console.SetOut(m_Log);
+		UnityEngine.Engine.Reset();
+		UnityEngine.Engine.FrameTime = 0.1f;
+		// The island of the scene, its land opened.
+		GameObject map = new GameObject("MapController");
+		map.SetActive(false);
+		m_Map = map.AddComponent<MapController>();
+		m_Map.m_GameObj = map;
+		map.SetActive(true);
+		foreach (MapGridController grid in MapController.m_MapGrid) grid.m_IsExtended = true;
+	}
+
+	// No exception in the game's code while the frames ran.
+	public void Dispose()
+	{
+		Console.SetOut(m_Out); File.AppendAllText("/tmp/core-testlog.txt", m_Log.ToString()); //DEBUG
+		Assert.DoesNotContain("Exception", m_Log.ToString());
+	}
+
+	static string SrcDir([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src"));
+	}
+
+	// A serialized field, set as the scene file would.
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	static GameObject Inactive(string name, GameObject parent = null)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null) go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// The main scene's GameController (item table from Resources) and the UI that a touch closes.
+	static void MainScene()
+	{
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
+		GameController.sInstance = Inactive("GameController").AddComponent<GameController>();
+		GameController.sInstance.m_ItemList = DataClassBase.Load<ItemListParam>("ItemListParam.param");
+		GameObject ui = new GameObject("UI");
+		UIController.sInstance = Inactive("UIController").AddComponent<UIController>();
+		foreach (string popup in new[] { "m_FacilityPopUp", "m_HarvestPopUp", "m_AnimalPopUp", "m_TreePopUp", "m_AXPopUp", "m_PickaxPopUp", "m_FlowerBedPopUp", "m_ExplorerPopUp" })
+			Set(UIController.sInstance, popup, Inactive(popup, ui));
+		UIController.sInstance.m_GrowMeter = Inactive("GrowMeter", ui).AddComponent<GrowMeter>();
+		ProcessingFacilityUI2 facility = UIController.sInstance.m_FacilityPopUp.AddComponent<ProcessingFacilityUI2>();
+		facility.m_ReserveAnimation = facility.gameObject.AddComponent<FacilityReserveAnimation>();
+		facility.m_Infos = new List<ProcessingFacilityUI2.Informations>();
+		for (int i = 0; i < 4; i++)
+			facility.m_Infos.Add(new ProcessingFacilityUI2.Informations { m_GoodsInfromation = new GameObject("GoodsInformation") });
+		ShutterParentManager.sInstance = Inactive("Shutter", ui).AddComponent<ShutterParentManager>();
+		ShutterParentManager.sInstance.m_ItemInformation = Inactive("ItemInformation").transform;
+		ShutterParentManager.sInstance.m_SortFrames = new Transform[0];
+		Inactive("UIFishingResult", ui).AddComponent<FishingResultUI>().gameObject.AddComponent<Animation>();
+		Inactive("FishingRodPopUp", ui).AddComponent<FishingRodDialog>();
+	}
+
+	static Camera NewCamera(string name, Vector3 lookAt)
+	{
+		Camera camera = new GameObject(name).AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.transform.position = new Vector3(lookAt.x, lookAt.y, -100f);
+		return camera;
+	}
+
+	// A cat as the cat prefab has it: sprite, clips, CharacterAnimeManager and Character, on the grid given.
+	static Character NewCat(CatParam param, int mapId)
+	{
+		GameObject go = new GameObject("cat");
+		go.tag = "Chara";
+		go.SetActive(false);
+		exSpriteAnimation anime = go.AddComponent<exSpriteAnimation>();
+		foreach (string name in new[] { "walk", "backwalk", "eyewalk", "waitflont", "waitback", "sleepBegin", "sleeping", "sleepEnd", "glad" })
+		{
+			exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
+			clip.frameInfos.Add(new exFrameInfo { length = 0.2f });
+			anime.animations.Add(clip);
+		}
+		go.AddComponent<CharacterAnimeManager>();
+		Character cat = go.GetComponent<Character>();
+		cat.Param = param;
+		cat.UseDecopartsInterval = int.MaxValue;
+		cat.SetPositionByMapID(mapId);
+		go.AddComponent<BoxCollider>();
+		go.SetActive(true);
+		return cat;
+	}
+
+	[Fact]
+	public void CatWalksFallsAsleepAndWakesToWalkAgain()
+	{
+		Character cat = NewCat(new CatParam { SleepInWalking = 100, MinSleepTime = 0.5f, MaxSleepTime = 0.5f }, 855);
+		List<CharacterState> seen = new List<CharacterState>();
+		for (int frame = 0; frame < 40; frame++)
+		{
+			UnityEngine.Engine.RunFrames(1);
+			if (seen.Count == 0 || seen[seen.Count - 1] != cat.State) seen.Add(cat.State);
+		}
+		Assert.Equal(new[] { CharacterState.Walk, CharacterState.Sleep, CharacterState.Walk, CharacterState.Sleep }, seen.GetRange(0, 4));
+	}
+
+	[Fact]
+	public void TapOnCatReachesItThroughTouchController()
+	{
+		UnityEngine.Engine.SetScreenSize(960, 640);
+		MainScene();
+		Character cat = NewCat(new CatParam { WaitInWalking = 100, GladInWalkingTap = 100 }, 855);
+		GameObject go = new GameObject("TouchController");
+		go.SetActive(false);
+		TouchController touch = go.AddComponent<TouchController>();
+		touch.m_GameCamera = NewCamera("GameCamera", cat.transform.position);
+		touch.m_TouchAssistCamera = NewCamera("TouchAssistCamera", cat.transform.position);
+		touch.m_UICamera = NewCamera("UICamera", new Vector3(0f, 1000f));
+		go.SetActive(true);
+		UnityEngine.Engine.RunFrames(3);
+		Assert.NotEqual(CharaAnime.Glad, cat.GetComponent<CharacterAnimeManager>().CurrentAnime);
+
+		UnityEngine.Engine.Tap(new Vector2(480f, 320f));
+		UnityEngine.Engine.RunFrames(2);
+		Assert.Equal(CharaAnime.Glad, cat.GetComponent<CharacterAnimeManager>().CurrentAnime);
+	}
+
+	[Fact]
+	public void GameControllerSavesOnPause()
+	{
+		MainScene();
+		GameObject game = GameController.sInstance.gameObject;
+		GameController.sInstance.m_ItemPriceListParam = DataClassBase.Load<ItemPriceList>("ItemPriceList.param");
+		foreach (string box in new[] { "m_FieldBox", "m_FlowerBedBox", "m_ChickenCoopBox", "m_ApiaryBox", "m_CowPastureBox", "m_PigPenBox", "m_FacilityBox", "m_ValuableTreeBox", "m_StarRockBox" })
+			Set(GameController.sInstance, box, new GameObject(box));
+		PlayerController player = Inactive("PlayerController").AddComponent<PlayerController>();
+		player.m_ItemList = GameController.sInstance.m_ItemList;
+		player.m_AcceptedPresentIds = new List<int>();
+		player.m_LvController = GameController.sInstance.m_LevelController = DataClassBase.Load<LevelController>("LevelController.param");
+		player.gameObject.SetActive(true);
+		m_Map.m_KanbanList = new ExtendFieldManager[0];
+		m_Map.m_BrokenBridge = Inactive("BrokenBridge").AddComponent<ExtendFieldManager>();
+		m_Map.m_BrokenStaircase = Inactive("BrokenStaircase").AddComponent<ExtendFieldManager>();
+		new GameObject("ShopLevel").AddComponent<ShopLevelController>();
+		ShopLineManager line = Inactive("ShopLine").AddComponent<ShopLineManager>();
+		line.m_VisitCats = new List<GameObject>();
+		line.gameObject.SetActive(true);
+		FishingController.sInstance = Inactive("Fishing").AddComponent<FishingController>();
+		GameObject island = new GameObject("Game");
+		foreach (string path in new[] { "FishingPointLocater/FishingPoint/FISHBAITFACTORY", "ExplorerLocater/ExplorerCave/SCOOPFACTORY" })
+		{
+			Transform parent = island.transform;
+			foreach (string name in path.Split('/'))
+			{
+				Transform child = new GameObject(name).transform;
+				child.parent = parent;
+				parent = child;
+			}
+		}
+		new GameObject("Explorer").AddComponent<ExplorerController>();
+		game.SetActive(true);
+		SaveDataManager.LoadFinishFlag = true;
+		UnityEngine.Engine.Pause(true);
+		Assert.Contains("\"lv\"", PlayerPrefs.GetString(SaveDataManager.SAVE_DATA_KEY));
+	}
+}
