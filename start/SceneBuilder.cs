@@ -12,6 +12,8 @@ public class SceneBuilder
 	static readonly Assembly s_Game = typeof(GameController).Assembly;
 	// Every component the scenes made, so that a field of a project type gets the scene's one.
 	static readonly List<Component> s_Made = new List<Component>();
+	// The objects that stand for what the scene file wires and nobody set here.
+	static readonly HashSet<GameObject> s_Blank = new HashSet<GameObject>();
 	static readonly FieldInfo s_Placeholder = typeof(GameObject).GetField("m_Placeholder", Fields);
 	readonly List<GameObject> m_Roots = new List<GameObject>();
 
@@ -21,6 +23,7 @@ public class SceneBuilder
 		SceneBuilder late = new SceneBuilder();
 		GameObject.PlaceholderAdded = c => {
 			s_Made.Add(c);
+			Blank(c);
 			if (c.GetType().Assembly == s_Game) late.Wire(c, 1);
 		};
 	}
@@ -36,7 +39,9 @@ public class SceneBuilder
 			go.transform.parent = parent;
 		}
 		foreach (Type t in components) {
-			s_Made.Add(go.AddComponent(t));
+			Component c = go.AddComponent(t);
+			s_Made.Add(c);
+			Blank(c);
 		}
 		// Objects that are not touched are blank ones: what the code asks of them, they have.
 		s_Placeholder.SetValue(go, go.GetComponent<Collider>() == null);
@@ -99,26 +104,29 @@ public class SceneBuilder
 	static int Depth(Component c)
 	{
 		int depth = 0;
-		for (Transform t = c.transform; t.parent != null; t = t.parent) {
-			if (t.name.EndsWith("*")) depth++;
+		for (Transform t = c.transform; t != null; t = t.parent) {
+			if (s_Blank.Contains(t.gameObject)) depth++;
 		}
 		return depth;
 	}
 
-	void Wire(Component c, int depth)
+	void Wire(Component c, int depth) { Wire(c, c.transform, depth); }
+
+	// The fields of a component, or of an inner class of one held at the object at.
+	public void Wire(object target, Transform at, int depth)
 	{
-		for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType) {
+		for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType) {
 			foreach (FieldInfo f in t.GetFields(Fields)) {
 				if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.GetCustomAttribute<HideInInspector>() != null
 					|| !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-				Array items = f.GetValue(c) as Array;
+				Array items = f.GetValue(target) as Array;
 				if (items != null && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType())) {
 					for (int i = 0; i < items.Length; i++)
-						if (items.GetValue(i) == null) items.SetValue(Make(f.FieldType.GetElementType(), f.Name + i, c.transform, depth), i);
+						if (items.GetValue(i) == null) items.SetValue(Make(f.FieldType.GetElementType(), f.Name + i, at, depth), i);
 				}
-				if (f.GetValue(c) != null) continue;
-				object value = Make(f.FieldType, f.Name, c.transform, depth);
-				if (value != null) f.SetValue(c, value);
+				if (f.GetValue(target) != null) continue;
+				object value = Make(f.FieldType, f.Name, at, depth);
+				if (value != null) f.SetValue(target, value);
 			}
 		}
 	}
@@ -128,23 +136,26 @@ public class SceneBuilder
 		if (type == typeof(string)) return "";
 		if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 		if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType) return Activator.CreateInstance(type);
-		if (typeof(DataClassBase).IsAssignableFrom(type)) {
-			MethodInfo load = typeof(DataClassBase).GetMethod("Load").MakeGenericMethod(type);
-			object table = load.Invoke(null, new object[] { type.Name + ".param" });
-			if (table != null) return table;
-		}
+		// A table is the asset of the resources named after its class, or a blank one.
 		if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) {
+			object table = Resources.Load(type.Name + ".param", type);
+			if (table != null) return table;
 			object data = typeof(ScriptableObject).GetMethod("CreateInstance").MakeGenericMethod(type).Invoke(null, null);
 			Defaults(data);
 			return data;
+		}
+		// Art that is not here is blank: an atlas without elements, a texture, a clip.
+		if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject)
+			&& type.GetConstructor(Type.EmptyTypes) != null) {
+			return Activator.CreateInstance(type);
 		}
 		// A prefab is an asset, not an object of the scene: a blank one.
 		if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) {
 			return Resources.Load("start/" + name, type);
 		}
-		string child = (name.StartsWith("m_") ? name.Substring(2) : name) + "*";
-		if (type == typeof(GameObject)) return Obj(child, parent);
-		if (type == typeof(Transform)) return Obj(child, parent).transform;
+		string child = name.StartsWith("m_") ? name.Substring(2) : name;
+		if (type == typeof(GameObject)) return Blank(Obj(child, parent));
+		if (type == typeof(Transform)) return Blank(Obj(child, parent)).transform;
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
 			return !typeof(Object).IsAssignableFrom(type) && type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
 		}
@@ -153,7 +164,20 @@ public class SceneBuilder
 			if (found != null) return found;
 			if (depth >= 2) return null;
 		}
-		return Obj(child, parent, type).GetComponent(type);
+		return Blank(Obj(child, parent, type)).GetComponent(type);
+	}
+
+	static GameObject Blank(GameObject go)
+	{
+		s_Blank.Add(go);
+		return go;
+	}
+
+	// A sprite shows its atlas: a blank one.
+	static void Blank(Component c)
+	{
+		exSprite sprite = c as exSprite;
+		if (sprite != null && sprite.atlas == null) sprite.atlas = new exAtlas();
 	}
 
 	// Unity's values for the serialized fields of data that nobody set: empty arrays, lists and strings, inner classes.

@@ -65,12 +65,12 @@ public static class Scenes
 		Transform[] stories = new Transform[3];
 		for (int i = 0; i < stories.Length; i++) stories[i] = b.Obj("Story" + i, storyBox.transform, typeof(exSprite)).transform;
 		SceneBuilder.Set(op, "stories", stories);
-		SceneBuilder.Set(op, "colorTable", new Color32[2 * stories.Length + 2]);
+		SceneBuilder.Set(op, "colorTable", new Color32[2 * stories.Length]);
 		SceneBuilder.Set(op, "textKeys", new[] { "GAME_TITLE", "GAME_TITLE", "GAME_TITLE" });
 		MeshFilter sky = b.Obj("Bg", opening.transform, typeof(MeshFilter)).GetComponent<MeshFilter>();
 		sky.sharedMesh = new Mesh { vertices = new Vector3[4] };
 		SceneBuilder.Set(op, "bgMeshFilter", sky);
-		GameObject star = b.Obj("Star", opening.transform, typeof(Animation));
+		GameObject star = b.Obj("Star", opening.transform, typeof(Animation), typeof(Star));
 		b.Obj("starDustParticle", star.transform, typeof(ParticleEmitter));
 		SceneBuilder.Set(op, "star", star.transform);
 		GameObject loading = b.Obj("Loading", null);
@@ -106,7 +106,10 @@ public static class Scenes
 
 		GameObject island = b.Obj("Game", null);
 		GameObject locater = b.Obj("FishingPointLocater", island.transform);
-		b.Obj("FishingPoint", locater.transform, typeof(FishingPoint), typeof(BoxCollider));
+		GameObject point = b.Obj("FishingPoint", locater.transform, typeof(FishingPoint), typeof(BoxCollider));
+		b.Obj("FISHBAITFACTORY", point.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
+		GameObject cave = b.Obj("ExplorerCave", b.Obj("ExplorerLocater", island.transform).transform);
+		b.Obj("SCOOPFACTORY", cave.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
 		b.Obj("BrokenFishingPoint", locater.transform, typeof(ExtendBuildingObject));
 
 		GameObject ui = b.Obj("UI", null, typeof(UIController));
@@ -114,17 +117,20 @@ public static class Scenes
 		// The interface's parts by the names the code finds them, with their managers.
 		Parts(b, ui.transform, "Ruby", "Money:MoneyCounterManager", "EventCurrency:EventCurrencyCounterManager", "Experience", "CatCount",
 			"PresentBox", "OrderLine", "ShutterParent:ShutterParentManager", "ShutterNormal:ShutterNormalManager",
-			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGround:BackGroundAnimation", "ItemPopup:ItemPopup",
+			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGround:BackGroundAnimation",
 			"ProcessedGoodsPopup:ProcessedGoodsPopup", "OrderAddMoney:OrderAddMoney",
-			"FishingPopUp:FishingPopup", "FishingCollider:ButtonManager");
+			"FishingPopUp:FishingPopup", "FishingCollider:ButtonManager", "UIFishingFight:FishingFightUI");
 		Parts(b, island.transform, "AnimalController:AnimalController", "CatController:CatController", "ExplorerController:ExplorerController",
-			"OrderShop:OrderShopPositionManager", "Signboard:SignboardController");
+			"OrderShop:OrderShopPositionManager", "Signboard:SignboardController", "Ship:ShipController");
 		GameObject managers = b.Obj("Managers", null);
 		Parts(b, managers.transform, "SoundManager:SoundManager", "ServerStatusController:ServerStatusController",
 			"AchievementController:AchievementController", "TutorialController:TutorialController",
 			"FriendIslandController:FriendIslandController", "AddPointManager:AddPointManager", "ShopOrderManager:ShopOrderManager",
 			"ShopLineManager:ShopLineManager", "ShopLevelController:ShopLevelController", "EventController:EventController",
 			"LogController:LogController");
+
+		GameObject facility = b.Obj("FacilityPopUp", ui.transform, typeof(ProcessingFacilityUI2));
+		SceneBuilder.Set(ui.GetComponent<UIController>(), "m_FacilityPopUp", facility);
 
 		GameObject bg = b.Obj("BgParent", null);
 		b.Obj("Bg", bg.transform, typeof(exSpriteBorder));
@@ -140,6 +146,13 @@ public static class Scenes
 		tc.m_UICamera = uiCamera;
 		tc.m_TouchAssistCamera = assist;
 		b.WireAll();
+		// The facility window shows four goods.
+		var infos = new System.Collections.Generic.List<ProcessingFacilityUI2.Informations>();
+		for (int i = 0; i < 4; i++) {
+			infos.Add(new ProcessingFacilityUI2.Informations());
+			b.Wire(infos[i], b.Obj("Info" + i, facility.transform).transform, 1);
+		}
+		facility.GetComponent<ProcessingFacilityUI2>().m_Infos = infos;
 		b.Activate();
 	}
 }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 
 public static partial class GameServer
 {
@@ -39,10 +41,11 @@ public static partial class GameServer
 		{ "/serial/enabledbutton", c => new { isEnabled = false } },
 		{ "/serial/input", c => Err(ERR_UNKNOWN, "invalid serial code") },
 		{ "/loginBonus/list", U((c, u) => new { itemList = new object[0], mark = 0, isAdd = false, my = Me(u), latestNewsId = 0 }) },
-		{ "/gold/check", U((c, u) => u.Gold < c.Int("amount") ? Err(ERR_GOLD_LACK_GOLD, "not enough ruby") : new { my = Me(u), useRubyCount = c.Int("amount") }) },
+		{ "/gold/check", U((c, u) => { object used = new { my = Me(u), useRubyCount = c.Int("amount") }; return u.Gold < c.Int("amount") ? Err(ERR_GOLD_LACK_GOLD, "not enough ruby", used) : used; }) },
 		{ "/gold/use", U(UseGold) },
 		{ "/gold/add", U((c, u) => { u.Gold += c.Int("amount"); return My(u); }) },
-		{ "/gold/purchaseitemlist", c => new { goldItems = new object[0] } },
+		// The ruby packs offered (yen); buying one goes through the store, which answers unpaid.
+		{ "/gold/purchaseitemlist", c => new { goldItems = new[] { 10, 30, 60, 120, 250, 500 }.Select((n, i) => new { productId = "com.example.catisland.ruby" + (i + 1), goldCount = n, price = n * 12, priceTaxInclude = n * 12, exchangeRate = 1 }).ToList() } },
 		{ "/rockstar/getparameter", c => new { maxStarNum = 3, interval = 3600, itemList = new[] { new { id = 1, count = 1, weight = 10 }, new { id = 2, count = 100, weight = 90 } } } },
 		{ "/rockstar/getitem", U(Reward("rock")) },
 		{ "/catfood/getitem", U(Reward("targetUser")) },
@@ -113,9 +116,12 @@ public static partial class GameServer
 		return answer;
 	}
 
-	static object Err(int code, string message)
+	// An error answer; with: the fields the caller's error path reads beside it.
+	static object Err(int code, string message, object with = null)
 	{
-		return new { error = new[] { code.ToString(), message } };
+		JsonObject answer = with == null ? new JsonObject() : JsonSerializer.SerializeToNode(with, s_Json).AsObject();
+		answer["error"] = new JsonArray(code.ToString(), message);
+		return answer;
 	}
 
 	static object Me(ServerUser u) { return new { id = u.Id, gold = u.Gold }; }
@@ -215,9 +221,11 @@ public static partial class GameServer
 	static object UseGold(Call c, ServerUser u)
 	{
 		int amount = c.Int("amount");
-		if (u.Gold < amount) return Err(ERR_GOLD_LACK_GOLD, "not enough ruby");
-		u.Gold -= amount;
-		return new { my = Me(u), useRubyCount = amount };
+		bool lack = u.Gold < amount;
+		if (!lack) u.Gold -= amount;
+		var used = new { my = Me(u), useRubyCount = amount };
+		var answer = new { useRuby = used, used.my, used.useRubyCount };
+		return lack ? Err(ERR_GOLD_LACK_GOLD, "not enough ruby", answer) : answer;
 	}
 
 	// Rock stars, cat food, seeds and the pear give coins; every tenth one a ruby (type 1: ruby, 2: coin).

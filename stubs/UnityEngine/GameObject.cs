@@ -63,6 +63,13 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			Component c = Attach(type);
+			if (c is MonoBehaviour && activeInHierarchy && Engine.s_GameObjects.Contains(this)) ((MonoBehaviour)c).Activate();
+			return c;
+		}
+
+		Component Attach(Type type)
+		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
 			// Placed before its required components are added, so that two components requiring each other are added once.
@@ -72,7 +79,6 @@ namespace UnityEngine
 					if (req != null && Has(req) == null) AddComponent(req);
 			m_Components.Remove(c);
 			m_Components.Add(c);
-			if (c is MonoBehaviour && activeInHierarchy && Engine.s_GameObjects.Contains(this)) ((MonoBehaviour)c).Activate();
 			return c;
 		}
 
@@ -83,8 +89,9 @@ namespace UnityEngine
 			Component c = Has(type);
 			if (c != null) return c;
 			if (!m_Placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
-			Component added = AddComponent(type);
+			Component added = Attach(type);
 			if (PlaceholderAdded != null) PlaceholderAdded(added);
+			if (added is MonoBehaviour && activeInHierarchy && Engine.s_GameObjects.Contains(this)) ((MonoBehaviour)added).Activate();
 			return added;
 		}
 

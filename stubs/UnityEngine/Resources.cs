@@ -15,7 +15,7 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type type)
 		{
-			Object found = LoadText(path, type);
+			Object found = AssetFile.Load(path, type) ?? LoadText(path, type);
 			if (found != null || Environment.GetEnvironmentVariable("UNITY_PLACEHOLDER_PREFABS") == null) return found;
 			if (type != typeof(Object) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return null;
 			GameObject go;

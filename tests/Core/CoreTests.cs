@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using ex2D;
 using UnityEngine;
 using Xunit;
@@ -32,7 +33,11 @@ public class CoreTests : IDisposable
 	// No exception in the game's code while the frames ran.
 	public void Dispose()
 	{
-		Console.SetOut(m_Out); File.AppendAllText("/tmp/core-testlog.txt", m_Log.ToString()); //DEBUG
+		GameServer.Stop();
+		UnityEngine.Engine.Reset();
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+		SaveDataManager.LoadFinishFlag = false;
+		Console.SetOut(m_Out);
 		Assert.DoesNotContain("Exception", m_Log.ToString());
 	}
 
@@ -60,11 +65,12 @@ public class CoreTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
 		GameController.sInstance = Inactive("GameController").AddComponent<GameController>();
-		GameController.sInstance.m_ItemList = DataClassBase.Load<ItemListParam>("ItemListParam.param");
+		GameController.sInstance.m_ItemList = Resources.Load<ItemListParam>("ItemListParam.param");
 		GameObject ui = new GameObject("UI");
 		UIController.sInstance = Inactive("UIController").AddComponent<UIController>();
 		foreach (string popup in new[] { "m_FacilityPopUp", "m_HarvestPopUp", "m_AnimalPopUp", "m_TreePopUp", "m_AXPopUp", "m_PickaxPopUp", "m_FlowerBedPopUp", "m_ExplorerPopUp" })
 			Set(UIController.sInstance, popup, Inactive(popup, ui));
+		UIController.sInstance.m_NetworkConnectPanel = Inactive("NetworkConnectPanel", ui);
 		UIController.sInstance.m_GrowMeter = Inactive("GrowMeter", ui).AddComponent<GrowMeter>();
 		ProcessingFacilityUI2 facility = UIController.sInstance.m_FacilityPopUp.AddComponent<ProcessingFacilityUI2>();
 		facility.m_ReserveAnimation = facility.gameObject.AddComponent<FacilityReserveAnimation>();
@@ -76,6 +82,17 @@ public class CoreTests : IDisposable
 		ShutterParentManager.sInstance.m_SortFrames = new Transform[0];
 		Inactive("UIFishingResult", ui).AddComponent<FishingResultUI>().gameObject.AddComponent<Animation>();
 		Inactive("FishingRodPopUp", ui).AddComponent<FishingRodDialog>();
+	}
+
+	// Runs the player loop until the server's answer has been handled.
+	static void RunUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++)
+		{
+			UnityEngine.Engine.RunFrames(1);
+			Thread.Sleep(5);
+		}
+		Assert.True(done());
 	}
 
 	static Camera NewCamera(string name, Vector3 lookAt)
@@ -147,15 +164,24 @@ public class CoreTests : IDisposable
 	public void GameControllerSavesOnPause()
 	{
 		MainScene();
-		GameObject game = GameController.sInstance.gameObject;
-		GameController.sInstance.m_ItemPriceListParam = DataClassBase.Load<ItemPriceList>("ItemPriceList.param");
+		GameServer.Start();
+		Singleton<HTTP>.I.HttpHostType = HTTP_HOST.LOCALHOST;
+		Singleton<HTTP>.I.Start();
+		WebRequest web = new GameObject("WebRequest").AddComponent<WebRequest>();
+		web.CreateUserData();
+		RunUntil(() => web.m_CreateFlag);
+		ServerUser user = GameServer.Users[GameServer.Users.Count - 1];
+
+		// The rest of the main scene that the save reads, loaded; no frame runs before the pause.
+		GameController.sInstance.m_ItemPriceListParam = Resources.Load<ItemPriceList>("ItemPriceList.param");
 		foreach (string box in new[] { "m_FieldBox", "m_FlowerBedBox", "m_ChickenCoopBox", "m_ApiaryBox", "m_CowPastureBox", "m_PigPenBox", "m_FacilityBox", "m_ValuableTreeBox", "m_StarRockBox" })
 			Set(GameController.sInstance, box, new GameObject(box));
 		PlayerController player = Inactive("PlayerController").AddComponent<PlayerController>();
 		player.m_ItemList = GameController.sInstance.m_ItemList;
 		player.m_AcceptedPresentIds = new List<int>();
-		player.m_LvController = GameController.sInstance.m_LevelController = DataClassBase.Load<LevelController>("LevelController.param");
+		player.m_LvController = GameController.sInstance.m_LevelController = Resources.Load<LevelController>("LevelController.param");
 		player.gameObject.SetActive(true);
+		PlayerController.SetFacilityCount(new int[0]);
 		m_Map.m_KanbanList = new ExtendFieldManager[0];
 		m_Map.m_BrokenBridge = Inactive("BrokenBridge").AddComponent<ExtendFieldManager>();
 		m_Map.m_BrokenStaircase = Inactive("BrokenStaircase").AddComponent<ExtendFieldManager>();
@@ -164,6 +190,11 @@ public class CoreTests : IDisposable
 		line.m_VisitCats = new List<GameObject>();
 		line.gameObject.SetActive(true);
 		FishingController.sInstance = Inactive("Fishing").AddComponent<FishingController>();
+		FishingController.sInstance.m_BrokenFishingPoint = Inactive("BrokenFishingPoint").AddComponent<ExtendBuildingObject>();
+		ExplorerController explorer = new GameObject("Explorer").AddComponent<ExplorerController>();
+		explorer.m_BrokenExplorerCave = Inactive("BrokenExplorerCave").AddComponent<ExtendBuildingObject>();
+		explorer.m_ExplorerManager = Inactive("ExplorerManager").AddComponent<ExplorerManager>();
+		explorer.m_ExplorerManager.m_DeliverableItems = new List<ItemList>();
 		GameObject island = new GameObject("Game");
 		foreach (string path in new[] { "FishingPointLocater/FishingPoint/FISHBAITFACTORY", "ExplorerLocater/ExplorerCave/SCOOPFACTORY" })
 		{
@@ -175,10 +206,16 @@ public class CoreTests : IDisposable
 				parent = child;
 			}
 		}
-		new GameObject("Explorer").AddComponent<ExplorerController>();
-		game.SetActive(true);
+		EventController.GetInstance();
+		GameController.sInstance.gameObject.SetActive(true);
+		PlayerController.AddMoney(1234);
 		SaveDataManager.LoadFinishFlag = true;
+
 		UnityEngine.Engine.Pause(true);
-		Assert.Contains("\"lv\"", PlayerPrefs.GetString(SaveDataManager.SAVE_DATA_KEY));
+		string saved = PlayerPrefs.GetString(SaveDataManager.SAVE_DATA_KEY);
+		Assert.Contains("\"money\":1234", saved);
+		// The backup reaches the server stand-in while the game is in the background.
+		for (int i = 0; i < 300 && user.SaveData == null; i++) Thread.Sleep(10);
+		Assert.Equal(saved, user.SaveData);
 	}
 }

@@ -20,12 +20,15 @@ public class FishingTests : IDisposable
 	FishingCircleController m_Circle;
 	exSpriteBorder m_Gauge;
 	Transform m_FreeBox;
+	Character m_Cat;
 
 	public FishingTests()
 	{
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
 		UnityEngine.Engine.Reset();
 		UnityEngine.Engine.FrameTime = 0.1f;
+		UnityEngine.Engine.SetScreenSize(640, 960);
+		TouchController.ResetStaticValues();
 		FishingFightUI._sInstance = null;
 		FishingController.m_TargetFish = null;
 
@@ -35,12 +38,13 @@ public class FishingTests : IDisposable
 		map.SetActive(true);
 		foreach (MapGridController grid in MapController.m_MapGrid) grid.m_IsExtended = true;
 
-		ItemListParam items = DataClassBase.Load<ItemListParam>("ItemListParam.param");
+		ItemListParam items = Resources.Load<ItemListParam>("ItemListParam.param");
 		GameObject holder = new GameObject("GameController");
 		holder.SetActive(false);
 		GameController.sInstance = holder.AddComponent<GameController>();
 		GameController.sInstance.m_ItemList = items;
 		GameController.sInstance.m_MainCamera = new GameObject("MainCamera").AddComponent<Camera>();
+		GameController.sInstance.itemAtlasList = new[] { Atlas("rod") };
 		typeof(GameController).GetMethod("_InitializeItemTable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GameController.sInstance, null);
 		GameObject player = new GameObject("PlayerController");
 		player.SetActive(false);
@@ -52,19 +56,47 @@ public class FishingTests : IDisposable
 		ui.SetActive(false);
 		UIController.sInstance = ui.AddComponent<UIController>();
 		UIController.sInstance.m_UICamera = new GameObject("UICamera").AddComponent<Camera>();
+		UIController.sInstance.m_UICamera.orthographic = true;
+		UIController.sInstance.m_UICamera.orthographicSize = 480f;
+		UIController.sInstance.m_UICamera.transform.position = new Vector3(0f, 0f, -1000f);
+		UIController.sInstance.m_NetworkConnectPanel = Child(ui.transform, "NetworkConnectPanel");
+		new GameObject("WebRequest").AddComponent<WebRequest>();
 		UIController.sInstance.m_CatCountBg = Child(ui.transform, "CatCountBg").AddComponent<exSpriteBorder>();
 		UIController.sInstance.CatCount = Child(ui.transform, "CatCount").AddComponent<TextMeshHelper>();
 		UIController.sInstance.CatCount.gameObject.AddComponent<TextMesh>();
 
 		Transform uiRoot = new GameObject("UI").transform;
 		foreach (string name in new[] { "Ruby", "Money", "EventCurrency" }) Child(uiRoot, name);
-		FishingFightUI fightUI = Child(uiRoot, "UIFishingFight").AddComponent<FishingFightUI>();
-		Transform gauge = Child(fightUI.transform, "FishGauge").transform;
+		GameObject fightObject = Child(uiRoot, "UIFishingFight");
+		fightObject.SetActive(false);
+		Transform gauge = Child(fightObject.transform, "FishGauge").transform;
 		m_Gauge = Child(gauge, "MeterInner").AddComponent<exSpriteBorder>();
 		Child(gauge, "FishIcon");
-		Child(fightUI.transform, "FishingExp");
-		Wire(fightUI, "closeButton", Child(fightUI.transform, "CloseButton"));
-		m_Collider = Child(uiRoot, "FishingCollider").AddComponent<ButtonManager>();
+		Child(fightObject.transform, "FishingExp");
+		FishingFightUI fightUI = fightObject.AddComponent<FishingFightUI>();
+		fightUI.m_usedMaterial = new Material[0];
+		Wire(fightUI, "closeButton", Child(fightObject.transform, "CloseButton"));
+		foreach (string text in new[] { "levelText", "expText", "rankText" }) {
+			GameObject go = Child(fightObject.transform, text);
+			go.AddComponent<TextMesh>();
+			Wire(fightUI, text, go.AddComponent<TextMeshHelper>());
+		}
+		Wire(fightUI, "meterSprite", Child(fightObject.transform, "Meter").AddComponent<exSpriteBorder>());
+		// The fishing collider covers the screen in front of the UI camera; TouchController sends it the taps.
+		GameObject collider = Child(uiRoot, "FishingCollider");
+		collider.tag = "Button";
+		collider.AddComponent<BoxCollider>().size = new Vector3(640f, 960f, 1f);
+		m_Collider = collider.AddComponent<ButtonManager>();
+		GameObject touch = new GameObject("TouchController");
+		touch.SetActive(false);
+		TouchController toucher = touch.AddComponent<TouchController>();
+		toucher.m_UICamera = UIController.sInstance.m_UICamera;
+		toucher.m_GameCamera = GameController.sInstance.m_MainCamera;
+		toucher.m_TouchAssistCamera = GameController.sInstance.m_MainCamera;
+		touch.SetActive(true);
+		GameObject popup = Child(uiRoot, "FishingPopUp");
+		popup.SetActive(false);
+		popup.AddComponent<FishingPopup>();
 
 		Transform game = new GameObject("Game").transform;
 		Transform locater = Child(game, "FishingPointLocater").transform;
@@ -83,6 +115,7 @@ public class FishingTests : IDisposable
 		Wire(m_Point, "fightController", m_Fight);
 		Wire(m_Point, "fishManager", m_FishManager);
 		Wire(m_Point, "fishingCircle", m_Circle);
+		Wire(m_Point, "returnButton", Child(pointObject.transform, "ReturnButton"));
 		FishingRodBox rodBox = Child(pointObject.transform, "RodBox").AddComponent<FishingRodBox>();
 		rodBox.ExtendGoPath = new[] { Vector3.zero };
 		Wire(rodBox, "FishingPoint", m_Point);
@@ -106,6 +139,7 @@ public class FishingTests : IDisposable
 		Wire(fc, "m_RodRepairer", fishing.AddComponent<FishingRodRepairer>());
 		fc.m_FishingLevel = 1;
 		fishing.SetActive(true);
+		pointObject.SetActive(true);
 		FishingController.BuyRod("FISHROD1");
 		FishingController.sInstance.m_UsingRod = ItemList.FISHROD1;
 
@@ -116,7 +150,7 @@ public class FishingTests : IDisposable
 		Wire(catController, "freeBox", m_FreeBox);
 		Wire(catController, "workingBox", Child(cats.transform, "WorkingBox").transform);
 		cats.SetActive(true);
-		NewCat(850);
+		m_Cat = NewCat(850);
 		Wire(controller, "m_AllCatCount", 1);
 	}
 
@@ -241,7 +275,10 @@ public class FishingTests : IDisposable
 		FishingCircleController circle = go.AddComponent<FishingCircleController>();
 		Wire(circle, "Points", points.transform);
 		Wire(circle, "PointObject", anim);
-		Wire(circle, "difficults", Array.CreateInstance(typeof(FishingCircleController).GetNestedType("FishDifficult", BindingFlags.NonPublic), 1));
+		Type difficult = typeof(FishingCircleController).GetNestedType("FishDifficult", BindingFlags.NonPublic);
+		Array difficults = Array.CreateInstance(difficult, 1);
+		difficults.SetValue(Activator.CreateInstance(difficult, true), 0);
+		Wire(circle, "difficults", difficults);
 		circle.extendPointArea = new Vector3[0];
 		return circle;
 	}
@@ -287,38 +324,181 @@ public class FishingTests : IDisposable
 		return rod;
 	}
 
-	[Fact]
-	public void Explore()
+	// The cat the point sends, waiting at the point with the rod in hand, and the fish the bait brings.
+	// The point's own routine loads the rod prefab through Resources, which the engine stand-in answers with text
+	// assets only: the point is told to stay idle when the cat arrives and the test plays the point's fight steps.
+	Fish CatAndFish(out Character cat, out FishingRod rod)
 	{
-		StringWriter log = new StringWriter();
-		TextWriter stdout = Console.Out;
-		Console.SetOut(log);
-		try {
-			UnityEngine.Engine.RunFrames(2);
-			Character cat = CatController.Fishing(m_Point);
-			m_Point.AbortFishing();
-			UnityEngine.Engine.RunFrames(5);
-			m_FishManager.Summon("FISHBAIT1");
-			UnityEngine.Engine.RunFrames(5);
-			Fish fish = m_FishManager.GetComponentInChildren<Fish>();
-			Assert.NotNull(fish);
-			FishingRod rod = NewRod(cat);
-			UnityEngine.Engine.RunFrames(1);
-			fish.StopMove();
-			m_FishManager.OtherFishEscape(fish, true);
-			fish.SetCenterToHead();
-			m_Fight.Setup(fish, cat, cat.GetStateClass<CharacterState_Fishing2>(), m_Collider, m_Circle, rod);
-			for (int i = 0; i < 6 && m_Fight.IsFighting(); i++) {
-				m_Collider.OnTouchBeganCallBack();
-				UnityEngine.Engine.RunFrames(1);
-				File.AppendAllText("/tmp/fishing-trace.log", i + " gauge " + m_Gauge.scale.x + " miss " + fish.m_MissCount + "\n");
-				UnityEngine.Engine.RunFrames(20);
-				File.AppendAllText("/tmp/fishing-trace.log", i + " gauge " + m_Gauge.scale.x + " miss " + fish.m_MissCount + "\n");
-			}
-			Assert.True(m_Fight.IsWin());
-		} finally {
-			Console.SetOut(stdout);
-			File.WriteAllText("/tmp/fishing-explore.log", log.ToString());
+		UnityEngine.Engine.RunFrames(1);
+		cat = CatController.Fishing(m_Point);
+		m_Point.AbortFishing();
+		UIController.OpenFishingFightUI();
+		rod = NewRod(cat);
+		m_FishManager.Summon("FISHBAIT1");
+		UnityEngine.Engine.RunFrames(5);
+		Fish fish = m_FishManager.GetComponentInChildren<Fish>();
+		Assert.NotNull(fish);
+		Assert.Equal(CharacterState.Fishing2, cat.State);
+		return fish;
+	}
+
+	// FishingPoint's steps once the fish bites: the others flee, the fight starts.
+	void Bite(Fish fish, Character cat, FishingRod rod)
+	{
+		fish.StopMove();
+		m_FishManager.OtherFishEscape(fish, true);
+		fish.SetCenterToHead();
+		m_Fight.Setup(fish, cat, cat.GetStateClass<CharacterState_Fishing2>(), m_Collider, m_Circle, rod);
+	}
+
+	[Fact]
+	public void FishIsCaughtByTapsInTheCircleAndCounted()
+	{
+		Character cat;
+		FishingRod rod;
+		Fish fish = CatAndFish(out cat, out rod);
+		Bite(fish, cat, rod);
+		Assert.True(m_Fight.IsFighting());
+		Assert.Equal(0.5f, m_Gauge.scale.x, 3);
+
+		// Each tap on the fishing collider while the fish swims in the circle fills the gauge, once the star reached it.
+		for (int tap = 0; tap < 20 && m_Fight.IsFighting(); tap++) {
+			UnityEngine.Engine.Tap(new Vector2(320f, 480f));
+			UnityEngine.Engine.RunFrames(20);
 		}
+		Assert.False(m_Fight.IsFighting());
+		Assert.True(m_Fight.IsWin());
+		Assert.Equal(1f, m_Gauge.scale.x, 3);
+		Assert.Null(m_Collider.CallBackClass);
+		Assert.Equal(0, m_Fight.transform.childCount);
+
+		// What the point does with a catch: the record and the fisher's experience.
+		FishingController.sInstance.SetFishRecord(fish.m_FishInfo, fish.m_Size, fish.m_MissCount);
+		FishingController.AddExp(fish.m_FishInfo.Exp);
+		FishingModel.FishRecord record = FishingController.GetFishRecord(ItemList.FISHFISHAKAEI);
+		Assert.Equal(1, record.count);
+		Assert.True(record.isNew);
+		Assert.Equal((int)FishingModel.FishRecord.AchievementState.COMPLATE, record.achieve1_state);
+		Assert.Equal((int)FishingModel.FishRecord.AchievementState.NON, record.achieve2_state);
+		Assert.Equal(5, FishingController.GetExp());
+	}
+
+	[Fact]
+	public void FishGetsAwayWhenTheGaugeRunsOut()
+	{
+		Character cat;
+		FishingRod rod;
+		Fish fish = CatAndFish(out cat, out rod);
+		FishingController.UseFishingRod(rod.name);
+		Bite(fish, cat, rod);
+
+		// No tap: the gauge drains at the fish's rate (0.1 a second) from half full.
+		UnityEngine.Engine.RunFrames(30);
+		Assert.True(m_Fight.IsFighting());
+		UnityEngine.Engine.RunFrames(25);
+		Assert.False(m_Fight.IsFighting());
+		Assert.False(m_Fight.IsWin());
+		Assert.Equal(0f, m_Gauge.scale.x, 3);
+
+		// The point lets it flee; the escaped fish is gone, the rod used once.
+		fish.Escape(cat.transform.position, true);
+		UnityEngine.Engine.RunFrames(15);
+		Assert.True(fish == null);
+		Assert.Equal(1, FishingController.GetRodCount("FISHROD1"));
+		Assert.Null(FishingController.GetFishRecord(ItemList.FISHFISHAKAEI));
+	}
+
+	[Fact]
+	public void BrokenRodIsRepairedByACatAtTheRodBox()
+	{
+		UnityEngine.Engine.RunFrames(1);
+		FishingController.UseFishingRod("FISHROD1");
+		FishingController.UseFishingRod("FISHROD1");
+		Assert.True(FishingController.IsCurrentRodBroken());
+		ItemList repaired = ItemList.NONE;
+		FishingController.sInstance.RegisterFinishRepairingRod("FishingTests", rod => repaired = rod);
+
+		// The rod dialog's repair button: a cat goes to the rod box and the repair starts.
+		Assert.True(FishingRodBox.SummonCat(false));
+		FishingController.StartRepairRod(ItemList.FISHROD1);
+		Assert.True(FishingController.IsRodRepairing("FISHROD1"));
+		UnityEngine.Engine.RunFrames(2);
+		Assert.Equal(CharacterState.RodBox, m_Cat.State);
+
+		// Not done while its repair time (600 s in its item row) runs; the debug clock skips it, and the rod is whole again.
+		UnityEngine.Engine.RunFrames(15);
+		Assert.True(FishingController.IsCurrentRodBroken());
+		Property.debugMenu = true;
+		try {
+			GameController.sInstance.m_DeltaTime = 600 * TimeSpan.TicksPerSecond;
+			UnityEngine.Engine.RunFrames(15);
+		} finally {
+			Property.debugMenu = false;
+		}
+		Assert.Equal(ItemList.FISHROD1, repaired);
+		Assert.False(FishingController.IsRepairingRodExist());
+		Assert.False(FishingController.IsCurrentRodBroken());
+		Assert.Equal(2, FishingController.GetRodCount("FISHROD1"));
+		UnityEngine.Engine.RunFrames(50);
+		Assert.NotEqual(CharacterState.RodBox, m_Cat.State);
+	}
+
+	[Fact]
+	public void AchievementsFollowTheirKind()
+	{
+		FishListParam.InnerClass info = Akaei();
+		info.Achieve2 = FishingAchievementType.ROD;
+		info.Achieve2Value = "FISHROD1";
+		FishingModel.FishRecord record = new FishingModel.FishRecord { count = 1, size = 30f };
+		FishingAchievement.CheckAchievement(record, info, ItemList.FISHROD2, 1);
+		Assert.Equal(new[] { 1, 0, 0 }, new[] { record.achieve1_state, record.achieve2_state, record.achieve3_state });
+
+		// Caught again with the rod named and no miss; SCALE (size 1000) is still not reached.
+		info.Achieve1 = FishingAchievementType.SCALE;
+		info.Achieve1Value = "1000";
+		record.achieve1_state = 2;
+		FishingAchievement.CheckAchievement(record, info, ItemList.FISHROD1, 0);
+		Assert.Equal(new[] { 2, 1, 1 }, new[] { record.achieve1_state, record.achieve2_state, record.achieve3_state });
+		record.achieve1_state = 0;
+		FishingAchievement.CheckAchievement(record, info, ItemList.FISHROD1, 0);
+		Assert.Equal(0, record.achieve1_state);
+	}
+
+	[Fact]
+	public void ExperienceRaisesTheLevelAndStopsAtTheLast()
+	{
+		FishingController.AddExp(15);
+		Assert.Equal(2, FishingController.GetLevel());
+		Assert.Equal(5, FishingController.GetExp());
+		Assert.True(FishingController.GetLvUpFlag());
+		Assert.False(FishingController.IsExpCounterStop());
+
+		FishingController.AddExp(100);
+		Assert.Equal(2, FishingController.GetLevel());
+		Assert.Equal(19, FishingController.GetExp());
+		Assert.True(FishingController.IsExpCounterStop());
+	}
+
+	[Fact]
+	public void UnknownBaitAndRodAreRefused()
+	{
+		Assert.Null(FishingController.GetBaitParam("FISHBAIT9"));
+		Assert.Null(FishingController.sInstance.fishBaitParam.GetParamByName("FISHBAIT9"));
+		Assert.Null(FishingController.GetRodParam(ItemList.FISHROD2));
+		Assert.False(FishingController.GetRodBuyStatus("FISHROD2"));
+		FishingController.UseFishingRod("FISHROD2");
+		Assert.False(FishingController.sInstance.m_RodList.ContainsKey("FISHROD2"));
+		Assert.Equal(ItemList.FISHBAIT1, FishingController.sInstance.fishBaitParam.GetItemList(BaitName.FISHBAIT1));
+	}
+
+	[Fact]
+	public void BaitWithoutFishOfItsRarityBringsNone()
+	{
+		FishingBaitParam.Param bait = FishingController.GetBaitParam("FISHBAIT1");
+		bait.Ratio = new[] { 0, 1 };
+		UnityEngine.Engine.RunFrames(1);
+		m_FishManager.Summon("FISHBAIT1");
+		UnityEngine.Engine.RunFrames(5);
+		Assert.Null(m_FishManager.GetComponentInChildren<Fish>());
 	}
 }

@@ -1,6 +1,7 @@
 // The ui part: dialogs opened through UIController/DialogManager as the game opens them and closed by their
 // buttons, tapped through the UI camera on the engine stand-in.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,11 +13,12 @@ using Xunit;
 [Collection("Engine")]
 public class UITests : IDisposable
 {
+	readonly string m_DataDir = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid());
 	Transform m_UI;
 
 	public UITests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "ui-tests-" + Environment.ProcessId));
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_DataDir);
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
 		UnityEngine.Engine.Reset();
 		UnityEngine.Engine.FrameTime = 0.1f;
@@ -47,6 +49,7 @@ public class UITests : IDisposable
 		UnityEngine.Engine.Reset();
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+		if (Directory.Exists(m_DataDir)) Directory.Delete(m_DataDir, true);
 	}
 
 	static string SrcDir([CallerFilePath] string path = "")
@@ -75,7 +78,7 @@ public class UITests : IDisposable
 		ShutterParentManager.sInstance.m_SortFrames = new Transform[0];
 		ProcessingFacilityUI2 facility = UIController.sInstance.m_FacilityPopUp.AddComponent<ProcessingFacilityUI2>();
 		facility.m_ReserveAnimation = facility.gameObject.AddComponent<FacilityReserveAnimation>();
-		facility.m_Infos = new System.Collections.Generic.List<ProcessingFacilityUI2.Informations>();
+		facility.m_Infos = new List<ProcessingFacilityUI2.Informations>();
 		for (int i = 0; i < 4; i++)
 			facility.m_Infos.Add(new ProcessingFacilityUI2.Informations { m_GoodsInfromation = new GameObject("GoodsInformation") });
 		WebRequest web = new GameObject("WebRequest").AddComponent<WebRequest>();
@@ -87,7 +90,7 @@ public class UITests : IDisposable
 	// The game scene's GameController and PlayerController with the item table from Resources.
 	static void Game()
 	{
-		ItemListParam items = DataClassBase.Load<ItemListParam>("ItemListParam.param");
+		ItemListParam items = Resources.Load<ItemListParam>("ItemListParam.param");
 		GameObject holder = new GameObject("GameController");
 		holder.SetActive(false);
 		GameController.sInstance = holder.AddComponent<GameController>();
@@ -97,8 +100,8 @@ public class UITests : IDisposable
 		player.SetActive(false);
 		PlayerController controller = player.AddComponent<PlayerController>();
 		controller.m_ItemList = items;
-		controller.m_AcceptedPresentIds = new System.Collections.Generic.List<int>();
-		controller.m_LvController = GameController.sInstance.m_LevelController = DataClassBase.Load<LevelController>("LevelController.param");
+		controller.m_AcceptedPresentIds = new List<int>();
+		controller.m_LvController = GameController.sInstance.m_LevelController = Resources.Load<LevelController>("LevelController.param");
 		player.SetActive(true);
 	}
 
@@ -544,7 +547,7 @@ public class UITests : IDisposable
 		Wire(use, "m_SkipTimeSingleButtonList", Child(use, "SkipTimeSingleButtons"));
 		use.m_GrowMeter = Child(use, "GrowMeter");
 		use.m_ShortageItemSprites = Child(use, "ShortageItems");
-		use.m_TargetItemList = new System.Collections.Generic.List<ItemList>();
+		use.m_TargetItemList = new List<ItemList>();
 		Vector2 ok = AddButton(use, "ButtonOK", 200f);
 
 		UIController.OpenDialog("DialogAddMoney");

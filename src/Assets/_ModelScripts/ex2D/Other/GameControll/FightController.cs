@@ -13,7 +13,6 @@ public class FightController : MonoBehaviour
 	private Vector3 circlePosition;
 	private exSpriteBorder gaugeSprite;
 	private float gauge;
-	private int hitCount;
 	private bool fighting;
 	private bool win;
 
@@ -27,7 +26,6 @@ public class FightController : MonoBehaviour
 		fish.Cat = cat;
 		fish.m_MissCount = 0;
 		gauge = startGauge;
-		hitCount = 0;
 		win = false;
 		fighting = true;
 
@@ -59,7 +57,6 @@ public class FightController : MonoBehaviour
 		}
 		circleTemplate.Init(this, transform, circlePosition, starCount);
 		circle = transform.GetChild(transform.childCount - 1).GetComponent<FishingCircleController>();
-		circle.HitAnimation(hitCount);
 		fish.Behave(circle, rod);
 	}
 
@@ -85,8 +82,7 @@ public class FightController : MonoBehaviour
 		{
 			case 0:
 				fish.m_MissCount++;
-				hitCount = 0;
-				_AddGauge(-(fishInfo.TapBad + rod.param.TapBad));
+						_AddGauge(-(fishInfo.TapBad + rod.param.TapBad));
 				return;
 			case 1:
 				_HitCircle(fishInfo.TapC + rod.param.TapC);
@@ -102,7 +98,6 @@ public class FightController : MonoBehaviour
 
 	private void _HitCircle(float add)
 	{
-		hitCount++;
 		circle.HitCircleAction(() => _AddGauge(add));
 		circle = null;
 	}

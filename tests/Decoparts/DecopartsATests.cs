@@ -1,0 +1,172 @@
+// Tests of issue 6 (part decoparts-1): a bench placed on the island draws a cat that sits on it and leaves; the rules a decopart's job rests on.
+using System;
+using System.IO;
+using System.Reflection;
+using ex2D;
+using UnityEngine;
+using Xunit;
+
+// The island of the main scene as the decoparts need it: the land opened and CatController with its boxes.
+public abstract class DecopartsIsland : IDisposable
+{
+	static Transform s_FreeBox;
+	readonly TextWriter m_Out = Console.Out;
+	readonly StringWriter m_Log = new StringWriter();
+
+	protected DecopartsIsland()
+	{
+		Console.SetOut(m_Log);
+		UnityEngine.Engine.Reset();
+		UnityEngine.Engine.FrameTime = 0.1f;
+		GameObject map = new GameObject("MapController");
+		map.SetActive(false);
+		map.AddComponent<MapController>().m_GameObj = map;
+		map.SetActive(true);
+		foreach (MapGridController grid in MapController.m_MapGrid) grid.m_IsExtended = true;
+		GameObject animals = new GameObject("AnimalController");
+		animals.SetActive(false);
+		AnimalController.sInstance = animals.AddComponent<AnimalController>();
+		AnimalController.sInstance.m_MoleBox = new GameObject("MoleBox").transform;
+		GameObject cats = new GameObject("CatController");
+		cats.SetActive(false);
+		CatController controller = cats.AddComponent<CatController>();
+		Set(controller, "freeBox", s_FreeBox = new GameObject("FreeBox").transform);
+		Set(controller, "workingBox", new GameObject("WorkingBox").transform);
+		cats.SetActive(true);
+	}
+
+	// No exception in the game's code while the frames ran.
+	public void Dispose()
+	{
+		Console.SetOut(m_Out);
+		Assert.DoesNotContain("Exception", m_Log.ToString());
+	}
+
+	// A serialized field, set as the prefab would.
+	public static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	// A point beside the part at which a cat stands (a cat's z follows its y).
+	public static Vector3 Point(float x, float y)
+	{
+		return new Vector3(x, y, y + 9f + CharacterStateBase.NORMALIZE_POSITION_REVISION);
+	}
+
+	// A decoration part as GameController places it: ObjectManager and the part on one GameObject, its sprites loaded, set on the map.
+	public static T Place<T>(int mapId, ItemList item, params (string field, object value)[] serialized) where T : DecopartsManager
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		ObjectManager objManager = go.AddComponent<ObjectManager>();
+		T part = go.AddComponent<T>();
+		foreach (var (field, value) in serialized) Set(part, field, value);
+		go.SetActive(true);
+		objManager.SpriteLoad(false);
+		objManager.m_OldMapId = -1;
+		objManager.SetOnMap(mapId, (int)item);
+		return part;
+	}
+
+	// A free cat as the cat prefab has it: sprite clips, CharacterAnimeManager and Character, on the grid given.
+	public static Character Cat(int mapId)
+	{
+		GameObject go = new GameObject("cat");
+		go.tag = "Chara";
+		go.SetActive(false);
+		go.transform.parent = s_FreeBox;
+		exSpriteAnimation anime = go.AddComponent<exSpriteAnimation>();
+		foreach (string name in new[] { "walk", "backwalk", "eyewalk", "waitflont", "waitback", "runFlont", "runBack", "glad", "angry", "surprise",
+			"sitdown", "sit", "situp", "farmCare", "watering", "wateringlong", "wateringrepeat" })
+		{
+			exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
+			clip.frameInfos.Add(new exFrameInfo { length = 0.2f });
+			anime.animations.Add(clip);
+		}
+		CharacterAnimeManager manager = go.AddComponent<CharacterAnimeManager>();
+		manager.shadow = Child(go, "Shadow").AddComponent<exSprite>().gameObject;
+		Set(manager, "mabuta", Child(go, "Mabuta").AddComponent<exSprite>());
+		Set(manager, "nail", Child(go, "Nail").AddComponent<exSprite>());
+		Set(manager, "jidandaParticle", Child(go, "Jidanda").AddComponent<ParticleEmitter>());
+		Character cat = go.GetComponent<Character>();
+		cat.Param = new CatParam { AngryInNouseDecoparts = 100 };
+		cat.UseDecopartsInterval = int.MaxValue;
+		cat.SetPositionByMapID(mapId);
+		go.AddComponent<BoxCollider>();
+		go.SetActive(true);
+		return cat;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// Runs frames until the condition holds; false if it does not within the frames given.
+	public static bool RunUntil(Func<bool> condition, int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			if (condition()) return true;
+			UnityEngine.Engine.RunFrames(1);
+		}
+		return condition();
+	}
+}
+
+[Collection("Engine")]
+public class DecopartsATests : DecopartsIsland
+{
+	// A bench with one seat, the cat always sitting (never diving) for one second.
+	static Bench PlaceBench()
+	{
+		return Place<Bench>(857, ItemList.WHITEBENCH,
+			("entryPoints", new[] { Point(-1f, 0f) }), ("actionPoints", new[] { Point(0f, 0.2f) }),
+			("divePro", 0), ("minSitTime", 1f), ("maxSitTime", 1f));
+	}
+
+	[Fact]
+	public void BenchDrawsCatThatSitsAndLeaves()
+	{
+		Bench bench = PlaceBench();
+		Character cat = Cat(855);
+		UnityEngine.Engine.RunFrames(1);
+		CatController.GotoFreeCatToDecoparts(bench.GetComponent<ObjectManager>(), true);
+		Assert.True(RunUntil(() => cat.State == CharacterState.GotoDecoparts, 5));
+
+		Assert.True(RunUntil(() => cat.State == CharacterState.Decoparts_Bench, 300));
+		Assert.True(bench.IsBusy());
+		Assert.True(RunUntil(() => cat.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Sit, 50));
+
+		Assert.True(RunUntil(() => cat.State == CharacterState.Walk, 100));
+		Assert.False(bench.IsBusy());
+	}
+
+	// The rules the job rests on: a busy part turns a second cat away; a part lifted while a cat plays on it sends the cat off.
+	[Fact]
+	public void BusyPartRefusesSecondCatAndMovedPartSendsCatOff()
+	{
+		Bench bench = PlaceBench();
+		ObjectManager objManager = bench.GetComponent<ObjectManager>();
+		Character first = Cat(855);
+		UnityEngine.Engine.RunFrames(1);
+		CatController.GotoFreeCatToDecoparts(objManager, true);
+		Assert.True(RunUntil(() => first.State == CharacterState.Decoparts_Bench, 300));
+
+		Character second = Cat(859);
+		UnityEngine.Engine.RunFrames(1);
+		CatController.GotoFreeCatToDecoparts(objManager, true);
+		Assert.True(RunUntil(() => second.State == CharacterState.GotoDecoparts, 5));
+		Assert.True(RunUntil(() => second.State != CharacterState.GotoDecoparts, 50));
+		Assert.NotEqual(CharacterState.Decoparts_Bench, second.State);
+		Assert.Equal(CharacterState.Decoparts_Bench, first.State);
+
+		ObjectManager.m_MovingObject = objManager;
+		Assert.True(RunUntil(() => first.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Surprise, 5));
+		Assert.True(RunUntil(() => first.State == CharacterState.Walk, 20));
+		Assert.False(bench.IsBusy());
+	}
+}

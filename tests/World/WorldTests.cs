@@ -1,0 +1,766 @@
+// The world part: fields, flower beds, trees, rocks, animals, shop orders, facilities, explorers, events, friends'
+// islands and the quiz, run on the stand-in engine through the game's own managers, wired as the scene wires them.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class WorldTests : IDisposable
+{
+	GameController m_Game;
+	UIController m_UI;
+	GameObject m_Prefabs;
+
+	static string SrcDir([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src"));
+	}
+
+	public WorldTests()
+	{
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "world-tests-" + Environment.ProcessId));
+		UnityEngine.Engine.Reset();
+		UnityEngine.Engine.FrameTime = 0.1f;
+		// The game's debug clock: GameController.m_DeltaTime moves GetNowTime() on.
+		Property.debugMenu = true;
+		FlowerBedController.I.NEW_Recoard = new Dictionary<string, FlowerBedModel.FlowerRecord>();
+		ItemListParam items = DataClassBase.Load<ItemListParam>("ItemListParam.param");
+		LevelController levels = DataClassBase.Load<LevelController>("LevelController.param");
+		// The boot (Start/Update of the game and the UI) is not run: the managers are driven by their own Update.
+		m_Game = Add<GameController>("GameController", g => {
+			g.enabled = false;
+			g.m_ItemList = items;
+			g.m_ItemPriceListParam = DataClassBase.Load<ItemPriceList>("ItemPriceList.param");
+			g.m_LevelController = levels;
+			g.m_OrderList = DataClassBase.Load<OrderList>("OrderList.param");
+			g.m_FieldBox = new GameObject("FieldBox");
+			g.m_FlowerBedBox = new GameObject("FlowerBedBox");
+			g.m_MainCamera = new GameObject("MainCamera").AddComponent<Camera>();
+			g.itemAtlasList = new exAtlas[0];
+			g.itemSimpleColorMaterialList = new Material[0];
+		});
+		Add<PlayerController>("PlayerController", p => {
+			p.m_ItemList = items;
+			p.m_LvController = levels;
+			p.m_Level = p.m_DummyLevel = 1;
+		});
+		AchievementList achievements = ScriptableObject.CreateInstance<AchievementList>();
+		Wire(achievements, "m_Param", new AchievementList.InnerClass[0]);
+		Add<AchievementController>("AchievementController", a => Wire(a, "m_AchievementList", achievements));
+		m_UI = Add<UIController>("UI", u => {
+			u.enabled = false;
+			Wire(u, "m_DialogList", new List<GameObject>());
+			u.m_HarvestPopUp = Child(u.gameObject, "HarvestPopUp");
+			u.m_AnimalPopUp = Child(u.gameObject, "AnimalPopUp");
+			u.m_FlowerBedPopUp = Child(u.gameObject, "FlowerBedPopUp");
+			u.m_ExplorerPopUp = Child(u.gameObject, "ExplorerPopUp");
+			u.m_ShutterIcon = Child(u.gameObject, "ShutterIcon").transform;
+			u.m_ShutterIcon.gameObject.AddComponent<Animation>();
+			u.m_UICamera = Child(u.gameObject, "UICamera").AddComponent<Camera>();
+			u.m_NetworkConnectPanel = Child(u.gameObject, "NetworkConnectPanel");
+			Child(u.gameObject, "Ruby");
+			Child(u.gameObject, "Money");
+			u.m_EventCurrency = Child(u.gameObject, "EventCurrency").AddComponent<exSpriteBorder>();
+			u.m_CatCountBg = Child(u.gameObject, "CatCountBg").AddComponent<exSpriteBorder>();
+			u.CatCount = Text(u.gameObject, "CatCount");
+		});
+		new GameObject("WebRequest").AddComponent<WebRequest>();
+		CatController cats = Add<CatController>("Cats", c => {
+			Wire(c, "freeBox", new GameObject("FreeBox").transform);
+			Wire(c, "workingBox", new GameObject("WorkingBox").transform);
+		});
+	}
+
+	public void Dispose()
+	{
+		GameServer.Stop();
+		Property.debugMenu = false;
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		UnityEngine.Engine.Reset();
+	}
+
+	// The game server stand-in answers the requests.
+	static void StartServer()
+	{
+		GameServer.Start();
+		Singleton<HTTP>.I.HttpHostType = HTTP_HOST.LOCALHOST;
+		Singleton<HTTP>.I.Start();
+	}
+
+	// Runs frames until the answer has come back.
+	static void RunUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 500 && !done(); i++) {
+			UnityEngine.Engine.RunFrames(1);
+			System.Threading.Thread.Sleep(5);
+		}
+		Assert.True(done());
+	}
+
+	// A scene object: its inspector fields are set before it wakes up.
+	static T Add<T>(string name, Action<T> setup) where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		Deserialized(c);
+		setup(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	// As a scene loads it: the serialized lists and arrays of a component are empty, never null.
+	static void Deserialized(object c)
+	{
+		for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				bool serialized = f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField), false);
+				if (!serialized || f.GetValue(c) != null) {
+					continue;
+				}
+				if (f.FieldType.IsArray) {
+					f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				} else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) {
+					f.SetValue(c, Activator.CreateInstance(f.FieldType));
+				}
+			}
+		}
+	}
+
+	// A private [SerializeField] reference, set as the scene sets it.
+	static void Wire(object target, string field, object value)
+	{
+		FieldInfo f = null;
+		for (Type t = target.GetType(); f == null && t != null; t = t.BaseType) {
+			f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		}
+		f.SetValue(target, value);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// The item counter of a pop-up (<item>/Counter/Count), as UIController.Set...ItemCount shows it.
+	static void Counter(GameObject popUp, object item)
+	{
+		GameObject counter = Child(Child(popUp, item.ToString()), "Counter");
+		counter.AddComponent<exSpriteBorder>();
+		Text(counter, "Count");
+	}
+
+	static TextMeshHelper Text(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<TextMesh>();
+		return go.AddComponent<TextMeshHelper>();
+	}
+
+	static ItemIconSprite Icon(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<exSprite>();
+		return go.AddComponent<ItemIconSprite>();
+	}
+
+	static string CounterText(GameObject popUp, ItemList item)
+	{
+		return popUp.transform.FindChild(item + "/Counter/Count").GetComponent<TextMesh>().text;
+	}
+
+	// A prefab: kept under an inactive holder, so that only its copies wake up.
+	GameObject Prefab(string name)
+	{
+		if (m_Prefabs == null) {
+			m_Prefabs = new GameObject("Prefabs");
+			m_Prefabs.SetActive(false);
+		}
+		return Child(m_Prefabs, name);
+	}
+
+	// The prefab of the "item got" effect flying to the storage.
+	GameObject GetItemEffect()
+	{
+		GameObject go = Prefab("GetItem");
+		go.AddComponent<exSprite>();
+		go.AddComponent<ItemIconSprite>();
+		Child(go, "UIGetItemOption").AddComponent<exSprite>();
+		Child(go, "BackLight").AddComponent<exSprite>();
+		Child(go, "Particle");
+		go.AddComponent<UIGetItemAnimation>();
+		return go;
+	}
+
+	// A dialog of the UI, closed.
+	static T Dialog<T>(string name) where T : DialogBase
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.AddComponent<Animation>();
+		T dialog = go.AddComponent<T>();
+		Deserialized(dialog);
+		UIController.AddDialog(go);
+		return dialog;
+	}
+
+	static exAtlas Atlas(params string[] names)
+	{
+		exAtlas atlas = new exAtlas();
+		foreach (string name in names) {
+			atlas.elements.Add(new exAtlas.Element { name = name, guid = name });
+		}
+		return atlas;
+	}
+
+	static GameObject[] ExpStars(GameObject parent)
+	{
+		GameObject[] stars = new GameObject[4];
+		for (int i = 0; i < stars.Length; i++) {
+			stars[i] = Child(parent, "ExpStar" + i);
+			stars[i].AddComponent<ExperienceStar>();
+			stars[i].SetActive(false);
+		}
+		return stars;
+	}
+
+	// Time passes on the game's clock, frames run.
+	void PassSeconds(float seconds)
+	{
+		m_Game.m_DeltaTime += (long)(seconds * TimeSpan.TicksPerSecond);
+		UnityEngine.Engine.RunFrames(3);
+	}
+
+	static ItemListParam.InnerClass Row(ItemList item)
+	{
+		return GameController.sInstance.m_ItemList.Param[(int)item];
+	}
+
+	// A free cat, for the work a field or a bed calls for.
+	static void NewCat()
+	{
+		GameObject cat = Child(GameObject.Find("FreeBox"), "Cat");
+		cat.AddComponent<exSprite>();
+		cat.AddComponent<Character>();
+	}
+
+	FieldManager NewField()
+	{
+		NewCat();
+		return Add<FieldManager>("FIELD", f => {
+			GameObject go = f.gameObject;
+			go.transform.parent = m_Game.m_FieldBox.transform;
+			GameObject texture = Child(go, "Texture");
+			texture.AddComponent<Animation>();
+			f.m_Texture = texture.AddComponent<exSprite>();
+			f.m_Texture.atlas = Atlas("farm_WHEAT00", "farm_WHEAT01", "farm_WHEAT02", "farm_WHEAT03");
+			texture.SetActive(false);
+			f.m_Harvest = Child(go, "Harvest");
+			f.m_ExpStarList = ExpStars(go);
+			f.m_StarEmitter = Child(go, "Stars").AddComponent<ParticleEmitter>();
+			f.m_State = FieldManager.FieldState.NONE;
+			f.m_GrowItem = ItemList.NONE;
+		});
+	}
+
+	[Fact]
+	public void SeedPlantedOnFieldGrowsAndIsHarvestedIntoStorage()
+	{
+		FieldManager field = NewField();
+		field.gameObject.AddComponent<ObjectManager>();
+		Counter(m_UI.m_HarvestPopUp, ItemList.WHEAT);
+		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		UnityEngine.Engine.RunFrames(1);
+
+		field.CheckType("WHEAT");
+		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
+
+		// A field already planted takes no other seed.
+		PlayerController.AddItemCount(ItemList.CORN, 1);
+		field.CheckType("CORN");
+		Assert.Equal(ItemList.WHEAT, field.m_GrowItem);
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
+
+		UnityEngine.Engine.RunFrames(3);
+		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
+		PassSeconds(Row(ItemList.WHEAT).WaitTime + 1);
+		Assert.Equal(FieldManager.FieldState.FINISH, field.m_State);
+
+		int exp = PlayerController.GetExperience();
+		field.CheckType("HARVEST");
+		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
+		Assert.Equal(2, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(exp + Row(ItemList.WHEAT).ExperiencePoint, PlayerController.GetExperience());
+	}
+
+	// A chicken coop with one chicken, as the map places it.
+	DomesticAnimalManager NewChickenCoop(out AnimalManager chicken)
+	{
+		AnimalManager animal = null;
+		DomesticAnimalManager coop = Add<DomesticAnimalManager>("CHICKENCOOP", d => {
+			GameObject go = d.gameObject;
+			Wire(d, "points", new[] { new Vector2(0f, 0f), new Vector2(1f, 0f) });
+			d.m_AnimalType = DomesticAnimalManager.AnimalType.CHICKEN;
+			d.m_GrowItem = ItemList.EGG;
+			d.m_AnimalsObject = Child(go, "GameObject");
+			d.m_CompletionItem = new[] { Child(go, "Egg0"), Child(go, "Egg1") };
+			d.m_ExpStarList = ExpStars(go);
+			d.m_GetItem = GetItemEffect();
+			GameObject hen = Child(d.m_AnimalsObject, "CHICKEN");
+			hen.AddComponent<exSprite>();
+			animal = hen.AddComponent<AnimalManager>();
+			animal.m_Parent = go.transform;
+			animal.m_AnimalType = AnimalManager.AnimalType.CHICKEN;
+			animal.m_GrowItem = ItemList.EGG;
+			animal.m_PopUp = Child(hen, "PopUp");
+			animal.m_StarEmitter = Child(hen, "Stars").AddComponent<ParticleEmitter>();
+			hen.AddComponent<Chicken>();
+		});
+		chicken = animal;
+		return coop;
+	}
+
+	[Fact]
+	public void ChickenFedLaysAnEggThatGoesIntoTheStorage()
+	{
+		Dialog<UseRubyDialog>("DialogUseRuby");
+		Counter(m_UI.m_AnimalPopUp, "UI");
+		AnimalManager chicken;
+		DomesticAnimalManager coop = NewChickenCoop(out chicken);
+		UnityEngine.Engine.RunFrames(1);
+		Assert.Equal(AnimalManager.AnimalState.NONE, chicken.m_State);
+
+		// A chicken eats wheat only.
+		PlayerController.AddItemCount(ItemList.CORN, 1);
+		Assert.False(chicken.CheckType("CORN"));
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
+
+		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		Assert.True(chicken.CheckType("WHEAT"));
+		Assert.Equal(AnimalManager.AnimalState.GROWING, chicken.m_State);
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.False(coop.HasCompletionItem);
+
+		PassSeconds(Row(ItemList.EGG).WaitTime + 1);
+		Assert.Equal(AnimalManager.AnimalState.FINISH, chicken.m_State);
+		Assert.True(coop.HasCompletionItem);
+		Assert.Equal(1, coop.GetCompletionItemCount());
+
+		int exp = PlayerController.GetExperience();
+		coop.GetCompletionItem();
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EGG));
+		Assert.False(coop.HasCompletionItem);
+		Assert.Equal(AnimalManager.AnimalState.NONE, chicken.m_State);
+		Assert.Equal(exp + Row(ItemList.EGG).ExperiencePoint, PlayerController.GetExperience());
+	}
+
+	// The shop: the line of visitors with one cat at the counter, the order dialog open on its order.
+	ShopOrderManager NewShop(int orderId)
+	{
+		ShopLineManager line = Add<ShopLineManager>("ShopLine", l => {
+			l.enabled = false;
+			// Serialized lists are never null in a scene.
+			l.m_VisitCats = new List<GameObject>();
+			l.m_WaitCats = new List<GameObject>();
+			l.m_AllCats = new List<OrderShopCatManager>();
+			l.m_AllFunas = new List<OrderShopFunassyiManager>();
+			GameObject cat = Child(l.gameObject, "Cat_0");
+			cat.AddComponent<exSprite>();
+			cat.AddComponent<OrderShopCatManager>().m_OrderId = orderId;
+		});
+		OrderShopCharaManager visitor = line.transform.FindChild("Cat_0").GetComponent<OrderShopCharaManager>();
+		line.m_WaitCats.Remove(visitor.gameObject);
+		line.m_VisitCats.Add(visitor.gameObject);
+		line.m_SelectCat = visitor;
+		ShopOrderManager shop = Add<ShopOrderManager>("CATHOUSE", m => m.m_ShopLineManager = line);
+
+		ShopOrderDialog dialog = Dialog<ShopOrderDialog>("DialogShopOrder");
+		dialog.m_CatEye = Child(dialog.gameObject, "CatEye").AddComponent<exSprite>();
+		dialog.m_CatEye.atlas = Atlas("order_catFaceNormal", "order_catFaceHappy");
+		dialog.m_VisitorCat = Child(dialog.gameObject, "VisitorCat").transform;
+		dialog.m_VisitorFunassyi = Child(dialog.gameObject, "VisitorFunassyi").transform;
+		dialog.m_VisitorFunassyi.gameObject.SetActive(false);
+		dialog.m_ItemCheckMark = new GameObject[4];
+		dialog.m_OrderAddCounter = new Transform[4];
+		for (int i = 0; i < 4; i++) {
+			dialog.m_ItemCheckMark[i] = Child(dialog.gameObject, "CheckMark" + i);
+			dialog.m_OrderAddCounter[i] = Child(dialog.gameObject, "AddCounter" + i).transform;
+			Text(dialog.m_OrderAddCounter[i].gameObject, "Count");
+		}
+		Wire(dialog, "m_LastSetOrderCat", visitor);
+		ShopOrderDialog.sInstance = dialog;
+		UnityEngine.Engine.RunFrames(1);
+		shop.SelectOrder(orderId);
+		return shop;
+	}
+
+	[Fact]
+	public void ShopOrderFilledForMoneyAndExperience()
+	{
+		OrderList.InnerClass order = GameController.sInstance.m_OrderList.Param[0];
+		Assert.Equal(ItemList.WHEAT, order.Order_0);
+		Assert.Equal(ItemList.CORN, order.Order_1);
+		ShopOrderManager shop = NewShop(0);
+		PlayerController.AddItemCount(ItemList.WHEAT, order.OrderCount_0);
+		PlayerController.AddItemCount(ItemList.CORN, order.OrderCount_1);
+		int money = PlayerController.GetMoney();
+		int exp = PlayerController.GetExperience();
+
+		for (int i = 0; i < order.OrderCount_0; i++) {
+			Assert.True(shop.AddItem(0, ItemList.WHEAT));
+		}
+		// A line of the order takes no more than it asks for.
+		Assert.False(shop.AddItem(0, ItemList.WHEAT));
+		for (int i = 0; i < order.OrderCount_1 - 1; i++) {
+			Assert.True(shop.AddItem(1, ItemList.CORN));
+		}
+		Assert.Equal(money, PlayerController.GetMoney());
+		Assert.Equal(order.OrderCount_0, PlayerController.GetItemCount(ItemList.WHEAT));
+
+		Assert.True(shop.AddItem(1, ItemList.CORN));
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.CORN));
+		Assert.Equal(money + order.Money, PlayerController.GetMoney());
+		Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
+		Assert.Empty(ShopLineManager.sInstance.m_VisitCats);
+	}
+
+	FlowerBedManager NewFlowerBed()
+	{
+		NewCat();
+		return Add<FlowerBedManager>("FLOWERBED", b => {
+			GameObject go = b.gameObject;
+			go.transform.parent = m_Game.m_FlowerBedBox.transform;
+			go.AddComponent<ObjectManager>();
+			GameObject texture = Child(go, "Texture");
+			texture.AddComponent<MeshRenderer>();
+			Wire(b, "m_Texture", texture.AddComponent<exSprite>());
+			Wire(b, "m_Harvest", Child(go, "Harvest"));
+			Wire(b, "m_ExpStarList", ExpStars(go));
+			Wire(b, "m_TextureOffsets", new Vector2[3]);
+			b.m_GrowState = FlowerBedManager.GrowState.NONE;
+			b.m_GrowItem = ItemList.NONE;
+		});
+	}
+
+	[Fact]
+	public void FlowerSeedSownOnBedBloomsAndIsPicked()
+	{
+		FlowerBedManager bed = NewFlowerBed();
+		Counter(m_UI.m_FlowerBedPopUp, ItemList.FLORISTSEEDSPRINGNORMAL);
+		PlayerController.AddItemCount(ItemList.FLORISTSEEDSPRINGNORMAL, 1);
+		UnityEngine.Engine.RunFrames(1);
+
+		bed.PlantFlowerSeed("FLORISTSEEDSPRINGNORMAL");
+		Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.FLORISTSEEDSPRINGNORMAL));
+		Assert.Equal("0", CounterText(m_UI.m_FlowerBedPopUp, ItemList.FLORISTSEEDSPRINGNORMAL));
+		// A bed already sown takes no other seed.
+		PlayerController.AddItemCount(ItemList.FLORISTSEEDSPRINGGOOD, 1);
+		bed.PlantFlowerSeed("FLORISTSEEDSPRINGGOOD");
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.FLORISTSEEDSPRINGGOOD));
+
+		// The leaves, then the flower: each after half the seed's time.
+		float half = Row(ItemList.FLORISTSEEDSPRINGNORMAL).WaitTime / 2 + 1;
+		PassSeconds(half);
+		PassSeconds(half);
+		Assert.Equal(FlowerBedManager.GrowState.FINISH, bed.m_GrowState);
+
+		ItemList flower = bed.m_GrowItem;
+		Assert.True(FlowerBedController.I.IsFirstGet(flower));
+		bed.HarvestFlower();
+		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+		Assert.Equal(1, PlayerController.GetItemCount(flower));
+		Assert.False(FlowerBedController.I.IsFirstGet(flower));
+	}
+
+	[Fact]
+	public void ExplorerSentOutComesBackWithItems()
+	{
+		StartServer();
+		Add<ExplorerController>("ExplorerController", c => { });
+		Counter(m_UI.m_ExplorerPopUp, ItemList.EXPLORERSCOOP);
+		NewCat();
+		ExplorerManager explorer = Add<ExplorerManager>("EXPLORERCAVE", e => {
+			e.transform.parent = new GameObject("ExplorerCave").transform;
+			e.m_DeliverableItems = new List<ItemList>();
+			e.m_TruckParam = new ExplorerManager.TruckParam();
+			Child(e.gameObject, "TruckParent").AddComponent<ExplorerTruck>();
+			e.m_SandbagParent = Child(e.gameObject, "Sandbag");
+			e.m_SandbagParent.AddComponent<Animation>();
+			e.m_Deliverables = new exSprite[0];
+			e.m_GetItem = GetItemEffect();
+		});
+		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 2);
+		UnityEngine.Engine.RunFrames(1);
+
+		explorer.StartExploring("EXPLORERSCOOP");
+		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, explorer.m_ExplorerState);
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
+		Assert.Equal("1", CounterText(m_UI.m_ExplorerPopUp, ItemList.EXPLORERSCOOP));
+		// An explorer already out takes no other scoop.
+		explorer.StartExploring("EXPLORERSCOOP");
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
+
+		int time = ExplorerParameterSettings.EXPLORING_TIME[ItemList.EXPLORERSCOOP];
+		PassSeconds(time - 60);
+		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, explorer.m_ExplorerState);
+		PassSeconds(61);
+		Assert.Equal(ExplorerManager.ExplorerState.FINISH, explorer.m_ExplorerState);
+		int found = explorer.GetDeverabelsCount();
+		Assert.Equal(ExplorerParameterSettings.EXPLORING_MIN_DELIVERABLES_AT_ONE_TIME[ItemList.EXPLORERSCOOP], found);
+
+		int[] before = (int[])PlayerController.sInstance.m_ItemCount.Clone();
+		explorer.OnTap();
+		RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE);
+		int got = 0;
+		for (int i = 0; i < before.Length; i++) {
+			got += PlayerController.sInstance.m_ItemCount[i] - before[i];
+		}
+		Assert.Equal(found, got);
+	}
+
+	// The island's map: its grid, with the broken bridge and staircase not yet mended.
+	static MapController NewMap()
+	{
+		Add<AnimalController>("AnimalController", a => {
+			a.enabled = false;
+			a.m_MoleBox = Child(a.gameObject, "MoleBox").transform;
+		});
+		return Add<MapController>("Map", m => {
+			m.enabled = false;
+			m.m_GameObj = m.gameObject;
+			m.m_KanbanList = new ExtendFieldManager[0];
+			m.m_BrokenBridge = Child(m.gameObject, "BrokenBridge").AddComponent<ExtendFieldManager>();
+			m.m_BrokenStaircase = Child(m.gameObject, "BrokenStaircase").AddComponent<ExtendFieldManager>();
+		});
+	}
+
+	RockManager NewRock(RockManager.RockType type, int mapId)
+	{
+		GameObject expStar = Prefab("ExpStar");
+		expStar.AddComponent<Animation>();
+		expStar.AddComponent<ExperienceStar>();
+		m_Game.m_ExpStar = expStar;
+		return Add<RockManager>(type == RockManager.RockType.STAR ? "STARINSEKI" : "ROCK", r => {
+			GameObject go = r.gameObject;
+			r.m_ObjectManager = go.AddComponent<ObjectManager>();
+			r.m_ObjectManager.m_MapId = mapId;
+			r.m_RockType = type;
+			r.m_ThisSprite = Child(go, "Sprite").AddComponent<exSprite>();
+			r.m_ThisSprite.atlas = Atlas("bg_rock01", "bg_rock_break02", "field_starInseki01");
+			r.m_Particle = Prefab("RockParticle");
+			r.m_NetworkPresent = Child(go, "NetworkPresent");
+			r.m_LocalPresent = Child(go, "LocalPresent");
+			r.m_LocalItem = r.m_LocalPresent.AddComponent<ItemIconSprite>();
+			r.m_LocalPresent.AddComponent<exSprite>();
+		});
+	}
+
+	[Fact]
+	public void RockBrokenWithPickaxeLeavesTheMap()
+	{
+		NewMap();
+		int mapId = MapController.GetMapId(new Vector2Int(10, 10));
+		RockManager rock = NewRock(RockManager.RockType.OBSTRACLE, mapId);
+		UnityEngine.Engine.RunFrames(1);
+		Assert.Equal(RockManager.RockState.NONE, rock.GetState());
+
+		// The pickaxe dropped on the rock, then the cat's blows (CharacterState_RockDestroy).
+		rock.SetDestroy();
+		Assert.Equal(RockManager.RockState.DESTROING, rock.GetState());
+		rock.DestroyReserve();
+		Assert.Equal(-1004, MapController.m_MapGrid[mapId].m_ObjectType);
+		rock.CreateParticle();
+		rock.DestroyStart();
+		Assert.Equal(-1, MapController.m_MapGrid[mapId].m_ObjectType);
+		PassSeconds(1);
+		UnityEngine.Engine.RunFrames(60);
+		Assert.True(rock == null);
+	}
+
+	[Fact]
+	public void RockStarBrokenShowsTheItemItGives()
+	{
+		NewMap();
+		RockManager star = NewRock(RockManager.RockType.STAR, MapController.GetMapId(new Vector2Int(12, 12)));
+		UnityEngine.Engine.RunFrames(1);
+		RockstarMasterModel master = new RockstarMasterModel();
+		master.itemList = new List<RockstarItemModel> {
+			new RockstarItemModel { id = Row(ItemList.APPLE).ObjectId, count = 3, weight = 1 },
+		};
+		star.SetItem(master, 7);
+		Assert.Equal(ItemList.APPLE, star.m_RockStarItem);
+		Assert.Equal(3, star.m_RockStarItemCount);
+
+		star.SetDestroy();
+		star.DestroyReserve();
+		Assert.True(star.m_IsBroken);
+		star.DestroyStart();
+		Assert.True(star.m_LocalPresent.activeSelf);
+		Assert.False(star.m_NetworkPresent.activeSelf);
+		UnityEngine.Engine.RunFrames(30);
+		Assert.True(star != null);
+	}
+
+	[Fact]
+	public void ObstacleTreeCutWithAxeGivesTimber()
+	{
+		NewMap();
+		int mapId = MapController.GetMapId(new Vector2Int(8, 8));
+		GameObject timber = Prefab("ExplorerTimber");
+		GameObject uiCrop = Prefab("UICrop");
+		uiCrop.AddComponent<exSprite>();
+		uiCrop.AddComponent<UICropAnimation>();
+		FlowerSeedAnimationManager timberAnime = timber.AddComponent<FlowerSeedAnimationManager>();
+		timberAnime.m_UICropObj = uiCrop;
+		ExplorerTimber timberPrefab = timber.AddComponent<ExplorerTimber>();
+		timberPrefab.m_AnimeManager = timberAnime;
+		Wire(timberPrefab, "m_Sprites", new List<exSprite>());
+		ObstacleTreeManager tree = Add<ObstacleTreeManager>("EXPLORERTREE", t => {
+			GameObject go = t.gameObject;
+			go.AddComponent<ObjectManager>().m_MapId = mapId;
+			t.m_ThisSprite = Child(go, "Sprite").AddComponent<exSprite>();
+			t.m_Root = Child(go, "Root").AddComponent<exSprite>();
+			t.m_Shadow = Child(go, "Shadow").AddComponent<exSprite>();
+			t.m_CloudOfDustForward = Child(go, "DustForward").AddComponent<ParticleEmitter>();
+			t.m_CloudOfDustBack = Child(go, "DustBack").AddComponent<ParticleEmitter>();
+			t.m_StarSpawnPoint = Child(go, "StarSpawnPoint");
+			t.m_ExplorerTimberPrefab = timberPrefab;
+		});
+		GameObject expStar = Prefab("ExpStar");
+		expStar.AddComponent<Animation>();
+		expStar.AddComponent<ExperienceStar>();
+		m_Game.m_ExpStar = expStar;
+		UnityEngine.Engine.RunFrames(1);
+
+		// The axe dropped on the tree, then the cat's chops (CharacterState_TreeDestroy).
+		tree.DestroyReserve();
+		Assert.Equal(ItemTable.ItemID.EXPLORERTREE, MapController.m_MapGrid[mapId].m_ObjectType);
+		Assert.Equal(ExplorerParameterSettings.DROP_TIMBER_COUNT, PlayerController.GetItemCount(ItemList.EXPLORERTIMBER));
+		tree.SetChopAction();
+		UnityEngine.Engine.RunFrames(5);
+		tree.SetFallsDownAction(false);
+		UnityEngine.Engine.RunFrames(100);
+		Assert.Equal(ItemTable.ItemID.REMOVED, MapController.m_MapGrid[mapId].m_ObjectType);
+		Assert.True(tree == null);
+	}
+
+	[Fact]
+	public void AppleTreeWateredBearsFruitThatIsPicked()
+	{
+		Dialog<UseRubyDialog>("DialogUseRuby");
+		NewCat();
+		GameObject getItem = GetItemEffect();
+		TreeManager tree = Add<TreeManager>("APPLETREE", t => {
+			GameObject go = t.gameObject;
+			go.AddComponent<ObjectManager>();
+			t.m_TreeId = 1;
+			t.m_GrowItem = ItemList.APPLE;
+			t.m_ThisSprite = Child(go, "Sprite").AddComponent<exSprite>();
+			t.m_ThisSprite.gameObject.AddComponent<exCollisionHelper>();
+			t.m_Texture1Name = "tree_apple01";
+			t.m_Texture2Name = "tree_apple02";
+			t.m_Texture3Name = "tree_apple03";
+			t.m_RootDieTextureName = "tree_root_die";
+			t.m_ThisSprite.atlas = Atlas("tree_apple01", "tree_apple02", "tree_apple03");
+			t.m_Root = Child(go, "Root").AddComponent<exSprite>();
+			t.m_Root.atlas = Atlas("tree_root_die");
+			t.m_Shadow = Child(go, "Shadow").AddComponent<exSprite>();
+			t.m_StarEmitter = Child(go, "Stars").AddComponent<ParticleEmitter>();
+			for (int i = 0; i < t.m_Fruits.Length; i++) {
+				GameObject fruit = Child(go, "Fruit" + i);
+				fruit.AddComponent<BoxCollider>();
+				t.m_Fruits[i] = fruit.AddComponent<exSprite>();
+				FruitManager picker = fruit.AddComponent<FruitManager>();
+				picker.m_GrowItem = ItemList.APPLE;
+				picker.m_GetItem = getItem;
+			}
+		});
+		UnityEngine.Engine.RunFrames(1);
+		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
+
+		// Watered: the tree grows in three steps, then bears its fruit.
+		tree.SetGrowStart();
+		Assert.Equal(TreeManager.TreeState.Step1, tree.m_State);
+		PassSeconds(Row(ItemList.APPLE).WaitTime + 1);
+		UnityEngine.Engine.RunFrames(3);
+		Assert.Equal(TreeManager.TreeState.FINISH, tree.m_State);
+
+		// Each fruit tapped is picked into the storage.
+		foreach (exSprite fruit in tree.m_Fruits) {
+			Assert.True(fruit.gameObject.activeSelf);
+			fruit.GetComponent<FruitManager>().FruitCut();
+			tree.CheckFruit();
+		}
+		Assert.Equal(tree.m_Fruits.Length, PlayerController.GetItemCount(ItemList.APPLE));
+		Assert.Equal(1, tree.m_HarvestCount);
+		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
+	}
+
+	[Fact]
+	public void QuizAskedOnAWindowIsAnswered()
+	{
+		QuizPanel panel = Dialog<QuizPanel>("QuizPanel");
+		Wire(panel, "QuestionItem", Icon(panel.gameObject, "QuestionItem"));
+		Wire(panel, "QuestionText", Text(panel.gameObject, "QuestionText"));
+		QuizSelectButton[] buttons = new QuizSelectButton[4];
+		for (int i = 0; i < buttons.Length; i++) {
+			GameObject select = Child(panel.gameObject, "Select" + i);
+			select.AddComponent<ButtonManager>();
+			buttons[i] = select.AddComponent<QuizSelectButton>();
+			Wire(buttons[i], "icon", Icon(select, "Icon"));
+			Wire(buttons[i], "name", Text(select, "Name"));
+		}
+		Wire(panel, "SelectButton4", buttons);
+		foreach (string page in new[] { "questionPage", "correctPage", "incorrectPage", "incentivePage", "nextButton" }) {
+			Wire(panel, page, Child(panel.gameObject, page));
+		}
+		QuizList quizzes = ScriptableObject.CreateInstance<QuizList>();
+		quizzes.Difficulty = new[] { "EASY" };
+		quizzes.QuizSetEachDifficulty = new[] { new QuizList.QuizSet { Quizzes = new[] { new QuizList.Quiz {
+			UnlockLevel = 1, Type = QuizType.WhatParts, Question = ItemList.APPLE, Answer = ItemList.APPLETREE,
+			Mistakes = new[] { ItemList.WHEAT, ItemList.CORN, ItemList.CARROT, ItemList.RICE } } } } };
+		QuizDefine define = ScriptableObject.CreateInstance<QuizDefine>();
+		Wire(define, "m_Param", new[] { new QuizDefine.Param {
+			Difficulty = "EASY", StartLevel = 1, StopLevel = 99, Freq = 30, TotalRatio = 1, Ratio = new[] { 1 } } });
+		QuizController.LoadSaveData(null);
+		Add<QuizController>("QuizController", q => {
+			Wire(q, "quizPanel", panel);
+			Wire(q, "quizList", quizzes);
+			Wire(q, "quizDefine", define);
+		});
+		GameObject balloon = null;
+		QuizWindow window = Add<QuizWindow>("QuizWindow", w => {
+			balloon = Child(w.gameObject, "Balloon");
+			Wire(w, "balloon", balloon);
+			Wire(w, "collider", w.gameObject.AddComponent<BoxCollider>());
+		});
+		UnityEngine.Engine.RunFrames(10);
+		Assert.False(balloon.activeSelf);
+
+		// A question comes to the window after a while, and is tapped open.
+		PassSeconds(21);
+		UnityEngine.Engine.RunFrames(15);
+		Assert.True(balloon.activeSelf);
+		Assert.Equal("EASY", window.QuizDifficuly);
+		QuizWindow.CheckTap(window.gameObject);
+		Assert.Equal(1, buttons.Count(b => b.Answer == QuizController.Answer.Correct));
+
+		long now = GameController.GetNowTime();
+		QuizSelectButton correct = buttons.First(b => b.Answer == QuizController.Answer.Correct);
+		panel.ButtonReleased(correct.GetComponent<ButtonManager>());
+		// Answered: the next question of this difficulty waits Freq minutes.
+		QuizModel.QuestionDefine next = QuizController.GetSaveData().DefList.Single();
+		Assert.True(next.NextQuestionTime >= now + 29 * 60 * TimeSpan.TicksPerSecond);
+	}
+}
