@@ -26,6 +26,58 @@ public static class Scenes
 		foreach (string name in names) go.GetComponent<Animation>().AddClip(new AnimationClip { name = name, length = seconds }, name);
 	}
 
+	// The item prefabs (Resources/<ItemList name>) are blank, but touched as the game's objects are: tagged, with a collider of a tile's size.
+	static void ItemPrefabs()
+	{
+		foreach (string name in Enum.GetNames(typeof(ItemList))) {
+			GameObject prefab = Resources.Load(name) as GameObject;
+			if (prefab == null || prefab.tag == "GameObject") continue;
+			prefab.tag = "GameObject";
+			prefab.GetComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
+		}
+	}
+
+	// The windows the code opens by name, each "DialogX" holding its class (XDialog, or as named below), closed until opened.
+	const string DialogNames = "Achievement AchievementComplete AddMoney AddRuby Advanced Birth BuildingExtend Caution ChargeProtection "
+		+ "CheckInviteMethod CheckInviteMode Config ConnectMethodLINE ConnectMethodMeowing ConnectMethodSelect Copy ErrorMessage EventNews "
+		+ "ExplorerItem ExplorerPointEvent ExtendField FishDictionary FishDictionaryDetail FishingAchieveAccept FishingBaitShop FishingBroken "
+		+ "FishingLevelUp FlowerPointEvent Friend FriendIslandMenu GetFishingRod HardProtection Input Invite IslandDecoShop IslandName LevelUp "
+		+ "LineMatchingMenu LoginBonus LoginBonusPopup MoveFriendIsland MyIslandMenu Nekocan NetworkError NetworkNoConnection NewFlower News Ok "
+		+ "OrderLine OutputSimple Password PresentBox PresentGet PreviewIslandDeco RockStarItem RodHint SHOP ScreenShot SearchMeowing "
+		+ "SerialInput ShopLevel ShopOrder SuccessionBuy TextureDownloadError TimeoutRetry UseRuby WebView YesBack YesNo";
+	static readonly string[] DialogClasses = { "LevelUp:LvUpDialog", "FishingLevelUp:LvUpFishingDialog", "BuildingExtend:ExtendBuildingDialog",
+		"Nekocan:NekocanItemDialog", "IslandName:UpdateIslandNameDialog", "CheckInviteMode:DialogCheckInvite", "CheckInviteMethod:DialogCheckInvite",
+		"OutputSimple:SimpleDialog", "Input:FriendNormalInput" };
+
+	static System.Collections.Generic.List<GameObject> Dialogs(SceneBuilder b, Transform ui)
+	{
+		var classes = new System.Collections.Generic.Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+		foreach (Type t in typeof(DialogBase).Assembly.GetTypes())
+			if (typeof(DialogBase).IsAssignableFrom(t) && !t.IsAbstract) classes[t.Name] = t;
+		foreach (string pair in DialogClasses) classes[pair.Split(':')[0] + "Dialog"] = classes[pair.Split(':')[1]];
+		var dialogs = new System.Collections.Generic.List<GameObject>();
+		foreach (string x in DialogNames.Split(' ')) {
+			Type t;
+			if (!classes.TryGetValue(x + "Dialog", out t) && !classes.TryGetValue("Dialog" + x, out t) && !classes.TryGetValue(x, out t)) continue;
+			GameObject dialog = b.Obj("Dialog" + x, ui, t, typeof(Animation));
+			dialog.transform.position = UI(0f, 0f);
+			// Each window closes by its close button, at the same point.
+			b.Button("CloseButton", dialog.transform, dialog, UI(300f, 200f), new Vector2(80f, 80f));
+			dialog.SetActive(false);
+			dialogs.Add(dialog);
+		}
+		return dialogs;
+	}
+
+	// The inner objects that the code finds by path.
+	static void Paths(SceneBuilder b, Transform root, params string[] paths)
+	{
+		foreach (string path in paths) {
+			Transform at = root;
+			foreach (string name in path.Split('/')) at = at.Find(name) ?? b.Obj(name, at).transform;
+		}
+	}
+
 	// Children named as given, "Name:Component" with that project component.
 	static void Parts(SceneBuilder b, Transform parent, params string[] parts)
 	{
@@ -45,8 +97,8 @@ public static class Scenes
 	{
 		SceneBuilder b = new SceneBuilder();
 		b.Obj("WebRequest", null, typeof(WebRequest));
-		Camera titleCamera = Cam(b, "TitleCamera", UIOrigin + new Vector3(0f, 0f, -100f), UIHalfHeight, typeof(TitleCamera));
-		Camera openingCamera = Cam(b, "OpeningCamera", UIOrigin + new Vector3(0f, 0f, -100f), UIHalfHeight);
+		Camera titleCamera = Cam(b, "TitleCamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight, typeof(TitleCamera));
+		Camera openingCamera = Cam(b, "OpeningCamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight);
 
 		GameObject title = b.Obj("Title", null, typeof(Title));
 		GameObject titleUI = b.Obj("TitleUI", title.transform);
@@ -102,11 +154,14 @@ public static class Scenes
 		Camera game = Cam(b, "GameCamera", GameCamera.POSITION_DEFAULT, GameCamera.DEFAULT_SIZE, typeof(GameCamera));
 		game.tag = "MainCamera";
 		Camera assist = Cam(b, "TouchAssistCamera", GameCamera.POSITION_DEFAULT, GameCamera.DEFAULT_SIZE);
-		Camera uiCamera = Cam(b, "UICamera", UIOrigin + new Vector3(0f, 0f, -100f), UIHalfHeight, typeof(UICamera));
+		Camera uiCamera = Cam(b, "UICamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight, typeof(UICamera));
 
 		GameObject island = b.Obj("Game", null);
 		GameObject locater = b.Obj("FishingPointLocater", island.transform);
-		GameObject point = b.Obj("FishingPoint", locater.transform, typeof(FishingPoint), typeof(BoxCollider));
+		GameObject point = b.Obj("FishingPoint", locater.transform, typeof(FishingPoint));
+		b.Obj("Signboard", point.transform, typeof(SignboardController));
+		b.Obj("SeaCollider", point.transform, typeof(BoxCollider));
+		b.Obj("RodBox", point.transform, typeof(FishingRodBox));
 		b.Obj("FISHBAITFACTORY", point.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
 		GameObject cave = b.Obj("ExplorerCave", b.Obj("ExplorerLocater", island.transform).transform);
 		b.Obj("SCOOPFACTORY", cave.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
@@ -119,9 +174,9 @@ public static class Scenes
 			"PresentBox", "OrderLine", "ShutterParent:ShutterParentManager", "ShutterNormal:ShutterNormalManager",
 			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGround:BackGroundAnimation",
 			"ProcessedGoodsPopup:ProcessedGoodsPopup", "OrderAddMoney:OrderAddMoney",
-			"FishingPopUp:FishingPopup", "FishingCollider:ButtonManager", "UIFishingFight:FishingFightUI");
+			"FishingPopUp:FishingPopup", "FishingCollider:ButtonManager", "UIFishingFight:FishingFightUI", "UIFishingResult:FishingResultUI");
 		Parts(b, island.transform, "AnimalController:AnimalController", "CatController:CatController", "ExplorerController:ExplorerController",
-			"OrderShop:OrderShopPositionManager", "Signboard:SignboardController", "Ship:ShipController");
+			"OrderShop:OrderShopPositionManager", "Ship:ShipController");
 		GameObject managers = b.Obj("Managers", null);
 		Parts(b, managers.transform, "SoundManager:SoundManager", "ServerStatusController:ServerStatusController",
 			"AchievementController:AchievementController", "TutorialController:TutorialController",
@@ -129,18 +184,29 @@ public static class Scenes
 			"ShopLineManager:ShopLineManager", "ShopLevelController:ShopLevelController", "EventController:EventController",
 			"LogController:LogController");
 
+		// The shop's icon opens the shop window (UIController.Open opens "Dialog" + the button's name).
+		b.Button("SHOP", ui.transform, ui, UI(400f, 250f), new Vector2(100f, 100f)).MethodToEnded = "Open";
+		SceneBuilder.Set(ui.GetComponent<UIController>(), "m_DialogList", Dialogs(b, ui.transform));
+		GameObject rods = b.Obj("FishingRodPopUp", ui.transform, typeof(FishingRodDialog));
+		Paths(b, rods.transform, "Menu/FrontPage", "Menu/DegPage", "Menu/AddPage", "Info/BrokenText", "Info/Count/CounterFont", "Info/EquipButton/Text",
+			"Info/RepairButton", "Info/RepairTime/CounterFont", "Info/Status", "Info/TimeMeter/MeterBtm/Count", "Info/TimeMeter/MeterBtm/MeterMid",
+			"Info/TimeMeter/ShortTimeBtn/RubyBase/Number");
 		GameObject facility = b.Obj("FacilityPopUp", ui.transform, typeof(ProcessingFacilityUI2));
 		SceneBuilder.Set(ui.GetComponent<UIController>(), "m_FacilityPopUp", facility);
 
 		GameObject bg = b.Obj("BgParent", null);
 		b.Obj("Bg", bg.transform, typeof(exSpriteBorder));
 
+		ItemPrefabs();
 		GameObject controllers = b.Obj("GameController", null, typeof(GameController), typeof(PlayerController), typeof(MapController),
 			typeof(TouchController), typeof(FishingController));
 		GameController gc = controllers.GetComponent<GameController>();
 		gc.m_MainCamera = game;
 		gc.m_Game = island;
 		gc.m_UI = ui;
+		// The boxes that hold the island's objects stand in the island.
+		foreach (System.Reflection.FieldInfo f in typeof(GameController).GetFields())
+			if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Box")) f.SetValue(gc, b.Obj(f.Name.Substring(2), island.transform));
 		TouchController tc = controllers.GetComponent<TouchController>();
 		tc.m_GameCamera = game;
 		tc.m_UICamera = uiCamera;

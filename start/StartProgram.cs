@@ -37,6 +37,7 @@ public static class StartProgram
 			typed = true;
 			string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) continue;
+			Console.WriteLine("> " + string.Join(" ", w));
 			try {
 				Command(w);
 			} catch (FormatException) {

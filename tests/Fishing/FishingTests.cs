@@ -291,7 +291,7 @@ public class FishingTests : IDisposable
 		go.SetActive(false);
 		go.transform.parent = m_FreeBox;
 		exSpriteAnimation anime = go.AddComponent<exSpriteAnimation>();
-		foreach (string name in new[] { "walk", "backwalk", "waitflont", "waitback", "glad" })
+		foreach (string name in new[] { "walk", "backwalk", "waitflont", "waitback", "glad", "glad_pose" })
 		{
 			exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
 			clip.frameInfos.Add(new exFrameInfo { length = 0.2f });
@@ -325,8 +325,9 @@ public class FishingTests : IDisposable
 	}
 
 	// The cat the point sends, waiting at the point with the rod in hand, and the fish the bait brings.
-	// The point's own routine loads the rod prefab through Resources, which the engine stand-in answers with text
-	// assets only: the point is told to stay idle when the cat arrives and the test plays the point's fight steps.
+	// The point's own routine loads the rod prefab (a mesh with its tip) through Resources, which the engine stand-in
+	// answers with text assets or blank placeholders: the point is told to stay idle when the cat arrives and the
+	// test plays the point's fight steps, the taps going through TouchController to the fishing collider.
 	Fish CatAndFish(out Character cat, out FishingRod rod)
 	{
 		UnityEngine.Engine.RunFrames(1);
@@ -441,6 +442,27 @@ public class FishingTests : IDisposable
 		Assert.Equal(2, FishingController.GetRodCount("FISHROD1"));
 		UnityEngine.Engine.RunFrames(50);
 		Assert.NotEqual(CharacterState.RodBox, m_Cat.State);
+	}
+
+	[Fact]
+	public void CatWatchesTheFishingAndLeavesWhenItEnds()
+	{
+		UnityEngine.Engine.RunFrames(1);
+		Vector3 at = m_Point.GetPosition();
+		CatController.WatchFishing(m_Cat, new CharacterState_WatchFishing.WatchFishingInitOffset_t {
+			position = at + new Vector3(1f, -1f, 0f), route = at + new Vector3(1f, 0f, 0f), direction = Character.DIRECTION.Left, fishingPoint = m_Point });
+		UnityEngine.Engine.RunFrames(60);
+		CharacterState_WatchFishing watcher = m_Cat.GetStateClass<CharacterState_WatchFishing>();
+		Assert.NotNull(watcher);
+		Assert.Equal(at.x + 1f, m_Cat.transform.localPosition.x, 1);
+
+		// A catch: the watcher is glad until the point ends it, then it goes off when the fishing ends.
+		watcher.StartGlad(true);
+		UnityEngine.Engine.RunFrames(10);
+		watcher.EndGlad();
+		watcher.Abort();
+		UnityEngine.Engine.RunFrames(60);
+		Assert.NotEqual(CharacterState.WatchFishing, m_Cat.State);
 	}
 
 	[Fact]

@@ -30,17 +30,21 @@ public class WorldTests : IDisposable
 		// The game's debug clock: GameController.m_DeltaTime moves GetNowTime() on.
 		Property.debugMenu = true;
 		FlowerBedController.I.NEW_Recoard = new Dictionary<string, FlowerBedModel.FlowerRecord>();
-		ItemListParam items = DataClassBase.Load<ItemListParam>("ItemListParam.param");
-		LevelController levels = DataClassBase.Load<LevelController>("LevelController.param");
+		ItemListParam items = Resources.Load<ItemListParam>("ItemListParam.param");
+		LevelController levels = Resources.Load<LevelController>("LevelController.param");
 		// The boot (Start/Update of the game and the UI) is not run: the managers are driven by their own Update.
 		m_Game = Add<GameController>("GameController", g => {
 			g.enabled = false;
 			g.m_ItemList = items;
-			g.m_ItemPriceListParam = DataClassBase.Load<ItemPriceList>("ItemPriceList.param");
+			g.m_ItemPriceListParam = Resources.Load<ItemPriceList>("ItemPriceList.param");
 			g.m_LevelController = levels;
-			g.m_OrderList = DataClassBase.Load<OrderList>("OrderList.param");
-			g.m_FieldBox = new GameObject("FieldBox");
-			g.m_FlowerBedBox = new GameObject("FlowerBedBox");
+			g.m_OrderList = Resources.Load<OrderList>("OrderList.param");
+			// The island's boxes that hold the placed objects (fields, beds, coops, facilities, ...).
+			foreach (FieldInfo box in typeof(GameController).GetFields()) {
+				if (box.FieldType == typeof(GameObject) && box.Name.EndsWith("Box")) {
+					box.SetValue(g, new GameObject(box.Name.Substring(2)));
+				}
+			}
 			g.m_MainCamera = new GameObject("MainCamera").AddComponent<Camera>();
 			g.itemAtlasList = new exAtlas[0];
 			g.itemSimpleColorMaterialList = new Material[0];
@@ -49,6 +53,7 @@ public class WorldTests : IDisposable
 			p.m_ItemList = items;
 			p.m_LvController = levels;
 			p.m_Level = p.m_DummyLevel = 1;
+			p.m_FacilityCount = new int[PlayerController.FACILITIES];
 		});
 		AchievementList achievements = ScriptableObject.CreateInstance<AchievementList>();
 		Wire(achievements, "m_Param", new AchievementList.InnerClass[0]);
@@ -67,9 +72,11 @@ public class WorldTests : IDisposable
 			Child(u.gameObject, "Ruby");
 			Child(u.gameObject, "Money");
 			u.m_EventCurrency = Child(u.gameObject, "EventCurrency").AddComponent<exSpriteBorder>();
+			u.m_EventCurrency.gameObject.AddComponent<Animation>();
 			u.m_CatCountBg = Child(u.gameObject, "CatCountBg").AddComponent<exSpriteBorder>();
 			u.CatCount = Text(u.gameObject, "CatCount");
 		});
+		Add<ShopLevelController>("ShopLevelController", s => Wire(s, "param", Resources.Load<ShopLevelParam>("ShopLevelParam.param")));
 		new GameObject("WebRequest").AddComponent<WebRequest>();
 		CatController cats = Add<CatController>("Cats", c => {
 			Wire(c, "freeBox", new GameObject("FreeBox").transform);
@@ -447,6 +454,9 @@ public class WorldTests : IDisposable
 			Wire(b, "m_Harvest", Child(go, "Harvest"));
 			Wire(b, "m_ExpStarList", ExpStars(go));
 			Wire(b, "m_TextureOffsets", new Vector2[3]);
+			GameObject flowerEvent = Prefab("UIFlowerEvent");
+			flowerEvent.AddComponent<exSprite>();
+			Wire(b, "m_UIFlowerEvent", flowerEvent.AddComponent<UIFlowerEventAnimation>());
 			b.m_GrowState = FlowerBedManager.GrowState.NONE;
 			b.m_GrowItem = ItemList.NONE;
 		});
@@ -762,5 +772,67 @@ public class WorldTests : IDisposable
 		// Answered: the next question of this difficulty waits Freq minutes.
 		QuizModel.QuestionDefine next = QuizController.GetSaveData().DefList.Single();
 		Assert.True(next.NextQuestionTime >= now + 29 * 60 * TimeSpan.TicksPerSecond);
+	}
+
+	[Fact]
+	public void ShopLevelsUpWithItsExperience()
+	{
+		// Not opened yet: no level.
+		Assert.Equal(-1, ShopLevelController.GetShopLevel());
+		ShopLevelController.Open();
+		ShopLevelController.AddShopExperience(0);
+		int level = ShopLevelController.GetShopLevel();
+		int need = ShopLevelController.GetNextLevelExperience() - ShopLevelController.GetExperience();
+		Assert.True(need > 0);
+		ShopLevelController.AddShopExperience(need - 1);
+		Assert.Equal(level, ShopLevelController.GetShopLevel());
+		ShopLevelController.AddShopExperience(1);
+		Assert.Equal(level + 1, ShopLevelController.GetShopLevel());
+		Assert.Equal(0, ShopLevelController.GetExperience());
+	}
+
+	[Fact]
+	public void FlowerPointEventCountsTheFlowersPicked()
+	{
+		PlayerController.sInstance.m_Level = FlowerBedSettings.FLOWERBED_UNLOCK_LV;
+		EventBoard board = Add<EventBoard>("EventBoard", e => {
+			foreach (string part in new[] { "m_SignBoard", "m_Images", "m_Collider", "m_Particle", "m_Hand" }) {
+				Wire(e, part, Child(e.gameObject, part.Substring(2)));
+			}
+		});
+		board.gameObject.AddComponent<Animation>();
+		m_Game.m_EventBoard = board;
+		Add<EventCurrencyCounterManager>("EventCurrencyCounter", c => {
+			c.gameObject.AddComponent<TextMesh>();
+			c.gameObject.AddComponent<TextMeshHelper>();
+		});
+		FlowerPointEventModel flowerEvent = new FlowerPointEventModel();
+		flowerEvent.key = "FLOWERPOINT1";
+		flowerEvent.e_remaining = 3600f;
+		flowerEvent.targets = new[] { 1, 10 };
+		FlowerPointEventModel saved = EventController.FLOWER_POINT_EVENT;
+		EventController.FLOWER_POINT_EVENT = flowerEvent;
+		FlowerPointEventController.I.m_SaveData = new FlowerPointEventSaveModel();
+		try {
+			Assert.True(EventController.IsFlowerPointEventEnable());
+			FlowerBedManager bed = NewFlowerBed();
+			Counter(m_UI.m_FlowerBedPopUp, ItemList.FLORISTSEEDSPRINGNORMAL);
+			PlayerController.AddItemCount(ItemList.FLORISTSEEDSPRINGNORMAL, 1);
+			UnityEngine.Engine.RunFrames(1);
+			bed.PlantFlowerSeed("FLORISTSEEDSPRINGNORMAL");
+			float half = Row(ItemList.FLORISTSEEDSPRINGNORMAL).WaitTime / 2 + 1;
+			PassSeconds(half);
+			PassSeconds(half);
+			Assert.Equal(FlowerBedManager.GrowState.FINISH, bed.m_GrowState);
+
+			// The flower picked flies to the event counter, and counts when it gets there.
+			bed.HarvestFlower();
+			Assert.Equal("FLOWERPOINT1", FlowerPointEventController.I.m_SaveData.key);
+			Assert.Equal(0, FlowerPointEventController.I.m_SaveData.count);
+			UnityEngine.Engine.RunFrames(60);
+			Assert.Equal(1, FlowerPointEventController.I.m_SaveData.count);
+		} finally {
+			EventController.FLOWER_POINT_EVENT = saved;
+		}
 	}
 }

@@ -27,6 +27,11 @@ public class SnowBrickHouse : DecoHouse
 
 	bool m_Sliding;
 
+	SnowBrickHouse()
+	{
+		changeState = CharacterState.Decoparts_SnowBrickHouse;
+	}
+
 	public Vector3[] GetRouteForBehindTheHouse() { return System.Array.ConvertAll(m_BehindRoute, TransformPoint); }
 	public Vector3 GetRoofPoint() { return TransformPoint(m_RoofPoint); }
 	public Vector3 GetWaitPoint() { return TransformPoint(m_WaitPoint); }

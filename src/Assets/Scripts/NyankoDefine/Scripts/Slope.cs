@@ -27,7 +27,7 @@ public class Slope : DecopartsManager
 
 			RoutineParam param = new RoutineParam();
 			param.point = TransformPoint(points[i]);
-			return CreateParam(CharacterState.Decoparts_Rafflesia, param);
+			return CreateParam(CharacterState.Decoparts_Slope, param);
 		}
 		return null;
 	}

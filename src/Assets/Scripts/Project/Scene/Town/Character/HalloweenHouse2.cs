@@ -3,6 +3,11 @@
 /// </summary>
 public class HalloweenHouse2 : DecoHouse
 {
+	HalloweenHouse2()
+	{
+		changeState = CharacterState.Decoparts_HalloweenHouse2;
+	}
+
 	public void SetLight(bool on)
 	{
 		if (m_LightDownWindow != null && m_LightUpWindow != null) {
