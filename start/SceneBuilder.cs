@@ -37,6 +37,7 @@ public class SceneBuilder
 			m_Roots.Add(go);
 		} else {
 			go.transform.parent = parent;
+			go.transform.localPosition = Vector3.zero;
 		}
 		foreach (Type t in components) {
 			Component c = go.AddComponent(t);
@@ -192,6 +193,14 @@ public class SceneBuilder
 				else if (ft.IsGenericType && typeof(IList).IsAssignableFrom(ft)) f.SetValue(data, Activator.CreateInstance(ft));
 			}
 		}
+	}
+
+	// A blank object that the game touches (one tagged) is complete once the frame that made it is over: touching it then asks what it is,
+	// and it must answer with what it has.
+	public static void Complete()
+	{
+		foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)))
+			if (go.tag != "Untagged" && (bool)s_Placeholder.GetValue(go)) s_Placeholder.SetValue(go, false);
 	}
 
 	// Wakes the roots in the order they were made, as the scene's objects are woken on load.

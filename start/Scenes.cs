@@ -27,14 +27,29 @@ public static class Scenes
 	}
 
 	// The item prefabs (Resources/<ItemList name>) are blank, but touched as the game's objects are: tagged, with a collider of a tile's size.
+	// A decoration part's prefab holds the class of its name (SLOPE: Slope).
 	static void ItemPrefabs()
 	{
+		var parts = new System.Collections.Generic.Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+		foreach (Type t in typeof(DecopartsManager).Assembly.GetTypes())
+			if (typeof(DecopartsManager).IsAssignableFrom(t) && !t.IsAbstract) parts[t.Name] = t;
 		foreach (string name in Enum.GetNames(typeof(ItemList))) {
 			GameObject prefab = Resources.Load(name) as GameObject;
 			if (prefab == null || prefab.tag == "GameObject") continue;
 			prefab.tag = "GameObject";
 			prefab.GetComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
+			Type part;
+			if (parts.TryGetValue(name, out part)) prefab.GetComponent(part);
 		}
+		// A field shows four experience stars when harvested.
+		GameObject field = (GameObject)Resources.Load("FIELD");
+		GameObject[] stars = new GameObject[4];
+		for (int i = 0; i < stars.Length; i++) {
+			stars[i] = new GameObject("ExpStar" + i, typeof(ExperienceStar));
+			stars[i].SetActive(false);
+			stars[i].transform.parent = field.transform;
+		}
+		field.GetComponent<FieldManager>().m_ExpStarList = stars;
 	}
 
 	// The windows the code opens by name, each "DialogX" holding its class (XDialog, or as named below), closed until opened.
@@ -158,14 +173,26 @@ public static class Scenes
 
 		GameObject island = b.Obj("Game", null);
 		GameObject locater = b.Obj("FishingPointLocater", island.transform);
+		// The fishing point stands at the sea to the left of the fields.
+		locater.transform.position = new Vector3(-37f, -8f, -17f);
 		GameObject point = b.Obj("FishingPoint", locater.transform, typeof(FishingPoint));
 		b.Obj("Signboard", point.transform, typeof(SignboardController));
 		b.Obj("SeaCollider", point.transform, typeof(BoxCollider));
 		b.Obj("RodBox", point.transform, typeof(FishingRodBox));
+		// The bait bucket of the fishing point: touching it opens the bait popup.
+		GameObject bucket = b.Obj("Bucket", point.transform, typeof(BoxCollider), typeof(ButtonOnGame));
+		bucket.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		SceneBuilder.Set(bucket.GetComponent<ButtonOnGame>(), "callbackObject", point);
+		SceneBuilder.Set(bucket.GetComponent<ButtonOnGame>(), "method", "TapBucket");
 		b.Obj("FISHBAITFACTORY", point.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
 		GameObject cave = b.Obj("ExplorerCave", b.Obj("ExplorerLocater", island.transform).transform);
 		b.Obj("SCOOPFACTORY", cave.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
-		b.Obj("BrokenFishingPoint", locater.transform, typeof(ExtendBuildingObject));
+		// Until it is rebuilt, the broken fishing point stands there instead: touching it calls its OnTap.
+		GameObject broken = b.Obj("BrokenFishingPoint", locater.transform, typeof(ExtendBuildingObject), typeof(BrokenFishingObject),
+			typeof(BoxCollider), typeof(ButtonOnGame));
+		broken.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "callbackObject", broken);
+		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "method", "OnTap");
 
 		GameObject ui = b.Obj("UI", null, typeof(UIController));
 		ui.transform.position = UIOrigin;
@@ -187,6 +214,16 @@ public static class Scenes
 		// The shop's icon opens the shop window (UIController.Open opens "Dialog" + the button's name).
 		b.Button("SHOP", ui.transform, ui, UI(400f, 250f), new Vector2(100f, 100f)).MethodToEnded = "Open";
 		SceneBuilder.Set(ui.GetComponent<UIController>(), "m_DialogList", Dialogs(b, ui.transform));
+		Paths(b, ui.transform, "ShutterNormal/Clip/ItemList/ADZUKI", "UIFishingFight/FishGauge/CatIcon", "UIFishingFight/FishGauge/MeterInner",
+			"UIFishingFight/FishingExp/FishIcon", "UIFishingResult/Achieve_1", "UIFishingResult/Achieve_2", "UIFishingResult/Achieve_3",
+			"UIFishingResult/AchieveDetail_1", "UIFishingResult/AchieveDetail_2", "UIFishingResult/AchieveDetail_3", "UIFishingResult/AchieveText",
+			"UIFishingResult/AnimIcon", "UIFishingResult/Bg", "UIFishingResult/ClearText", "UIFishingResult/ClearText_us",
+			"UIFishingResult/DetailContents/FishName", "UIFishingResult/DetailContents/Stars", "UIFishingResult/Light", "UIFishingResult/PhotoContents/Get",
+			"UIFishingResult/PhotoContents/New", "UIFishingResult/PhotoContents/Photo/Fish", "UIFishingResult/RareLight",
+			"UIFishingResult/RecordSizeBaseText/RecordSizeText", "UIFishingResult/ShutterEntryPoint");
+		Transform fishingFloat = b.Obj("Float", point.transform, typeof(Float)).transform;
+		Paths(b, fishingFloat, "image", "water");
+		SceneBuilder.Set(point.GetComponent<FishingPoint>(), "fishingFloat", fishingFloat.GetComponent<Float>());
 		GameObject rods = b.Obj("FishingRodPopUp", ui.transform, typeof(FishingRodDialog));
 		Paths(b, rods.transform, "Menu/FrontPage", "Menu/DegPage", "Menu/AddPage", "Info/BrokenText", "Info/Count/CounterFont", "Info/EquipButton/Text",
 			"Info/RepairButton", "Info/RepairTime/CounterFont", "Info/Status", "Info/TimeMeter/MeterBtm/Count", "Info/TimeMeter/MeterBtm/MeterMid",
@@ -211,7 +248,26 @@ public static class Scenes
 		tc.m_GameCamera = game;
 		tc.m_UICamera = uiCamera;
 		tc.m_TouchAssistCamera = assist;
+		// The butterfly that appears on the island is a prefab: it flies between twelve points.
+		ButterflyAnimationManager butterfly = (ButterflyAnimationManager)Resources.Load("start/Butterfly", typeof(ButterflyAnimationManager));
+		var points = new System.Collections.Generic.List<Transform>();
+		for (int i = 0; i < 12; i++) points.Add(b.Obj("Point" + i, butterfly.transform).transform);
+		SceneBuilder.Set(butterfly, "m_EntryPoints", points);
+		SceneBuilder.Set(butterfly, "m_TurnPoints", points);
+		SceneBuilder.Set(butterfly, "m_WingColorSamples", new System.Collections.Generic.List<Color> { Color.white });
+		island.transform.Find("AnimalController").GetComponent<AnimalController>().m_Butterfly = butterfly;
 		b.WireAll();
+		// The popups' inner objects that UIController finds by path.
+		UIController uic = ui.GetComponent<UIController>();
+		foreach (string popup in new[] { "m_AXPopUp:AX/Counter/Count", "m_PickaxPopUp:PICKAX/Counter/Count", "m_TreePopUp:WateringCan",
+			"m_AnimalPopUp:UI/Counter/Count", "m_FavoriteButton:Friend_After_Icon:Friend_Before_Icon",
+			"m_ExperienceGauge:Experience:FriendIslandBG/FriendName", "m_ObjectMoveAssistButtons:ButtonsParent",
+			"m_LikeButton:Bg:Like_After_Icon:Like_Before_Icon" }) {
+			string[] p = popup.Split(':');
+			object part = SceneBuilder.Get<object>(uic, p[0]);
+			Transform at = part is Component ? ((Component)part).transform : ((GameObject)part).transform;
+			Paths(b, at, p[1..]);
+		}
 		// The facility window shows four goods.
 		var infos = new System.Collections.Generic.List<ProcessingFacilityUI2.Informations>();
 		for (int i = 0; i < 4; i++) {

@@ -57,6 +57,7 @@ public static class StartProgram
 		Func<int, float> f = i => float.Parse(w[i], System.Globalization.CultureInfo.InvariantCulture);
 		switch (w[0]) {
 		case "tap":
+			Touched(new Vector2(f(1), f(2)));
 			Engine.Tap(new Vector2(f(1), f(2)));
 			Run(4);
 			break;
@@ -91,12 +92,27 @@ public static class StartProgram
 		}
 	}
 
+	// Says what lies under a screen point: the interface first, then the island.
+	static void Touched(Vector2 point)
+	{
+		foreach (string camera in new[] { "UICamera", "TitleCamera", "GameCamera" }) {
+			GameObject go = GameObject.Find(camera);
+			RaycastHit hit;
+			if (go == null || !Physics.Raycast(go.GetComponent<Camera>().ScreenPointToRay(point), out hit)) continue;
+			string path = hit.transform.name;
+			for (Transform t = hit.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+			Console.WriteLine("[start] the point is on " + path);
+			return;
+		}
+	}
+
 	// Frames run at the pace of the game's clock, so that the server's answers come in the game's time as on a device.
 	static void Run(int frames)
 	{
 		DateTime start = DateTime.UtcNow;
 		for (int i = 1; i <= frames && !Engine.HasQuit; i++) {
 			Engine.RunFrames(1);
+			SceneBuilder.Complete();
 			TimeSpan ahead = start.AddSeconds(i * Engine.FrameTime) - DateTime.UtcNow;
 			if (ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
 		}

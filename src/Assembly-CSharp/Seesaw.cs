@@ -393,7 +393,7 @@ public class Seesaw : DecopartsManager
 
 			used |= 1 << (i & 31);
 
-			return CreateParam( (i != 2) ? CharacterState.Decoparts_Seesaw : CharacterState.Decoparts_Seesaw_Center, param);
+			return CreateParam( (i != 2) ? CharacterState.Decoparts_Seesaw : CharacterState.Decoparts_Seesaw2, param);
 		}
 
 		return null;

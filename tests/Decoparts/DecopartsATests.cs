@@ -48,12 +48,6 @@ public abstract class DecopartsIsland : IDisposable
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 
-	// A point beside the part at which a cat stands (a cat's z follows its y).
-	public static Vector3 Point(float x, float y)
-	{
-		return new Vector3(x, y, y + 9f + CharacterStateBase.NORMALIZE_POSITION_REVISION);
-	}
-
 	// A decoration part as GameController places it: ObjectManager and the part on one GameObject, its sprites loaded, set on the map.
 	public static T Place<T>(int mapId, ItemList item, params (string field, object value)[] serialized) where T : DecopartsManager
 	{
@@ -124,7 +118,7 @@ public class DecopartsATests : DecopartsIsland
 	static Bench PlaceBench()
 	{
 		return Place<Bench>(857, ItemList.WHITEBENCH,
-			("entryPoints", new[] { Point(-1f, 0f) }), ("actionPoints", new[] { Point(0f, 0.2f) }),
+			("entryPoints", new[] { new Vector3(-2f, 1f, -0.01f) }), ("actionPoints", new[] { new Vector3(-1f, 1.2f, -0.01f) }),
 			("divePro", 0), ("minSitTime", 1f), ("maxSitTime", 1f));
 	}
 
@@ -143,6 +137,26 @@ public class DecopartsATests : DecopartsIsland
 
 		Assert.True(RunUntil(() => cat.State == CharacterState.Walk, 100));
 		Assert.False(bench.IsBusy());
+	}
+
+	// A house whose cat state was missing, its entry at the cat's point of its own grid (-2, 1): the cat reaches it, sits inside and comes out.
+	[Fact]
+	public void AppleHouseAtItsEntryDrawsCatThatGoesInAndComesOut()
+	{
+		GameObject closed = new GameObject("CloseDoor"), open = new GameObject("OpenDoor");
+		AppleHouse house = Place<AppleHouse>(857, ItemList.FLOWERHOUSE, ("m_EntryPoint", new Vector3(-2f, 1f, -0.01f)),
+			("m_ThresholdPoint", new Vector3(-1.5f, 1.3f, -0.01f)), ("m_StayPoint", new Vector3(-1f, 1.6f, -0.01f)),
+			("m_MinStayCount", 1), ("m_MaxStayCount", 1), ("m_CloseDoorObject", closed), ("m_OpenDoorObject", open));
+		house.gameObject.AddComponent<Animation>();
+		Character cat = Cat(855);
+		UnityEngine.Engine.RunFrames(1);
+		CatController.GotoFreeCatToDecoparts(house.GetComponent<ObjectManager>(), true);
+
+		Assert.True(RunUntil(() => cat.State == CharacterState.Decoparts_AppleHouse, 300));
+		Assert.True(RunUntil(() => cat.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Sit, 100));
+		Assert.True(closed.activeSelf);
+		Assert.True(RunUntil(() => cat.State == CharacterState.Walk, 200));
+		Assert.False(house.IsBusy());
 	}
 
 	// The rules the job rests on: a busy part turns a second cat away; a part lifted while a cat plays on it sends the cat off.

@@ -8,8 +8,7 @@ public class DecopartsHTests : DecopartsIsland
 	[Fact]
 	public void RafflesiaDrawsCatThatWatersItAndLeaves()
 	{
-		Rafflesia rafflesia = Place<Rafflesia>(857, ItemList.FLOWERPINK, ("wateringParsent", 1f),
-			("entryPoints", new[] { Point(-1f, 0f) }), ("wateringPoints", new[] { Point(-0.6f, 0f) }));
+		Rafflesia rafflesia = Place<Rafflesia>(857, ItemList.FLOWERPINK, ("wateringParsent", 1f));
 		Character cat = Cat(855);
 		UnityEngine.Engine.RunFrames(1);
 		CatController.GotoFreeCatToDecoparts(rafflesia.GetComponent<ObjectManager>(), true);

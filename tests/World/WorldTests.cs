@@ -228,9 +228,9 @@ public class WorldTests : IDisposable
 		return atlas;
 	}
 
-	static GameObject[] ExpStars(GameObject parent)
+	static GameObject[] ExpStars(GameObject parent, int count = 4)
 	{
-		GameObject[] stars = new GameObject[4];
+		GameObject[] stars = new GameObject[count];
 		for (int i = 0; i < stars.Length; i++) {
 			stars[i] = Child(parent, "ExpStar" + i);
 			stars[i].AddComponent<ExperienceStar>();
@@ -451,8 +451,14 @@ public class WorldTests : IDisposable
 			GameObject texture = Child(go, "Texture");
 			texture.AddComponent<MeshRenderer>();
 			Wire(b, "m_Texture", texture.AddComponent<exSprite>());
-			Wire(b, "m_Harvest", Child(go, "Harvest"));
-			Wire(b, "m_ExpStarList", ExpStars(go));
+			GameObject harvest = Child(go, "Harvest");
+			Wire(b, "m_Harvest", harvest);
+			Wire(b, "m_ExpStarList", ExpStars(go, 5));
+			// The fountain of stars of a lucky harvest (at level 10 and up).
+			GameObject fountain = Child(harvest, "fountain");
+			fountain.SetActive(false);
+			fountain.AddComponent<ParticleAnimator>();
+			fountain.AddComponent<FlowerSeedFountainManager>().m_Emitter = fountain.AddComponent<ParticleEmitter>();
 			Wire(b, "m_TextureOffsets", new Vector2[3]);
 			GameObject flowerEvent = Prefab("UIFlowerEvent");
 			flowerEvent.AddComponent<exSprite>();
@@ -485,7 +491,9 @@ public class WorldTests : IDisposable
 		PassSeconds(half);
 		Assert.Equal(FlowerBedManager.GrowState.FINISH, bed.m_GrowState);
 
+		// The seed has bloomed into one of the florist's flowers.
 		ItemList flower = bed.m_GrowItem;
+		Assert.Contains(flower, FlowerBedSettingsUtil.I.FlowerList);
 		Assert.True(FlowerBedController.I.IsFirstGet(flower));
 		bed.HarvestFlower();
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
@@ -834,5 +842,106 @@ public class WorldTests : IDisposable
 		} finally {
 			EventController.FLOWER_POINT_EVENT = saved;
 		}
+	}
+
+	[Fact]
+	public void FriendsIslandVisitedAndBackHome()
+	{
+		NewMap();
+		NewShop(0);
+		GameObject game = new GameObject("Game");
+		GameObject fishing = Child(Child(game, "FishingPointLocater"), "FishingPoint");
+		Child(fishing, "FISHBAITFACTORY");
+		Child(fishing.transform.parent.gameObject, "BrokenFishingPoint").AddComponent<ExtendBuildingObject>();
+		GameObject cave = Child(Child(game, "ExplorerLocater"), "ExplorerCave");
+		Child(cave, "SCOOPFACTORY");
+		Add<FishingController>("FishingController", f => {
+			f.enabled = false;
+			f.fishBaitParam = Resources.Load<FishingBaitParam>("FishingBaitParam.param");
+		});
+		Add<ExplorerController>("ExplorerController", e => {
+			e.m_BrokenExplorerCave = Child(cave, "BrokenExplorerCave").AddComponent<ExtendBuildingObject>();
+			e.m_ExplorerManager = Child(cave, "EXPLORERCAVE").AddComponent<ExplorerManager>();
+			e.m_ExplorerManager.m_DeliverableItems = new List<ItemList>();
+		});
+		EventController.GetInstance();
+		// It lives across the scenes.
+		Add<FriendIslandController>("FriendIslandController", f => f.gameObject.AddComponent<DontDestroy>());
+		PlayerController.sInstance.m_Money = 100;
+		string loaded = null;
+		UnityEngine.Engine.SceneLoader = scene => loaded = scene;
+		try {
+			FriendListDetailModel detail = new FriendListDetailModel();
+			detail.name = "Mike";
+			FriendIslandController.MoveIsland("2", detail);
+			Assert.Equal("Mike", FriendIslandController.GetFriendIslandName());
+			UnityEngine.Engine.RunFrames(2);
+			// My island is saved, the switch scene loads the friend's island.
+			Assert.Equal("SwitchFriendIsland", loaded);
+			FriendIslandController.OnStartLoadIsland();
+			Assert.True(FriendIslandController.In());
+			Assert.Equal(2, FriendIslandController.GetFriendUserId());
+
+			// Coins got while visiting go to my island.
+			Assert.True(PlayerController.AddMoney(50));
+			Assert.Equal(150, PlayerController.GetMoney());
+			Assert.False(PlayerController.AddMoney(-1000));
+
+			FriendIslandController.BackToHome();
+			FriendIslandController.OnStartLoadIsland();
+			Assert.False(FriendIslandController.In());
+			Assert.Null(FriendIslandController.MoveIslandUserId);
+		} finally {
+			UnityEngine.Engine.SceneLoader = null;
+			FriendIslandController.CancelMoveIsland();
+		}
+	}
+
+	[Fact]
+	public void BreadFactoryBakesBreadIntoTheStorage()
+	{
+		Dialog<UseRubyDialog>("DialogUseRuby");
+		m_UI.m_FacilityPopUp = Child(m_UI.gameObject, "FacilityPopUp");
+		m_UI.m_FacilityPopUp.SetActive(false);
+		m_UI.m_FacilityPopUp.AddComponent<ProcessingFacilityUI2>();
+		// The storage (the shutter) shows what the factory takes.
+		Add<ShutterParentManager>("Shutter", p => p.enabled = false);
+		Add<ShutterNormalManager>("ShutterNormal", n => {
+			n.enabled = false;
+			n.m_ItemListObject = Child(n.gameObject, "ItemList").transform;
+			n.m_ShutterTanaBg = Child(n.gameObject, "TanaBg").transform;
+			n.m_ShutterTanaHeader = Child(n.gameObject, "TanaHeader");
+		});
+		ProcessingFacilityManager factory = Add<ProcessingFacilityManager>("BREADFACTORY", f => {
+			GameObject go = f.gameObject;
+			f.m_ProcessingFacilityId = new GetFacilityInfoInItemList(ItemList.BREADFACTORY).GetFacilityId();
+			go.AddComponent<ObjectManager>();
+			f.m_ThisSprite = Child(go, "Sprite").AddComponent<exSprite>();
+			for (int i = 0; i < f.m_CompletionItem.Length; i++) {
+				f.m_CompletionItem[i] = Child(go, "Completion" + i).AddComponent<exSprite>();
+				f.m_CompletionItem[i].gameObject.SetActive(false);
+			}
+			f.m_ExpStarList = ExpStars(go);
+			f.m_GetItem = GetItemEffect();
+			f.m_FacilityChara = Child(go, "FacilityChara").AddComponent<FacilityCharaManager>();
+			f.m_FacilityChara.m_ThisAnimation = f.m_FacilityChara.gameObject.AddComponent<exSpriteAnimation>();
+			Wire(f, "m_RunStartPoint", Child(go, "RunStart").transform);
+			Wire(f, "m_RunFinishPoint", Child(go, "RunFinish").transform);
+		});
+		UnityEngine.Engine.RunFrames(1);
+
+		// Bread ordered from the factory's menu: it takes its wheat and bakes for the bread's time.
+		PlayerController.AddItemCount(ItemList.WHEAT, Row(ItemList.BREAD).MaterialCount_0);
+		Assert.True(factory.SetItem((int)ItemList.BREAD));
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(new[] { ItemList.BREAD }, factory.GetWaitItemList());
+		PassSeconds(Row(ItemList.BREAD).WaitTime + 1);
+		Assert.Empty(factory.GetWaitItemList());
+		Assert.Equal(1, factory.GetCompletionItemCount());
+
+		// Tapped: the bread goes into the storage.
+		factory.OnTap();
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.BREAD));
+		Assert.Equal(0, factory.GetCompletionItemCount());
 	}
 }

@@ -142,7 +142,6 @@ public enum CharacterState
     Decoparts_SchoolGate,
     Decoparts_Seesaw,
     Decoparts_Seesaw2,
-    Decoparts_Seesaw_Center,
     Decoparts_Shower,
     Decoparts_Shrine,
     Decoparts_Shrine2,
