@@ -184,6 +184,7 @@ public static class Scenes
 		bucket.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
 		SceneBuilder.Set(bucket.GetComponent<ButtonOnGame>(), "callbackObject", point);
 		SceneBuilder.Set(bucket.GetComponent<ButtonOnGame>(), "method", "TapBucket");
+		bucket.GetComponent<ButtonOnGame>().touchType = ButtonOnGame.TouchType.Begin;
 		b.Obj("FISHBAITFACTORY", point.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
 		GameObject cave = b.Obj("ExplorerCave", b.Obj("ExplorerLocater", island.transform).transform);
 		b.Obj("SCOOPFACTORY", cave.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
@@ -193,6 +194,7 @@ public static class Scenes
 		broken.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
 		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "callbackObject", broken);
 		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "method", "OnTap");
+		broken.GetComponent<ButtonOnGame>().touchType = ButtonOnGame.TouchType.Begin;
 
 		GameObject ui = b.Obj("UI", null, typeof(UIController));
 		ui.transform.position = UIOrigin;

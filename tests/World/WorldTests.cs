@@ -631,6 +631,44 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
+	public void RockStarItemIsReceivedThroughItsDialog()
+	{
+		StartServer();
+		NewMap();
+		RockStarItemDialog dialog = Dialog<RockStarItemDialog>("DialogRockStarItem");
+		dialog.m_ItemSprite = Icon(dialog.gameObject, "Item");
+		dialog.m_ItemCountFont = Text(dialog.gameObject, "Count");
+		dialog.m_ItemCountBg = Child(dialog.gameObject, "CountBg").AddComponent<exSpriteBorder>();
+		dialog.m_CloseButton = Child(dialog.gameObject, "CloseButton").AddComponent<BoxCollider>();
+		m_UI.m_Crackers = Child(m_UI.gameObject, "Crackers").transform;
+		RockManager star = NewRock(RockManager.RockType.STAR, MapController.GetMapId(new Vector2Int(14, 14)));
+		UnityEngine.Engine.RunFrames(1);
+		RockstarMasterModel master = new RockstarMasterModel();
+		master.itemList = new List<RockstarItemModel> {
+			new RockstarItemModel { id = Row(ItemList.WHITEBENCH).ObjectId, count = 2, weight = 1 },
+		};
+		star.SetItem(master, 8);
+
+		// The present on the broken star tapped (TouchController): the bench goes into the box, its dialog opens.
+		star.GetRockStarItem();
+		Assert.True(dialog.gameObject.activeSelf);
+		Assert.Equal("2", dialog.m_ItemCountFont.GetComponent<TextMesh>().text);
+		Assert.True(PlayerController.InBox(ItemList.WHITEBENCH));
+		Assert.False(star.m_LocalPresent.activeSelf);
+		UnityEngine.Engine.RunFrames(5);
+		Assert.Equal(PanelState.OPENED, dialog.GetState());
+		// Closed only once its effects are over.
+		ButtonManager close = dialog.m_CloseButton.gameObject.AddComponent<ButtonManager>();
+		dialog.ButtonReleased(close);
+		Assert.True(dialog.gameObject.activeSelf);
+		dialog.FinishEffects();
+		dialog.ButtonReleased(close);
+		UnityEngine.Engine.RunFrames(10);
+		Assert.Equal(PanelState.CLOSED, dialog.GetState());
+		Assert.False(dialog.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void ObstacleTreeCutWithAxeGivesTimber()
 	{
 		NewMap();
