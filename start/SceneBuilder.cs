@@ -21,6 +21,7 @@ public class SceneBuilder
 	static SceneBuilder()
 	{
 		SceneBuilder late = new SceneBuilder();
+		GameObject.PlaceholderAdds = Kind;
 		GameObject.PlaceholderAdded = c => {
 			s_Made.Add(c);
 			Blank(c);
@@ -172,6 +173,18 @@ public class SceneBuilder
 	{
 		s_Blank.Add(go);
 		return go;
+	}
+
+	// Classes that the game asks of every object of the island to learn its kind: an object has one only if its name says so.
+	static readonly string[] s_Kinds = { "RockManager:ROCK", "DecoPartTile:TILE", "ObstacleTreeManager:TREE", "DecopartsManager:" };
+
+	static bool Kind(GameObject go, Type type)
+	{
+		foreach (string kind in s_Kinds) {
+			string[] k = kind.Split(':');
+			if (type.Name == k[0]) return k[1].Length > 0 && go.name.Contains(k[1]);
+		}
+		return true;
 	}
 
 	// A sprite shows its atlas: a blank one.

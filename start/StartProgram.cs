@@ -39,7 +39,10 @@ public static class StartProgram
 			if (w.Length == 0) continue;
 			Console.WriteLine("> " + string.Join(" ", w));
 			try {
+				DialogBase before = Singleton<DialogManager>.I.ForefrontPanel;
 				Command(w);
+				DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
+				if (after != before) Console.WriteLine("[start] window in front: " + (after != null ? after.name : "none"));
 			} catch (FormatException) {
 				Console.WriteLine("[start] bad command: " + line + " (help lists them)");
 			} catch (ArgumentException) {

@@ -54,8 +54,8 @@ public static partial class GameServer
 		{ "/explorer/rubylottery", U((c, u) => new { IS_WIN = false, RUBY_COUNT = 0 }) },
 		{ "/event/eventcurrencystatus", c => new { eventId = c.Int("eventId"), itemId = c.Int("itemId"), count = c.Int("count"), totalCount = c.Int("totalCount") } },
 		{ "/fishing/seteventparam", c => new { versionId = c.Int("version"), alreadyGotPresentNum = 0 } },
-		{ "/flower/seteventparam", c => new { key = c["key"], alreadyGotPresentNum = 0 } },
-		{ "/explorer/seteventparam", c => new { key = c["key"], alreadyGotPresentNum = 0 } },
+		{ "/flower/seteventparam", U(EventPoints) },
+		{ "/explorer/seteventparam", U(EventPoints) },
 		{ "/fishing/getachieve", c => new { acceptCount = 0, achieve1 = c.Int("achieve1"), achieve2 = c.Int("achieve2"), achieve3 = c.Int("achieve3") } },
 		{ "/achievement/deposit", U((c, u) => new { addRubyNum = 0, isDeposit = u.Achievements.Add(c.Int("id")), alreadyDeposit = false }) },
 		{ "/function/getfunctionnote", c => new { elements = new object[0] } },
@@ -240,6 +240,23 @@ public static partial class GameServer
 			}
 			return new { type = 2, itemId = 0, count = 100 };
 		};
+	}
+
+	// The point events running: their key, and the points at which each of their presents is given.
+	public static readonly Dictionary<string, int[]> EventTargets = new Dictionary<string, int[]>();
+	static int s_LastPresentId = 1;
+
+	// The points of an event sent: each target reached puts a present of 10 rubies into the box, once.
+	static object EventPoints(Call c, ServerUser u)
+	{
+		int[] targets;
+		int reached = EventTargets.TryGetValue(c["key"], out targets) ? targets.Count(t => t <= c.Int("point")) : 0;
+		int got;
+		u.EventPresents.TryGetValue(c["key"], out got);
+		for (; got < reached; got++)
+			u.Presents.Add(new ServerPresent { id = ++s_LastPresentId, text = c["key"], type = "gold", nm = "Ruby", count = "10", createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+		u.EventPresents[c["key"]] = got;
+		return new { key = c["key"], alreadyGotPresentNum = got };
 	}
 
 	static object Followers(Call c, ServerUser u)

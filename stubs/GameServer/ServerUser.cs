@@ -25,4 +25,5 @@ public class ServerUser
 	public readonly HashSet<int> Liked = new HashSet<int>();
 	public readonly HashSet<int> Achievements = new HashSet<int>();
 	public readonly List<ServerPresent> Presents = new List<ServerPresent>();
+	public readonly Dictionary<string, int> EventPresents = new Dictionary<string, int>();
 }

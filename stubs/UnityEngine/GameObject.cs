@@ -9,9 +9,10 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_Active = true;
-		// Placeholder behaviour (see Resources.Load): GetComponent adds a missing concrete component and hands it to
-		// PlaceholderAdded, for the host to set its fields.
+		// Placeholder behaviour (see Resources.Load): GetComponent adds a missing concrete component, unless the host's
+		// PlaceholderAdds says the object is not of that kind, and hands it to PlaceholderAdded, for the host to set its fields.
 		internal bool m_Placeholder;
+		public static Func<GameObject, Type, bool> PlaceholderAdds;
 		public static Action<Component> PlaceholderAdded;
 		Transform m_Transform;
 
@@ -89,6 +90,7 @@ namespace UnityEngine
 			Component c = Has(type);
 			if (c != null) return c;
 			if (!m_Placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
+			if (PlaceholderAdds != null && !PlaceholderAdds(this, type)) return null;
 			Component added = Attach(type);
 			if (PlaceholderAdded != null) PlaceholderAdded(added);
 			if (added is MonoBehaviour && activeInHierarchy && Engine.s_GameObjects.Contains(this)) ((MonoBehaviour)added).Activate();

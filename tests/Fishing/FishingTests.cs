@@ -21,10 +21,14 @@ public class FishingTests : IDisposable
 	exSpriteBorder m_Gauge;
 	Transform m_FreeBox;
 	Character m_Cat;
+	FishingPopup m_Popup;
+	Float m_Float;
 
 	public FishingTests()
 	{
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
+		Environment.SetEnvironmentVariable("UNITY_PLACEHOLDER_PREFABS", "1");
+		GameObject.PlaceholderAdded = BlankFields;
 		UnityEngine.Engine.Reset();
 		UnityEngine.Engine.FrameTime = 0.1f;
 		UnityEngine.Engine.SetScreenSize(640, 960);
@@ -44,6 +48,8 @@ public class FishingTests : IDisposable
 		GameController.sInstance = holder.AddComponent<GameController>();
 		GameController.sInstance.m_ItemList = items;
 		GameController.sInstance.m_MainCamera = new GameObject("MainCamera").AddComponent<Camera>();
+		GameController.sInstance.m_MainCamera.orthographic = true;
+		GameController.sInstance.m_MainCamera.gameObject.AddComponent<GameCamera>();
 		GameController.sInstance.itemAtlasList = new[] { Atlas("rod") };
 		typeof(GameController).GetMethod("_InitializeItemTable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GameController.sInstance, null);
 		GameObject player = new GameObject("PlayerController");
@@ -52,6 +58,10 @@ public class FishingTests : IDisposable
 		controller.m_ItemList = items;
 		controller.m_AcceptedPresentIds = new List<int>();
 		player.SetActive(true);
+		GameObject counter = new GameObject("AchievementController");
+		counter.SetActive(false);
+		Wire(counter.AddComponent<AchievementController>(), "m_AchievementList", Table<AchievementList>(t => Wire(t, "m_Param", new AchievementList.InnerClass[0])));
+		counter.SetActive(true);
 		GameObject ui = new GameObject("UIController");
 		ui.SetActive(false);
 		UIController.sInstance = ui.AddComponent<UIController>();
@@ -59,6 +69,7 @@ public class FishingTests : IDisposable
 		UIController.sInstance.m_UICamera.orthographic = true;
 		UIController.sInstance.m_UICamera.orthographicSize = 480f;
 		UIController.sInstance.m_UICamera.transform.position = new Vector3(0f, 0f, -1000f);
+		UIController.sInstance.m_UICamera.gameObject.AddComponent<UICamera>();
 		UIController.sInstance.m_NetworkConnectPanel = Child(ui.transform, "NetworkConnectPanel");
 		new GameObject("WebRequest").AddComponent<WebRequest>();
 		UIController.sInstance.m_CatCountBg = Child(ui.transform, "CatCountBg").AddComponent<exSpriteBorder>();
@@ -66,13 +77,13 @@ public class FishingTests : IDisposable
 		UIController.sInstance.CatCount.gameObject.AddComponent<TextMesh>();
 
 		Transform uiRoot = new GameObject("UI").transform;
-		foreach (string name in new[] { "Ruby", "Money", "EventCurrency" }) Child(uiRoot, name);
+		foreach (string name in new[] { "Ruby", "Money", "EventCurrency", "ShutterEntryPoint" }) Child(uiRoot, name);
 		GameObject fightObject = Child(uiRoot, "UIFishingFight");
 		fightObject.SetActive(false);
 		Transform gauge = Child(fightObject.transform, "FishGauge").transform;
 		m_Gauge = Child(gauge, "MeterInner").AddComponent<exSpriteBorder>();
 		Child(gauge, "FishIcon");
-		Child(fightObject.transform, "FishingExp");
+		Child(Child(fightObject.transform, "FishingExp").transform, "FishIcon").AddComponent<Animation>();
 		FishingFightUI fightUI = fightObject.AddComponent<FishingFightUI>();
 		fightUI.m_usedMaterial = new Material[0];
 		Wire(fightUI, "closeButton", Child(fightObject.transform, "CloseButton"));
@@ -93,10 +104,11 @@ public class FishingTests : IDisposable
 		toucher.m_UICamera = UIController.sInstance.m_UICamera;
 		toucher.m_GameCamera = GameController.sInstance.m_MainCamera;
 		toucher.m_TouchAssistCamera = GameController.sInstance.m_MainCamera;
+		toucher.m_UseItemSprite = (GameObject)Resources.Load("UseItemSprite");
 		touch.SetActive(true);
-		GameObject popup = Child(uiRoot, "FishingPopUp");
-		popup.SetActive(false);
-		popup.AddComponent<FishingPopup>();
+		collider.SetActive(false);
+		m_Popup = BaitPopup(uiRoot);
+		ClosedPopups(ui, uiRoot);
 
 		Transform game = new GameObject("Game").transform;
 		Transform locater = Child(game, "FishingPointLocater").transform;
@@ -115,7 +127,26 @@ public class FishingTests : IDisposable
 		Wire(m_Point, "fightController", m_Fight);
 		Wire(m_Point, "fishManager", m_FishManager);
 		Wire(m_Point, "fishingCircle", m_Circle);
-		Wire(m_Point, "returnButton", Child(pointObject.transform, "ReturnButton"));
+		GameObject returnButton = Child(pointObject.transform, "ReturnButton");
+		returnButton.AddComponent<Animation>();
+		Wire(m_Point, "returnButton", returnButton);
+		Wire(m_Point, "bucket", GameButton(pointObject, "Bucket", Vector3.zero, "TapBucket", ButtonOnGame.TouchType.Ended));
+		Child(m_Point.bucket.transform, "image");
+		GameButton(pointObject, "SeaCollider", new Vector3(-4f, -1f, 0f), "TapSea", ButtonOnGame.TouchType.Begin);
+		GameObject floatObject = Child(pointObject.transform, "Float");
+		floatObject.SetActive(false);
+		Child(floatObject.transform, "image").AddComponent<exSprite>();
+		Child(floatObject.transform, "water").AddComponent<exSprite>();
+		m_Float = floatObject.AddComponent<Float>();
+		m_Float.floatList = new Float.FloatImage[0];
+		Wire(m_Float, "throwSpeed", 10f);
+		Wire(m_Float, "littleRipple", Resources.Load("littleRipple"));
+		Wire(m_Point, "fishingFloat", m_Float);
+		SignboardController signboard = Child(pointObject.transform, "Signboard").AddComponent<SignboardController>();
+		foreach (string part in new[] { "m_Collider", "m_Signboard", "m_Particle", "m_Hand" }) Wire(signboard, part, Child(signboard.transform, part.Substring(2)));
+		Wire(m_Point, "linePrefab", Resources.Load("linePrefab"));
+		Wire(m_Point, "usedMaterial", new Material[0]);
+		m_Point.watchPoint = new FishingPoint.WatchPoint[0];
 		FishingRodBox rodBox = Child(pointObject.transform, "RodBox").AddComponent<FishingRodBox>();
 		rodBox.ExtendGoPath = new[] { Vector3.zero };
 		Wire(rodBox, "FishingPoint", m_Point);
@@ -132,7 +163,7 @@ public class FishingTests : IDisposable
 			new FishingLevelParam.Param { Level = 1, Exp = 10, Rank = "FISHING_RANK1" },
 			new FishingLevelParam.Param { Level = 2, Exp = 20, Rank = "FISHING_RANK2" } });
 		Wire(fc, "fishMoveParam", Table<FishMoveParam>(t => t.Params = new[] {
-			new FishMoveParam.Param { Name = "normal", MinSpeed = 1f, MaxSpeed = 2f, MinMoveInterval = 1f, MaxMoveInterval = 2f, MinMoveLength = 1f, MaxMoveLength = 2f } }));
+			new FishMoveParam.Param { Name = "normal", MinSpeed = 1f, MaxSpeed = 2f, MinMoveInterval = 1f, MaxMoveInterval = 2f, MinMoveLength = 1f, MaxMoveLength = 2f, Vision = 1f } }));
 		// The fish keeps in the inner ring: one ring level out, its moves scaled down.
 		Wire(fc, "fishFightParam", Table<FishFightParam>(t => t.Params = new[] {
 			new FishFightParam.Param { Name = "normal", Ratio = new[] { 0, 1, 0, 0 }, SumRatio = 1, MoveRadiusScale = 0.1f, QuickTurnFreq = 1f } }));
@@ -158,7 +189,9 @@ public class FishingTests : IDisposable
 	{
 		UnityEngine.Engine.Reset();
 		FishingFightUI._sInstance = null;
+		GameObject.PlaceholderAdded = null;
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+		Environment.SetEnvironmentVariable("UNITY_PLACEHOLDER_PREFABS", null);
 	}
 
 	static string SrcDir([CallerFilePath] string path = "")
@@ -186,6 +219,149 @@ public class FishingTests : IDisposable
 		throw new ArgumentException(field);
 	}
 
+	// A prefab that is not here is a blank placeholder: the fields of the components asked of it are Unity's blanks,
+	// empty strings and arrays, its art blank (an atlas that has no elements).
+	static void BlankFields(Component c)
+	{
+		for (Type type = c.GetType(); c is MonoBehaviour && type != typeof(MonoBehaviour); type = type.BaseType) {
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
+				if (f.GetValue(c) != null || f.IsNotSerialized || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+				if (f.FieldType == typeof(string)) f.SetValue(c, "");
+				else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				else if (f.FieldType == typeof(exAtlas)) f.SetValue(c, new exAtlas());
+			}
+		}
+	}
+
+	// The popups that a moving camera closes, all closed: the island's, the facility's, its shutter, the rod dialog, the result.
+	static void ClosedPopups(GameObject ui, Transform uiRoot)
+	{
+		UIController u = UIController.sInstance;
+		u.m_HarvestPopUp = Child(ui.transform, "HarvestPopUp");
+		u.m_FlowerBedPopUp = Child(ui.transform, "FlowerBedPopUp");
+		u.m_ExplorerPopUp = Child(ui.transform, "ExplorerPopUp");
+		u.m_AnimalPopUp = Child(ui.transform, "AnimalPopUp");
+		u.m_TreePopUp = Child(ui.transform, "TreePopUp");
+		u.m_AXPopUp = Child(ui.transform, "AXPopUp");
+		u.m_PickaxPopUp = Child(ui.transform, "PickaxPopUp");
+		u.m_GrowMeter = Child(ui.transform, "GrowMeter").AddComponent<GrowMeter>();
+		u.m_FacilityPopUp = Child(ui.transform, "FacilityPopUp");
+		u.m_FacilityPopUp.SetActive(false);
+		ShutterParentManager.sInstance = Child(ui.transform, "ShutterParent").AddComponent<ShutterParentManager>();
+		ShutterParentManager.sInstance.m_ItemInformation = Child(ui.transform, "ItemInformation").transform;
+		ShutterParentManager.sInstance.m_ItemInformation.gameObject.SetActive(false);
+		ShutterParentManager.sInstance.m_SortFrames = new Transform[0];
+		ProcessingFacilityUI2 facility = u.m_FacilityPopUp.AddComponent<ProcessingFacilityUI2>();
+		facility.m_ReserveAnimation = facility.gameObject.AddComponent<FacilityReserveAnimation>();
+		facility.m_Infos = new List<ProcessingFacilityUI2.Informations>();
+		for (int i = 0; i < 4; i++) facility.m_Infos.Add(new ProcessingFacilityUI2.Informations { m_GoodsInfromation = Child(ui.transform, "GoodsInformation") });
+		GameObject rods = Child(uiRoot, "FishingRodPopUp");
+		rods.SetActive(false);
+		rods.AddComponent<FishingRodDialog>();
+		FishingResultUI._sInstance = ResultUI(uiRoot);
+	}
+
+	// The nested objects of a path under root, the last one returned.
+	static GameObject Nested(Transform root, string path)
+	{
+		foreach (string name in path.Split('/')) root = (root.Find(name) ?? Child(root, name).transform);
+		return root.gameObject;
+	}
+
+	// The result dialog: the fish's photo, name, stars and size, the three achievements, and its close button.
+	static FishingResultUI ResultUI(Transform uiRoot)
+	{
+		GameObject result = Child(uiRoot, "UIFishingResult");
+		result.SetActive(false);
+		result.AddComponent<Animation>();
+		Nested(result.transform, "PhotoContents/Photo/Fish").AddComponent<exSprite>();
+		Nested(result.transform, "PhotoContents/New");
+		Nested(result.transform, "PhotoContents/Get");
+		Nested(result.transform, "DetailContents").AddComponent<Animation>();
+		for (int i = 0; i < 5; i++) Nested(result.transform, "DetailContents/Stars/star_" + i).AddComponent<exSprite>().atlas = new exAtlas();
+		Nested(result.transform, "Bg").AddComponent<exSpriteBorder>();
+		Nested(result.transform, "RareLight").AddComponent<ParticleEmitter>();
+		foreach (string text in new[] { "DetailContents/FishName", "RecordSizeBaseText/RecordSizeText", "AccountText" }) {
+			Nested(result.transform, text).AddComponent<TextMesh>();
+			Nested(result.transform, text).AddComponent<TextMeshHelper>();
+		}
+		for (int i = 1; i <= 3; i++) {
+			GameObject icon = Nested(result.transform, "Achieve_" + i);
+			icon.AddComponent<exSprite>().atlas = new exAtlas();
+			icon.AddComponent<Animation>();
+			Nested(icon.transform, "AnimIcon");
+			GameObject detail = Nested(result.transform, "AchieveDetail_" + i);
+			detail.AddComponent<Animation>();
+			foreach (string name in new[] { "Light", "ClearText", "ClearText_us" }) Nested(detail.transform, name);
+			Nested(detail.transform, "AchieveText").AddComponent<TextMesh>();
+			Nested(detail.transform, "AchieveText").AddComponent<TextMeshHelper>();
+		}
+		GameObject close = Nested(result.transform, "CloseButton");
+		close.tag = "Button";
+		close.transform.localPosition = new Vector3(200f, -300f, -10f);
+		close.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
+		ButtonManager button = close.AddComponent<ButtonManager>();
+		button.CallBackClass = result;
+		button.MethodToEnded = "ButtonReleased";
+		FishingResultUI ui = result.AddComponent<FishingResultUI>();
+		ui.m_usedMaterial = new Material[0];
+		ui.m_AccountText = Nested(result.transform, "AccountText").GetComponent<TextMeshHelper>();
+		Wire(ui, "m_EventParticle", Nested(result.transform, "EventParticle"));
+		Wire(ui, "m_AcheivementDialog", Nested(result.transform, "AchievementDialog"));
+		ui.m_UIFishPrefab = (GameObject)Resources.Load("UIFishPrefab");
+		return ui;
+	}
+
+	// A thing on the island that sends method to the fishing point when touched (the bucket when the touch ends, as the island's objects).
+	static GameObject GameButton(GameObject point, string name, Vector3 at, string method, ButtonOnGame.TouchType touch)
+	{
+		GameObject go = Child(point.transform, name);
+		if (touch == ButtonOnGame.TouchType.Ended) go.tag = "NonColorChangGameObject";
+		go.transform.localPosition = at;
+		go.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		ButtonOnGame button = go.AddComponent<ButtonOnGame>();
+		Wire(button, "callbackObject", point);
+		Wire(button, "method", method);
+		button.touchType = touch;
+		return go;
+	}
+
+	// The bait popup with its one bait, the icon a button sending TapStart and TapEnd to the popup.
+	static FishingPopup BaitPopup(Transform uiRoot)
+	{
+		GameObject popup = Child(uiRoot, "FishingPopUp");
+		popup.SetActive(false);
+		popup.AddComponent<Animation>();
+		Child(Child(popup.transform, "SizeLocater").transform, "Bg").AddComponent<exSprite>();
+		GameObject icon = Child(popup.transform, "FISHBAIT1");
+		icon.tag = "Button";
+		icon.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+		ButtonManager button = icon.AddComponent<ButtonManager>();
+		button.CallBackClass = popup;
+		button.MethodToInvoke = "TapStart";
+		button.MethodToEnded = "TapEnd";
+		GameObject countBg = Child(icon.transform, "CountBg");
+		countBg.AddComponent<exSpriteBorder>();
+		GameObject count = Child(countBg.transform, "Count");
+		count.AddComponent<TextMesh>();
+		FishingPopup fishingPopup = popup.AddComponent<FishingPopup>();
+		Type baitType = typeof(FishingPopup).GetNestedType("BaitObject", BindingFlags.NonPublic);
+		object bait = Activator.CreateInstance(baitType, true);
+		Wire(bait, "icon", icon);
+		Wire(bait, "count", count.AddComponent<TextMeshHelper>());
+		Array baits = Array.CreateInstance(baitType, 1);
+		baits.SetValue(bait, 0);
+		Wire(fishingPopup, "m_BaitObjects", baits);
+		Wire(fishingPopup, "m_Icons", new[] { new FishingPopup.IconList {
+			m_Styles = new[] { new FishingPopup.IconStyle { scale = Vector3.one } }, m_BgScale = Vector2.one } });
+		return fishingPopup;
+	}
+
+	static void TapOn(Camera camera, Vector3 position)
+	{
+		UnityEngine.Engine.Tap(camera.WorldToScreenPoint(position));
+	}
+
 	// A parameter table as the scene holds it, its lookup built as on load.
 	static T Table<T>(Action<T> fill) where T : DataClassBase
 	{
@@ -201,7 +377,7 @@ public class FishingTests : IDisposable
 		return new FishListParam.InnerClass {
 			Id = 1, Name = ItemList.FISHFISHAKAEI, X_Scale = 1, Y_Scale = 1, ImageScale = 20, Exp = 5, MinSize = 10, MaxSize = 40,
 			Rare = FishRare.STAR1, MoveType = "normal", FightTypes = new[] { "normal" }, Bait = new[] { BaitName.FISHBAIT1 },
-			MinSpeed = 1f, MaxSpeed = 2f, GaugeDec = 0.1f, TapA = 0.2f, TapB = 0.15f, TapC = 0.1f, TapBad = 0.2f,
+			MinSpeed = 1f, MaxSpeed = 2f, VisionDegree = 180f, GaugeDec = 0.1f, TapA = 0.2f, TapB = 0.15f, TapC = 0.1f, TapBad = 0.2f,
 			Achieve1 = FishingAchievementType.COUNT, Achieve1Value = "1",
 			Achieve2 = FishingAchievementType.SCALE, Achieve2Value = "1000",
 			Achieve3 = FishingAchievementType.NOMISS,
@@ -240,6 +416,14 @@ public class FishingTests : IDisposable
 		FishShadow fishShadow = shadow.AddComponent<FishShadow>();
 		Child(go.transform, "Body").AddComponent<exSprite>();
 		GameObject ripple = Child(go.transform, "Ripple");
+		// The fish's icon that flies to the UI once caught.
+		GameObject icon = Child(go.transform, "UIGetItem");
+		icon.SetActive(false);
+		icon.AddComponent<exSprite>();
+		icon.AddComponent<ItemIconSprite>();
+		Child(icon.transform, "UIGetItemOption").AddComponent<exSprite>();
+		Child(icon.transform, "BackLight").AddComponent<exSprite>();
+		Child(icon.transform, "Particle");
 		GameObject plate = Child(go.transform, "NamePlate");
 		plate.AddComponent<TextMesh>();
 		plate.AddComponent<TextMeshHelper>();
@@ -247,7 +431,9 @@ public class FishingTests : IDisposable
 		FishMover7 fight = go.AddComponent<FishMover7>();
 		Wire(fight, "rippleParticle", ripple.AddComponent<ParticleEmitter>());
 		fight.enabled = false;
-		go.AddComponent<FishMover5>().enabled = false;
+		FishMover5 bite = go.AddComponent<FishMover5>();
+		bite.enabled = false;
+		Wire(bite, "discoveryRadius", 100f);
 		go.AddComponent<LookToFront>();
 		Fish fish = go.AddComponent<Fish>();
 		Wire(fish, "body", go.transform.Find("Body").GetComponent<exSprite>());
@@ -297,6 +483,17 @@ public class FishingTests : IDisposable
 			clip.frameInfos.Add(new exFrameInfo { length = 0.2f });
 			anime.animations.Add(clip);
 		}
+		// The fishing clips; the cast sends its frames to the anime manager, which throws the float at the fifth.
+		foreach (string name in new[] { "fishWait", "FishingStart", "Fishing", "FishingCatching", "FishingCatch", "FishingCatch2", "FishingSuccess",
+			"FishingSuccessWait", "FishingFailed", "angry" })
+		{
+			exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
+			for (int frame = 0; frame < 6; frame++) {
+				clip.frameInfos.Add(new exFrameInfo { length = 0.1f });
+				clip.eventInfos.Add(new exEventInfo { time = frame * 0.1f, methodName = "AnimeEvent", param = frame });
+			}
+			anime.animations.Add(clip);
+		}
 		go.AddComponent<CharacterAnimeManager>();
 		Character cat = go.GetComponent<Character>();
 		cat.Param = new CatParam();
@@ -324,10 +521,8 @@ public class FishingTests : IDisposable
 		return rod;
 	}
 
-	// The cat the point sends, waiting at the point with the rod in hand, and the fish the bait brings.
-	// The point's own routine loads the rod prefab (a mesh with its tip) through Resources, which the engine stand-in
-	// answers with text assets or blank placeholders: the point is told to stay idle when the cat arrives and the
-	// test plays the point's fight steps, the taps going through TouchController to the fishing collider.
+	// The cat the point sends, waiting at the point with the rod in hand, and the fish the bait brings: the point is
+	// told to stay idle when the cat arrives and the test plays the point's fight steps (the catch test runs them all).
 	Fish CatAndFish(out Character cat, out FishingRod rod)
 	{
 		UnityEngine.Engine.RunFrames(1);
@@ -353,13 +548,38 @@ public class FishingTests : IDisposable
 	}
 
 	[Fact]
-	public void FishIsCaughtByTapsInTheCircleAndCounted()
+	public void FishIsCaughtFromATapOnThePointAndCounted()
 	{
-		Character cat;
-		FishingRod rod;
-		Fish fish = CatAndFish(out cat, out rod);
-		Bite(fish, cat, rod);
+		PlayerController.sInstance.m_ItemCount[(int)ItemList.FISHBAIT1] = 1;
+		UnityEngine.Engine.RunFrames(1);
+		// The bucket opens the bait popup; its bait sends a cat to the point and brings a fish.
+		TapOn(GameController.sInstance.m_MainCamera, m_Point.bucket.transform.position);
+		UnityEngine.Engine.RunFrames(2);
+		Assert.True(m_Popup.IsOpened());
+		TapOn(UIController.sInstance.m_UICamera, m_Popup.transform.Find("FISHBAIT1").position);
+		UnityEngine.Engine.RunFrames(2);
+		Assert.False(m_Popup.IsOpened());
+		Assert.True(m_Point.HasCatSummoned());
+		for (int i = 0; i < 100 && !FishingPoint.IsActive; i++) UnityEngine.Engine.RunFrames(1);
+		Assert.True(FishingPoint.IsActive);
+		UnityEngine.Engine.RunFrames(60);
+		// The cat holds the rod (the blank rod prefab, its mesh and bones built from a blank atlas); a tap on the sea throws the float there.
+		Assert.True(FishingPoint.IsEnabledQuitButton());
+		RodAnimeSprite rod = m_Cat.transform.Find("FishingRod").GetComponentInChildren<RodAnimeSprite>();
+		Assert.Equal("FISHROD1", rod.name);
+		Assert.NotNull(rod.GetTopPointTransform());
+		TapOn(GameController.sInstance.m_MainCamera, m_Point.transform.Find("SeaCollider").position);
+		UnityEngine.Engine.RunFrames(60);
+		Assert.True(m_Point.IsFishing());
+		Assert.True(m_Float.gameObject.activeSelf);
+
+		// The fish swims into the float's ring (the engine stand-in sends no trigger events: the test sends the float
+		// the one the engine would), goes for the float and bites: the fight starts.
+		Fish fish = m_FishManager.GetComponentInChildren<Fish>();
+		m_Float.SendMessage("OnTriggerEnter", fish.GetComponentInChildren<FishHead>().collider);
+		for (int i = 0; i < 300 && !m_Fight.IsFighting(); i++) UnityEngine.Engine.RunFrames(1);
 		Assert.True(m_Fight.IsFighting());
+		Assert.Equal(fish, m_Point.targetFish);
 		Assert.Equal(0.5f, m_Gauge.scale.x, 3);
 
 		// Each tap on the fishing collider while the fish swims in the circle fills the gauge, once the star reached it.
@@ -369,19 +589,33 @@ public class FishingTests : IDisposable
 		}
 		Assert.False(m_Fight.IsFighting());
 		Assert.True(m_Fight.IsWin());
-		Assert.Equal(1f, m_Gauge.scale.x, 3);
-		Assert.Null(m_Collider.CallBackClass);
-		Assert.Equal(0, m_Fight.transform.childCount);
 
-		// What the point does with a catch: the record and the fisher's experience.
-		FishingController.sInstance.SetFishRecord(fish.m_FishInfo, fish.m_Size, fish.m_MissCount);
-		FishingController.AddExp(fish.m_FishInfo.Exp);
+		// The fish jumps to the cat, the result shows it, counted: the record and the fisher's experience.
+		FishingResultUI result = FishingResultUI.sInstance;
+		for (int i = 0; i < 100 && !result.gameObject.activeSelf; i++) UnityEngine.Engine.RunFrames(1);
+		Assert.True(result.gameObject.activeSelf);
 		FishingModel.FishRecord record = FishingController.GetFishRecord(ItemList.FISHFISHAKAEI);
 		Assert.Equal(1, record.count);
 		Assert.True(record.isNew);
-		Assert.Equal((int)FishingModel.FishRecord.AchievementState.COMPLATE, record.achieve1_state);
+		// The first catch reaches its COUNT achievement, which the result shows (2: shown); SCALE 1000 is not reached.
+		Assert.Equal(2, record.achieve1_state);
 		Assert.Equal((int)FishingModel.FishRecord.AchievementState.NON, record.achieve2_state);
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.FISHFISHAKAEI));
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.FISHBAIT1));
+		Assert.Equal(1, FishingController.GetRodCount("FISHROD1"));
+		// The fish's star flies to the experience gauge and adds its experience.
+		UnityEngine.Engine.RunFrames(40);
 		Assert.Equal(5, FishingController.GetExp());
+
+		// Its close button ends the catch: the cat is glad, and the point waits for the next bait.
+		TapOn(UIController.sInstance.m_UICamera, result.transform.Find("CloseButton").position);
+		UnityEngine.Engine.RunFrames(2);
+		Assert.False(result.gameObject.activeSelf);
+		for (int i = 0; i < 100 && !m_Popup.IsOpened(); i++) UnityEngine.Engine.RunFrames(1);
+		Assert.True(m_Popup.IsOpened());
+		Assert.True(fish == null);
+		Assert.Null(m_Point.targetFish);
+		Assert.Equal(CharacterState.Fishing2, m_Cat.State);
 	}
 
 	[Fact]

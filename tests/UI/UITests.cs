@@ -568,4 +568,87 @@ public class UITests : IDisposable
 		Assert.False(use.gameObject.activeSelf);
 		Assert.True(DialogManager.I.IsForefront(shop));
 	}
+
+	// The caution dialog that tells what is missing, as the scene holds it.
+	CautionDialog AddCautionDialog()
+	{
+		CautionDialog caution = AddDialog<CautionDialog>("DialogCaution");
+		caution.m_InformationMain = Child(caution, "InformationMain").transform;
+		caution.m_FacilityMaterialItems = Child(caution, "FacilityMaterialItems").transform;
+		caution.m_UseRubyButton = Child(caution, "UseRubyButton");
+		caution.m_AddRubyButton = Child(caution, "AddRubyButton");
+		caution.m_HintIcon = Child(caution, "HintIcon");
+		caution.m_HintSprite = Child(caution, "HintSprite").AddComponent<exSprite>();
+		caution.m_UIAtlas = new exAtlas();
+		caution.m_CautionText = AddText(caution, "CautionText");
+		caution.m_HintText = AddText(caution, "HintText");
+		GameObject target = Child(caution, "TargetItem");
+		target.AddComponent<exSprite>();
+		caution.m_TargetItemSprite = target.AddComponent<ItemIconSprite>();
+		GameObject counter = Child(caution, "Counter");
+		caution.m_TargetItemCounterBorder = counter.AddComponent<exSpriteBorder>();
+		caution.m_TargetItemCount = AddText(caution, "Count");
+		caution.m_TargetItemCount.transform.parent = counter.transform;
+		ShutterParentManager.sInstance.enabled = false;
+		UIController.sInstance.m_ShutterParent = ShutterParentManager.sInstance.gameObject;
+		return caution;
+	}
+
+	[Fact]
+	public void CornIsBoughtInTheShopWithMoneyAndAShortageIsShown()
+	{
+		Online();
+		Game();
+		TextMeshHelper hud = new GameObject("MoneyCount").AddComponent<TextMeshHelper>();
+		hud.gameObject.AddComponent<TextMesh>();
+		hud.gameObject.AddComponent<MoneyCounterManager>();
+		UIController.sInstance.m_ShutterIcon = new GameObject("ShutterIcon").transform;
+		AchievementList achievements = ScriptableObject.CreateInstance<AchievementList>();
+		Wire(achievements, "m_Param", new AchievementList.InnerClass[0]);
+		GameObject counter = new GameObject("AchievementController");
+		counter.SetActive(false);
+		Wire(counter.AddComponent<AchievementController>(), "m_AchievementList", achievements);
+		counter.SetActive(true);
+		GameObject touch = new GameObject("TouchController");
+		touch.SetActive(false);
+		touch.AddComponent<TouchController>().m_UICamera = GameObject.Find("UICamera").GetComponent<Camera>();
+		touch.GetComponent<TouchController>().enabled = false;
+		touch.SetActive(true);
+		ShopDialog shop = AddDialog<ShopDialog>("DialogSHOP");
+		// The prefab of the "item got" effect, kept under an inactive holder.
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		GameObject getItem = new GameObject("GetItem");
+		getItem.transform.parent = prefabs.transform;
+		getItem.AddComponent<exSprite>();
+		getItem.AddComponent<ItemIconSprite>();
+		foreach (string part in new[] { "UIGetItemOption", "BackLight" }) {
+			GameObject child = new GameObject(part);
+			child.transform.parent = getItem.transform;
+			child.AddComponent<exSprite>();
+		}
+		new GameObject("Particle").transform.parent = getItem.transform;
+		getItem.AddComponent<UIGetItemAnimation>();
+		shop.m_GetItem = getItem;
+		CautionDialog caution = AddCautionDialog();
+		// The corn of the shelf chosen, then its buy button.
+		Wire(shop, "m_SelectItem", ItemList.CORN);
+		ButtonManager buy = Child(shop, "PurchaseButton").AddComponent<ButtonManager>();
+		int price = GameController.GetCoinPrice(ItemList.CORN);
+		PlayerController.sInstance.m_Money = price + 1;
+
+		shop.ButtonReleased(buy);
+		Assert.Equal(1, PlayerController.GetMoney());
+		Assert.Equal(3, PlayerController.GetItemCount(ItemList.CORN));
+		Assert.False(caution.gameObject.activeSelf);
+
+		// Not enough money left for more: nothing is taken, the caution tells what is missing.
+		Wire(shop, "m_SelectItem", ItemList.CORN);
+		shop.ButtonReleased(buy);
+		Assert.Equal(1, PlayerController.GetMoney());
+		Assert.Equal(3, PlayerController.GetItemCount(ItemList.CORN));
+		Assert.True(caution.gameObject.activeSelf);
+		Assert.Equal(string.Format(GameString.GetString("CAUTION5"), price - 1), Text(caution.m_CautionText));
+		Assert.Equal((price - 1).ToString(), Text(caution.m_TargetItemCount));
+	}
 }

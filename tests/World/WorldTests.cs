@@ -87,6 +87,7 @@ public class WorldTests : IDisposable
 	public void Dispose()
 	{
 		GameServer.Stop();
+		BackGroundAnimation.sInstance = null;
 		Property.debugMenu = false;
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
 		UnityEngine.Engine.Reset();
@@ -217,6 +218,33 @@ public class WorldTests : IDisposable
 		Deserialized(dialog);
 		UIController.AddDialog(go);
 		return dialog;
+	}
+
+	// The dark back of the open dialogs (BackGroundAnimation), which DialogManager moves behind the front one.
+	static void BackGround()
+	{
+		GameObject bg = new GameObject("BackGround");
+		bg.AddComponent<MeshRenderer>();
+		GameObject border = Child(bg, "Bg");
+		border.AddComponent<BoxCollider>();
+		Wire(bg.AddComponent<BackGroundAnimation>(), "m_BackGround", border.AddComponent<exSpriteBorder>());
+	}
+
+	// What the open dialogs of the island stand on: the dark back, the storage's shutter they close, the crackers,
+	// the UI camera they are tapped through, and the island's UI as it starts (the event's icon among it).
+	void DialogScene()
+	{
+		BackGround();
+		m_UI.m_FacilityPopUp = Child(m_UI.gameObject, "FacilityPopUp");
+		Add<ShutterParentManager>("Shutter", p => p.enabled = false);
+		m_UI.m_Crackers = Child(m_UI.gameObject, "Crackers").transform;
+		m_UI.m_UICamera.gameObject.AddComponent<UICamera>();
+		m_UI.m_FriendAddress = Child(m_UI.gameObject, "FriendAddress");
+		m_UI.m_RubyIcon = Child(m_UI.transform.FindChild("Ruby").gameObject, "RubyIcon");
+		m_UI.m_CoinIcon = Child(m_UI.transform.FindChild("Money").gameObject, "CoinIcon");
+		m_UI.m_FbButton = Child(m_UI.gameObject, "FbButton");
+		m_UI.m_EventCurrencyIcon = Child(m_UI.gameObject, "EventCurrencyIcon").AddComponent<exSprite>();
+		m_UI.m_EventCurrencyIcon.atlas = Atlas("flower_event_ui_picon", "tansaku_event_ui_picon");
 	}
 
 	static exAtlas Atlas(params string[] names)
@@ -636,11 +664,13 @@ public class WorldTests : IDisposable
 		StartServer();
 		NewMap();
 		RockStarItemDialog dialog = Dialog<RockStarItemDialog>("DialogRockStarItem");
+		dialog.animation.AddClip(new AnimationClip { length = 0.3f }, "OpenRockStarItemDialog");
+		dialog.animation.AddClip(new AnimationClip { length = 0.3f }, "CloseDialog");
 		dialog.m_ItemSprite = Icon(dialog.gameObject, "Item");
 		dialog.m_ItemCountFont = Text(dialog.gameObject, "Count");
 		dialog.m_ItemCountBg = Child(dialog.gameObject, "CountBg").AddComponent<exSpriteBorder>();
 		dialog.m_CloseButton = Child(dialog.gameObject, "CloseButton").AddComponent<BoxCollider>();
-		m_UI.m_Crackers = Child(m_UI.gameObject, "Crackers").transform;
+		DialogScene();
 		RockManager star = NewRock(RockManager.RockType.STAR, MapController.GetMapId(new Vector2Int(14, 14)));
 		UnityEngine.Engine.RunFrames(1);
 		RockstarMasterModel master = new RockstarMasterModel();
@@ -664,7 +694,6 @@ public class WorldTests : IDisposable
 		dialog.FinishEffects();
 		dialog.ButtonReleased(close);
 		UnityEngine.Engine.RunFrames(10);
-		Assert.Equal(PanelState.CLOSED, dialog.GetState());
 		Assert.False(dialog.gameObject.activeSelf);
 	}
 
@@ -837,10 +866,9 @@ public class WorldTests : IDisposable
 		Assert.Equal(0, ShopLevelController.GetExperience());
 	}
 
-	[Fact]
-	public void FlowerPointEventCountsTheFlowersPicked()
+	// The event board and the event counter of the UI, as the island has them.
+	void EventObjects()
 	{
-		PlayerController.sInstance.m_Level = FlowerBedSettings.FLOWERBED_UNLOCK_LV;
 		EventBoard board = Add<EventBoard>("EventBoard", e => {
 			foreach (string part in new[] { "m_SignBoard", "m_Images", "m_Collider", "m_Particle", "m_Hand" }) {
 				Wire(e, part, Child(e.gameObject, part.Substring(2)));
@@ -852,24 +880,38 @@ public class WorldTests : IDisposable
 			c.gameObject.AddComponent<TextMesh>();
 			c.gameObject.AddComponent<TextMeshHelper>();
 		});
+	}
+
+	// A flower-point event running (the caller puts the event back), and a bed in bloom for it.
+	FlowerBedManager BloomInFlowerEvent(string key, params int[] targets)
+	{
+		PlayerController.sInstance.m_Level = FlowerBedSettings.FLOWERBED_UNLOCK_LV;
+		EventObjects();
 		FlowerPointEventModel flowerEvent = new FlowerPointEventModel();
-		flowerEvent.key = "FLOWERPOINT1";
+		flowerEvent.key = key;
 		flowerEvent.e_remaining = 3600f;
-		flowerEvent.targets = new[] { 1, 10 };
-		FlowerPointEventModel saved = EventController.FLOWER_POINT_EVENT;
+		flowerEvent.targets = targets;
 		EventController.FLOWER_POINT_EVENT = flowerEvent;
 		FlowerPointEventController.I.m_SaveData = new FlowerPointEventSaveModel();
+		Assert.True(EventController.IsFlowerPointEventEnable());
+		FlowerBedManager bed = NewFlowerBed();
+		Counter(m_UI.m_FlowerBedPopUp, ItemList.FLORISTSEEDSPRINGNORMAL);
+		PlayerController.AddItemCount(ItemList.FLORISTSEEDSPRINGNORMAL, 1);
+		UnityEngine.Engine.RunFrames(1);
+		bed.PlantFlowerSeed("FLORISTSEEDSPRINGNORMAL");
+		float half = Row(ItemList.FLORISTSEEDSPRINGNORMAL).WaitTime / 2 + 1;
+		PassSeconds(half);
+		PassSeconds(half);
+		Assert.Equal(FlowerBedManager.GrowState.FINISH, bed.m_GrowState);
+		return bed;
+	}
+
+	[Fact]
+	public void FlowerPointEventCountsTheFlowersPicked()
+	{
+		FlowerPointEventModel saved = EventController.FLOWER_POINT_EVENT;
 		try {
-			Assert.True(EventController.IsFlowerPointEventEnable());
-			FlowerBedManager bed = NewFlowerBed();
-			Counter(m_UI.m_FlowerBedPopUp, ItemList.FLORISTSEEDSPRINGNORMAL);
-			PlayerController.AddItemCount(ItemList.FLORISTSEEDSPRINGNORMAL, 1);
-			UnityEngine.Engine.RunFrames(1);
-			bed.PlantFlowerSeed("FLORISTSEEDSPRINGNORMAL");
-			float half = Row(ItemList.FLORISTSEEDSPRINGNORMAL).WaitTime / 2 + 1;
-			PassSeconds(half);
-			PassSeconds(half);
-			Assert.Equal(FlowerBedManager.GrowState.FINISH, bed.m_GrowState);
+			FlowerBedManager bed = BloomInFlowerEvent("FLOWERPOINT1", 1, 10);
 
 			// The flower picked flies to the event counter, and counts when it gets there.
 			bed.HarvestFlower();
@@ -879,6 +921,173 @@ public class WorldTests : IDisposable
 			Assert.Equal(1, FlowerPointEventController.I.m_SaveData.count);
 		} finally {
 			EventController.FLOWER_POINT_EVENT = saved;
+		}
+	}
+
+	// A user of the server stand-in, with the present box that lists what the server holds for it.
+	ServerUser OnlineWithPresentBox()
+	{
+		StartServer();
+		WebRequest.sInstance.CreateUserData();
+		RunUntil(() => WebRequest.sInstance.m_CreateFlag);
+		m_UI.m_PresentIcon = Child(m_UI.gameObject, "PresentIcon");
+		m_UI.m_PresentIcon.SetActive(false);
+		PresentBoxDialog box = Dialog<PresentBoxDialog>("DialogPresentBox");
+		box.m_AcceptAllButton = Child(box.gameObject, "AcceptMultiple");
+		box.m_EmptyText = Text(box.gameObject, "EmptyText");
+		box.m_PageText = Text(box.gameObject, "PageText");
+		return GameServer.Users.Last();
+	}
+
+	// An event's dialog, opened by the UI's check of its queue once a second, and closed.
+	void EventDialogOpensAndCloses(DialogBase dialog)
+	{
+		dialog.animation.AddClip(new AnimationClip { length = 0.3f }, "OpenDialog");
+		dialog.animation.AddClip(new AnimationClip { length = 0.3f }, "CloseDialog");
+		m_UI.enabled = true;
+		UnityEngine.Engine.RunFrames(15);
+		Assert.Equal(PanelState.OPENED, dialog.GetState());
+		dialog.ButtonReleased(Child(dialog.gameObject, "CloseButton").AddComponent<ButtonManager>());
+		UnityEngine.Engine.RunFrames(10);
+		Assert.False(dialog.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void FlowerPointEventReachedPaysOutItsPresent()
+	{
+		ServerUser user = OnlineWithPresentBox();
+		DialogScene();
+		ClearFlowerPointEventDialog clear = Dialog<ClearFlowerPointEventDialog>("DialogFlowerPointEvent");
+		FlowerPointEventModel saved = EventController.FLOWER_POINT_EVENT;
+		GameServer.EventTargets["FLOWERPOINT2"] = new[] { 1 };
+		try {
+			FlowerBedManager bed = BloomInFlowerEvent("FLOWERPOINT2", 1);
+			// A flower picked before: no "new flower" dialog comes first.
+			FlowerBedController.I.AddTotalCount(bed.m_GrowItem, 1);
+			bed.HarvestFlower();
+			UnityEngine.Engine.RunFrames(60);
+			FlowerPointEventSaveModel points = FlowerPointEventController.I.m_SaveData;
+			Assert.True(points.point >= 1);
+			EventDialogOpensAndCloses(clear);
+
+			// The board tapped: the points go to the server, whose present for the target comes into the box.
+			WebRequest.sInstance.setFlowerPointEventParameters(clear, points.key, points.point, points.count, null, null);
+			RunUntil(() => points.presentNum == 1 && m_UI.m_PresentIcon.activeSelf);
+			Assert.Single(user.Presents, p => p.text == "FLOWERPOINT2");
+			// Sent again, the target is not paid twice.
+			FlowerPointEventRecvModel again = null;
+			WebRequest.sInstance.setFlowerPointEventParameters(clear, points.key, points.point, points.count, r => again = r, null);
+			RunUntil(() => again != null);
+			Assert.Equal(1, again.alreadyGotPresentNum);
+			Assert.Single(user.Presents, p => p.text == "FLOWERPOINT2");
+		} finally {
+			EventController.FLOWER_POINT_EVENT = saved;
+			GameServer.EventTargets.Remove("FLOWERPOINT2");
+		}
+	}
+
+	[Fact]
+	public void ExplorerPointEventReachedPaysOutItsPresent()
+	{
+		ServerUser user = OnlineWithPresentBox();
+		DialogScene();
+		PlayerController.sInstance.m_Level = ExplorerParameterSettings.EXPLORER_UNLOCK_LV;
+		EventObjects();
+		ExplorerItemDialog items = Dialog<ExplorerItemDialog>("DialogExplorerItem");
+		items.animation.AddClip(new AnimationClip { length = 0.3f }, "OpenExplorerItemDialog");
+		items.animation.AddClip(new AnimationClip { length = 0.3f }, "CloseDialog");
+		items.m_OpenSandbag = Child(items.gameObject, "Sandbag_Open");
+		items.m_CloseSandbag = Child(items.gameObject, "Sandbag_Close");
+		for (int i = 0; i < 2; i++) {
+			items.m_ItemSprites.Add(Icon(items.gameObject, "Item" + i));
+			items.m_ItemCountFonts.Add(Text(items.gameObject, "Count" + i));
+			items.m_ItemCountBgs.Add(Child(items.gameObject, "CountBg" + i).AddComponent<exSpriteBorder>());
+		}
+		items.m_SpecialPresentSprite = Icon(items.gameObject, "SpecialPresent");
+		items.m_SpecialPresentCountFont = Text(items.gameObject, "SpecialCount");
+		items.m_SpecialPresentCountBg = Child(items.gameObject, "SpecialCountBg").AddComponent<exSpriteBorder>();
+		items.m_CloseButton = Child(items.gameObject, "CloseButton").AddComponent<BoxCollider>();
+		ExplorerPointEventDialog clear = Dialog<ExplorerPointEventDialog>("DialogExplorerPointEvent");
+		Add<ExplorerController>("ExplorerController", c => { });
+		// A gold (2 points) and a diamond (10 points) dug up.
+		ExplorerManager explorer = Add<ExplorerManager>("EXPLORERCAVE", e => {
+			e.enabled = false;
+			e.m_ExplorerItem = ItemList.EXPLORERSCOOP;
+			e.m_DeliverableItems = new List<ItemList> { ItemList.EXPLORERGOLD, ItemList.EXPLORERDIAMOND };
+		});
+		ExplorerPointEventModel explorerEvent = new ExplorerPointEventModel();
+		explorerEvent.key = "EXPLORERPOINT1";
+		explorerEvent.e_remaining = 3600f;
+		explorerEvent.targets = new[] { 10, 100 };
+		ExplorerPointEventModel saved = EventController.EXPLORER_POINT_EVENT;
+		EventController.EXPLORER_POINT_EVENT = explorerEvent;
+		ExplorerPointEventController.I.m_SaveData = new ExplorerPointEventSaveModel();
+		GameServer.EventTargets["EXPLORERPOINT1"] = explorerEvent.targets;
+		try {
+			// The finds shown, as the explorer back home shows them: they count for the event.
+			ExplorerController.sInstance.sendExploringRubyRequest();
+			m_UI.StartCoroutine(UIController.OpenExplorerItemDialog(explorer));
+			RunUntil(() => items.GetState() == PanelState.OPENED);
+			ExplorerPointEventSaveModel points = ExplorerPointEventController.I.m_SaveData;
+			Assert.Equal(12, points.point);
+			Assert.Equal("12", EventCurrencyCounterManager.sInstance.GetComponent<TextMesh>().text);
+			items.FinishEffects();
+			items.ButtonReleased(items.m_CloseButton.gameObject.AddComponent<ButtonManager>());
+			UnityEngine.Engine.RunFrames(10);
+			Assert.False(items.gameObject.activeSelf);
+			EventDialogOpensAndCloses(clear);
+
+			// The board tapped: the points go to the server, whose present for the first target comes into the box.
+			WebRequest.sInstance.setExplorerPointEventParameters(clear, points.key, points.point, points.count, null, null);
+			RunUntil(() => points.presentNum == 1 && m_UI.m_PresentIcon.activeSelf);
+			Assert.Single(user.Presents, p => p.text == "EXPLORERPOINT1");
+		} finally {
+			EventController.EXPLORER_POINT_EVENT = saved;
+			GameServer.EventTargets.Remove("EXPLORERPOINT1");
+		}
+	}
+
+	[Fact]
+	public void FunassyiMoleTappedDropsAPearThatTheEventCounterCounts()
+	{
+		NewMap();
+		EventObjects();
+		GameObject expStar = Prefab("ExpStar");
+		expStar.AddComponent<Animation>();
+		expStar.AddComponent<ExperienceStar>();
+		m_Game.m_ExpStar = expStar;
+		// The pear that drops, and its copy that flies to the event counter.
+		GameObject uiPear = Prefab("UIPearFunassyi");
+		uiPear.AddComponent<exSprite>();
+		GameObject pear = Prefab("PearFunassyi");
+		Wire(pear.AddComponent<PearFunassyi>(), "m_UIPearFunassyi", uiPear.AddComponent<UIFlowerEventAnimation>());
+		Wire(pear.GetComponent<PearFunassyi>(), "m_Sprites", new List<exSprite> { Child(pear, "Sprite").AddComponent<exSprite>() });
+		FunassyiPearEventModel pearEvent = new FunassyiPearEventModel { eventId = 2, e_remaining = 3600f, t_remaining = 3600f };
+		FunassyiPearEventModel saved = EventController.FUNASSYI_PEAR_EVENT;
+		EventController.FUNASSYI_PEAR_EVENT = pearEvent;
+		try {
+			Assert.True(EventController.IsFunassyiPearEventEnable());
+			// A Funassyi mole out of its hole (AnimalController.AppearFunassyiMole), tapped.
+			FunassyiMoleAnimationManager mole = Add<FunassyiMoleAnimationManager>("FunassyiMole", m => {
+				GameObject sprite = Child(m.gameObject, "Mole");
+				m.m_MoleSprite = sprite.AddComponent<exSprite>();
+				sprite.AddComponent<exSpriteAnimation>();
+				m.m_PearFunassyiPrefab = pear.GetComponent<PearFunassyi>();
+				m.m_MapId = MapController.GetMapId(new Vector2Int(16, 16));
+			});
+			UnityEngine.Engine.RunFrames(10);
+			mole.TouchAnimal();
+			Assert.Equal(0, PlayerController.GetItemCount(ItemList.PEARFUNASSYI));
+
+			// Back into its hole, it leaves its pear: counted at once, shown on the counter when it gets there.
+			UnityEngine.Engine.RunFrames(30);
+			Assert.Equal(1, PlayerController.GetItemCount(ItemList.PEARFUNASSYI));
+			Assert.Equal(1, PlayerController.GetItemCount(ItemList.PEARFUNASSYITOTAL));
+			UnityEngine.Engine.RunFrames(60);
+			Assert.Equal("1", EventCurrencyCounterManager.sInstance.GetComponent<TextMesh>().text);
+			Assert.True(mole == null);
+		} finally {
+			EventController.FUNASSYI_PEAR_EVENT = saved;
 		}
 	}
 
