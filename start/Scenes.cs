@@ -1,6 +1,7 @@
 // The objects of the game's two scenes, "Boot" and "game", made as the scene files would make them: the project's
 // components, their references, the cameras, and the buttons and places that the player touches.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Scenes
@@ -30,7 +31,7 @@ public static class Scenes
 	// A decoration part's prefab holds the class of its name (SLOPE: Slope).
 	static void ItemPrefabs()
 	{
-		var parts = new System.Collections.Generic.Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+		var parts = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 		foreach (Type t in typeof(DecopartsManager).Assembly.GetTypes())
 			if (typeof(DecopartsManager).IsAssignableFrom(t) && !t.IsAbstract) parts[t.Name] = t;
 		foreach (string name in Enum.GetNames(typeof(ItemList))) {
@@ -64,13 +65,13 @@ public static class Scenes
 		"Nekocan:NekocanItemDialog", "IslandName:UpdateIslandNameDialog", "CheckInviteMode:DialogCheckInvite", "CheckInviteMethod:DialogCheckInvite",
 		"OutputSimple:SimpleDialog", "Input:FriendNormalInput" };
 
-	static System.Collections.Generic.List<GameObject> Dialogs(SceneBuilder b, Transform ui)
+	static List<GameObject> Dialogs(SceneBuilder b, Transform ui)
 	{
-		var classes = new System.Collections.Generic.Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+		var classes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 		foreach (Type t in typeof(DialogBase).Assembly.GetTypes())
 			if (typeof(DialogBase).IsAssignableFrom(t) && !t.IsAbstract) classes[t.Name] = t;
 		foreach (string pair in DialogClasses) classes[pair.Split(':')[0] + "Dialog"] = classes[pair.Split(':')[1]];
-		var dialogs = new System.Collections.Generic.List<GameObject>();
+		var dialogs = new List<GameObject>();
 		foreach (string x in DialogNames.Split(' ')) {
 			Type t;
 			if (!classes.TryGetValue(x + "Dialog", out t) && !classes.TryGetValue("Dialog" + x, out t) && !classes.TryGetValue(x, out t)) continue;
@@ -177,7 +178,7 @@ public static class Scenes
 		locater.transform.position = new Vector3(-37f, -8f, -17f);
 		GameObject point = b.Obj("FishingPoint", locater.transform, typeof(FishingPoint));
 		b.Obj("Signboard", point.transform, typeof(SignboardController));
-		b.Obj("SeaCollider", point.transform, typeof(BoxCollider));
+		b.Obj("SeaCollider", point.transform);
 		b.Obj("RodBox", point.transform, typeof(FishingRodBox));
 		// The bait bucket of the fishing point: touching it opens the bait popup.
 		GameObject bucket = b.Obj("Bucket", point.transform, typeof(BoxCollider), typeof(ButtonOnGame));
@@ -252,11 +253,11 @@ public static class Scenes
 		tc.m_TouchAssistCamera = assist;
 		// The butterfly that appears on the island is a prefab: it flies between twelve points.
 		ButterflyAnimationManager butterfly = (ButterflyAnimationManager)Resources.Load("start/Butterfly", typeof(ButterflyAnimationManager));
-		var points = new System.Collections.Generic.List<Transform>();
+		var points = new List<Transform>();
 		for (int i = 0; i < 12; i++) points.Add(b.Obj("Point" + i, butterfly.transform).transform);
 		SceneBuilder.Set(butterfly, "m_EntryPoints", points);
 		SceneBuilder.Set(butterfly, "m_TurnPoints", points);
-		SceneBuilder.Set(butterfly, "m_WingColorSamples", new System.Collections.Generic.List<Color> { Color.white });
+		SceneBuilder.Set(butterfly, "m_WingColorSamples", new List<Color> { Color.white });
 		island.transform.Find("AnimalController").GetComponent<AnimalController>().m_Butterfly = butterfly;
 		b.WireAll();
 		// The popups' inner objects that UIController finds by path.
@@ -271,7 +272,7 @@ public static class Scenes
 			Paths(b, at, p[1..]);
 		}
 		// The facility window shows four goods.
-		var infos = new System.Collections.Generic.List<ProcessingFacilityUI2.Informations>();
+		var infos = new List<ProcessingFacilityUI2.Informations>();
 		for (int i = 0; i < 4; i++) {
 			infos.Add(new ProcessingFacilityUI2.Informations());
 			b.Wire(infos[i], b.Obj("Info" + i, facility.transform).transform, 1);

@@ -13,7 +13,8 @@ public static class StartProgram
 	{
 		string repo = FindRepo();
 		Default("UNITY_RESOURCES_PATH", Path.Combine(repo, "src", "Resources"));
-		Default("UNITY_PERSISTENT_DATA_PATH", args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "cat-island-start"));
+		// A new device each run, as the server stand-in starts empty; a folder given as argument keeps the player's data.
+		Default("UNITY_PERSISTENT_DATA_PATH", args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "cat-island-start", Environment.ProcessId.ToString()));
 		Default("UNITY_PLACEHOLDER_PREFABS", "1");
 		Directory.CreateDirectory(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"));
 		try {
@@ -40,12 +41,15 @@ public static class StartProgram
 			Console.WriteLine("> " + string.Join(" ", w));
 			try {
 				DialogBase before = Singleton<DialogManager>.I.ForefrontPanel;
+				int[] items = PlayerController.sInstance != null ? (int[])PlayerController.sInstance.m_ItemCount?.Clone() : null;
 				Command(w);
 				DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
 				if (after != before) Console.WriteLine("[start] window in front: " + (after != null ? after.name : "none"));
-			} catch (FormatException) {
-				Console.WriteLine("[start] bad command: " + line + " (help lists them)");
-			} catch (ArgumentException) {
+				// What the player got or spent.
+				for (int i = 0; items != null && PlayerController.sInstance != null && i < items.Length; i++)
+					if (PlayerController.sInstance.m_ItemCount[i] != items[i])
+						Console.WriteLine("[start] " + (ItemList)i + ": " + items[i] + " -> " + PlayerController.sInstance.m_ItemCount[i]);
+			} catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException) {
 				Console.WriteLine("[start] bad command: " + line + " (help lists them)");
 			}
 		}

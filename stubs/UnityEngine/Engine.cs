@@ -53,6 +53,7 @@ namespace UnityEngine
 				if (routine != null) StartCoroutine(mb, routine, "Start");
 			}
 			Each("FixedUpdate");
+			Triggers.Step();
 			Each("Update");
 			foreach (Invocation inv in s_Invokes.ToArray())
 			{

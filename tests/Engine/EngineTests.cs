@@ -1,4 +1,4 @@
-// Tests of the Unity engine stand-in: the player loop, coroutines, Destroy, the transform hierarchy and PlayerPrefs.
+// Tests of the Unity engine stand-in: the player loop, coroutines, Destroy, the transform hierarchy, trigger events and PlayerPrefs.
 using System;
 using System.Collections;
 using System.IO;
@@ -28,6 +28,14 @@ public class EngineTests
 			yield return new WaitForSeconds(0.5f);
 			waitedAt = Time.time;
 		}
+	}
+
+	public class Toucher : MonoBehaviour
+	{
+		public string events = "";
+
+		void OnTriggerEnter(Collider other) { events += "enter " + other.name + ";"; }
+		void OnTriggerExit(Collider other) { events += "exit " + other.name + ";"; }
 	}
 
 	public EngineTests()
@@ -76,6 +84,34 @@ public class EngineTests
 		parent.rotation = Quaternion.Euler(0f, 90f, 0f);
 		Assert.Equal(10f, child.position.x, 3);
 		Assert.Equal(-2f, child.position.z, 3);
+	}
+
+	[Fact]
+	public void TriggerEntersOnOverlapAndExitsOnParting()
+	{
+		GameObject ring = new GameObject("ring");
+		ring.AddComponent<BoxCollider>().isTrigger = true;
+		Toucher inRing = ring.AddComponent<Toucher>();
+		GameObject body = new GameObject("body");
+		body.transform.position = new Vector3(5f, 0f, 0f);
+		body.AddComponent<SphereCollider>();
+		body.AddComponent<Rigidbody>();
+		Toucher inBody = body.AddComponent<Toucher>();
+		UnityEngine.Engine.RunFrames(1);
+		Assert.Equal("", inRing.events);
+		body.transform.position = new Vector3(0.5f, 0f, 0f);
+		UnityEngine.Engine.RunFrames(2);
+		Assert.Equal("enter body;", inRing.events);
+		Assert.Equal("enter ring;", inBody.events);
+		body.transform.position = new Vector3(5f, 0f, 0f);
+		UnityEngine.Engine.RunFrames(1);
+		Assert.Equal("enter body;exit body;", inRing.events);
+
+		// Without a trigger, overlapping colliders send nothing.
+		ring.GetComponent<BoxCollider>().isTrigger = false;
+		body.transform.position = Vector3.zero;
+		UnityEngine.Engine.RunFrames(2);
+		Assert.Equal("enter body;exit body;", inRing.events);
 	}
 
 	[Fact]

@@ -137,6 +137,10 @@ public class FishingTests : IDisposable
 		floatObject.SetActive(false);
 		Child(floatObject.transform, "image").AddComponent<exSprite>();
 		Child(floatObject.transform, "water").AddComponent<exSprite>();
+		// The float's ring, where fish notice it, is a trigger as in the float prefab; deep, as the fish swim at z = y + 100.
+		BoxCollider ring = floatObject.AddComponent<BoxCollider>();
+		ring.isTrigger = true;
+		ring.size = new Vector3(10f, 10f, 1000f);
 		m_Float = floatObject.AddComponent<Float>();
 		m_Float.floatList = new Float.FloatImage[0];
 		Wire(m_Float, "throwSpeed", 10f);
@@ -163,7 +167,7 @@ public class FishingTests : IDisposable
 			new FishingLevelParam.Param { Level = 1, Exp = 10, Rank = "FISHING_RANK1" },
 			new FishingLevelParam.Param { Level = 2, Exp = 20, Rank = "FISHING_RANK2" } });
 		Wire(fc, "fishMoveParam", Table<FishMoveParam>(t => t.Params = new[] {
-			new FishMoveParam.Param { Name = "normal", MinSpeed = 1f, MaxSpeed = 2f, MinMoveInterval = 1f, MaxMoveInterval = 2f, MinMoveLength = 1f, MaxMoveLength = 2f, Vision = 1f } }));
+			new FishMoveParam.Param { Name = "normal", MinSpeed = 1f, MaxSpeed = 2f, MinMoveInterval = 1f, MaxMoveInterval = 2f, MinMoveLength = 1f, MaxMoveLength = 2f, RotateLimit = 90f, RotateLimitTimeParam = 10f, Vision = 1f } }));
 		// The fish keeps in the inner ring: one ring level out, its moves scaled down.
 		Wire(fc, "fishFightParam", Table<FishFightParam>(t => t.Params = new[] {
 			new FishFightParam.Param { Name = "normal", Ratio = new[] { 0, 1, 0, 0 }, SumRatio = 1, MoveRadiusScale = 0.1f, QuickTurnFreq = 1f } }));
@@ -434,7 +438,8 @@ public class FishingTests : IDisposable
 		FishMover5 bite = go.AddComponent<FishMover5>();
 		bite.enabled = false;
 		Wire(bite, "discoveryRadius", 100f);
-		go.AddComponent<LookToFront>();
+		// The fish faces up, as FishMover2 moves it.
+		Wire(go.AddComponent<LookToFront>(), "baseDirection", Vector2.up);
 		Fish fish = go.AddComponent<Fish>();
 		Wire(fish, "body", go.transform.Find("Body").GetComponent<exSprite>());
 		Wire(fish, "shadow", fishShadow);
@@ -569,14 +574,12 @@ public class FishingTests : IDisposable
 		Assert.Equal("FISHROD1", rod.name);
 		Assert.NotNull(rod.GetTopPointTransform());
 		TapOn(GameController.sInstance.m_MainCamera, m_Point.transform.Find("SeaCollider").position);
-		UnityEngine.Engine.RunFrames(60);
+		for (int i = 0; i < 100 && !m_Float.gameObject.activeSelf; i++) UnityEngine.Engine.RunFrames(1);
 		Assert.True(m_Point.IsFishing());
 		Assert.True(m_Float.gameObject.activeSelf);
 
-		// The fish swims into the float's ring (the engine stand-in sends no trigger events: the test sends the float
-		// the one the engine would), goes for the float and bites: the fight starts.
+		// The fish's head (its Rigidbody on it) swims into the float's trigger ring, goes for the float and bites: the fight starts.
 		Fish fish = m_FishManager.GetComponentInChildren<Fish>();
-		m_Float.SendMessage("OnTriggerEnter", fish.GetComponentInChildren<FishHead>().collider);
 		for (int i = 0; i < 300 && !m_Fight.IsFighting(); i++) UnityEngine.Engine.RunFrames(1);
 		Assert.True(m_Fight.IsFighting());
 		Assert.Equal(fish, m_Point.targetFish);

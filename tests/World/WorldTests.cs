@@ -267,6 +267,15 @@ public class WorldTests : IDisposable
 		return stars;
 	}
 
+	// The prefab of the experience star the game makes (GameController.CreateExpStar).
+	void ExpStarPrefab()
+	{
+		GameObject expStar = Prefab("ExpStar");
+		expStar.AddComponent<Animation>();
+		expStar.AddComponent<ExperienceStar>();
+		m_Game.m_ExpStar = expStar;
+	}
+
 	// Time passes on the game's clock, frames run.
 	void PassSeconds(float seconds)
 	{
@@ -593,10 +602,7 @@ public class WorldTests : IDisposable
 
 	RockManager NewRock(RockManager.RockType type, int mapId)
 	{
-		GameObject expStar = Prefab("ExpStar");
-		expStar.AddComponent<Animation>();
-		expStar.AddComponent<ExperienceStar>();
-		m_Game.m_ExpStar = expStar;
+		ExpStarPrefab();
 		return Add<RockManager>(type == RockManager.RockType.STAR ? "STARINSEKI" : "ROCK", r => {
 			GameObject go = r.gameObject;
 			r.m_ObjectManager = go.AddComponent<ObjectManager>();
@@ -722,10 +728,7 @@ public class WorldTests : IDisposable
 			t.m_StarSpawnPoint = Child(go, "StarSpawnPoint");
 			t.m_ExplorerTimberPrefab = timberPrefab;
 		});
-		GameObject expStar = Prefab("ExpStar");
-		expStar.AddComponent<Animation>();
-		expStar.AddComponent<ExperienceStar>();
-		m_Game.m_ExpStar = expStar;
+		ExpStarPrefab();
 		UnityEngine.Engine.RunFrames(1);
 
 		// The axe dropped on the tree, then the cat's chops (CharacterState_TreeDestroy).
@@ -1052,10 +1055,7 @@ public class WorldTests : IDisposable
 	{
 		NewMap();
 		EventObjects();
-		GameObject expStar = Prefab("ExpStar");
-		expStar.AddComponent<Animation>();
-		expStar.AddComponent<ExperienceStar>();
-		m_Game.m_ExpStar = expStar;
+		ExpStarPrefab();
 		// The pear that drops, and its copy that flies to the event counter.
 		GameObject uiPear = Prefab("UIPearFunassyi");
 		uiPear.AddComponent<exSprite>();
