@@ -3,13 +3,11 @@
 /// </summary>
 public static class Property
 {
-	// 言語 (値は言語別オブジェクトの並び JP, EN, KR, CN の番号)
+	// 言語 (値は言語別オブジェクトの並び JP, EN の番号)
 	public enum LANGUAGES
 	{
 		JP = 0,
 		EN = 1,
-		KR = 2,
-		CN = 3,
 		JA = JP,
 		JAPAN = JP,
 	}

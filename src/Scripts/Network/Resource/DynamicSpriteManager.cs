@@ -7,11 +7,8 @@ namespace DynamicAtlas
 	/// </summary>
 	public static class DynamicSpriteManager
 	{
-		private static Dictionary<string, int> m_VersionDic = new Dictionary<string, int>();
-
 		public static void SetVersionDic(Dictionary<string, int> versionDic)
 		{
-			m_VersionDic = versionDic;
 		}
 
 		/// <summary>

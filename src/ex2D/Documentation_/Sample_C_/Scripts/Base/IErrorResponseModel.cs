@@ -4,7 +4,5 @@
 public interface IErrorResponseModel {
 	bool IsError();
 
-	ErrorCode GetErrorCode();
-
 	string GetErrorNumber();
 }
