@@ -43,7 +43,6 @@ public class Shrine : DecopartsManager
 	int m_Used;				// 縁側
 	int m_EnteringCount;	// お堂の中
 	int m_OpenDoorCount;
-	int m_LockRequestCount;
 	float m_LastExitTime;
 
 	public override Vector3[] GetEntryPoints() { return RevisionTurn(m_EntryPoints); }
@@ -78,13 +77,11 @@ public class Shrine : DecopartsManager
 	public void ResetDoor()
 	{
 		m_OpenDoorCount = 0;
-		m_LockRequestCount = 0;
 		m_DoorAnimation.Play(m_CloseDoorClip);
 	}
 
 	public void RequestLockAnimation(bool isLock)
 	{
-		m_LockRequestCount += isLock ? 1 : -1;
 	}
 
 	public bool IsAnimating()

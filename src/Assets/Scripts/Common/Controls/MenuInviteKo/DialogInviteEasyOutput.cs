@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facebook.MiniJSON;
 public class DialogInviteEasyOutput : DialogBase
 {
     private float m_LifeTime = 180.0f;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facebook.MiniJSON;
 public class FriendEasyInviteDialog : DialogBase
 {
     //友達申請、最大申請数
