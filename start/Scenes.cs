@@ -41,6 +41,8 @@ public static class Scenes
 			prefab.GetComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
 			Type part;
 			if (parts.TryGetValue(name, out part)) prefab.GetComponent(part);
+			// The pink flowers that the island starts with are rafflesias: their class holds their entry points.
+			if (name == "FLOWERPINK") prefab.GetComponent<Rafflesia>();
 		}
 		// A field shows four experience stars when harvested.
 		GameObject field = (GameObject)Resources.Load("FIELD");
@@ -51,6 +53,20 @@ public static class Scenes
 			stars[i].transform.parent = field.transform;
 		}
 		field.GetComponent<FieldManager>().m_ExpStarList = stars;
+	}
+
+	// The cats' sprite animations are art that is not here: each clip that a cat plays (CharacterAnimeManager's names) lasts a fifth of a second.
+	static void CatClips(GameObject cat)
+	{
+		exSpriteAnimation anime = cat.GetComponent<exSpriteAnimation>();
+		var names = (Dictionary<CharaAnime, string[]>)typeof(CharacterAnimeManager)
+			.GetField("anime2names", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		foreach (string[] pair in names.Values)
+			foreach (string name in pair) {
+				exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
+				clip.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
+				anime.animations.Add(clip);
+			}
 	}
 
 	// The windows the code opens by name, each "DialogX" holding its class (XDialog, or as named below), closed until opened.
@@ -208,7 +224,8 @@ public static class Scenes
 		Parts(b, island.transform, "AnimalController:AnimalController", "CatController:CatController", "ExplorerController:ExplorerController",
 			"OrderShop:OrderShopPositionManager", "Ship:ShipController");
 		GameObject managers = b.Obj("Managers", null);
-		Parts(b, managers.transform, "SoundManager:SoundManager", "ServerStatusController:ServerStatusController",
+		// The sound manager made at boot stays (DontDestroyOnLoad): a second one would load the sounds again.
+		Parts(b, managers.transform, "ServerStatusController:ServerStatusController",
 			"AchievementController:AchievementController", "TutorialController:TutorialController",
 			"FriendIslandController:FriendIslandController", "AddPointManager:AddPointManager", "ShopOrderManager:ShopOrderManager",
 			"ShopLineManager:ShopLineManager", "ShopLevelController:ShopLevelController", "EventController:EventController",
@@ -260,6 +277,7 @@ public static class Scenes
 		SceneBuilder.Set(butterfly, "m_WingColorSamples", new List<Color> { Color.white });
 		island.transform.Find("AnimalController").GetComponent<AnimalController>().m_Butterfly = butterfly;
 		b.WireAll();
+		CatClips(SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab"));
 		// The popups' inner objects that UIController finds by path.
 		UIController uic = ui.GetComponent<UIController>();
 		foreach (string popup in new[] { "m_AXPopUp:AX/Counter/Count", "m_PickaxPopUp:PICKAX/Counter/Count", "m_TreePopUp:WateringCan",

@@ -1,8 +1,10 @@
 // The start: the host's part of running the game on the engine stand-in. Starts the game server stand-in, builds the
 // boot scene and, when the game loads it, the game scene, then runs frames and feeds the player's typed input.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static class StartProgram
 {
@@ -42,9 +44,12 @@ public static class StartProgram
 			try {
 				DialogBase before = Singleton<DialogManager>.I.ForefrontPanel;
 				int[] items = PlayerController.sInstance != null ? (int[])PlayerController.sInstance.m_ItemCount?.Clone() : null;
+				var said = new HashSet<FieldText>(Says());
 				Command(w);
 				DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
 				if (after != before) Console.WriteLine("[start] window in front: " + (after != null ? after.name : "none"));
+				foreach (FieldText t in Says())
+					if (!said.Contains(t)) Console.WriteLine("[start] the island says: " + SceneBuilder.Get<TextMeshHelper>(t, "m_Text")?.GetComponent<TextMesh>()?.text);
 				// What the player got or spent.
 				for (int i = 0; items != null && PlayerController.sInstance != null && i < items.Length; i++)
 					if (PlayerController.sInstance.m_ItemCount[i] != items[i])
@@ -113,6 +118,28 @@ public static class StartProgram
 		}
 	}
 
+	// The words shown on the island (a field caution).
+	static FieldText[] Says()
+	{
+		GameController gc = GameController.sInstance;
+		return gc != null && gc.m_GameTextBox != null ? gc.m_GameTextBox.GetComponentsInChildren<FieldText>() : new FieldText[0];
+	}
+
+	// What the cats do at the decoration parts.
+	static readonly Dictionary<Character, CharacterState> s_CatStates = new Dictionary<Character, CharacterState>();
+
+	static void Cats()
+	{
+		foreach (Character cat in Object.FindObjectsOfType(typeof(Character))) {
+			CharacterState was;
+			s_CatStates.TryGetValue(cat, out was);
+			bool part = cat.State.ToString().Contains("Decoparts");
+			if (cat.State != was && (part || was.ToString().Contains("Decoparts")))
+				Console.WriteLine("[start] cat " + cat.name + ": " + (part ? cat.State.ToString() : "leaves the part, " + cat.State));
+			s_CatStates[cat] = cat.State;
+		}
+	}
+
 	// Frames run at the pace of the game's clock, so that the server's answers come in the game's time as on a device.
 	static void Run(int frames)
 	{
@@ -120,6 +147,7 @@ public static class StartProgram
 		for (int i = 1; i <= frames && !Engine.HasQuit; i++) {
 			Engine.RunFrames(1);
 			SceneBuilder.Complete();
+			Cats();
 			TimeSpan ahead = start.AddSeconds(i * Engine.FrameTime) - DateTime.UtcNow;
 			if (ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
 		}

@@ -77,7 +77,12 @@ public static partial class GameServer
 					answer = node.ToJsonString(s_Json);
 				}
 			}
-			if (answer == null)
+			// The game's asset bundles are not here: each is served as an empty bundle.
+			if (answer == null && call.Path.StartsWith("/assets/"))
+			{
+				response.ContentLength64 = 0;
+			}
+			else if (answer == null)
 			{
 				response.StatusCode = 404;
 			}

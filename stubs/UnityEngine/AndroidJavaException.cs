@@ -5,6 +5,5 @@ namespace UnityEngine
 {
 	public sealed class AndroidJavaException : Exception
 	{
-		public AndroidJavaException(string message) : base(message) { }
 	}
 }

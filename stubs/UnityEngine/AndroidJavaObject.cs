@@ -13,10 +13,7 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
-		public T Get<T>(string fieldName) { return Answer<T>(); }
 		public T GetStatic<T>(string fieldName) { return Answer<T>(); }
-		public void Set<T>(string fieldName, T value) { }
-		public void SetStatic<T>(string fieldName, T value) { }
 		public void Dispose() { }
 
 		T Answer<T>()

@@ -45,7 +45,7 @@ namespace UnityEngine
 			foreach (AnimationState o in m_States) {
 				if (o != s) { o.m_Enabled = false; o.m_Time = 0f; }
 			}
-			Start(s, 1f);
+			s.m_Enabled = true;
 			return true;
 		}
 
@@ -53,7 +53,7 @@ namespace UnityEngine
 		{
 			Sync();
 			AnimationState s = Find(name);
-			if (s != null) Start(s, targetWeight);
+			if (s != null) s.m_Enabled = true;
 		}
 
 		// Plays after the states playing now have ended.
@@ -89,12 +89,6 @@ namespace UnityEngine
 
 		AnimationState Find(string name) { return m_States.Find(s => s.m_Name == name); }
 
-		void Start(AnimationState s, float weight)
-		{
-			s.m_Enabled = true;
-			s.m_Weight = weight;
-		}
-
 		// Moves the playing states on by the game time gone since the last look.
 		internal void Sync()
 		{
@@ -108,17 +102,6 @@ namespace UnityEngine
 				string next = m_Queue[0];
 				m_Queue.RemoveAt(0);
 				Play(next);
-			}
-		}
-
-		// For the player loop: moves every live Animation on, so that clip events come on time.
-		internal static void AdvanceAll()
-		{
-			foreach (GameObject go in Engine.s_GameObjects.ToArray()) {
-				if (go.m_Destroyed || !go.activeInHierarchy) continue;
-				foreach (Component c in go.m_Components.ToArray()) {
-					if (c is Animation) ((Animation)c).Sync();
-				}
 			}
 		}
 	}

@@ -9,16 +9,14 @@ namespace UnityEngine
 		internal Animation m_Animation;
 		internal AnimationClip m_Clip;
 		internal string m_Name;
-		internal float m_Time, m_Speed = 1f, m_Weight;
+		internal float m_Time, m_Speed = 1f;
 		internal bool m_Enabled;
 
 		public string name { get { return m_Name; } }
-		public AnimationClip clip { get { return m_Clip; } }
 		public float length { get { return m_Clip.length; } }
 		public WrapMode wrapMode { get; set; }
 		public float time { get { m_Animation.Sync(); return m_Time; } set { m_Animation.Sync(); m_Time = value; } }
 		public float speed { get { return m_Speed; } set { m_Animation.Sync(); m_Speed = value; } }
-		public float weight { get { return m_Weight; } set { m_Weight = value; } }
 		public bool enabled { get { m_Animation.Sync(); return m_Enabled; } set { m_Animation.Sync(); m_Enabled = value; } }
 		public float normalizedTime
 		{

@@ -29,13 +29,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { Engine.RequestLevel(name, false, null); }
 		public static void LoadLevelAdditive(string name) { Engine.RequestLevel(name, true, null); }
 
-		public static AsyncOperation LoadLevelAsync(string name)
-		{
-			AsyncOperation op = new AsyncOperation();
-			Engine.RequestLevel(name, false, op);
-			return op;
-		}
-
 		public static AsyncOperation LoadLevelAdditiveAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();

@@ -36,8 +36,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, Vector3.zero); }
-
 		// Hits the world box grown by reach on each side.
 		internal bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, Vector3 reach)
 		{

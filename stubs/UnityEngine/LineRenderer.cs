@@ -1,15 +1,14 @@
-// Stands in for the Unity engine: LineRenderer, holds its points and widths (draws nothing).
+// Stands in for the Unity engine: LineRenderer, holds its points (draws nothing).
 namespace UnityEngine
 {
 	public class LineRenderer : Renderer
 	{
 		Vector3[] m_Positions = new Vector3[0];
-		float m_StartWidth = 1f, m_EndWidth = 1f;
 
 		public bool useWorldSpace { get; set; } = true;
 
 		public void SetVertexCount(int count) { System.Array.Resize(ref m_Positions, count); }
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
+		public void SetWidth(float start, float end) { }
 	}
 }

@@ -5,8 +5,5 @@ namespace UnityEngine
 	{
 		public bool isEnabledByUser { get { return false; } }
 		public LocationServiceStatus status { get; private set; }
-
-		public void Start() { status = LocationServiceStatus.Failed; }
-		public void Stop() { status = LocationServiceStatus.Stopped; }
 	}
 }

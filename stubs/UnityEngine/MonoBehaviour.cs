@@ -71,10 +71,5 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.s_Invokes.RemoveAll(i => i.m_Owner == this); }
-		public void CancelInvoke(string methodName) { Engine.s_Invokes.RemoveAll(i => i.m_Owner == this && i.m_Method == methodName); }
-		public bool IsInvoking() { return Engine.s_Invokes.Exists(i => i.m_Owner == this); }
-		public bool IsInvoking(string methodName) { return Engine.s_Invokes.Exists(i => i.m_Owner == this && i.m_Method == methodName); }
 	}
 }

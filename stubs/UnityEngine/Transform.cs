@@ -19,8 +19,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform value) { SetParent(value, true); }
-
 		public void SetParent(Transform value, bool worldPositionStays)
 		{
 			if (value == m_Parent) return;
@@ -108,19 +106,6 @@ namespace UnityEngine
 			Vector3 v = m_Parent != null ? m_Parent.InverseTransformPoint(p) : p;
 			v = Quaternion.Inverse(localRotation) * (v - localPosition);
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
-		}
-
-		public void Translate(Vector3 translation) { position += rotation * translation; }
-
-		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 d = worldPosition - position;
-			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
 		}
 	}
 }

@@ -17,10 +17,6 @@ namespace UnityEngine
 		AssetBundle m_Bundle;
 		readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 
-		public WWW(string url) : this(url, null, null) { }
-
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			this.url = url;

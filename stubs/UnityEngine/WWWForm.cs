@@ -1,6 +1,5 @@
 // Stands in for the Unity engine: form fields sent by a WWW post, url-encoded.
 using System;
-using System.Collections;
 using System.Text;
 
 namespace UnityEngine
@@ -15,18 +14,6 @@ namespace UnityEngine
 			m_Fields.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
 		}
 
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
 		public byte[] data { get { return Encoding.UTF8.GetBytes(m_Fields.ToString()); } }
-
-		public Hashtable headers
-		{
-			get
-			{
-				Hashtable h = new Hashtable();
-				h["Content-Type"] = "application/x-www-form-urlencoded";
-				return h;
-			}
-		}
 	}
 }

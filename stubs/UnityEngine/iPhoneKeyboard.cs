@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public string text { get; set; }
 		public bool done { get { return true; } }
-		public bool active { get { return false; } }
 
 		public static iPhoneKeyboard Open(string text, iPhoneKeyboardType type, bool autocorrection, bool multiline, bool secure)
 		{

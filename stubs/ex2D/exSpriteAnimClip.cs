@@ -9,14 +9,4 @@ public class exSpriteAnimClip
 	public float speed = 1f;
 	public List<exFrameInfo> frameInfos = new List<exFrameInfo>();
 	public List<exEventInfo> eventInfos = new List<exEventInfo>();
-
-	public float length
-	{
-		get
-		{
-			float l = 0f;
-			foreach (exFrameInfo f in frameInfos) l += f.length;
-			return l;
-		}
-	}
 }
