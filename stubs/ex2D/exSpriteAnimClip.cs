@@ -1,10 +1,10 @@
-// Stands in for the ex2D sprite plug-in: a named sprite animation, its frames and events, played once or looped.
+// Stands in for the ex2D sprite plug-in: a named sprite animation asset, its frames and events, played once or looped.
 using System.Collections.Generic;
 using ex2D;
+using UnityEngine;
 
-public class exSpriteAnimClip
+public class exSpriteAnimClip : ScriptableObject
 {
-	public string name;
 	public bool loop;
 	public float speed = 1f;
 	public List<exFrameInfo> frameInfos = new List<exFrameInfo>();
