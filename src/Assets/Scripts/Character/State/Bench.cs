@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Bench : DecopartsManager
+public class Bench : SeatDecoparts
 {
     /// <summary>
     /// 座り方
@@ -28,8 +28,6 @@ public class Bench : DecopartsManager
     }
 
     [SerializeField]
-    Vector3[] entryPoints;
-    [SerializeField]
     Vector3[] actionPoints;
     [SerializeField]
     float actionStartTiming = 0.7f;
@@ -56,21 +54,6 @@ public class Bench : DecopartsManager
     [SerializeField]
     CharacterState changeState = CharacterState.Decoparts_Bench;
 
-    int used = 0;                       // 占有フラグ
-
-    public override Vector3[] GetEntryPoints() { return RevisionTurn(entryPoints); }
-    public override bool IsBusy() { return used != 0; }
-    public override bool IsAllBusy() { int full = ((1 << entryPoints.Length) - 1); return (used & full) == full; }
-    public override bool IsBusyByEntryPoint(int entryPointIndex) { return (used & (1 << entryPointIndex)) != 0; }
-    public override bool IsPlayingAnimation() { return IsAllBusy(); }
-
-    protected override void Awake() { base.Awake(); used = 0; }
-
-    public void Finish(int useFlag)
-    {
-        used &= ~useFlag;
-    }
-
     /// <summary>
     /// とびこんだときの土ぼこり
     /// </summary>
@@ -83,38 +66,25 @@ public class Bench : DecopartsManager
 
     protected override Param IsUsable(Character chara)
     {
-        Vector3 pos = chara.transform.localPosition - transform.localPosition;
-
-        for (int i = 0; i < entryPoints.Length; ++i) {
-            int maskFlg = (1 << i);
-            if ((used & maskFlg) != 0) {
-                continue;
-            }
-
-            Vector3 entryPos = RevisionTurn(entryPoints[i]);
-            if ((entryPos - pos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
-                continue;
-            }
-
-            RoutineParam param = new RoutineParam();
-            param.entryPoint = entryPos;
-            param.actionPoint = RevisionTurn(actionPoints[i]);
-            param.actionType = Random.Range(0, 100) < divePro ? ActionType.Dive : ActionType.Sit;
-            param.actionStartTiming = actionStartTiming;
-            param.actionTime = param.actionType == ActionType.Dive ? diveTime : sitTime;
-            param.action2StartTiming = action2StartTiming;
-            param.diveJumpHeight = diveJumpHeight;
-            param.diveLandingOffset = RevisionTurn(diveLandingOffset);
-            param.minSitTime = minSitTime;
-            param.maxSitTime = maxSitTime;
-            param.situpTime = situpTime;
-            param.useFlag = maskFlg;
-
-            used |= maskFlg;
-
-            return CreateParam(changeState, param);
+        int i = TakeSeat(chara);
+        if (i < 0) {
+            return null;
         }
 
-        return null;
+        RoutineParam param = new RoutineParam();
+        param.entryPoint = RevisionTurn(entryPoints[i]);
+        param.actionPoint = RevisionTurn(actionPoints[i]);
+        param.actionType = Random.Range(0, 100) < divePro ? ActionType.Dive : ActionType.Sit;
+        param.actionStartTiming = actionStartTiming;
+        param.actionTime = param.actionType == ActionType.Dive ? diveTime : sitTime;
+        param.action2StartTiming = action2StartTiming;
+        param.diveJumpHeight = diveJumpHeight;
+        param.diveLandingOffset = RevisionTurn(diveLandingOffset);
+        param.minSitTime = minSitTime;
+        param.maxSitTime = maxSitTime;
+        param.situpTime = situpTime;
+        param.useFlag = 1 << i;
+
+        return CreateParam(changeState, param);
     }
 }
