@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class FunassyiFountain : DecopartsManager
+public class FunassyiFountain : SeatDecoparts
 {
   public enum ActionType
   {
@@ -28,8 +28,6 @@ public class FunassyiFountain : DecopartsManager
   }
 
   [SerializeField]
-  Vector3[] entryPoints;
-  [SerializeField]
   Vector3[] middlePoints;
   [SerializeField]
   Vector3[] actionPoints;
@@ -56,52 +54,27 @@ public class FunassyiFountain : DecopartsManager
   [SerializeField]
   CharacterState changeState = CharacterState.Decoparts_FunassyiFountain;
 
-  int used = 0;   // 占有フラグ
-
-  public override Vector3[] GetEntryPoints() { return RevisionTurn(entryPoints); }
-  public override bool IsBusy() { return used != 0; }
-  public override bool IsAllBusy() { int full = ((1 << entryPoints.Length) - 1); return (used & full) == full; }
-  public override bool IsBusyByEntryPoint(int entryPointIndex) { return (used & (1 << entryPointIndex)) != 0; }
-  public override bool IsPlayingAnimation() { return IsAllBusy(); }
-
-  protected override void Awake() { base.Awake(); used = 0; }
-
-  public void Finish(int useFlag)
-  {
-    used &= ~useFlag;
-  }
-
   protected override Param IsUsable(Character chara)
   {
-    Vector3 pos = chara.transform.localPosition - transform.localPosition;
+    int i = TakeSeat(chara);
+    if (i < 0) return null;
 
-    for (int i = 0; i < entryPoints.Length; ++i)
-    {
-      int maskFlg = (1 << i);
-      if ((used & maskFlg) != 0) continue;
-      if ((RevisionTurn(entryPoints[i]) - pos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) continue;
+    RoutineParam param = new RoutineParam();
+    param.useFlag = 1 << i;
+    param.actionType = actionTypes[i];
+    param.entryPoint = TransformPoint(entryPoints[i]);
+    param.middlePoint = TransformPoint(middlePoints[i]);
+    param.actionPoint = TransformPoint(actionPoints[i]);
+    param.actionTime = actionTime;
+    param.actionStartTiming = actionStartTiming;
+    param.minActionTime = minActionTime;
+    param.maxActionTime = maxActionTime;
+    param.minPlayTime = minPlayTime;
+    param.maxPlayTime = maxPlayTime;
+    param.poseProbability = poseProbability;
+    param.jumpOffset = RevisionTurn(jumpOffset);
+    param.ripple = ripple;
 
-      RoutineParam param = new RoutineParam();
-      param.useFlag = maskFlg;
-      param.actionType = actionTypes[i];
-      param.entryPoint = TransformPoint(entryPoints[i]);
-      param.middlePoint = TransformPoint(middlePoints[i]);
-      param.actionPoint = TransformPoint(actionPoints[i]);
-      param.actionTime = actionTime;
-      param.actionStartTiming = actionStartTiming;
-      param.minActionTime = minActionTime;
-      param.maxActionTime = maxActionTime;
-      param.minPlayTime = minPlayTime;
-      param.maxPlayTime = maxPlayTime;
-      param.poseProbability = poseProbability;
-      param.jumpOffset = RevisionTurn(jumpOffset);
-      param.ripple = ripple;
-
-      used |= maskFlg;
-
-      return CreateParam(changeState, param);
-    }
-
-    return null;
+    return CreateParam(changeState, param);
   }
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class BigMushroom : DecopartsManager
+public class BigMushroom : SeatDecoparts
 {
 	public class RoutineParam
 	{
@@ -16,8 +16,6 @@ public class BigMushroom : DecopartsManager
 		public int useMask;				//!< 占有フラグ
 	}
 
-	[SerializeField]
-	Vector3[] entryPoints;
 	[SerializeField]
 	CharaAnime[] animeTypes;			// 入場座標ごとの動作(Sit か Sleeping)
 	[SerializeField]
@@ -37,52 +35,24 @@ public class BigMushroom : DecopartsManager
 	[SerializeField]
 	CharacterState changeState = CharacterState.Decoparts_BigMushroom;
 
-	int used = 0;						// 占有フラグ
-
-	public override Vector3[]	GetEntryPoints() { return RevisionTurn(entryPoints); }
-	public override bool		IsBusy() { return used != 0; }
-	public override bool		IsAllBusy() { int full = ((1 << entryPoints.Length) - 1); return (used & full) == full; }
-	public override bool		IsBusyByEntryPoint(int entryPointIndex) { return (used & (1 << entryPointIndex)) != 0; }
-	public override bool		IsPlayingAnimation() { return IsAllBusy(); }
-
-	protected override void		Awake() { base.Awake(); used = 0; }
-
-	public void Finish(int useMask)
-	{
-		used &= ~useMask;
-	}
-
 	protected override Param IsUsable( Character chara )
 	{
-		Vector3 pos = chara.transform.localPosition - transform.localPosition;
+		int i = TakeSeat( chara );
+		if( i < 0 )
+			return null;
 
-		for( int i = 0; i < entryPoints.Length; ++i )
-		{
-			int maskFlg = ( 1 << i );
-			if( ( used & maskFlg ) != 0 )
-				continue;
+		RoutineParam param = new RoutineParam();
+		param.entryPoint = RevisionTurn(entryPoints[i]);
+		param.animeType = animeTypes[i];
+		param.sitLandPoint = RevisionTurn(sitLandPoints[i]);
+		param.sitPoint = RevisionTurn(sitPoints[i]);
+		param.sleepPoint = RevisionTurn(sleepPoints[i]);
+		param.minSitTime = minSitTime;
+		param.maxSitTime = maxSitTime;
+		param.minSleepTime = minSleepTime;
+		param.maxSleepTime = maxSleepTime;
+		param.useMask = 1 << i;
 
-			Vector3 entryPos = RevisionTurn(entryPoints[i]);
-			if( ( entryPos - pos ).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR )
-				continue;
-
-			RoutineParam param = new RoutineParam();
-			param.entryPoint = entryPos;
-			param.animeType = animeTypes[i];
-			param.sitLandPoint = RevisionTurn(sitLandPoints[i]);
-			param.sitPoint = RevisionTurn(sitPoints[i]);
-			param.sleepPoint = RevisionTurn(sleepPoints[i]);
-			param.minSitTime = minSitTime;
-			param.maxSitTime = maxSitTime;
-			param.minSleepTime = minSleepTime;
-			param.maxSleepTime = maxSleepTime;
-			param.useMask = maskFlg;
-
-			used |= maskFlg;
-
-			return CreateParam( changeState, param );
-		}
-
-		return null;
+		return CreateParam( changeState, param );
 	}
 }
