@@ -16,6 +16,8 @@ public class SceneBuilder
 	static readonly HashSet<GameObject> s_Blank = new HashSet<GameObject>();
 	static readonly FieldInfo s_Placeholder = typeof(GameObject).GetField("m_Placeholder", Fields);
 	readonly List<GameObject> m_Roots = new List<GameObject>();
+	// Prefabs made with the scene: wired as its objects are, never woken.
+	readonly List<GameObject> m_Prefabs = new List<GameObject>();
 
 	// A component that a blank object's GetComponent added gets its fields set as well.
 	static SceneBuilder()
@@ -48,6 +50,12 @@ public class SceneBuilder
 		// Objects that are not touched are blank ones: what the code asks of them, they have.
 		s_Placeholder.SetValue(go, go.GetComponent<Collider>() == null);
 		return go;
+	}
+
+	public GameObject Prefab(GameObject prefab)
+	{
+		m_Prefabs.Add(prefab);
+		return prefab;
 	}
 
 	public T Add<T>(string name, Transform parent) where T : Component
@@ -97,7 +105,7 @@ public class SceneBuilder
 	{
 		for (int i = 0; i < s_Made.Count; i++) {
 			Component c = s_Made[i];
-			if (c != null && c.GetType().Assembly == s_Game && m_Roots.Contains(c.transform.root.gameObject)) {
+			if (c != null && c.GetType().Assembly == s_Game && (m_Roots.Contains(c.transform.root.gameObject) || m_Prefabs.Contains(c.transform.root.gameObject))) {
 				Wire(c, Depth(c));
 			}
 		}
@@ -159,14 +167,30 @@ public class SceneBuilder
 		if (type == typeof(GameObject)) return Blank(Obj(child, parent));
 		if (type == typeof(Transform)) return Blank(Obj(child, parent)).transform;
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
-			return !typeof(Object).IsAssignableFrom(type) && type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+			if (typeof(Object).IsAssignableFrom(type) || !type.IsClass || (type.Attributes & TypeAttributes.Serializable) == 0 || type.GetConstructor(Type.EmptyTypes) == null) return null;
+			// An inner class of the component's data, filled as the component's own fields are, on an object of its name.
+			object inner = Activator.CreateInstance(type);
+			if (depth < 2) Wire(inner, Blank(Obj(child, parent)).transform, depth + 1);
+			return inner;
 		}
 		if (type.Assembly == s_Game || type == typeof(Camera)) {
-			Component found = s_Made.Find(m => m != null && type.IsInstanceOfType(m));
+			// The scene's one of a kind (a controller, a window, a camera) or its object of the field's name; else the component's own part.
+			Component found = s_Made.Find(m => m != null && type.IsInstanceOfType(m) && (Unique(type) || string.Equals(m.name, child, StringComparison.OrdinalIgnoreCase)));
 			if (found != null) return found;
 			if (depth >= 2) return null;
 		}
 		return Blank(Obj(child, parent, type)).GetComponent(type);
+	}
+
+	// A class of which a scene holds one: a camera, a window, or one that keeps its instance (sInstance, Singleton<T>).
+	static bool Unique(Type type)
+	{
+		if (type == typeof(Camera) || typeof(DialogBase).IsAssignableFrom(type)) return true;
+		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (f.FieldType == type) return true;
+		}
+		return false;
 	}
 
 	static GameObject Blank(GameObject go)
@@ -177,9 +201,13 @@ public class SceneBuilder
 
 	// Classes that the game asks of every object of the island to learn its kind: an object has one only if its name says so.
 	static readonly string[] s_Kinds = { "RockManager:ROCK", "DecoPartTile:TILE", "ObstacleTreeManager:TREE", "DecopartsManager:" };
+	// An item placed on the island (it holds an ObjectManager) has the kind classes that its prefab was given (Scenes.ItemKind), no other.
+	static readonly Type[] s_ItemKinds = { typeof(FieldManager), typeof(FlowerBedManager), typeof(DomesticAnimalManager), typeof(TreeManager),
+		typeof(ProcessingFacilityManager), typeof(DecoPartConnect), typeof(DecoPartTile), typeof(DecopartsManager), typeof(RockManager), typeof(ObstacleTreeManager) };
 
 	static bool Kind(GameObject go, Type type)
 	{
+		if (go.GetComponents<ObjectManager>().Length > 0 && Array.Exists(s_ItemKinds, k => k.IsAssignableFrom(type))) return false;
 		foreach (string kind in s_Kinds) {
 			string[] k = kind.Split(':');
 			if (type.Name == k[0]) return k[1].Length > 0 && go.name.Contains(k[1]);

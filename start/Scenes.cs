@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	// The 2D interface lies at this point of the world, away from the island, seen by the title and UI cameras.
 	public static readonly Vector3 UIOrigin = new Vector3(5000f, 0f, 0f);
@@ -27,46 +27,40 @@ public static class Scenes
 		foreach (string name in names) go.GetComponent<Animation>().AddClip(new AnimationClip { name = name, length = seconds }, name);
 	}
 
-	// The item prefabs (Resources/<ItemList name>) are blank, but touched as the game's objects are: tagged, with a collider of a tile's size.
-	// A decoration part's prefab holds the class of its name (SLOPE: Slope).
+	// The item prefabs (Resources/<ItemList name>) are blank, but touched as the game's objects are: tagged, with a collider of a tile's size,
+	// and holding the classes of their kind only, as SceneBuilder.Kind keeps them (a field its FieldManager, a bench no ProcessingFacilityManager).
 	static void ItemPrefabs()
 	{
-		var parts = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
-		foreach (Type t in typeof(DecopartsManager).Assembly.GetTypes())
-			if (typeof(DecopartsManager).IsAssignableFrom(t) && !t.IsAbstract) parts[t.Name] = t;
 		foreach (string name in Enum.GetNames(typeof(ItemList))) {
 			GameObject prefab = Resources.Load(name) as GameObject;
 			if (prefab == null || prefab.tag == "GameObject") continue;
 			prefab.tag = "GameObject";
 			prefab.GetComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
-			Type part;
-			if (parts.TryGetValue(name, out part)) prefab.GetComponent(part);
-			// The pink flowers that the island starts with are rafflesias: their class holds their entry points.
-			if (name == "FLOWERPINK") prefab.GetComponent<Rafflesia>();
+			foreach (Type kind in ItemKind(name)) prefab.GetComponent(kind);
+			DecoPrefab(name, prefab);
+			prefab.GetComponent<ObjectManager>();
 		}
-		// A field shows four experience stars when harvested.
-		GameObject field = (GameObject)Resources.Load("FIELD");
-		GameObject[] stars = new GameObject[4];
-		for (int i = 0; i < stars.Length; i++) {
-			stars[i] = new GameObject("ExpStar" + i, typeof(ExperienceStar));
-			stars[i].SetActive(false);
-			stars[i].transform.parent = field.transform;
-		}
-		field.GetComponent<FieldManager>().m_ExpStarList = stars;
+		FarmPrefabs();
 	}
 
-	// The cats' sprite animations are art that is not here: each clip that a cat plays (CharacterAnimeManager's names) lasts a fifth of a second.
-	static void CatClips(GameObject cat)
+	// The facilities, by the names SaveDataManager restores them under.
+	const string Facilities = "BAKERY DAIRY FRYER SMOKING GRILL BLENDER POT ICECREAMMAKER KITCHEN CAKEOVEN TOFUFACTORY STEAMER HAMBURGERSHOP "
+		+ "PANCAKESHOP SMOOTHIE FISHBAITFACTORY BREADFACTORY BBQGRILL SUSHISHOP SANDWICHFACTORY ODENSTAND CHOCOLATEFACTORY FLORIST SCOOPFACTORY JEWELRYSTUDIO";
+
+	// The class that tells what an item placed on the island is, as the game asks it of the island's objects.
+	static Type[] ItemKind(string name)
 	{
-		exSpriteAnimation anime = cat.GetComponent<exSpriteAnimation>();
-		var names = (Dictionary<CharaAnime, string[]>)typeof(CharacterAnimeManager)
-			.GetField("anime2names", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		foreach (string[] pair in names.Values)
-			foreach (string name in pair) {
-				exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
-				clip.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
-				anime.animations.Add(clip);
-			}
+		switch (name) {
+		case "FIELD": return new[] { typeof(FieldManager) };
+		case "FLOWERBED": return new[] { typeof(FlowerBedManager) };
+		case "CHICKENCOOP": case "APIARY": case "COWPASTURE": case "PIGPEN": return new[] { typeof(DomesticAnimalManager) };
+		case "APPLETREE": case "BANANATREE": case "CACAOTREE": case "COCONUTTREE": case "PEARTREE": return new[] { typeof(TreeManager) };
+		case "ROCK": case "ROCKSTAR": return new[] { typeof(RockManager) };
+		case "TREE1": case "TREE2": case "TREE3": return new[] { typeof(ObstacleTreeManager) };
+		}
+		if (Array.IndexOf(Facilities.Split(' '), name) >= 0) return new[] { typeof(ProcessingFacilityManager) };
+		if (name.Contains("TILE") && !name.Contains("FENCE")) return new[] { typeof(DecoPartTile) };
+		return new[] { typeof(DecoPartConnect) };
 	}
 
 	// The windows the code opens by name, each "DialogX" holding its class (XDialog, or as named below), closed until opened.
@@ -81,20 +75,29 @@ public static class Scenes
 		"Nekocan:NekocanItemDialog", "IslandName:UpdateIslandNameDialog", "CheckInviteMode:DialogCheckInvite", "CheckInviteMethod:DialogCheckInvite",
 		"OutputSimple:SimpleDialog", "Input:FriendNormalInput" };
 
-	static List<GameObject> Dialogs(SceneBuilder b, Transform ui)
+	static List<GameObject> Dialogs(SceneBuilder b, Transform ui, string names = DialogNames)
 	{
 		var classes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 		foreach (Type t in typeof(DialogBase).Assembly.GetTypes())
 			if (typeof(DialogBase).IsAssignableFrom(t) && !t.IsAbstract) classes[t.Name] = t;
 		foreach (string pair in DialogClasses) classes[pair.Split(':')[0] + "Dialog"] = classes[pair.Split(':')[1]];
 		var dialogs = new List<GameObject>();
-		foreach (string x in DialogNames.Split(' ')) {
+		foreach (string x in names.Split(' ')) {
 			Type t;
 			if (!classes.TryGetValue(x + "Dialog", out t) && !classes.TryGetValue("Dialog" + x, out t) && !classes.TryGetValue(x, out t)) continue;
-			GameObject dialog = b.Obj("Dialog" + x, ui, t, typeof(Animation));
-			dialog.transform.position = UI(0f, 0f);
+			GameObject dialog;
+			if (ui != null) {
+				dialog = b.Obj("Dialog" + x, ui, t, typeof(Animation));
+			} else {
+				// A window that UIController loads from Resources/Dialog when the scene has none: a prefab, made once.
+				dialog = b.Prefab((GameObject)Resources.Load("Dialog/Dialog" + x));
+				if (dialog.transform.Find("CloseButton") != null) continue;
+				dialog.GetComponent<Animation>();
+				dialog.GetComponent(t);
+			}
+			dialog.transform.localPosition = Vector3.zero;
 			// Each window closes by its close button, at the same point.
-			b.Button("CloseButton", dialog.transform, dialog, UI(300f, 200f), new Vector2(80f, 80f));
+			b.Button("CloseButton", dialog.transform, dialog, UI(300f, 200f), new Vector2(80f, 80f)).transform.localPosition = new Vector3(300f, 200f, 0f);
 			dialog.SetActive(false);
 			dialogs.Add(dialog);
 		}
@@ -125,61 +128,6 @@ public static class Scenes
 	// A point of the interface, in pixels from the screen's centre.
 	static Vector3 UI(float x, float y) { return UIOrigin + new Vector3(x, y, 0f); }
 
-	public static void Boot()
-	{
-		SceneBuilder b = new SceneBuilder();
-		b.Obj("WebRequest", null, typeof(WebRequest));
-		Camera titleCamera = Cam(b, "TitleCamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight, typeof(TitleCamera));
-		Camera openingCamera = Cam(b, "OpeningCamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight);
-
-		GameObject title = b.Obj("Title", null, typeof(Title));
-		GameObject titleUI = b.Obj("TitleUI", title.transform);
-		GameObject anchor = b.Obj("RightBottomAnchor", titleUI.transform);
-		b.Button("PlayMovie", anchor.transform, title, UI(380f, -260f), new Vector2(80f, 60f));
-		b.Button("Config", anchor.transform, title, UI(300f, -260f), new Vector2(80f, 60f));
-		b.Button("Start", titleUI.transform, title, UI(0f, -200f), new Vector2(300f, 80f));
-		SceneBuilder.Set(title.GetComponent<Title>(), "startupObjects", new[] { titleUI });
-
-		GameObject opening = b.Obj("Opening", null, typeof(Opening), typeof(Animation));
-		Opening op = opening.GetComponent<Opening>();
-		Clips(opening, 3f, "Fall", "Fall2");
-		SceneBuilder.Set(op, "openingCamera", openingCamera);
-		GameObject storyBox = b.Obj("StoryBox", opening.transform);
-		SceneBuilder.Set(op, "storyBox", storyBox.transform);
-		Transform[] stories = new Transform[3];
-		for (int i = 0; i < stories.Length; i++) stories[i] = b.Obj("Story" + i, storyBox.transform, typeof(exSprite)).transform;
-		SceneBuilder.Set(op, "stories", stories);
-		SceneBuilder.Set(op, "colorTable", new Color32[2 * stories.Length]);
-		SceneBuilder.Set(op, "textKeys", new[] { "GAME_TITLE", "GAME_TITLE", "GAME_TITLE" });
-		MeshFilter sky = b.Obj("Bg", opening.transform, typeof(MeshFilter)).GetComponent<MeshFilter>();
-		sky.sharedMesh = new Mesh { vertices = new Vector3[4] };
-		SceneBuilder.Set(op, "bgMeshFilter", sky);
-		GameObject star = b.Obj("Star", opening.transform, typeof(Animation), typeof(Star));
-		b.Obj("starDustParticle", star.transform, typeof(ParticleEmitter));
-		SceneBuilder.Set(op, "star", star.transform);
-		GameObject loading = b.Obj("Loading", null);
-
-		GameObject agreement = b.Obj("DialogAgreement", null, typeof(AgreementDialog), typeof(Animation));
-		agreement.transform.position = UI(0f, 0f);
-		AgreementDialog ad = agreement.GetComponent<AgreementDialog>();
-		b.Button("CheckBox", agreement.transform, agreement, UI(0f, -60f), new Vector2(300f, 60f));
-		ButtonManager agree = b.Button("AgreeButton", agreement.transform, agreement, UI(0f, -140f), new Vector2(300f, 60f));
-		ad.AgreeButton = agree.gameObject.AddComponent<exSpriteBorder>();
-		ad.AgreeButtonBoxCollider = agree.GetComponent<BoxCollider>();
-
-		GameObject boot = b.Obj("BootController", null, typeof(BootController));
-		BootController bc = boot.GetComponent<BootController>();
-		SceneBuilder.Set(bc, "m_Title", title.GetComponent<Title>());
-		SceneBuilder.Set(bc, "titleCamera", titleCamera);
-		bc.openingCamera = openingCamera;
-		bc.m_opening = opening.GetComponent<Opening>();
-		bc.Opening = opening;
-		bc.Loading = loading;
-		bc.m_AgreementDialog = ad;
-		b.WireAll();
-		b.Activate();
-	}
-
 	public static void Game()
 	{
 		SceneBuilder b = new SceneBuilder();
@@ -188,31 +136,10 @@ public static class Scenes
 		Camera assist = Cam(b, "TouchAssistCamera", GameCamera.POSITION_DEFAULT, GameCamera.DEFAULT_SIZE);
 		Camera uiCamera = Cam(b, "UICamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight, typeof(UICamera));
 
+		// The boot scene's windows end with it: the game's UI takes their place.
+		GameObject bootUI = GameObject.Find("UI");
+		if (bootUI != null) UnityEngine.Object.DestroyImmediate(bootUI);
 		GameObject island = b.Obj("Game", null);
-		GameObject locater = b.Obj("FishingPointLocater", island.transform);
-		// The fishing point stands at the sea to the left of the fields.
-		locater.transform.position = new Vector3(-37f, -8f, -17f);
-		GameObject point = b.Obj("FishingPoint", locater.transform, typeof(FishingPoint));
-		b.Obj("Signboard", point.transform, typeof(SignboardController));
-		b.Obj("SeaCollider", point.transform);
-		b.Obj("RodBox", point.transform, typeof(FishingRodBox));
-		// The bait bucket of the fishing point: touching it opens the bait popup.
-		GameObject bucket = b.Obj("Bucket", point.transform, typeof(BoxCollider), typeof(ButtonOnGame));
-		bucket.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-		SceneBuilder.Set(bucket.GetComponent<ButtonOnGame>(), "callbackObject", point);
-		SceneBuilder.Set(bucket.GetComponent<ButtonOnGame>(), "method", "TapBucket");
-		bucket.GetComponent<ButtonOnGame>().touchType = ButtonOnGame.TouchType.Begin;
-		b.Obj("FISHBAITFACTORY", point.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
-		GameObject cave = b.Obj("ExplorerCave", b.Obj("ExplorerLocater", island.transform).transform);
-		b.Obj("SCOOPFACTORY", cave.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
-		// Until it is rebuilt, the broken fishing point stands there instead: touching it calls its OnTap.
-		GameObject broken = b.Obj("BrokenFishingPoint", locater.transform, typeof(ExtendBuildingObject), typeof(BrokenFishingObject),
-			typeof(BoxCollider), typeof(ButtonOnGame));
-		broken.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "callbackObject", broken);
-		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "method", "OnTap");
-		broken.GetComponent<ButtonOnGame>().touchType = ButtonOnGame.TouchType.Begin;
-
 		GameObject ui = b.Obj("UI", null, typeof(UIController));
 		ui.transform.position = UIOrigin;
 		// The interface's parts by the names the code finds them, with their managers.
@@ -230,26 +157,17 @@ public static class Scenes
 			"FriendIslandController:FriendIslandController", "AddPointManager:AddPointManager", "ShopOrderManager:ShopOrderManager",
 			"ShopLineManager:ShopLineManager", "ShopLevelController:ShopLevelController", "EventController:EventController",
 			"LogController:LogController");
-
-		// The shop's icon opens the shop window (UIController.Open opens "Dialog" + the button's name).
-		b.Button("SHOP", ui.transform, ui, UI(400f, 250f), new Vector2(100f, 100f)).MethodToEnded = "Open";
 		SceneBuilder.Set(ui.GetComponent<UIController>(), "m_DialogList", Dialogs(b, ui.transform));
-		Paths(b, ui.transform, "ShutterNormal/Clip/ItemList/ADZUKI", "UIFishingFight/FishGauge/CatIcon", "UIFishingFight/FishGauge/MeterInner",
-			"UIFishingFight/FishingExp/FishIcon", "UIFishingResult/Achieve_1", "UIFishingResult/Achieve_2", "UIFishingResult/Achieve_3",
-			"UIFishingResult/AchieveDetail_1", "UIFishingResult/AchieveDetail_2", "UIFishingResult/AchieveDetail_3", "UIFishingResult/AchieveText",
-			"UIFishingResult/AnimIcon", "UIFishingResult/Bg", "UIFishingResult/ClearText", "UIFishingResult/ClearText_us",
-			"UIFishingResult/DetailContents/FishName", "UIFishingResult/DetailContents/Stars", "UIFishingResult/Light", "UIFishingResult/PhotoContents/Get",
-			"UIFishingResult/PhotoContents/New", "UIFishingResult/PhotoContents/Photo/Fish", "UIFishingResult/RareLight",
-			"UIFishingResult/RecordSizeBaseText/RecordSizeText", "UIFishingResult/ShutterEntryPoint");
-		Transform fishingFloat = b.Obj("Float", point.transform, typeof(Float)).transform;
-		Paths(b, fishingFloat, "image", "water");
-		SceneBuilder.Set(point.GetComponent<FishingPoint>(), "fishingFloat", fishingFloat.GetComponent<Float>());
-		GameObject rods = b.Obj("FishingRodPopUp", ui.transform, typeof(FishingRodDialog));
-		Paths(b, rods.transform, "Menu/FrontPage", "Menu/DegPage", "Menu/AddPage", "Info/BrokenText", "Info/Count/CounterFont", "Info/EquipButton/Text",
-			"Info/RepairButton", "Info/RepairTime/CounterFont", "Info/Status", "Info/TimeMeter/MeterBtm/Count", "Info/TimeMeter/MeterBtm/MeterMid",
-			"Info/TimeMeter/ShortTimeBtn/RubyBase/Number");
-		GameObject facility = b.Obj("FacilityPopUp", ui.transform, typeof(ProcessingFacilityUI2));
-		SceneBuilder.Set(ui.GetComponent<UIController>(), "m_FacilityPopUp", facility);
+		Paths(b, ui.transform, "ShutterNormal/Clip/ItemList/ADZUKI");
+		// Each part of the game builds its objects, buttons and window parts (Scenes.<Part>.cs).
+		Farm(b, island, ui);
+		Shop(b, island, ui);
+		Deco(b, island, ui);
+		Fishing(b, island, ui);
+		Explorer(b, island, ui);
+		Friends(b, island, ui);
+		Settings(b, island, ui);
+		Core(b, island, ui);
 
 		GameObject bg = b.Obj("BgParent", null);
 		b.Obj("Bg", bg.transform, typeof(exSpriteBorder));
@@ -268,34 +186,28 @@ public static class Scenes
 		tc.m_GameCamera = game;
 		tc.m_UICamera = uiCamera;
 		tc.m_TouchAssistCamera = assist;
-		// The butterfly that appears on the island is a prefab: it flies between twelve points.
-		ButterflyAnimationManager butterfly = (ButterflyAnimationManager)Resources.Load("start/Butterfly", typeof(ButterflyAnimationManager));
-		var points = new List<Transform>();
-		for (int i = 0; i < 12; i++) points.Add(b.Obj("Point" + i, butterfly.transform).transform);
-		SceneBuilder.Set(butterfly, "m_EntryPoints", points);
-		SceneBuilder.Set(butterfly, "m_TurnPoints", points);
-		SceneBuilder.Set(butterfly, "m_WingColorSamples", new List<Color> { Color.white });
-		island.transform.Find("AnimalController").GetComponent<AnimalController>().m_Butterfly = butterfly;
+		Butterfly(b, island);
 		b.WireAll();
-		CatClips(SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab"));
-		// The popups' inner objects that UIController finds by path.
-		UIController uic = ui.GetComponent<UIController>();
-		foreach (string popup in new[] { "m_AXPopUp:AX/Counter/Count", "m_PickaxPopUp:PICKAX/Counter/Count", "m_TreePopUp:WateringCan",
-			"m_AnimalPopUp:UI/Counter/Count", "m_FavoriteButton:Friend_After_Icon:Friend_Before_Icon",
-			"m_ExperienceGauge:Experience:FriendIslandBG/FriendName", "m_ObjectMoveAssistButtons:ButtonsParent",
-			"m_LikeButton:Bg:Like_After_Icon:Like_Before_Icon" }) {
+		// What the wiring made, each part completes.
+		FarmWired(b, island, ui);
+		ShopWired(b, island, ui);
+		DecoWired(b, island, ui);
+		FishingWired(b, island, ui);
+		ExplorerWired(b, island, ui);
+		FriendsWired(b, island, ui);
+		SettingsWired(b, island, ui);
+		CoreWired(b, island, ui);
+		b.Activate();
+	}
+
+	// Inner objects found by path in the popups that UIController holds, "m_Field:path:path".
+	static void PopupPaths(SceneBuilder b, UIController uic, params string[] popups)
+	{
+		foreach (string popup in popups) {
 			string[] p = popup.Split(':');
 			object part = SceneBuilder.Get<object>(uic, p[0]);
 			Transform at = part is Component ? ((Component)part).transform : ((GameObject)part).transform;
 			Paths(b, at, p[1..]);
 		}
-		// The facility window shows four goods.
-		var infos = new List<ProcessingFacilityUI2.Informations>();
-		for (int i = 0; i < 4; i++) {
-			infos.Add(new ProcessingFacilityUI2.Informations());
-			b.Wire(infos[i], b.Obj("Info" + i, facility.transform).transform, 1);
-		}
-		facility.GetComponent<ProcessingFacilityUI2>().m_Infos = infos;
-		b.Activate();
 	}
 }

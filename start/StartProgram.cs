@@ -10,15 +10,40 @@ public static class StartProgram
 {
 	const int ScreenWidth = 960, ScreenHeight = 640;
 	const int FramesWithoutInput = 600;
+	const string Commands = "tap X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS [X2 Y2] | pinch X Y FROM TO | type TEXT | key NAME (a KeyCode, e.g. Escape)"
+		+ " | frames N | wait SECONDS | pause | resume | quit";
+
+	// Frames run at the pace of the game's clock, so that the server's answers come in the game's time as on a device; unpaced
+	// (START_UNPACED, as the tests run it), each frame waits for the answers on their way instead.
+	static readonly bool Paced = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("START_UNPACED"));
+	static readonly string[] Counts = { "m_Level", "m_Experience", "m_Money", "m_Ruby" };
 
 	public static int Main(string[] args)
 	{
+		Boot(args.Length > 0 ? args[0] : null);
+		bool typed = false;
+		string line;
+		while (!Engine.HasQuit && (line = Console.ReadLine()) != null) {
+			typed = true;
+			Do(line);
+		}
+		if (!typed) Run(FramesWithoutInput);
+		Quit();
+		return 0;
+	}
+
+	// Starts the server stand-in and the game on a device whose data is in the folder given (a new one when none is), up to the boot scene.
+	static void Boot(string dataFolder)
+	{
 		string repo = FindRepo();
 		Default("UNITY_RESOURCES_PATH", Path.Combine(repo, "src", "Resources"));
-		// A new device each run, as the server stand-in starts empty; a folder given as argument keeps the player's data.
-		Default("UNITY_PERSISTENT_DATA_PATH", args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "cat-island-start", Environment.ProcessId.ToString()));
+		// A new device each run; a folder given as argument keeps the player's data, and the server stand-in's (GameServer.json).
+		if (dataFolder != null) Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataFolder);
+		Default("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "cat-island-start", Environment.ProcessId.ToString()));
+		string data = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+		Default("GAME_SERVER_DATA", Path.Combine(data, "GameServer.json"));
 		Default("UNITY_PLACEHOLDER_PREFABS", "1");
-		Directory.CreateDirectory(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"));
+		Directory.CreateDirectory(data);
 		try {
 			Console.WriteLine("[start] game server stand-in at " + GameServer.Start());
 		} catch (System.Net.HttpListenerException e) {
@@ -30,41 +55,49 @@ public static class StartProgram
 			Console.WriteLine("[start] loading scene " + name);
 			if (name == "Boot") Scenes.Boot();
 			if (name == "game") Scenes.Game();
+			if (name == "SwitchFriendIsland") Scenes.SwitchFriendIsland();
 		};
 		Application.LoadLevel("Boot");
 		Run(2);
-
-		bool typed = false;
-		string line;
-		while (!Engine.HasQuit && (line = Console.ReadLine()) != null) {
-			typed = true;
-			string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-			if (w.Length == 0) continue;
-			Console.WriteLine("> " + string.Join(" ", w));
-			try {
-				DialogBase before = Singleton<DialogManager>.I.ForefrontPanel;
-				int[] items = PlayerController.sInstance != null ? (int[])PlayerController.sInstance.m_ItemCount?.Clone() : null;
-				var said = new HashSet<FieldText>(Says());
-				Command(w);
-				DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
-				if (after != before) Console.WriteLine("[start] window in front: " + (after != null ? after.name : "none"));
-				foreach (FieldText t in Says())
-					if (!said.Contains(t)) Console.WriteLine("[start] the island says: " + SceneBuilder.Get<TextMeshHelper>(t, "m_Text")?.GetComponent<TextMesh>()?.text);
-				// What the player got or spent.
-				for (int i = 0; items != null && PlayerController.sInstance != null && i < items.Length; i++)
-					if (PlayerController.sInstance.m_ItemCount[i] != items[i])
-						Console.WriteLine("[start] " + (ItemList)i + ": " + items[i] + " -> " + PlayerController.sInstance.m_ItemCount[i]);
-			} catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException) {
-				Console.WriteLine("[start] bad command: " + line + " (help lists them)");
-			}
-		}
-		if (!typed) Run(FramesWithoutInput);
-		if (!Engine.HasQuit) Engine.Quit();
-		GameServer.Stop();
-		return 0;
 	}
 
-	static void Command(string[] w)
+	static void Quit()
+	{
+		if (!Engine.HasQuit) Engine.Quit();
+		GameServer.Stop();
+	}
+
+	// One typed line: the command, then what it changed (the window in front and its words, the island's words, the items, coins,
+	// rubies, experience and level gained or spent).
+	static void Do(string line)
+	{
+		string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0) return;
+		Console.WriteLine("> " + string.Join(" ", w));
+		try {
+			DialogBase before = Singleton<DialogManager>.I.ForefrontPanel;
+			PlayerController player = PlayerController.sInstance;
+			int[] items = player != null ? (int[])player.m_ItemCount?.Clone() : null;
+			int[] counts = Array.ConvertAll(Counts, c => player != null ? SceneBuilder.Get<int>(player, c) : 0);
+			var said = new HashSet<FieldText>(Says());
+			Command(w, line.Trim());
+			DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
+			if (after != before) Console.WriteLine("[start] window in front: " + (after != null ? after.name + Words(after.gameObject) : "none"));
+			foreach (FieldText t in Says())
+				if (!said.Contains(t)) Console.WriteLine("[start] the island says: " + SceneBuilder.Get<TextMeshHelper>(t, "m_Text")?.GetComponent<TextMesh>()?.text);
+			// What the player got or spent.
+			for (int i = 0; items != null && player == PlayerController.sInstance && i < items.Length; i++)
+				if (player.m_ItemCount[i] != items[i])
+					Console.WriteLine("[start] " + (ItemList)i + ": " + items[i] + " -> " + player.m_ItemCount[i]);
+			for (int i = 0; player != null && player == PlayerController.sInstance && i < Counts.Length; i++)
+				if (SceneBuilder.Get<int>(player, Counts[i]) != counts[i])
+					Console.WriteLine("[start] " + Counts[i].Substring(2).ToLower() + ": " + counts[i] + " -> " + SceneBuilder.Get<int>(player, Counts[i]));
+		} catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException) {
+			Console.WriteLine("[start] bad command: " + line + " (help lists them)");
+		}
+	}
+
+	static void Command(string[] w, string line)
 	{
 		Func<int, float> f = i => float.Parse(w[i], System.Globalization.CultureInfo.InvariantCulture);
 		switch (w[0]) {
@@ -74,11 +107,36 @@ public static class StartProgram
 			Run(4);
 			break;
 		case "drag":
-			Vector2 from = new Vector2(f(1), f(2)), to = new Vector2(f(3), f(4));
-			Engine.Press(from);
-			for (int i = 1; i <= 10; i++) Engine.Press(Vector2.Lerp(from, to, i / 10f));
-			Engine.Release(to);
-			Run(14);
+			Drag(new Vector2(f(1), f(2)), new Vector2(f(3), f(4)));
+			break;
+		case "hold":
+			// A press held in place for some seconds (picking up a placed object), then moved to a second point if one is given.
+			Vector2 at = new Vector2(f(1), f(2));
+			Touched(at);
+			Engine.Press(at);
+			Run((int)Math.Ceiling(f(3) / Engine.FrameTime));
+			if (w.Length > 5) Drag(at, new Vector2(f(4), f(5)));
+			else {
+				Engine.Release(at);
+				Run(4);
+			}
+			break;
+		case "pinch":
+			// Two fingers about a point, from one distance apart to another: apart zooms in, together zooms out.
+			Vector2 centre = new Vector2(f(1), f(2)), half = new Vector2(0.5f, 0f);
+			for (int i = 0; i <= 10; i++) {
+				float d = f(3) + (f(4) - f(3)) * i / 10f;
+				Engine.Touch2(centre - half * d, centre + half * d, true);
+			}
+			Engine.Touch2(centre - half * f(4), centre + half * f(4), false);
+			Run(16);
+			Console.WriteLine("[start] camera size: " + GameObject.Find("GameCamera")?.GetComponent<Camera>().orthographicSize);
+			break;
+		case "type":
+			// The text for the on-screen keyboard that is open.
+			string text = line.Length > 5 ? line.Substring(5) : "";
+			Console.WriteLine(Engine.Type(text) ? "[start] typed: " + text : "[start] no keyboard is open");
+			Run(4);
 			break;
 		case "key":
 			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
@@ -92,16 +150,29 @@ public static class StartProgram
 		case "wait":
 			Run((int)Math.Ceiling(f(1) / Engine.FrameTime));
 			break;
+		case "pause":
+		case "resume":
+			// The application goes to the background, or comes back (OnApplicationPause).
+			Engine.Pause(w[0] == "pause");
+			Run(4);
+			break;
 		case "quit":
 			Engine.Quit();
 			break;
 		case "help":
-			Console.WriteLine("tap X Y | drag X1 Y1 X2 Y2 | key NAME (a KeyCode, e.g. Escape) | frames N | wait SECONDS | quit"
-				+ " -- screen points in pixels from the bottom left of " + ScreenWidth + "x" + ScreenHeight);
+			Console.WriteLine(Commands + " -- screen points in pixels from the bottom left of " + ScreenWidth + "x" + ScreenHeight);
 			break;
 		default:
 			throw new FormatException();
 		}
+	}
+
+	static void Drag(Vector2 from, Vector2 to)
+	{
+		Engine.Press(from);
+		for (int i = 1; i <= 10; i++) Engine.Press(Vector2.Lerp(from, to, i / 10f));
+		Engine.Release(to);
+		Run(14);
 	}
 
 	// Says what lies under a screen point: the interface first, then the island.
@@ -116,6 +187,15 @@ public static class StartProgram
 			Console.WriteLine("[start] the point is on " + path);
 			return;
 		}
+	}
+
+	// The words that a window shows.
+	static string Words(GameObject window)
+	{
+		var words = new List<string>();
+		foreach (TextMesh text in window.GetComponentsInChildren<TextMesh>())
+			if (!string.IsNullOrEmpty(text.text)) words.Add(text.text);
+		return words.Count > 0 ? " (" + string.Join(" | ", words) + ")" : "";
 	}
 
 	// The words shown on the island (a field caution).
@@ -140,16 +220,16 @@ public static class StartProgram
 		}
 	}
 
-	// Frames run at the pace of the game's clock, so that the server's answers come in the game's time as on a device.
 	static void Run(int frames)
 	{
 		DateTime start = DateTime.UtcNow;
 		for (int i = 1; i <= frames && !Engine.HasQuit; i++) {
+			if (!Paced) Engine.WaitForRequests(TimeSpan.FromSeconds(10));
 			Engine.RunFrames(1);
 			SceneBuilder.Complete();
 			Cats();
 			TimeSpan ahead = start.AddSeconds(i * Engine.FrameTime) - DateTime.UtcNow;
-			if (ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
+			if (Paced && ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
 		}
 	}
 

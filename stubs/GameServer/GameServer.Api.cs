@@ -244,7 +244,6 @@ public static partial class GameServer
 
 	// The point events running: their key, and the points at which each of their presents is given.
 	public static readonly Dictionary<string, int[]> EventTargets = new Dictionary<string, int[]>();
-	static int s_LastPresentId = 1;
 
 	// The points of an event sent: each target reached puts a present of 10 rubies into the box, once.
 	static object EventPoints(Call c, ServerUser u)
@@ -254,7 +253,7 @@ public static partial class GameServer
 		int got;
 		u.EventPresents.TryGetValue(c["key"], out got);
 		for (; got < reached; got++)
-			u.Presents.Add(new ServerPresent { id = ++s_LastPresentId, text = c["key"], type = "gold", nm = "Ruby", count = "10", createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+			u.Presents.Add(new ServerPresent { id = u.Presents.Select(p => p.id).DefaultIfEmpty(1).Max() + 1, text = c["key"], type = "gold", nm = "Ruby", count = "10", createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
 		u.EventPresents[c["key"]] = got;
 		return new { key = c["key"], alreadyGotPresentNum = got };
 	}

@@ -23,10 +23,15 @@ public static partial class GameServer
 
 	public static IReadOnlyList<ServerUser> Users { get { return s_Users; } }
 
+	// The file that keeps the users and what they saved between runs, named by GAME_SERVER_DATA; without it they are kept in memory only.
+	static string DataFile { get { return Environment.GetEnvironmentVariable("GAME_SERVER_DATA"); } }
+
 	// Listens at localhost:port (HTTP_HOST.LOCALHOST of HTTP.cs is localhost:8110) and returns the base URL.
 	public static string Start(int port = 8110)
 	{
 		Stop();
+		if (!string.IsNullOrEmpty(DataFile) && File.Exists(DataFile))
+			lock (s_Lock) s_Users.AddRange(JsonSerializer.Deserialize<List<ServerUser>>(File.ReadAllText(DataFile), s_Json));
 		s_Listener = new HttpListener();
 		s_Listener.Prefixes.Add("http://localhost:" + port + "/");
 		s_Listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -75,6 +80,7 @@ public static partial class GameServer
 					JsonNode node = JsonSerializer.SerializeToNode(api(call), s_Json);
 					node["sd"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 					answer = node.ToJsonString(s_Json);
+					if (!string.IsNullOrEmpty(DataFile)) File.WriteAllText(DataFile, JsonSerializer.Serialize(s_Users, s_Json));
 				}
 			}
 			// The game's asset bundles are not here: each is served as an empty bundle.

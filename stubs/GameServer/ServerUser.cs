@@ -1,4 +1,4 @@
-// Stands in for the game's server: one user as the stand-in keeps it in memory.
+// Stands in for the game's server: one user as the stand-in keeps it, in memory and in its data file.
 using System.Collections.Generic;
 
 public class ServerUser
@@ -21,9 +21,9 @@ public class ServerUser
 	public string Stopper = "0";
 	public string Birthday;
 	public bool TwitterDeposited;
-	public readonly HashSet<int> Follows = new HashSet<int>();
-	public readonly HashSet<int> Liked = new HashSet<int>();
-	public readonly HashSet<int> Achievements = new HashSet<int>();
-	public readonly List<ServerPresent> Presents = new List<ServerPresent>();
-	public readonly Dictionary<string, int> EventPresents = new Dictionary<string, int>();
+	public HashSet<int> Follows = new HashSet<int>();
+	public HashSet<int> Liked = new HashSet<int>();
+	public HashSet<int> Achievements = new HashSet<int>();
+	public List<ServerPresent> Presents = new List<ServerPresent>();
+	public Dictionary<string, int> EventPresents = new Dictionary<string, int>();
 }

@@ -85,6 +85,7 @@ namespace UnityEngine
 			s_Destroys.Clear();
 			s_InputSteps.Clear();
 			s_PendingLevel = null;
+			iPhoneKeyboard.s_Open = null;
 			HasQuit = s_QuitAsked = false;
 			FrameTime = 1f / 30f;
 			Time.Reset();
@@ -108,8 +109,32 @@ namespace UnityEngine
 		// Pressing again at another point drags.
 		public static void Press(Vector2 screenPos) { s_InputSteps.Enqueue(() => Input.SetMouse(0, true, screenPos)); }
 		public static void Release(Vector2 screenPos) { s_InputSteps.Enqueue(() => Input.SetMouse(0, false, screenPos)); }
+		// Two fingers at once (a pinch): both pressed at these points, or both lifted.
+		public static void Touch2(Vector2 first, Vector2 second, bool down)
+		{
+			s_InputSteps.Enqueue(() => { Input.SetMouse(0, down, first); Input.SetSecond(down, second); });
+		}
+
+		// Types text into the open on-screen keyboard and closes it; false when none is open.
+		public static bool Type(string text)
+		{
+			iPhoneKeyboard keyboard = iPhoneKeyboard.s_Open;
+			if (keyboard == null) return false;
+			keyboard.text = text;
+			keyboard.done = true;
+			iPhoneKeyboard.s_Open = null;
+			return true;
+		}
+
 		public static void PressKey(KeyCode key) { s_InputSteps.Enqueue(() => Input.SetKey(key, true)); }
 		public static void ReleaseKey(KeyCode key) { s_InputSteps.Enqueue(() => Input.SetKey(key, false)); }
+
+		// Waits, up to the time given, until the web requests on their way have their answers.
+		public static void WaitForRequests(TimeSpan limit)
+		{
+			DateTime end = DateTime.UtcNow + limit;
+			while (WWW.s_Pending > 0 && DateTime.UtcNow < end) System.Threading.Thread.Sleep(1);
+		}
 
 		public static void Pause(bool paused) { Each("OnApplicationPause", paused); }
 

@@ -41,8 +41,12 @@ namespace UnityEngine
 			}
 		}
 
+		// The requests on their way.
+		internal static int s_Pending;
+
 		async Task Fetch(string url, byte[] postData, Hashtable headers)
 		{
+			System.Threading.Interlocked.Increment(ref s_Pending);
 			try
 			{
 				if (url.StartsWith("file://"))
@@ -75,6 +79,10 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				m_Error = e.Message;
+			}
+			finally
+			{
+				System.Threading.Interlocked.Decrement(ref s_Pending);
 			}
 		}
 

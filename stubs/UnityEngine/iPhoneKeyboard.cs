@@ -1,14 +1,16 @@
-// Stands in for the Unity engine: the on-screen keyboard; there is no device here, so it closes at once with its text unchanged.
+// Stands in for the Unity engine: the on-screen keyboard; it stays open until the host types its text (Engine.Type).
 namespace UnityEngine
 {
 	public sealed class iPhoneKeyboard
 	{
+		internal static iPhoneKeyboard s_Open;
+
 		public string text { get; set; }
-		public bool done { get { return true; } }
+		public bool done { get; internal set; }
 
 		public static iPhoneKeyboard Open(string text, iPhoneKeyboardType type, bool autocorrection, bool multiline, bool secure)
 		{
-			return new iPhoneKeyboard { text = text };
+			return s_Open = new iPhoneKeyboard { text = text };
 		}
 	}
 }

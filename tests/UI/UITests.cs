@@ -192,8 +192,9 @@ public class UITests : IDisposable
 
 	static void Type(Keyboard keyboard, string text)
 	{
-		keyboard.InputText = text;
 		UnityEngine.Engine.Tap(Screen(keyboard.transform));
+		Frames();
+		UnityEngine.Engine.Type(text);
 		Frames();
 	}
 

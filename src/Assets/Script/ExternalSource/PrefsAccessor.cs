@@ -41,8 +41,8 @@ public static class PrefsAccessor
 	public static bool GetEasyDraw() { return GetBool(EASY_DRAW, false); }
 	public static void SetAdvanced(bool value) { SetBool(ADVANCED, value); }
 
-	// 初めての起動 (まだ島ができていない)
-	public static bool GetFirstActive() { return GetBool(FIRST_ACTIVE, true); }
+	// 初めての起動 (まだ島ができていない)。SetFirstActive(true) は最初の起動を済ませた印 (GameController.Start, Restore)
+	public static bool GetFirstActive() { return !GetBool(FIRST_ACTIVE, false); }
 	public static void SetFirstActive(bool value) { SetBool(FIRST_ACTIVE, value); }
 	public static bool GetUserCreateSccess() { return GetBool(USER_CREATE_SUCCESS, false); }
 	public static void SetUserCreateSccess(bool value) { SetBool(USER_CREATE_SUCCESS, value); }

@@ -1,0 +1,112 @@
+// The tests' helper that starts the game as the start does: the start program itself (the server stand-in, its boot and game scenes),
+// on a device's data folder of its own, fed the player's typed commands, unpaced (START_UNPACED); each run is a new process, as a
+// new launch of the application is. A test reads what the run printed, and the game's save and the server stand-in's data it left.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+
+public sealed class GameRun : IDisposable
+{
+	// The first play of a new device: the agreement, the title, the opening story and the fall, up to the island.
+	public static readonly string[] FirstPlay = { "tap 480 260", "tap 480 180", "wait 4", "tap 480 120", "wait 3",
+		"tap 480 400", "wait 3", "tap 480 400", "wait 3", "tap 480 400", "wait 3", "tap 480 400", "wait 3", "wait 25" };
+	// A device that played before: the title's Start, up to the island.
+	public static readonly string[] NextPlay = { "wait 4", "tap 480 120", "wait 20" };
+	static string s_Saved;
+
+	public readonly string Data = Path.Combine(Path.GetTempPath(), "game-run-" + Guid.NewGuid().ToString("N"));
+	string m_Server;
+
+	GameRun(string from, Action<JsonObject> change)
+	{
+		Directory.CreateDirectory(Data);
+		if (from != null)
+			foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
+		if (change != null) {
+			JsonObject prefs = Prefs();
+			JsonObject save = SaveData();
+			change(save);
+			prefs["savedata"] = save.ToJsonString();
+			File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), prefs.ToJsonString());
+		}
+	}
+
+	// A new device, before its first boot.
+	public static GameRun NewDevice()
+	{
+		return new GameRun(null, null);
+	}
+
+	// A device whose first play (made once) is saved and backed up; change edits its saved data first.
+	public static GameRun Saved(Action<JsonObject> change = null)
+	{
+		if (s_Saved == null) {
+			using (GameRun first = NewDevice()) {
+				first.Play(FirstPlay.Append("pause").ToArray());
+				string saved = Path.Combine(Path.GetTempPath(), "game-run-saved-" + Environment.ProcessId);
+				Directory.CreateDirectory(saved);
+				foreach (string file in Directory.GetFiles(first.Data)) File.Copy(file, Path.Combine(saved, Path.GetFileName(file)), true);
+				s_Saved = saved;
+			}
+		}
+		return new GameRun(s_Saved, change);
+	}
+
+	// A second device on the first one's server stand-in (its data file).
+	public GameRun OnServerOf(GameRun first)
+	{
+		m_Server = Path.Combine(first.Data, "GameServer.json");
+		return this;
+	}
+
+	// One launch of the application on this device: the typed commands, then quit; what it printed.
+	public string Play(params string[] lines)
+	{
+		string start = Path.Combine(Repo(), "start", "bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name, "net10.0", "Start.dll");
+		ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+		info.ArgumentList.Add(start);
+		info.ArgumentList.Add(Data);
+		info.Environment["UNITY_RESOURCES_PATH"] = Path.Combine(Repo(), "src", "Resources");
+		info.Environment["START_UNPACED"] = "1";
+		info.Environment.Remove("GAME_SERVER_DATA");
+		if (m_Server != null) info.Environment["GAME_SERVER_DATA"] = m_Server;
+		using (Process process = Process.Start(info)) {
+			var error = process.StandardError.ReadToEndAsync();
+			process.StandardInput.Write(string.Join("\n", lines.Append("quit")) + "\n");
+			process.StandardInput.Close();
+			string log = process.StandardOutput.ReadToEnd();
+			if (!process.WaitForExit(600000)) process.Kill(true);
+			return log + error.Result;
+		}
+	}
+
+	// The game's save (PlayerPrefs "savedata"), as the last run left it.
+	public JsonObject SaveData()
+	{
+		return JsonNode.Parse(Prefs()["savedata"].GetValue<string>()).AsObject();
+	}
+
+	public JsonObject Prefs()
+	{
+		return JsonNode.Parse(File.ReadAllText(Path.Combine(Data, "PlayerPrefs.json"))).AsObject();
+	}
+
+	// The users that the server stand-in keeps.
+	public JsonArray Server()
+	{
+		return JsonNode.Parse(File.ReadAllText(Path.Combine(Data, "GameServer.json"))).AsArray();
+	}
+
+	static string Repo([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), ".."));
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(Data, true);
+	}
+}
