@@ -160,7 +160,8 @@ namespace UnityEngine
 		static void Each(string message, params object[] args)
 		{
 			foreach (MonoBehaviour mb in Live())
-				if (!mb.m_Destroyed && mb.m_Started && mb.isActiveAndEnabled || message.StartsWith("OnApplication")) Send(mb, message, args);
+				if (FindMethod(mb.GetType(), message) != null && (!mb.m_Destroyed && mb.m_Started && mb.isActiveAndEnabled || message.StartsWith("OnApplication")))
+					Send(mb, message, args);
 		}
 
 		internal static object Send(MonoBehaviour mb, string message, params object[] args)
