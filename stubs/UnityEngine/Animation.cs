@@ -10,6 +10,11 @@ namespace UnityEngine
 		List<string> m_Queue = new List<string>();
 		AnimationClip m_Clip;
 		float m_LastTime = -1f;
+		// The animations playing a clip: the engine moves them on every frame, so that their events come on time.
+		internal static readonly HashSet<Animation> s_Playing = new HashSet<Animation>();
+
+		// The default clip plays when the object becomes active.
+		public bool playAutomatically = true;
 
 		// The default clip; setting it also adds its state.
 		public AnimationClip clip
@@ -46,7 +51,19 @@ namespace UnityEngine
 				if (o != s) { o.m_Enabled = false; o.m_Time = 0f; }
 			}
 			s.m_Enabled = true;
+			s_Playing.Add(this);
 			return true;
+		}
+
+		internal void Activated() { if (playAutomatically && m_Clip != null) Play(m_Clip.name); }
+
+		internal static void Step()
+		{
+			foreach (Animation a in new List<Animation>(s_Playing))
+			{
+				a.Sync();
+				if (a.m_Destroyed || !a.m_States.Exists(s => s.m_Enabled)) s_Playing.Remove(a);
+			}
 		}
 
 		public void Blend(string name, float targetWeight)

@@ -55,6 +55,7 @@ namespace UnityEngine
 			Each("FixedUpdate");
 			Triggers.Step();
 			Each("Update");
+			Animation.Step();
 			foreach (Invocation inv in s_Invokes.ToArray())
 			{
 				if (!s_Invokes.Contains(inv) || Time.time < inv.m_Time) continue;
@@ -82,6 +83,7 @@ namespace UnityEngine
 			s_GameObjects.Clear();
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
+			Animation.s_Playing.Clear();
 			s_Destroys.Clear();
 			s_InputSteps.Clear();
 			s_PendingLevel = null;
@@ -331,6 +333,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.m_Components.ToArray())
 			{
+				if (active && c is Animation && !c.m_Destroyed) ((Animation)c).Activated();
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_Destroyed) continue;
 				if (active) mb.Activate();

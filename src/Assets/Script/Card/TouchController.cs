@@ -297,7 +297,7 @@ public partial class TouchController : MonoBehaviour {
 									}
 								}
 							} else if (PlayerController.GetItemCount(ItemList.AX) < 1) {
-								Dictionary<string, int> input = new Dictionary<string, int> { { "ItemId", 36 } };
+								Dictionary<string, int> input = new Dictionary<string, int> { { "ItemId", (int)ItemList.AX } };
 								UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_TOOL, input);
 
 								m_UITouchFlag	= false;
@@ -400,7 +400,7 @@ public partial class TouchController : MonoBehaviour {
 								}
 								else if (PlayerController.GetItemCount(ItemList.PICKAX) < 1)
 								{
-									Dictionary<string, int> input = new Dictionary<string, int> { { "ItemId", 37 } };
+									Dictionary<string, int> input = new Dictionary<string, int> { { "ItemId", (int)ItemList.PICKAX } };
 									UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_TOOL, input);
 
 									m_UITouchFlag = false;
