@@ -127,8 +127,44 @@ public static partial class Scenes
 		fm.m_GrowItem = ItemList.NONE;
 	}
 
+	// The signboards where the island is extended (MapController.m_KanbanList, by signboard id; the bridge's is 4), the broken bridge and
+	// staircase, and the bushes of each extension (BushList<id>/BushCollider) that the signboards clear.
+	static void Signboards(SceneBuilder b, GameObject island, MapController map)
+	{
+		map.m_BrokenBridge = Signboard(b, island, "BrokenBridgeBase", 4, new Vector2Int(14, 13));
+		map.m_BrokenStaircase = Signboard(b, island, "BrokenStaircaseBase", 4, new Vector2Int(14, 29));
+		Vector2Int[] at = { new Vector2Int(9, 6), new Vector2Int(21, 6), new Vector2Int(9, 20), new Vector2Int(21, 20), new Vector2Int(14, 13),
+			new Vector2Int(9, 35), new Vector2Int(21, 35) };
+		map.m_KanbanList = new ExtendFieldManager[at.Length];
+		for (int i = 0; i < at.Length; i++)
+			map.m_KanbanList[i] = i == 4 ? map.m_BrokenBridge : Signboard(b, island, "Signboard" + i, i, at[i]);
+		Transform bushes = island.transform.Find("BushBox");
+		for (int id = 0; id < 35; id++) {
+			GameObject bush = b.Obj("BushCollider", b.Obj("BushList" + id, bushes).transform, typeof(BoxCollider));
+			bush.tag = "GameObject";
+			bush.transform.position = map.m_KanbanList[id / 5].transform.position + new Vector3(0f, 3f, 1f);
+			bush.GetComponent<BoxCollider>().enabled = false;
+		}
+	}
+
+	static ExtendFieldManager Signboard(SceneBuilder b, GameObject island, string name, int id, Vector2Int mapPoint)
+	{
+		GameObject board = b.Obj(name, island.transform, typeof(BoxCollider), typeof(ExtendFieldManager));
+		board.tag = "GameObject";
+		// MapController.MapPointCreate's point of the grid (x, y).
+		board.transform.position = new Vector3((mapPoint.x + mapPoint.y) * 2f - 60f, mapPoint.y - mapPoint.x + 1f, mapPoint.y);
+		board.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		ExtendFieldManager extend = board.GetComponent<ExtendFieldManager>();
+		extend.m_SignboardId = id;
+		b.Wire(extend, board.transform, 1);
+		return extend;
+	}
+
 	static void FarmWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		MapController map = SceneBuilder.Get<List<GameObject>>(b, "m_Roots").Find(r => r.name == "GameController").GetComponent<MapController>();
+		Signboards(b, island, map);
+		b.Button("ConsumeButton", ui.transform.Find("DialogExtendField"), ui.transform.Find("DialogExtendField").gameObject, UI(-120f, -150f), new Vector2(160f, 80f));
 		// The level-up window's close button is touched once its clip has shown it.
 		Transform close = ui.transform.Find("DialogLevelUp/CloseButton");
 		SceneBuilder.Set(ui.transform.Find("DialogLevelUp").GetComponent<LvUpDialog>(), "m_CloseButton", close);
