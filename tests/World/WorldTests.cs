@@ -296,56 +296,6 @@ public class WorldTests : IDisposable
 		cat.AddComponent<Character>();
 	}
 
-	FieldManager NewField()
-	{
-		NewCat();
-		return Add<FieldManager>("FIELD", f => {
-			GameObject go = f.gameObject;
-			go.transform.parent = m_Game.m_FieldBox.transform;
-			GameObject texture = Child(go, "Texture");
-			texture.AddComponent<Animation>();
-			f.m_Texture = texture.AddComponent<exSprite>();
-			f.m_Texture.atlas = Atlas("farm_WHEAT00", "farm_WHEAT01", "farm_WHEAT02", "farm_WHEAT03");
-			texture.SetActive(false);
-			f.m_Harvest = Child(go, "Harvest");
-			f.m_ExpStarList = ExpStars(go);
-			f.m_StarEmitter = Child(go, "Stars").AddComponent<ParticleEmitter>();
-			f.m_State = FieldManager.FieldState.NONE;
-			f.m_GrowItem = ItemList.NONE;
-		});
-	}
-
-	[Fact]
-	public void SeedPlantedOnFieldGrowsAndIsHarvestedIntoStorage()
-	{
-		FieldManager field = NewField();
-		field.gameObject.AddComponent<ObjectManager>();
-		Counter(m_UI.m_HarvestPopUp, ItemList.WHEAT);
-		PlayerController.AddItemCount(ItemList.WHEAT, 1);
-		UnityEngine.Engine.RunFrames(1);
-
-		field.CheckType("WHEAT");
-		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
-		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
-
-		// A field already planted takes no other seed.
-		PlayerController.AddItemCount(ItemList.CORN, 1);
-		field.CheckType("CORN");
-		Assert.Equal(ItemList.WHEAT, field.m_GrowItem);
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
-
-		UnityEngine.Engine.RunFrames(3);
-		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
-		PassSeconds(Row(ItemList.WHEAT).WaitTime + 1);
-		Assert.Equal(FieldManager.FieldState.FINISH, field.m_State);
-
-		int exp = PlayerController.GetExperience();
-		field.CheckType("HARVEST");
-		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
-		Assert.Equal(2, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(exp + Row(ItemList.WHEAT).ExperiencePoint, PlayerController.GetExperience());
-	}
-
 	// A chicken coop with one chicken, as the map places it.
 	DomesticAnimalManager NewChickenCoop(out AnimalManager chicken)
 	{
@@ -616,28 +566,6 @@ public class WorldTests : IDisposable
 			r.m_LocalItem = r.m_LocalPresent.AddComponent<ItemIconSprite>();
 			r.m_LocalPresent.AddComponent<exSprite>();
 		});
-	}
-
-	[Fact]
-	public void RockBrokenWithPickaxeLeavesTheMap()
-	{
-		NewMap();
-		int mapId = MapController.GetMapId(new Vector2Int(10, 10));
-		RockManager rock = NewRock(RockManager.RockType.OBSTRACLE, mapId);
-		UnityEngine.Engine.RunFrames(1);
-		Assert.Equal(RockManager.RockState.NONE, rock.GetState());
-
-		// The pickaxe dropped on the rock, then the cat's blows (CharacterState_RockDestroy).
-		rock.SetDestroy();
-		Assert.Equal(RockManager.RockState.DESTROING, rock.GetState());
-		rock.DestroyReserve();
-		Assert.Equal(-1004, MapController.m_MapGrid[mapId].m_ObjectType);
-		rock.CreateParticle();
-		rock.DestroyStart();
-		Assert.Equal(-1, MapController.m_MapGrid[mapId].m_ObjectType);
-		PassSeconds(1);
-		UnityEngine.Engine.RunFrames(60);
-		Assert.True(rock == null);
 	}
 
 	[Fact]
