@@ -174,12 +174,20 @@ public class SceneBuilder
 			return inner;
 		}
 		if (type.Assembly == s_Game || type == typeof(Camera)) {
-			// The scene's one of a kind (a controller, a window, a camera) or its object of the field's name; else the component's own part.
-			Component found = s_Made.Find(m => m != null && type.IsInstanceOfType(m) && (Unique(type) || string.Equals(m.name, child, StringComparison.OrdinalIgnoreCase)));
+			// The scene's one of a kind (a controller, a window, a camera) or its object of the field's name in the same window; else the component's own part.
+			Component found = s_Made.Find(m => m != null && type.IsInstanceOfType(m) && (Unique(type)
+				|| string.Equals(m.name, child, StringComparison.OrdinalIgnoreCase) && Window(m.transform) == Window(parent)));
 			if (found != null) return found;
 			if (depth >= 2) return null;
 		}
 		return Blank(Obj(child, parent, type)).GetComponent(type);
+	}
+
+	// The window that an object stands in, if any.
+	static Transform Window(Transform t)
+	{
+		while (t != null && t.GetComponents<DialogBase>().Length == 0) t = t.parent;
+		return t;
 	}
 
 	// A class of which a scene holds one: a camera, a window, or one that keeps its instance (sInstance, Singleton<T>).

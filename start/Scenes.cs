@@ -65,15 +65,15 @@ public static partial class Scenes
 
 	// The windows the code opens by name, each "DialogX" holding its class (XDialog, or as named below), closed until opened.
 	const string DialogNames = "Achievement AchievementComplete AddMoney AddRuby Advanced Birth BuildingExtend Caution ChargeProtection "
-		+ "CheckInviteMethod CheckInviteMode Config ConnectMethodLINE ConnectMethodMeowing ConnectMethodSelect Copy ErrorMessage EventNews "
+		+ "CheckInviteMode Config ConnectMethodLINE ConnectMethodMeowing ConnectMethodSelect Copy ErrorMessage EventNews "
 		+ "ExplorerItem ExplorerPointEvent ExtendField FishDictionary FishDictionaryDetail FishingAchieveAccept FishingBaitShop FishingBroken "
-		+ "FishingLevelUp FlowerPointEvent Friend FriendIslandMenu GetFishingRod HardProtection Input Invite IslandDecoShop IslandName LevelUp "
+		+ "FishingLevelUp FlowerPointEvent Friend FriendIslandMenu GetFishingRod HardProtection Input IslandDecoShop IslandName LevelUp "
 		+ "LineMatchingMenu LoginBonus LoginBonusPopup MoveFriendIsland MyIslandMenu Nekocan NetworkError NetworkNoConnection NewFlower News Ok "
 		+ "OrderLine OutputSimple Password PresentBox PresentGet PreviewIslandDeco RockStarItem RodHint SHOP ScreenShot SearchMeowing "
 		+ "SerialInput ShopLevel ShopOrder SuccessionBuy TextureDownloadError TimeoutRetry UseRuby WebView YesBack YesNo";
 	static readonly string[] DialogClasses = { "LevelUp:LvUpDialog", "FishingLevelUp:LvUpFishingDialog", "BuildingExtend:ExtendBuildingDialog",
-		"Nekocan:NekocanItemDialog", "IslandName:UpdateIslandNameDialog", "CheckInviteMode:DialogCheckInvite", "CheckInviteMethod:DialogCheckInvite",
-		"OutputSimple:SimpleDialog", "Input:FriendNormalInput" };
+		"Nekocan:NekocanItemDialog", "IslandName:UpdateIslandNameDialog", "CheckInviteMode:DialogInvite",
+		"OutputSimple:FriendNormalOutput", "Input:FriendNormalInput", "ErrorMessage:DialogTimeoutRetry" };
 
 	static List<GameObject> Dialogs(SceneBuilder b, Transform ui, string names = DialogNames)
 	{

@@ -80,11 +80,14 @@ public static class StartProgram
 			int[] items = player != null ? (int[])player.m_ItemCount?.Clone() : null;
 			int[] counts = Array.ConvertAll(Counts, c => player != null ? SceneBuilder.Get<int>(player, c) : 0);
 			var said = new HashSet<FieldText>(Says());
+			var cautioned = new HashSet<UICautionText>(Cautions());
 			Command(w, line.Trim());
 			DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
 			if (after != before) Console.WriteLine("[start] window in front: " + (after != null ? after.name + Words(after.gameObject) : "none"));
 			foreach (FieldText t in Says())
 				if (!said.Contains(t)) Console.WriteLine("[start] the island says: " + SceneBuilder.Get<TextMeshHelper>(t, "m_Text")?.GetComponent<TextMesh>()?.text);
+			foreach (UICautionText t in Cautions())
+				if (!cautioned.Contains(t)) Console.WriteLine("[start] the interface says: " + t.m_TextMeshHelper?.GetComponent<TextMesh>()?.text);
 			// What the player got or spent.
 			for (int i = 0; items != null && player == PlayerController.sInstance && i < items.Length; i++)
 				if (player.m_ItemCount[i] != items[i])
@@ -199,6 +202,13 @@ public static class StartProgram
 	}
 
 	// The words shown on the island (a field caution).
+	// The words shown by an icon of the interface (a like already given).
+	static UICautionText[] Cautions()
+	{
+		GameController gc = GameController.sInstance;
+		return gc != null && gc.m_UICautionTextBox != null ? gc.m_UICautionTextBox.GetComponentsInChildren<UICautionText>() : new UICautionText[0];
+	}
+
 	static FieldText[] Says()
 	{
 		GameController gc = GameController.sInstance;

@@ -40,7 +40,7 @@ public static partial class GameServer
 		{ "/present/accept", U(AcceptPresents) },
 		{ "/serial/enabledbutton", c => new { isEnabled = false } },
 		{ "/serial/input", c => Err(ERR_UNKNOWN, "invalid serial code") },
-		{ "/loginBonus/list", U((c, u) => new { itemList = new object[0], mark = 0, isAdd = false, my = Me(u), latestNewsId = 0 }) },
+		{ "/loginBonus/list", U((c, u) => new { itemList = new object[0], mark = 0, isAdd = false, my = Me(u), latestNewsId = News.latestNewsId }) },
 		{ "/gold/check", U((c, u) => { object used = new { my = Me(u), useRubyCount = c.Int("amount") }; return u.Gold < c.Int("amount") ? Err(ERR_GOLD_LACK_GOLD, "not enough ruby", used) : used; }) },
 		{ "/gold/use", U(UseGold) },
 		{ "/gold/add", U((c, u) => { u.Gold += c.Int("amount"); return My(u); }) },
@@ -72,8 +72,8 @@ public static partial class GameServer
 		{ "/friend/getinviteincentive", U(InviteInfo) },
 		{ "/invite/status", U(InviteInfo) },
 		{ "/invite/caninvite", c => new { canInvite = true } },
-		{ "/invite/getonetimepass", U((c, u) => new { inviteCode = u.Id.ToString(), lifeTime = 3600, expiredTime = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") }) },
-		{ "/recommenduser/list", U((c, u) => new { randomUsers = s_Users.Where(f => f != u).Select(Info).ToList(), topUsers = s_Users.OrderByDescending(f => f.LikeCount).Select(Info).ToList() }) },
+		{ "/invite/getonetimepass", U((c, u) => new { inviteCode = Code(u), lifeTime = 3600, expiredTime = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") }) },
+		{ "/recommenduser/list", U(Recommended) },
 		{ "/geo/createfriend", U((c, u) => new { success = true }) },
 		{ "/geo/searchfriend", U((c, u) => new { userList = s_Users.Where(f => f != u).Select(Info).ToList() }) },
 		{ "/register/createnyankoaccount", U(CreateAccount) },
@@ -152,7 +152,7 @@ public static partial class GameServer
 			return Err(ERR_USER_ALREADY_REGISTRY, "already registered");
 		}
 		user = new ServerUser { Id = s_Users.Count + 1, DeviceId = c["d"], Token = Guid.NewGuid().ToString("N") };
-		user.Presents.Add(new ServerPresent { id = 1, text = "welcome", type = "gold", nm = "Ruby", count = "10", createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+		Give(user, Presents.welcome);
 		s_Users.Add(user);
 		c.User = user;
 		return My(user);
@@ -206,16 +206,17 @@ public static partial class GameServer
 			acceptedIds = gold.Select(p => p.id).ToList(),
 			typeAcceptedNumMap = gold.Count == 0 ? new object[0] : new object[] { new { type = 1, num = gold.Sum(p => int.Parse(p.count)) } },
 			acceptClientIds = client.Select(p => p.id).ToList(),
-			typeAcceptClientNumMap = client.Select(p => new { type = PresentType(p.type), num = int.Parse(p.count) }).ToList(),
+			typeAcceptClientNumMap = client.Select(p => new { type = PresentType(p), num = int.Parse(p.count) }).ToList(),
 			errorMap = new string[0],
 			nextPresents = new object[0],
 			hasNext = false,
 		});
 	}
 
-	static int PresentType(string type)
+	// A coin present is type 2; an item's (product or decoration) is 1000 + its ObjectId, which the present's nm holds.
+	static int PresentType(ServerPresent p)
 	{
-		return type == "money" ? 2 : type == "product" ? 3 : 4;
+		return p.type == "money" ? 2 : 1000 + int.Parse(p.nm);
 	}
 
 	static object UseGold(Call c, ServerUser u)
@@ -253,7 +254,7 @@ public static partial class GameServer
 		int got;
 		u.EventPresents.TryGetValue(c["key"], out got);
 		for (; got < reached; got++)
-			u.Presents.Add(new ServerPresent { id = u.Presents.Select(p => p.id).DefaultIfEmpty(1).Max() + 1, text = c["key"], type = "gold", nm = "Ruby", count = "10", createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+			Give(u, new List<ServerPresent> { new ServerPresent { text = c["key"], type = "gold", nm = "Ruby", count = "10" } });
 		u.EventPresents[c["key"]] = got;
 		return new { key = c["key"], alreadyGotPresentNum = got };
 	}
@@ -265,20 +266,73 @@ public static partial class GameServer
 		return new { friends = followers.Skip(c.Int("offset")).Take(limit).Select(Info).ToList(), hasNext = c.Int("offset") + limit < followers.Count, followerCount = followers.Count };
 	}
 
-	// An invite code is the inviting user's id (as /invite/getonetimepass gives it): the two follow each other.
+	// The islands to visit, other than the user's own: up to half the limit of the most liked, then others at random.
+	static object Recommended(Call c, ServerUser u)
+	{
+		List<ServerUser> others = s_Users.Where(f => f != u && f.SaveData != null).ToList();
+		List<ServerUser> top = others.OrderByDescending(f => f.LikeCount).Take(Math.Max(c.Int("limit") / 2, 1)).ToList();
+		List<ServerUser> random = others.Except(top).OrderBy(f => Guid.NewGuid()).Take(c.Int("limit") - top.Count).ToList();
+		return new { randomUsers = random.Select(Info).ToList(), topUsers = top.Select(Info).ToList() };
+	}
+
+	// A user's invite code: eight letters and digits, made when first asked for (/invite/status, /invite/getonetimepass).
+	static string Code(ServerUser u)
+	{
+		return u.InviteCode ??= Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+	}
+
+	// A user may enter one invite code, of another user who has invited fewer than MaxInvites: the two follow each other,
+	// and each gets the invite's presents.
 	static object Invite(Call c, ServerUser u)
 	{
-		return Other(c, "inviteCode", f =>
-		{
-			u.Follows.Add(f.Id);
-			f.Follows.Add(u.Id);
-			return new { FriendUserId = f.Id };
-		});
+		ServerUser f = s_Users.Find(o => o.InviteCode != null && o.InviteCode == c["inviteCode"].Trim().ToUpperInvariant());
+		if (f == null || f == u) return Err(ERR_UNKNOWN, "This invite code is wrong.");
+		if (u.InvitedBy != 0) return Err(ERR_UNKNOWN, "You have already entered an invite code.");
+		if (s_Users.Count(o => o.InvitedBy == f.Id) >= MaxInvites) return Err(ERR_UNKNOWN, "This invite code has been used up.");
+		u.InvitedBy = f.Id;
+		u.Follows.Add(f.Id);
+		f.Follows.Add(u.Id);
+		Give(u, Presents.invite);
+		Give(f, Presents.invite);
+		return new { FriendUserId = f.Id, message = "Invite accepted! You are friends now, and a present is in your box." };
 	}
+
+	const int MaxInvites = 10;
 
 	static object InviteInfo(Call c, ServerUser u)
 	{
-		return new { existUserIsland = u.SaveData != null, inviteCode = u.Id.ToString(), inviteCount = s_Users.Count(f => f.Follows.Contains(u.Id)), maxInviteCount = 10, alreadyInvite = false, inviteRubyCount = 0 };
+		return new { existUserIsland = u.SaveData != null, inviteCode = Code(u), inviteCount = s_Users.Count(f => f.InvitedBy == u.Id), maxInviteCount = MaxInvites,
+			alreadyInvite = u.InvitedBy != 0, inviteRubyCount = Presents.invite.Where(p => p.type == "gold").Sum(p => int.Parse(p.count)) };
+	}
+
+	// What the stand-in gives (Presents.json): the presents of a new user, and of each side of an invite.
+	class PresentSet
+	{
+		public List<ServerPresent> welcome = new List<ServerPresent>();
+		public List<ServerPresent> invite = new List<ServerPresent>();
+	}
+
+	static readonly PresentSet Presents = Load<PresentSet>("Presents.json");
+
+	// The latest news (News.json): the game opens the news when it has not shown it yet.
+	class NewsSet
+	{
+		public int latestNewsId;
+	}
+
+	static readonly NewsSet News = Load<NewsSet>("News.json");
+
+	static T Load<T>(string file, [System.Runtime.CompilerServices.CallerFilePath] string here = "") where T : new()
+	{
+		string path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), file);
+		return System.IO.File.Exists(path) ? JsonSerializer.Deserialize<T>(System.IO.File.ReadAllText(path), new JsonSerializerOptions { IncludeFields = true }) : new T();
+	}
+
+	// Puts copies of presents into a user's box, each with an id of its own.
+	static void Give(ServerUser u, List<ServerPresent> presents)
+	{
+		foreach (ServerPresent p in presents)
+			u.Presents.Add(new ServerPresent { id = ++u.LastPresentId, text = p.text, type = p.type, nm = p.nm, count = p.count, createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
 	}
 
 	static object CreateAccount(Call c, ServerUser u)

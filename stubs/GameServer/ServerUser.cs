@@ -21,6 +21,9 @@ public class ServerUser
 	public string Stopper = "0";
 	public string Birthday;
 	public bool TwitterDeposited;
+	public string InviteCode;
+	public int InvitedBy;
+	public int LastPresentId;
 	public HashSet<int> Follows = new HashSet<int>();
 	public HashSet<int> Liked = new HashSet<int>();
 	public HashSet<int> Achievements = new HashSet<int>();

@@ -349,7 +349,8 @@ namespace UnityEngine
 
 		static void LoadPendingLevel()
 		{
-			if (s_PendingLevel == null) return;
+			// A scene loaded asynchronously waits, loaded, until its activation is allowed.
+			if (s_PendingLevel == null || s_PendingOp != null && !s_PendingOp.allowSceneActivation) return;
 			string name = s_PendingLevel;
 			AsyncOperation op = s_PendingOp;
 			s_PendingLevel = null;

@@ -3,6 +3,9 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
+		// A blank material: the scene's art that is not here.
+		public Material() { }
+
 		public Material(Material source)
 		{
 			name = source.name;

@@ -75,7 +75,7 @@ public class FriendNormalInput : DialogBase
 				break;
 		case "BackButton":
 						UIController.CloseDialog(name,()=>{
-							UIController.OpenDialog("DialogCheckInviteMethod",null);
+							UIController.OpenDialog("DialogCheckInviteMode",null);
 						});
 				break;
             default:	break;
