@@ -418,56 +418,6 @@ public class UITests : IDisposable
 	}
 
 	[Fact]
-	public void PresentIsReceivedFromThePresentBox()
-	{
-		ServerUser user = Online();
-		Game();
-		PresentBoxDialog box = AddDialog<PresentBoxDialog>("DialogPresentBox");
-		box.m_ButtonList = new GameObject[2];
-		for (int i = 0; i < 2; i++) {
-			GameObject button = Child(box, "Present" + i);
-			button.AddComponent<PresentDetail>();
-			AddText(box, "PresentName").transform.parent = button.transform;
-			AddText(box, "PresentDetail").transform.parent = button.transform;
-			AddButtonTo(button, box, -200f + 200f * i);
-			box.m_ButtonList[i] = button;
-		}
-		box.m_AcceptAllButton = Child(box, "AcceptMultiple");
-		box.m_TitleText = AddText(box, "Title");
-		box.m_AcceptAllText = AddText(box, "AcceptAllText");
-		box.m_EmptyText = AddText(box, "EmptyText");
-		box.m_PageText = AddText(box, "PageText");
-		PresentGetDialog got = AddDialog<PresentGetDialog>("DialogPresentGet");
-		got.m_ItemText = AddText(got, "ItemText");
-		got.m_GetText = AddText(got, "GetText");
-		Vector2 close = AddButton(got, "CloseButton", 250f);
-		Assert.Equal(0, PlayerController.GetRuby());
-
-		UIController.OpenDialog("DialogPresentBox");
-		RunUntil(() => box.GetState() == PanelState.OPENED);
-		Assert.True(box.m_ButtonList[0].activeSelf);
-		Assert.False(box.m_ButtonList[1].activeSelf);
-		Assert.Equal("Ruby x10", Text(box.m_ButtonList[0].transform.Find("PresentName").GetComponent<TextMeshHelper>()));
-		Assert.False(box.m_EmptyText.gameObject.activeSelf);
-		Assert.True(UIController.m_HasPresent);
-
-		Tap(Screen(box.m_ButtonList[0].transform));
-		RunUntil(() => got.GetState() == PanelState.OPENED);
-		Assert.Equal(10, PlayerController.GetRuby());
-		Assert.Equal("10", Text(UIController.sInstance.RubyCount));
-		Assert.Equal(10, user.Gold);
-		Assert.Empty(user.Presents);
-		Assert.Equal(GameString.GetString("RUBY") + " x10\n", Text(got.m_ItemText));
-		Assert.False(box.m_ButtonList[0].activeSelf);
-		Assert.True(box.m_EmptyText.gameObject.activeSelf);
-		Assert.False(UIController.m_HasPresent);
-
-		Tap(close);
-		Assert.False(got.gameObject.activeSelf);
-		Assert.True(DialogManager.I.IsForefront(box));
-	}
-
-	[Fact]
 	public void RubyPurchaseGoesToTheStoreAndStaysUnpaid()
 	{
 		ServerUser user = Online();

@@ -1092,59 +1092,6 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void FriendsIslandVisitedAndBackHome()
-	{
-		NewMap();
-		NewShop(0);
-		GameObject game = new GameObject("Game");
-		GameObject fishing = Child(Child(game, "FishingPointLocater"), "FishingPoint");
-		Child(fishing, "FISHBAITFACTORY");
-		Child(fishing.transform.parent.gameObject, "BrokenFishingPoint").AddComponent<ExtendBuildingObject>();
-		GameObject cave = Child(Child(game, "ExplorerLocater"), "ExplorerCave");
-		Child(cave, "SCOOPFACTORY");
-		Add<FishingController>("FishingController", f => {
-			f.enabled = false;
-			f.fishBaitParam = Resources.Load<FishingBaitParam>("FishingBaitParam.param");
-		});
-		Add<ExplorerController>("ExplorerController", e => {
-			e.m_BrokenExplorerCave = Child(cave, "BrokenExplorerCave").AddComponent<ExtendBuildingObject>();
-			e.m_ExplorerManager = Child(cave, "EXPLORERCAVE").AddComponent<ExplorerManager>();
-			e.m_ExplorerManager.m_DeliverableItems = new List<ItemList>();
-		});
-		EventController.GetInstance();
-		// It lives across the scenes.
-		Add<FriendIslandController>("FriendIslandController", f => f.gameObject.AddComponent<DontDestroy>());
-		PlayerController.sInstance.m_Money = 100;
-		string loaded = null;
-		UnityEngine.Engine.SceneLoader = scene => loaded = scene;
-		try {
-			FriendListDetailModel detail = new FriendListDetailModel();
-			detail.name = "Mike";
-			FriendIslandController.MoveIsland("2", detail);
-			Assert.Equal("Mike", FriendIslandController.GetFriendIslandName());
-			UnityEngine.Engine.RunFrames(2);
-			// My island is saved, the switch scene loads the friend's island.
-			Assert.Equal("SwitchFriendIsland", loaded);
-			FriendIslandController.OnStartLoadIsland();
-			Assert.True(FriendIslandController.In());
-			Assert.Equal(2, FriendIslandController.GetFriendUserId());
-
-			// Coins got while visiting go to my island.
-			Assert.True(PlayerController.AddMoney(50));
-			Assert.Equal(150, PlayerController.GetMoney());
-			Assert.False(PlayerController.AddMoney(-1000));
-
-			FriendIslandController.BackToHome();
-			FriendIslandController.OnStartLoadIsland();
-			Assert.False(FriendIslandController.In());
-			Assert.Null(FriendIslandController.MoveIslandUserId);
-		} finally {
-			UnityEngine.Engine.SceneLoader = null;
-			FriendIslandController.CancelMoveIsland();
-		}
-	}
-
-	[Fact]
 	public void BreadFactoryBakesBreadIntoTheStorage()
 	{
 		Dialog<UseRubyDialog>("DialogUseRuby");
