@@ -87,7 +87,6 @@ public static partial class Scenes
 		inputDialog.m_FailureText.gameObject.SetActive(false);
 		Buttons(b, invite.transform.Find("DialogCopy"), -200f, "OkButton");
 		Buttons(b, invite.transform.Find("DialogErrorMessage"), -200f, "OkButton");
-		Buttons(b, invite.transform.Find("DialogTimeoutRetry"), -200f, "RetryButton");
 	}
 
 	// The present box: four presents a page, each a button with its name, words and icon.
