@@ -325,7 +325,7 @@ public static partial class GameServer
 	static T Load<T>(string file, [System.Runtime.CompilerServices.CallerFilePath] string here = "") where T : new()
 	{
 		string path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), file);
-		return System.IO.File.Exists(path) ? JsonSerializer.Deserialize<T>(System.IO.File.ReadAllText(path), new JsonSerializerOptions { IncludeFields = true }) : new T();
+		return System.IO.File.Exists(path) ? JsonSerializer.Deserialize<T>(System.IO.File.ReadAllText(path), new JsonSerializerOptions { IncludeFields = true, ReadCommentHandling = JsonCommentHandling.Skip }) : new T();
 	}
 
 	// Puts copies of presents into a user's box, each with an id of its own.
