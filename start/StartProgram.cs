@@ -201,7 +201,6 @@ public static class StartProgram
 		return words.Count > 0 ? " (" + string.Join(" | ", words) + ")" : "";
 	}
 
-	// The words shown on the island (a field caution).
 	// The words shown by an icon of the interface (a like already given).
 	static UICautionText[] Cautions()
 	{
@@ -209,6 +208,7 @@ public static class StartProgram
 		return gc != null && gc.m_UICautionTextBox != null ? gc.m_UICautionTextBox.GetComponentsInChildren<UICautionText>() : new UICautionText[0];
 	}
 
+	// The words shown on the island (a field caution).
 	static FieldText[] Says()
 	{
 		GameController gc = GameController.sInstance;

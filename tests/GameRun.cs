@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 public sealed class GameRun : IDisposable
@@ -50,6 +51,11 @@ public sealed class GameRun : IDisposable
 				Directory.CreateDirectory(saved);
 				foreach (string file in Directory.GetFiles(first.Data)) File.Copy(file, Path.Combine(saved, Path.GetFileName(file)), true);
 				s_Saved = saved;
+			}
+			// A device that played before has seen the news that the server has (News.json).
+			using (GameRun seen = new GameRun(s_Saved, save => save["news"]["latestNewsId"] = JsonNode.Parse(File.ReadAllText(Path.Combine(Repo(), "stubs", "GameServer", "News.json")),
+				null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })["latestNewsId"].GetValue<int>())) {
+				File.Copy(Path.Combine(seen.Data, "PlayerPrefs.json"), Path.Combine(s_Saved, "PlayerPrefs.json"), true);
 			}
 		}
 		return new GameRun(s_Saved, change);

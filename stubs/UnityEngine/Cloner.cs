@@ -54,6 +54,7 @@ namespace UnityEngine
 				Behaviour b = copy as Behaviour;
 				if (b != null) b.m_Enabled = ((Behaviour)c).m_Enabled;
 				dst.m_Components.Add(copy);
+				Engine.s_Version++;
 				map[c] = copy;
 			}
 			foreach (Transform child in src.transform.m_Children) Tree(child.gameObject, t, map);

@@ -81,6 +81,7 @@ namespace UnityEngine
 			foreach (GameObject go in s_GameObjects.ToArray())
 				if (go.transform.m_Parent == null) DestroyNow(go);
 			s_GameObjects.Clear();
+			s_Version++;
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
 			Animation.s_Playing.Clear();
@@ -147,9 +148,16 @@ namespace UnityEngine
 			HasQuit = true;
 		}
 
+		// Bumped by every change of the scene's objects, their components, activity or parents: the live behaviours are found again.
+		internal static int s_Version;
+		static int s_LiveVersion = -1;
+		static List<MonoBehaviour> s_Live;
+
 		static List<MonoBehaviour> Live()
 		{
-			List<MonoBehaviour> list = new List<MonoBehaviour>();
+			if (s_LiveVersion == s_Version) return s_Live;
+			s_LiveVersion = s_Version;
+			List<MonoBehaviour> list = s_Live = new List<MonoBehaviour>();
 			foreach (GameObject go in s_GameObjects.ToArray())
 			{
 				if (go.m_Destroyed || !go.activeInHierarchy) continue;
@@ -294,6 +302,7 @@ namespace UnityEngine
 		internal static void DestroyNow(Object obj)
 		{
 			if (obj == null) return;
+			s_Version++;
 			GameObject go = obj as GameObject;
 			if (go != null)
 			{
@@ -331,6 +340,7 @@ namespace UnityEngine
 
 		internal static void ActivationChanged(GameObject go, bool active)
 		{
+			s_Version++;
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				if (active && c is Animation && !c.m_Destroyed) ((Animation)c).Activated();

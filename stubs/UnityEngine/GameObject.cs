@@ -25,6 +25,7 @@ namespace UnityEngine
 			m_Transform.m_GameObject = this;
 			m_Components.Add(m_Transform);
 			Engine.s_GameObjects.Add(this);
+			Engine.s_Version++;
 			foreach (Type t in components) AddComponent(t);
 		}
 
@@ -56,6 +57,7 @@ namespace UnityEngine
 			if (m_Active == value) return;
 			bool was = activeInHierarchy;
 			m_Active = value;
+			Engine.s_Version++;
 			if (was != activeInHierarchy) Engine.ActivationChanged(this, !was);
 		}
 
@@ -78,6 +80,7 @@ namespace UnityEngine
 					if (req != null && Has(req) == null) AddComponent(req);
 			m_Components.Remove(c);
 			m_Components.Add(c);
+			Engine.s_Version++;
 			return c;
 		}
 

@@ -23,6 +23,7 @@ namespace UnityEngine
 			{
 				go = new GameObject(Path.GetFileName(path));
 				Engine.s_GameObjects.Remove(go);
+				Engine.s_Version++;
 				go.m_Placeholder = true;
 				s_Placeholders[path] = go;
 			}

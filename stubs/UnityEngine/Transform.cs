@@ -28,6 +28,7 @@ namespace UnityEngine
 			bool was = gameObject.activeInHierarchy;
 			if (m_Parent != null) m_Parent.m_Children.Remove(this);
 			m_Parent = value;
+			Engine.s_Version++;
 			if (value != null) value.m_Children.Add(this);
 			if (worldPositionStays)
 			{

@@ -82,7 +82,7 @@ public class FriendsTests
 	{
 		using (GameRun run = GameRun.Saved()) {
 			string log = run.Play(Then(GameRun.NextPlay, Presents, "wait 3", "tap 240 370", "wait 3", Close, "wait 2", First, "wait 3", Close, "wait 2"));
-			Assert.Contains("window in front: DialogPresentBox (Ruby x10 | welcome | CORN x5 | welcome", log);
+			Assert.Contains("window in front: DialogPresentBox (Ruby x10 | welcome | トウモロコシ x5 | welcome", log);
 			Assert.Contains("window in front: DialogPresentGet (ルビー x10", log);
 			Assert.Contains("[start] ruby: 0 -> 10", log);
 			Assert.Contains("[start] CORN: 0 -> 5", log);
@@ -96,7 +96,7 @@ public class FriendsTests
 	[Fact]
 	public void TheNewsOpensOnceSeen()
 	{
-		using (GameRun run = GameRun.Saved(save => save["user"]["lv"] = 2)) {
+		using (GameRun run = GameRun.Saved(save => { save["user"]["lv"] = 2; save["news"]["latestNewsId"] = 0; })) {
 			string log = run.Play(Then(GameRun.NextPlay, "wait 3", Close, "wait 2"));
 			Assert.Contains("window in front: DialogNews", log);
 			Assert.Equal(1, (int)run.SaveData()["news"]["latestNewsId"]);
