@@ -38,9 +38,9 @@ public static partial class GameServer
 		{ "/friendisland/getfriendislandinformation", U((c, u) => Other(c, "friendUserId", f => new { friendIsland = Info(f) })) },
 		{ "/present/list", U((c, u) => PresentList(u, null)) },
 		{ "/present/accept", U(AcceptPresents) },
-		{ "/serial/enabledbutton", c => new { isEnabled = false } },
-		{ "/serial/input", c => Err(ERR_UNKNOWN, "invalid serial code") },
-		{ "/loginBonus/list", U((c, u) => new { itemList = new object[0], mark = 0, isAdd = false, my = Me(u), latestNewsId = 0 }) },
+		{ "/serial/enabledbutton", c => new { isEnabled = s_SerialCodes.Count > 0 } },
+		{ "/serial/input", U(SerialInput) },
+		{ "/loginBonus/list", U(LoginBonus) },
 		{ "/gold/check", U((c, u) => { object used = new { my = Me(u), useRubyCount = c.Int("amount") }; return u.Gold < c.Int("amount") ? Err(ERR_GOLD_LACK_GOLD, "not enough ruby", used) : used; }) },
 		{ "/gold/use", U(UseGold) },
 		{ "/gold/add", U((c, u) => { u.Gold += c.Int("amount"); return My(u); }) },
@@ -78,16 +78,16 @@ public static partial class GameServer
 		{ "/geo/searchfriend", U((c, u) => new { userList = s_Users.Where(f => f != u).Select(Info).ToList() }) },
 		{ "/register/createnyankoaccount", U(CreateAccount) },
 		{ "/register/authnyanko", AuthAccount },
-		{ "/advanced/checkstatus", U((c, u) => new { isNotOpen = false, result = u.Email == null ? "guest" : "account" }) },
+		{ "/advanced/checkstatus", U(AdvancedStatus) },
 		{ "/advanced/checkrecommendstatus", U((c, u) => new { result = "ok", userId = u.Id, isRecommendedAdvancedUser = false }) },
 		{ "/advanced/changepassword", U((c, u) => c["currentPassword"] != u.Password ? Err(ERR_UNKNOWN, "wrong password") : Set(() => u.Password = c["newPassword"], new { result = "ok" })) },
-		{ "/usersetting/my", U((c, u) => new { setting = new { stopper = u.Stopper, safety = "0" }, password = u.SettingPassword != null, result = "OK" }) },
+		{ "/usersetting/my", U((c, u) => new { setting = new { stopper = u.Stopper, safety = u.SettingPassword != null ? "on" : "off" }, password = u.SettingPassword != null, result = "OK" }) },
 		{ "/usersetting/checkpassword", U((c, u) => new { status = c["nowpassword"] == u.SettingPassword ? "OK" : "NG" }) },
-		{ "/usersetting/setpassword", U((c, u) => Set(() => u.SettingPassword = c["newpassword"], Ok)) },
+		{ "/usersetting/setpassword", U((c, u) => c["newpassword"] == "" || c["newpassword"] != c["confirmpassword"] ? Err(ERR_UNKNOWN, "the passwords differ") : Set(() => u.SettingPassword = c["newpassword"], Ok)) },
 		{ "/usersetting/resetpassword", U((c, u) => c["nowpassword"] != u.SettingPassword ? Err(ERR_UNKNOWN, "wrong password") : Set(() => u.SettingPassword = null, Ok)) },
 		{ "/usersetting/setstopper", U((c, u) => Set(() => u.Stopper = "1", Ok)) },
 		{ "/usersetting/resetstopper", U((c, u) => Set(() => u.Stopper = "0", Ok)) },
-		{ "/userage/my", U((c, u) => new { userAge = Age(u), noPayment = false, thisMonthYen = 0, unlockLimit = false, unlockLimitYen = 0 }) },
+		{ "/userage/my", U((c, u) => new { userAge = Age(u), ageLimit = AgeLimit(u), noPayment = false, thisMonthYen = 0, unlockLimit = false, unlockLimitYen = 0 }) },
 		{ "/userage/updatebirthday", U(UpdateBirthday) },
 		{ "/userage/unlocklimit", U((c, u) => Ok) },
 		{ "/sns/twitterdeposit", U((c, u) => u.TwitterDeposited ? Err(ERR_SNS_TWITTER_ALREADY_DEPOSIT, "already deposited") : Set(() => u.TwitterDeposited = true, new { type = 2, itemId = 0, count = 100 })) },
@@ -309,6 +309,6 @@ public static partial class GameServer
 		DateTime birthday;
 		if (!DateTime.TryParse(c["birthday"], out birthday) || birthday > DateTime.Now) return Err(ERR_USERAGE_INVALID_BIRTH, "invalid birthday");
 		u.Birthday = birthday.ToString("yyyy-MM-dd HH:mm:ss");
-		return new { userAge = Age(u) };
+		return new { userAge = Age(u), ageLimit = AgeLimit(u) };
 	}
 }

@@ -21,9 +21,13 @@ public class ServerUser
 	public string Stopper = "0";
 	public string Birthday;
 	public bool TwitterDeposited;
+	// The day the last login bonus was given (a new user's first comes the next day), and how many were given.
+	public string LoginBonusDate = System.DateTime.Now.ToString("yyyy-MM-dd");
+	public int LoginBonusDays;
 	public HashSet<int> Follows = new HashSet<int>();
 	public HashSet<int> Liked = new HashSet<int>();
 	public HashSet<int> Achievements = new HashSet<int>();
+	public HashSet<string> Serials = new HashSet<string>();
 	public List<ServerPresent> Presents = new List<ServerPresent>();
 	public Dictionary<string, int> EventPresents = new Dictionary<string, int>();
 }
