@@ -55,6 +55,7 @@ public class ConfigDialog : DialogBase {
                 AdvancedButtonCheck(advancedModel);
             },true
         );
+        WebRequest.sInstance.EnabledSerialCodeButton(SerialButtonOn);
         
         if( Property.LanguageIndex != Property.LANGUAGES.JP ){
             if( m_ParentSprite != null ){

@@ -112,6 +112,7 @@ public class LoginBonusDialog : DialogBase
 		{
 				ItemType itemType = (ItemType)m_LoginBonusModel.itemList[m_LoginBonusModel.mark-1].id;
 				int num = m_LoginBonusModel.itemList[m_LoginBonusModel.mark-1].count;
+				SetLoginBonusItem();
 				// 未読のニュースがあれば、それを表示
 				if (PlayerController.GetLatestNewsId() < m_LoginBonusModel.latestNewsId && 1 < PlayerController.GetLevel()) {
 						Invoke ("OpenNewsDialog", 0.1f); // 少しディレイ
