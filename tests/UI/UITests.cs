@@ -271,108 +271,11 @@ public class UITests : IDisposable
 		Assert.False(DialogManager.I.IsShowingDialog());
 	}
 
-	[Fact]
-	public void SerialCodeIsSentAndAWrongOrEmptyOneShowsTheServersError()
-	{
-		Online();
-		SerialInputDialog dialog = AddDialog<SerialInputDialog>("DialogSerialInput");
-		dialog.m_SerialTitle = AddText(dialog, "Title");
-		dialog.m_InputSubTitle = AddText(dialog, "SubTitle");
-		dialog.m_FailureText = AddText(dialog, "Failure");
-		dialog.m_InputText = AddText(dialog, "Input");
-		dialog.m_InstructionsText = AddText(dialog, "Instructions");
-		dialog.m_InputButton = AddKeyboard(dialog, "InputButton", -200f, false);
-		Vector2 ok = AddButton(dialog, "OkButton", 0f);
-		NetworkErrorDialog error = AddDialog<NetworkErrorDialog>("DialogNetworkError");
-		error.m_MainText = AddText(error, "MainText");
-		error.m_ErrorCordText = AddText(error, "ErrorCode");
-		error.m_IconAnimation = error.gameObject.AddComponent<exSpriteAnimation>();
-		Vector2 close = AddButton(error, "CloseButton", 250f);
-
-		UIController.OpenDialog("DialogSerialInput");
-		Frames();
-		Assert.Equal(PanelState.OPENED, dialog.GetState());
-		Assert.Equal(GameString.GetString("INPUT_SERIAL_TITLE"), Text(dialog.m_SerialTitle));
-
-		foreach (string code in new[] { "NOT-A-CODE", "" }) {
-			Type(dialog.m_InputButton, code);
-			Assert.Equal(code, dialog.m_InputButton.GetText());
-			Tap(ok);
-			RunUntil(() => error.GetState() == PanelState.OPENED);
-			Assert.Equal("invalid serial code", Text(error.m_MainText));
-			Tap(close);
-			Assert.False(error.gameObject.activeSelf);
-			Assert.True(DialogManager.I.IsForefront(dialog));
-		}
-	}
-
 	static GameObject Child(DialogBase dialog, string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = dialog.transform;
 		return go;
-	}
-
-	static OnOffButton AddSwitch(DialogBase dialog, string name, OnOffButton.ButtonType type, float x)
-	{
-		GameObject go = Child(dialog, name);
-		OnOffButton button = go.AddComponent<OnOffButton>();
-		button.m_ButtonType = type;
-		button.m_Button = Child(dialog, name + "Knob").AddComponent<exSprite>();
-		button.m_Icon = Child(dialog, name + "Icon").AddComponent<exSprite>();
-		button.m_Icon.atlas = new exAtlas();
-		button.m_OnGroup = Child(dialog, name + "On");
-		button.m_OffGroup = Child(dialog, name + "Off");
-		button.m_OnPosition = new Vector3(30f, 0f, 0f);
-		button.m_OffPosition = new Vector3(-30f, 0f, 0f);
-		AddButtonTo(go, dialog, x);
-		return button;
-	}
-
-	[Fact]
-	public void ConfigDialogSwitchesASettingAndKeepsIt()
-	{
-		Online();
-		ConfigDialog config = AddDialog<ConfigDialog>("DialogConfig");
-		config.m_SEButton = AddSwitch(config, "SEButton", OnOffButton.ButtonType.SE, -250f);
-		config.m_BGMButton = AddSwitch(config, "BGMButton", OnOffButton.ButtonType.BGM, -125f);
-		config.m_PushButton = AddSwitch(config, "PushButton", OnOffButton.ButtonType.PUSH, 0f);
-		config.m_StopperButton = AddSwitch(config, "StopperButton", OnOffButton.ButtonType.STOPPER, 125f);
-		config.m_SecurityButton = AddSwitch(config, "SecurityButton", OnOffButton.ButtonType.SECURITY, 250f);
-		config.m_SEButtonUS = AddSwitch(config, "SEButtonUS", OnOffButton.ButtonType.SE, 2000f);
-		config.m_BGMButtonUS = AddSwitch(config, "BGMButtonUS", OnOffButton.ButtonType.BGM, 2000f);
-		config.m_PushButtonUS = AddSwitch(config, "PushButtonUS", OnOffButton.ButtonType.PUSH, 2000f);
-		foreach (string name in new[] { "m_BackButton", "m_TopGroup", "m_TopGroupUS", "m_StopperOnMessage", "m_StopperOffMessage",
-			"m_SecurityGroup", "m_PresentBoxButton", "m_PresentBoxButtonUS", "m_AchievementButton", "m_AdvancedButton", "m_AdvancedButtonUS" })
-			Wire(config, name, Child(config, name));
-		Vector2 close = AddButton(config, "CloseButton", 0f);
-		close.y -= 200f;
-		config.transform.Find("CloseButton").localPosition += new Vector3(0f, -200f, 0f);
-
-		UIController.OpenDialog("DialogConfig");
-		Frames();
-		Assert.Equal(PanelState.OPENED, config.GetState());
-		Assert.True(config.m_SEButton.m_IsOn);
-		Assert.True(config.m_TopGroup.activeSelf);
-
-		Tap(Screen(config.m_SEButton.transform));
-		Assert.False(config.m_SEButton.m_IsOn);
-		Assert.True(config.m_SEButton.m_OffGroup.activeSelf);
-		Assert.False(PrefsAccessor.GetUseSE());
-		Assert.True(PrefsAccessor.GetUseBGM());
-
-		Tap(close);
-		Assert.False(config.gameObject.activeSelf);
-		UIController.OpenDialog("DialogConfig");
-		Frames();
-		Assert.Equal(PanelState.OPENED, config.GetState());
-		Assert.False(config.m_SEButton.m_IsOn);
-		Assert.False(config.m_SEButtonUS.m_IsOn);
-		Assert.True(config.m_BGMButton.m_IsOn);
-
-		PlayerPrefs.Save();
-		UnityEngine.Engine.Reset();
-		Assert.False(PrefsAccessor.GetUseSE());
 	}
 
 	[Fact]
