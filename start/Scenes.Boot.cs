@@ -168,7 +168,7 @@ public static partial class Scenes
 		config.m_PresentBoxButton = At(b, "PresentBoxButton", top, window, -240f, -20f).gameObject;
 		config.m_PresentBoxButtonUS = At(b, "PresentBoxButton", us, window, -240f, -20f).gameObject;
 		string[] links = { "UseButton", "RubyButton", "PrivacyButton", "TokuteiButton", "ShikinButton", "HelpButton", "LicenseButton", "ItemizeButton" };
-		for (int i = 0; i < links.Length; i++) At(b, links[i], top, window, -100f + 140f * ((i + 1) % 4), -20f - 70f * ((i + 1) / 4));
+		for (int i = 0; i < links.Length; i++) At(b, links[i], top, window, -240f + 140f * ((i + 1) % 4), -20f - 70f * ((i + 1) / 4));
 		config.m_BackButton = At(b, "BackButton", window.transform, window, -300f, 200f, 80f, 80f).gameObject;
 		config.m_StopperOnMessage = Label(b, "StopperOnMessage", window.transform, "Stopper on");
 		config.m_StopperOffMessage = Label(b, "StopperOffMessage", window.transform, "Stopper off");
