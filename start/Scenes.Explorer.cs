@@ -5,13 +5,112 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	// The explorer cave stands on the precipice across the bridge, by the map's cells 880-912 where its opening's particles burst.
+	static readonly Vector3 CavePosition = new Vector3(21f, 18f, 9f);
+
 	static void Explorer(SceneBuilder b, GameObject island, GameObject ui)
 	{
-		GameObject cave = b.Obj("ExplorerCave", b.Obj("ExplorerLocater", island.transform).transform);
-		b.Obj("SCOOPFACTORY", cave.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager));
+		GameObject locater = b.Obj("ExplorerLocater", island.transform);
+		locater.transform.position = CavePosition;
+		// The cave: touching it opens the scoop popup, or shows how far the explorer is, or gives the finds.
+		GameObject cave = b.Obj("ExplorerCave", locater.transform, typeof(BoxCollider), typeof(ExplorerManager));
+		cave.tag = "GameObject";
+		cave.GetComponent<BoxCollider>().size = new Vector3(5f, 4f, 1f);
+		ExplorerManager explorer = cave.GetComponent<ExplorerManager>();
+		explorer.m_SandbagParent = b.Obj("SandbagParent", b.Obj("box", b.Obj("cave", cave.transform).transform).transform, typeof(Animation));
+		Clips(explorer.m_SandbagParent, 1f, "SandbagParent_Working", "SandbagParent_Finish");
+		explorer.m_Deliverables = new exSprite[0];
+		// The truck the explorer rides into the cave, with its sandbag.
+		GameObject truck = b.Obj("TruckParent", cave.transform, typeof(ExplorerTruck), typeof(exSprite), typeof(exSpriteAnimation));
+		truck.GetComponent<exSpriteAnimation>().animations.Add(new exSpriteAnimClip { name = "TruckMove" });
+		Paths(b, truck.transform, "truck_front", "truck_wheel");
+		truck.GetComponent<ExplorerTruck>().sandbag = b.Obj("sandbag", truck.transform, typeof(Animation));
+		truck.GetComponent<ExplorerTruck>().roundTime = 2f;
+		truck.GetComponent<ExplorerTruck>().truckSpeed = 1f;
+		// The scoop factory beside it: a facility.
+		GameObject factory = b.Obj("SCOOPFACTORY", cave.transform, typeof(ProcessingFacilityManager), typeof(ObjectManager), typeof(BoxCollider));
+		factory.GetComponent<BoxCollider>().size = new Vector3(3f, 3f, 1f);
+		factory.tag = "GameObject";
+		factory.transform.localPosition = new Vector3(5f, -1f, 0f);
+		factory.GetComponent<ProcessingFacilityManager>().m_ProcessingFacilityId = 24;
+		// Until it is rebuilt, the broken cave stands there instead: touching it calls its OnTap.
+		GameObject broken = b.Obj("BrokenCave", locater.transform, typeof(ExtendBuildingObject), typeof(BrokenExplorerCave), typeof(BoxCollider), typeof(ButtonOnGame));
+		broken.GetComponent<BoxCollider>().size = new Vector3(5f, 4f, 1f);
+		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "callbackObject", broken);
+		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "method", "OnTap");
+		broken.GetComponent<ButtonOnGame>().touchType = ButtonOnGame.TouchType.Begin;
+		SceneBuilder.Set(broken.GetComponent<ExtendBuildingObject>(), "m_Price", 10000);
+		SceneBuilder.Set(broken.GetComponent<ExtendBuildingObject>(), "m_BuildTime", 3600);
+		// The cats that rebuild it come over the bridge to four places before it, and go back the same way.
+		Vector3 front = CavePosition + new Vector3(0f, -3f, 0f);
+		SceneBuilder.Set(broken.GetComponent<ExtendBuildingObject>(), "m_ToCheckPoints", new[] { front });
+		SceneBuilder.Set(broken.GetComponent<ExtendBuildingObject>(), "m_BackCheckPoints", new[] { front });
+		SceneBuilder.Set(broken.GetComponent<ExtendBuildingObject>(), "m_WorkPoints",
+			new[] { front + Vector3.left * 2f, front + Vector3.right * 2f, front + Vector3.left * 4f, front + Vector3.right * 4f });
+		ExplorerController explorers = island.transform.Find("ExplorerController").GetComponent<ExplorerController>();
+		SceneBuilder.Set(explorers, "m_ExplorerLocater", locater);
+		explorers.m_ExplorerCave = cave;
+		explorers.m_BrokenExplorerCave = broken.GetComponent<ExtendBuildingObject>();
+		explorers.m_ExplorerManager = explorer;
+
+		var dialogs = SceneBuilder.Get<List<GameObject>>(ui.GetComponent<UIController>(), "m_DialogList");
+		dialogs.AddRange(Dialogs(b, ui.transform, "ExtendCave"));
+		// Its button pays for the rebuilding.
+		GameObject extend = ui.transform.Find("DialogExtendCave").gameObject;
+		b.Button("ConsumeButton", extend.transform, extend, UI(0f, -150f), new Vector2(200f, 80f));
+		ExplorerItemDialog finds = ui.transform.Find("DialogExplorerItem").GetComponent<ExplorerItemDialog>();
+		finds.m_CloseButton = finds.transform.Find("CloseButton").GetComponent<BoxCollider>();
 	}
 
 	static void ExplorerWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		UIController uic = ui.GetComponent<UIController>();
+		// The scoop factory comes with the cave: it is never built, so it has no building cover.
+		island.transform.Find("ExplorerLocater/ExplorerCave/SCOOPFACTORY").GetComponent<ProcessingFacilityManager>().m_BuildingCover = null;
+		// The cats that rebuild the broken cave are the island's cats.
+		SceneBuilder.Set(island.transform.Find("ExplorerLocater/BrokenCave").GetComponent<ExtendBuildingObject>(), "m_GateNyan_Prefab",
+			SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab"));
+		// The scoops' popup: each scoop an icon to touch, with its count.
+		GameObject popup = uic.m_ExplorerPopUp;
+		var icons = new List<exSprite>();
+		foreach (string scoop in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST" }) {
+			GameObject icon = b.Obj(scoop, popup.transform, typeof(BoxCollider), typeof(exSprite), typeof(Animation));
+			icon.tag = "UIObject";
+			icon.GetComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+			Clips(icon, 0.2f, "SelectObjectAnimation", "ReleaseObjectAnimation");
+			b.Obj("Count", b.Obj("Counter", icon.transform, typeof(exSpriteBorder)).transform, typeof(TextMesh), typeof(TextMeshHelper));
+			icons.Add(icon.GetComponent<exSprite>());
+		}
+		ExplorerPopUpHelper helper = popup.AddComponent<ExplorerPopUpHelper>();
+		helper.m_Icons = icons.ToArray();
+		helper.m_Bg = b.Obj("Bg", popup.transform, typeof(exSprite)).GetComponent<exSprite>();
+
+		// The shop button's badges (UIController.BadgeType), which the Snoopy and Funassyi events light; the shop part may have made them.
+		if (uic.m_ShopBadges.Length == 0) {
+			Transform shop = ui.transform.Find("SHOP") ?? ui.transform;
+			uic.m_ShopBadges = Array.ConvertAll(Enum.GetNames(typeof(UIController.BadgeType)), type => new UIController.BadgeContainer {
+				badge = b.Obj("Badge" + type, shop, typeof(exSprite)).GetComponent<exSprite>(),
+				text = b.Obj("BadgeText" + type, shop, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>() });
+		}
+
+		// The finds' window shows up to eight finds and the rubies the lottery gave; its close button works once the finds are shown.
+		ExplorerItemDialog finds = ui.transform.Find("DialogExplorerItem").GetComponent<ExplorerItemDialog>();
+		for (int i = 0; i < 8; i++) {
+			finds.m_ItemSprites.Add(b.Obj("Item" + i, finds.transform, typeof(exSprite), typeof(ItemIconSprite)).GetComponent<ItemIconSprite>());
+			finds.m_ItemCountFonts.Add(b.Obj("Count" + i, finds.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>());
+			finds.m_ItemCountBgs.Add(b.Obj("CountBg" + i, finds.transform, typeof(exSpriteBorder)).GetComponent<exSpriteBorder>());
+		}
+		Clips(finds.gameObject, 1f, "OpenExplorerItemDialog");
+		finds.animation.GetClip("OpenExplorerItemDialog").AddEvent(new AnimationEvent { time = 1f, functionName = "FinishEffects" });
+		Animate(finds.transform);
+	}
+
+	// The parts of a window that its code plays: each has a clip of a fifth of a second (the art is not here).
+	static void Animate(Transform window)
+	{
+		foreach (Transform part in window.GetComponentsInChildren<Transform>(true)) {
+			if (part == window || part.GetComponents<Collider>().Length > 0 || part.GetComponents<Animation>().Length > 0) continue;
+			part.gameObject.AddComponent<Animation>().clip = new AnimationClip { name = part.name, length = 0.2f };
+		}
 	}
 }

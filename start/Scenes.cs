@@ -72,6 +72,7 @@ public static partial class Scenes
 		+ "OrderLine OutputSimple Password PresentBox PresentGet PreviewIslandDeco RockStarItem RodHint SHOP ScreenShot SearchMeowing "
 		+ "SerialInput ShopLevel ShopOrder SuccessionBuy TextureDownloadError TimeoutRetry UseRuby WebView YesBack YesNo";
 	static readonly string[] DialogClasses = { "LevelUp:LvUpDialog", "FishingLevelUp:LvUpFishingDialog", "BuildingExtend:ExtendBuildingDialog",
+		"ExtendCave:ExtendBuildingDialog", "FlowerPointEvent:ClearFlowerPointEventDialog",
 		"Nekocan:NekocanItemDialog", "IslandName:UpdateIslandNameDialog", "CheckInviteMode:DialogCheckInvite", "CheckInviteMethod:DialogCheckInvite",
 		"OutputSimple:SimpleDialog", "Input:FriendNormalInput" };
 

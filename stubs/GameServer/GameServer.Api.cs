@@ -17,7 +17,7 @@ public static partial class GameServer
 
 	static readonly Dictionary<string, Func<Call, object>> s_Apis = new Dictionary<string, Func<Call, object>>
 	{
-		{ "/server/status", c => Ok },
+		{ "/server/status", Status },
 		{ "/user/create", CreateUser },
 		{ "/user/my", U((c, u) => My(u)) },
 		{ "/debug/errorcookie", U((c, u) => My(u)) },
@@ -51,8 +51,8 @@ public static partial class GameServer
 		{ "/catfood/getitem", U(Reward("targetUser")) },
 		{ "/flower/getitem", U(Reward("targetUser")) },
 		{ "/event/getfunassyiitem", U(Reward("targetUser")) },
-		{ "/explorer/rubylottery", U((c, u) => new { IS_WIN = false, RUBY_COUNT = 0 }) },
-		{ "/event/eventcurrencystatus", c => new { eventId = c.Int("eventId"), itemId = c.Int("itemId"), count = c.Int("count"), totalCount = c.Int("totalCount") } },
+		{ "/explorer/rubylottery", U(RubyLottery) },
+		{ "/event/eventcurrencystatus", U(EventCurrencyStatus) },
 		{ "/fishing/seteventparam", c => new { versionId = c.Int("version"), alreadyGotPresentNum = 0 } },
 		{ "/flower/seteventparam", U(EventPoints) },
 		{ "/explorer/seteventparam", U(EventPoints) },
@@ -242,7 +242,7 @@ public static partial class GameServer
 		};
 	}
 
-	// The point events running: their key, and the points at which each of their presents is given.
+	// The point events running (as the settings give them): their key, and the points at which each of their presents is given.
 	public static readonly Dictionary<string, int[]> EventTargets = new Dictionary<string, int[]>();
 
 	// The points of an event sent: each target reached puts a present of 10 rubies into the box, once.

@@ -26,4 +26,6 @@ public class ServerUser
 	public HashSet<int> Achievements = new HashSet<int>();
 	public List<ServerPresent> Presents = new List<ServerPresent>();
 	public Dictionary<string, int> EventPresents = new Dictionary<string, int>();
+	public int Explorings;
+	public Dictionary<int, int[]> EventCurrency = new Dictionary<int, int[]>();
 }

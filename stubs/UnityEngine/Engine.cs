@@ -243,6 +243,9 @@ namespace UnityEngine
 				object y = top.Current;
 				if (y is IEnumerator) { c.m_Routines.Push((IEnumerator)y); continue; }
 				c.m_Wait = y;
+				// Coroutines waiting for the same moment resume in the order they began to wait, as Unity's do.
+				s_Coroutines.Remove(c);
+				s_Coroutines.Add(c);
 				c.m_Frame = Time.frameCount;
 				c.m_YieldedAtEnd = s_InEndOfFrame;
 				if (y is WaitForSeconds) c.m_WakeTime = Time.time + ((WaitForSeconds)y).m_Seconds;
