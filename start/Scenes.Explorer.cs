@@ -33,12 +33,16 @@ public static partial class Scenes
 		factory.tag = "GameObject";
 		factory.transform.localPosition = new Vector3(5f, -1f, 0f);
 		factory.GetComponent<ProcessingFacilityManager>().m_ProcessingFacilityId = 24;
+		// The scoops made wait there hidden, until the player takes them.
+		Transform made = b.Obj("Completion", factory.transform).transform;
+		exSprite[] scoops = factory.GetComponent<ProcessingFacilityManager>().m_CompletionItem;
+		for (int i = 0; i < scoops.Length; i++) {
+			scoops[i] = b.Obj("Item" + i, made, typeof(exSprite)).GetComponent<exSprite>();
+			scoops[i].gameObject.SetActive(false);
+		}
 		// Until it is rebuilt, the broken cave stands there instead: touching it calls its OnTap.
-		GameObject broken = b.Obj("BrokenCave", locater.transform, typeof(ExtendBuildingObject), typeof(BrokenExplorerCave), typeof(BoxCollider), typeof(ButtonOnGame));
-		broken.GetComponent<BoxCollider>().size = new Vector3(5f, 4f, 1f);
-		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "callbackObject", broken);
-		SceneBuilder.Set(broken.GetComponent<ButtonOnGame>(), "method", "OnTap");
-		broken.GetComponent<ButtonOnGame>().touchType = ButtonOnGame.TouchType.Begin;
+		GameObject broken = b.Obj("BrokenCave", locater.transform, typeof(ExtendBuildingObject), typeof(BrokenExplorerCave));
+		Touched(b, broken, "OnTap").GetComponent<BoxCollider>().size = new Vector3(5f, 4f, 1f);
 		SceneBuilder.Set(broken.GetComponent<ExtendBuildingObject>(), "m_Price", 10000);
 		SceneBuilder.Set(broken.GetComponent<ExtendBuildingObject>(), "m_BuildTime", 3600);
 		// The cats that rebuild it come over the bridge to four places before it, and go back the same way.
@@ -53,13 +57,38 @@ public static partial class Scenes
 		explorers.m_BrokenExplorerCave = broken.GetComponent<ExtendBuildingObject>();
 		explorers.m_ExplorerManager = explorer;
 
+		Quiz(b, island, ui);
+		EventObjects(b, island);
+		// The Funassyi moles that come up while the pear event runs: touched, they drop a pear.
+		AnimalController animals = island.transform.Find("AnimalController").GetComponent<AnimalController>();
+		animals.m_FunassyiMole = FunassyiMolePrefab("FunassyiMole", false);
+		animals.m_BigFunassyiMole = FunassyiMolePrefab("BigFunassyiMole", true);
+
+		// The ship anchors at the seaside (GameCamera.POSITION_SEASIDE looks at it), its hull to the right of where it stands: touching it sets sail.
+		GameObject ship = island.transform.Find("Ship").gameObject;
+		ship.tag = "NonColorChangGameObject";
+		ship.AddComponent<BoxCollider>();
+		ship.GetComponent<BoxCollider>().center = new Vector3(3f, 1f, 0f);
+		ship.GetComponent<BoxCollider>().size = new Vector3(8f, 5f, 1f);
+		ship.AddComponent<Animation>();
+		Clips(ship, 2f, "ShipEnterPort", "ShipStartVoyage");
+		ship.animation.GetClip("ShipEnterPort").AddEvent(new AnimationEvent { time = 2f, functionName = "OnFinishEnterPort" });
+		ship.animation.GetClip("ShipStartVoyage").AddEvent(new AnimationEvent { time = 1f, functionName = "OnReachRelayPointVoyage" });
+		ship.animation.GetClip("ShipStartVoyage").AddEvent(new AnimationEvent { time = 2f, functionName = "OnFinishStartVoyage" });
+
 		var dialogs = SceneBuilder.Get<List<GameObject>>(ui.GetComponent<UIController>(), "m_DialogList");
 		dialogs.AddRange(Dialogs(b, ui.transform, "ExtendCave"));
 		// Its button pays for the rebuilding.
 		GameObject extend = ui.transform.Find("DialogExtendCave").gameObject;
 		b.Button("ConsumeButton", extend.transform, extend, UI(0f, -150f), new Vector2(200f, 80f));
+		// The finds' and the cat food's windows close by their close button once their show is over.
 		ExplorerItemDialog finds = ui.transform.Find("DialogExplorerItem").GetComponent<ExplorerItemDialog>();
 		finds.m_CloseButton = finds.transform.Find("CloseButton").GetComponent<BoxCollider>();
+		NekocanItemDialog nekocan = ui.transform.Find("DialogNekocan").GetComponent<NekocanItemDialog>();
+		nekocan.m_CloseButton = nekocan.transform.Find("CloseButton").GetComponent<BoxCollider>();
+		Transform can = b.Obj("NekocanBase", nekocan.transform, typeof(Animation)).transform;
+		Clips(can.gameObject, 1f, "NekocanAnimation");
+		Paths(b, can, "Item/Coin");
 	}
 
 	static void ExplorerWired(SceneBuilder b, GameObject island, GameObject ui)
@@ -103,6 +132,81 @@ public static partial class Scenes
 		Clips(finds.gameObject, 1f, "OpenExplorerItemDialog");
 		finds.animation.GetClip("OpenExplorerItemDialog").AddEvent(new AnimationEvent { time = 1f, functionName = "FinishEffects" });
 		Animate(finds.transform);
+		GameObject nekocan = ui.transform.Find("DialogNekocan").gameObject;
+		Clips(nekocan, 1f, "OpenNekocanItemDialog", "CloseNekocanItemDialog");
+		nekocan.animation.GetClip("OpenNekocanItemDialog").AddEvent(new AnimationEvent { time = 1f, functionName = "FinishEffects" });
+	}
+
+	// The point events' board and balloon (which EventController shows while an event runs): touching either sends the explorer points
+	// and opens the event news.
+	static void EventObjects(SceneBuilder b, GameObject island)
+	{
+		GameObject board = b.Obj("EventBoard", island.transform, typeof(EventBoard), typeof(Animation));
+		board.transform.position = new Vector3(-33f, 0f, -9f);
+		Clips(board, 1f, "EventBoardLoop");
+		SceneBuilder.Set(board.GetComponent<EventBoard>(), "m_Collider", Touched(b, board, "TapAction"));
+		GameObject balloon = b.Obj("EventBalloon", island.transform, typeof(EventBalloon));
+		balloon.transform.position = new Vector3(-30f, 2f, -7f);
+		SceneBuilder.Set(balloon.GetComponent<EventBalloon>(), "m_Collider", Touched(b, balloon, "TapAction"));
+		// Where the balloon floats over the order shop, for each of the shop's levels.
+		SceneBuilder.Set(balloon.GetComponent<EventBalloon>(), "m_ShopLevelOffsets", new List<Vector3>(new Vector3[10]));
+	}
+
+	// A collider on the island that calls method of target when touched.
+	static GameObject Touched(SceneBuilder b, GameObject target, string method)
+	{
+		GameObject go = b.Obj("Collider", target.transform, typeof(BoxCollider), typeof(ButtonOnGame));
+		go.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		SceneBuilder.Set(go.GetComponent<ButtonOnGame>(), "callbackObject", target);
+		SceneBuilder.Set(go.GetComponent<ButtonOnGame>(), "method", method);
+		go.GetComponent<ButtonOnGame>().touchType = ButtonOnGame.TouchType.Begin;
+		return go;
+	}
+
+	// The quiz: a window of the house where a question comes now and then, and the panel that asks it with four answers.
+	static void Quiz(SceneBuilder b, GameObject island, GameObject ui)
+	{
+		GameObject panel = b.Obj("QuizPanel", ui.transform, typeof(QuizPanel), typeof(Animation));
+		panel.SetActive(false);
+		b.Button("CloseButton", panel.transform, panel, UI(300f, 200f), new Vector2(80f, 80f));
+		// Its background, behind the answers, closes it once the question is answered.
+		b.Button("Bg", panel.transform, panel, UI(0f, 0f) + new Vector3(0f, 0f, 10f), new Vector2(800f, 560f));
+		var answers = new QuizSelectButton[4];
+		for (int i = 0; i < answers.Length; i++) {
+			GameObject answer = b.Button("Select" + i, panel.transform, panel, UI(i % 2 == 0 ? -150f : 150f, i < 2 ? 50f : -100f), new Vector2(250f, 100f)).gameObject;
+			answers[i] = answer.AddComponent<QuizSelectButton>();
+			SceneBuilder.Set(answers[i], "icon", b.Obj("Icon", answer.transform, typeof(exSprite), typeof(ItemIconSprite)).GetComponent<ItemIconSprite>());
+			SceneBuilder.Set(answers[i], "name", b.Obj("Name", answer.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>());
+		}
+		SceneBuilder.Set(panel.GetComponent<QuizPanel>(), "SelectButton4", answers);
+		SceneBuilder.Get<List<GameObject>>(ui.GetComponent<UIController>(), "m_DialogList").Add(panel);
+		b.Obj("QuizController", island.transform, typeof(QuizController));
+		// The window stands by the house, to the upper right of the first screen.
+		GameObject window = b.Obj("QuizWindow", island.transform, typeof(BoxCollider), typeof(QuizWindow));
+		window.tag = "GameObject";
+		window.transform.position = new Vector3(-24f, -1f, -10f);
+		window.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		SceneBuilder.Set(window.GetComponent<QuizWindow>(), "collider", window.GetComponent<BoxCollider>());
+	}
+
+	static FunassyiMoleAnimationManager FunassyiMolePrefab(string name, bool big)
+	{
+		GameObject mole = (GameObject)Resources.Load("start/" + name);
+		mole.tag = "FieldAnimal";
+		mole.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		mole.GetComponent<FunassyiMoleAnimationManager>().m_IsBigAnimal = big;
+		return mole.GetComponent<FunassyiMoleAnimationManager>();
+	}
+
+	// The cat food that appears on a friend's island: touched (its tag), it gives what the server draws (DialogNekocan).
+	static GameObject CatFoodPrefab()
+	{
+		GameObject food = (GameObject)Resources.Load("start/CatFood");
+		food.tag = "CATFOOD";
+		food.GetComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 1f);
+		food.GetComponent<CatFood>();
+		food.GetComponent<ObjectManager>();
+		return food;
 	}
 
 	// The parts of a window that its code plays: each has a clip of a fifth of a second (the art is not here).

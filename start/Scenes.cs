@@ -180,6 +180,7 @@ public static partial class Scenes
 		gc.m_MainCamera = game;
 		gc.m_Game = island;
 		gc.m_UI = ui;
+		gc.m_CatFood = CatFoodPrefab();
 		// The boxes that hold the island's objects stand in the island.
 		foreach (System.Reflection.FieldInfo f in typeof(GameController).GetFields())
 			if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Box")) f.SetValue(gc, b.Obj(f.Name.Substring(2), island.transform));

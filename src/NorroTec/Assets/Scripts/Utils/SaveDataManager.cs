@@ -1508,6 +1508,7 @@ public class SaveDataManager
         ExplorerPointEventController.I.m_SaveData = data.explorerPointEvent;
         EventObjectsController.I.m_SaveData = data.eventObjects;
         FunctionController.I.m_FunctionNoteSaveData = data.functionNote;
+        QuizController.LoadSaveData(null);
 
         //探検
         try

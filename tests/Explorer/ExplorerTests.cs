@@ -1,0 +1,149 @@
+// The explorers and events: the explorer cave and its finds, the point events, the quiz and the ship, played from the start (GameRun).
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+[Collection("Engine")]
+public class ExplorerTests
+{
+	// From the first screen, two pans up and one to the right bring the explorer cave to the middle (it stands at 420 360).
+	static readonly string[] ToTheCave = { "drag 700 500 100 100", "drag 700 500 100 100", "drag 700 300 100 300", "wait 3" };
+	// Once the cave is touched, the camera centres it: the scoop's icon of its popup is then at 320 368.
+	const string Cave = "tap 420 360", Scoop = "tap 320 368", Close = "tap 780 520";
+	// Six finds worth 17 points for the explorer point event (a silver 1, a gold 2, a diamond 10).
+	static readonly string[] Finds = { "EXPLORERGOLD", "EXPLORERGOLD", "EXPLORERDIAMOND", "EXPLORERSILVER", "EXPLORERSILVER", "EXPLORERSILVER" };
+	const long Hour = 3601L * TimeSpan.TicksPerSecond;
+
+	static string[] Play(params string[] steps)
+	{
+		return GameRun.NextPlay.Concat(steps).ToArray();
+	}
+
+	// The device's save edited between two launches, as time passing or an earlier play would leave it.
+	static void Edit(GameRun run, Action<JsonObject> change)
+	{
+		JsonObject prefs = run.Prefs();
+		JsonObject save = run.SaveData();
+		change(save);
+		prefs["savedata"] = save.ToJsonString();
+		File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), prefs.ToJsonString());
+	}
+
+	// An explorer came back an hour ago with the finds given.
+	static void Explored(JsonObject save, params string[] finds)
+	{
+		JsonObject exploring = save["explorer"]["exploringInfo"].AsObject();
+		exploring["item"] = "EXPLORERSCOOP";
+		exploring["time"] = (DateTime.Now.Ticks - Hour).ToString();
+		exploring["deliverables"] = new JsonArray(finds.Select(f => (JsonNode)f).ToArray());
+	}
+
+	static int Item(JsonObject save, string item)
+	{
+		return (int)save["user"]["itemcount"][(int)Enum.Parse<ItemList>(item)];
+	}
+
+	// The broken cave opens to a player of level 35 whose bridge is built, for its price and an hour's work; then an explorer
+	// sent with a scoop brings back finds, and the server's lottery gives rubies every second time. Without a scoop, none goes.
+	[Fact]
+	public void ExplorerCaveRebuiltAtLevel35SendsExplorersThatBringFinds()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 34;
+			save["user"]["money"] = 20000;
+			save["map"]["extend_area"] = new JsonArray(20);
+		})) {
+			string log = run.Play(Play(ToTheCave.Append(Cave).Append("wait 1").ToArray()));
+			Assert.Contains("[start] the point is on Game/ExplorerLocater/BrokenCave", log);
+			Assert.Matches(@"\[start\] the island says: \D*35", log);
+			Assert.DoesNotContain("DialogExtendCave", log);
+
+			Edit(run, save => save["user"]["lv"] = 35);
+			log = run.Play(Play(ToTheCave.Concat(new[] { Cave, "wait 1", "tap 480 170", "wait 2" }).ToArray()));
+			Assert.Contains("[start] window in front: DialogExtendCave", log);
+			Assert.Contains("[start] money: 20000 -> 10000", log);
+			Assert.NotEqual("0", (string)run.SaveData()["explorer"]["brokenInfo"]["extendStartTime"]);
+
+			// An hour later the cave is open, and its first explorer is back.
+			Edit(run, save => {
+				JsonNode broken = save["explorer"]["brokenInfo"];
+				broken["extendStartTime"] = (long.Parse((string)broken["extendStartTime"]) - Hour).ToString();
+				Explored(save, Finds);
+			});
+			log = run.Play(Play(ToTheCave.Concat(new[] { Cave, "wait 2", Close, "wait 2", Close, "wait 2", Cave, "wait 1", Scoop, "wait 1" }).ToArray()));
+			Assert.Contains("[start] the point is on Game/ExplorerLocater/ExplorerCave", log);
+			Assert.Contains("[start] EXPLORERGOLD: 0 -> 2", log);
+			Assert.Contains("[start] EXPLORERDIAMOND: 0 -> 1", log);
+			Assert.Contains("[start] window in front: DialogExplorerItem (0)", log);
+			Assert.Contains("[start] window in front: DialogCaution", log);
+			Assert.False((bool)run.SaveData()["explorer"]["exploringInfo"]["isExploring"]);
+
+			// The second explorer wins the lottery; with a scoop, the next one sets off.
+			Edit(run, save => {
+				Explored(save, Finds.Take(2).ToArray());
+				save["user"]["itemcount"][(int)ItemList.EXPLORERSCOOP] = 1;
+			});
+			log = run.Play(Play(ToTheCave.Concat(new[] { Cave, "wait 2", Close, "wait 2", Cave, "wait 1", Scoop, "wait 1" }).ToArray()));
+			Assert.Contains("[start] window in front: DialogExplorerItem (5)", log);
+			Assert.Contains("[start] EXPLORERSCOOP: 1 -> 0", log);
+			JsonObject saved = run.SaveData();
+			Assert.True((bool)saved["explorer"]["exploringInfo"]["isExploring"]);
+			Assert.Equal(4, Item(saved, "EXPLORERGOLD"));
+			Assert.Equal(5, (int)run.Server()[0]["Gold"]);
+		}
+	}
+
+	// The events of the server's settings run from the start; finds worth 17 points pass the explorer point event's first target
+	// (10): its window opens, and the board touched sends the points, for which the server puts the target's present in the box.
+	[Fact]
+	public void ExplorerPointEventCountsTheFindsAndTheBoardPaysItsPresent()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 35;
+			save["explorer"]["brokenInfo"]["hasExtended"] = true;
+			Explored(save, Finds);
+		})) {
+			string log = run.Play(Play(ToTheCave.Concat(new[] { Cave, "wait 2", Close, "wait 2", Close, "wait 2",
+				"drag 100 100 700 500", "drag 100 100 700 500", "drag 100 300 700 300", "wait 3", "tap 240 520", "wait 3" }).ToArray()));
+			Assert.Contains("IS_SNOOPY_COIN_CAMPAIGN:True", log);
+			Assert.Matches(@"\[Coin Order Event\]Time Remaining:[1-9]", log);
+			Assert.Contains("[start] window in front: DialogExplorerPointEvent", log);
+			Assert.Contains("[start] the point is on Game/EventBoard/Collider", log);
+			Assert.Contains("[start] window in front: DialogEventNews", log);
+			JsonObject saved = run.SaveData();
+			Assert.Equal("EXPLORERPOINT1", (string)saved["explorerPointEvent"]["key"]);
+			Assert.Equal(17, (int)saved["explorerPointEvent"]["point"]);
+			Assert.Equal("FLOWERPOINT1", (string)saved["flowerPointEvent"]["key"]);
+			Assert.Single(run.Server()[0]["Presents"].AsArray(), p => (string)p["text"] == "EXPLORERPOINT1");
+		}
+	}
+
+	// A question comes to the house's window: its panel offers four answers, the right one among them (at level 1, the apple tree's
+	// apple or the egg's chicken); once one is chosen, the panel closes from its background and the window waits for the next question.
+	[Fact]
+	public void QuizComesToTheWindowAndIsAnswered()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			string log = run.Play(Play("wait 25", "tap 600 480", "wait 1", "tap 330 370", "wait 1", "tap 480 320", "wait 2", "tap 600 480", "wait 1"));
+			string panel = log.Split('\n').Single(l => l.StartsWith("[start] window in front: QuizPanel"));
+			string[] answers = panel.Substring(panel.IndexOf('(') + 1).TrimEnd(')', '\r').Split(" | ");
+			Assert.Equal(4, answers.Length);
+			Assert.Contains(answers, a => a == "リンゴ" || a == "ニワトリ");
+			Assert.Contains("[start] the point is on UI/QuizPanel/Select0", log);
+			Assert.Contains("[start] window in front: none", log);
+		}
+	}
+
+	// The ship anchors at the seaside: touched, it sets sail and the island map opens.
+	[Fact]
+	public void ShipTouchedSetsSailToTheIslandMap()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			string log = run.Play(Play("drag 700 100 845 464", "wait 2", "tap 140 200", "wait 4"));
+			Assert.Contains("[start] the point is on Game/Ship", log);
+			Assert.Contains("[start] window in front: DialogMoveFriendIsland", log);
+		}
+	}
+}
