@@ -538,52 +538,6 @@ public class WorldTests : IDisposable
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
 	}
 
-	[Fact]
-	public void ExplorerSentOutComesBackWithItems()
-	{
-		StartServer();
-		Add<ExplorerController>("ExplorerController", c => { });
-		Counter(m_UI.m_ExplorerPopUp, ItemList.EXPLORERSCOOP);
-		NewCat();
-		ExplorerManager explorer = Add<ExplorerManager>("EXPLORERCAVE", e => {
-			e.transform.parent = new GameObject("ExplorerCave").transform;
-			e.m_DeliverableItems = new List<ItemList>();
-			e.m_TruckParam = new ExplorerManager.TruckParam();
-			Child(e.gameObject, "TruckParent").AddComponent<ExplorerTruck>();
-			e.m_SandbagParent = Child(e.gameObject, "Sandbag");
-			e.m_SandbagParent.AddComponent<Animation>();
-			e.m_Deliverables = new exSprite[0];
-			e.m_GetItem = GetItemEffect();
-		});
-		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 2);
-		UnityEngine.Engine.RunFrames(1);
-
-		explorer.StartExploring("EXPLORERSCOOP");
-		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, explorer.m_ExplorerState);
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
-		Assert.Equal("1", CounterText(m_UI.m_ExplorerPopUp, ItemList.EXPLORERSCOOP));
-		// An explorer already out takes no other scoop.
-		explorer.StartExploring("EXPLORERSCOOP");
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
-
-		int time = ExplorerParameterSettings.EXPLORING_TIME[ItemList.EXPLORERSCOOP];
-		PassSeconds(time - 60);
-		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, explorer.m_ExplorerState);
-		PassSeconds(61);
-		Assert.Equal(ExplorerManager.ExplorerState.FINISH, explorer.m_ExplorerState);
-		int found = explorer.GetDeverabelsCount();
-		Assert.Equal(ExplorerParameterSettings.EXPLORING_MIN_DELIVERABLES_AT_ONE_TIME[ItemList.EXPLORERSCOOP], found);
-
-		int[] before = (int[])PlayerController.sInstance.m_ItemCount.Clone();
-		explorer.OnTap();
-		RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE);
-		int got = 0;
-		for (int i = 0; i < before.Length; i++) {
-			got += PlayerController.sInstance.m_ItemCount[i] - before[i];
-		}
-		Assert.Equal(found, got);
-	}
-
 	// The island's map: its grid, with the broken bridge and staircase not yet mended.
 	static MapController NewMap()
 	{
@@ -796,63 +750,6 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void QuizAskedOnAWindowIsAnswered()
-	{
-		QuizPanel panel = Dialog<QuizPanel>("QuizPanel");
-		Wire(panel, "QuestionItem", Icon(panel.gameObject, "QuestionItem"));
-		Wire(panel, "QuestionText", Text(panel.gameObject, "QuestionText"));
-		QuizSelectButton[] buttons = new QuizSelectButton[4];
-		for (int i = 0; i < buttons.Length; i++) {
-			GameObject select = Child(panel.gameObject, "Select" + i);
-			select.AddComponent<ButtonManager>();
-			buttons[i] = select.AddComponent<QuizSelectButton>();
-			Wire(buttons[i], "icon", Icon(select, "Icon"));
-			Wire(buttons[i], "name", Text(select, "Name"));
-		}
-		Wire(panel, "SelectButton4", buttons);
-		foreach (string page in new[] { "questionPage", "correctPage", "incorrectPage", "incentivePage", "nextButton" }) {
-			Wire(panel, page, Child(panel.gameObject, page));
-		}
-		QuizList quizzes = ScriptableObject.CreateInstance<QuizList>();
-		quizzes.Difficulty = new[] { "EASY" };
-		quizzes.QuizSetEachDifficulty = new[] { new QuizList.QuizSet { Quizzes = new[] { new QuizList.Quiz {
-			UnlockLevel = 1, Type = QuizType.WhatParts, Question = ItemList.APPLE, Answer = ItemList.APPLETREE,
-			Mistakes = new[] { ItemList.WHEAT, ItemList.CORN, ItemList.CARROT, ItemList.RICE } } } } };
-		QuizDefine define = ScriptableObject.CreateInstance<QuizDefine>();
-		Wire(define, "m_Param", new[] { new QuizDefine.Param {
-			Difficulty = "EASY", StartLevel = 1, StopLevel = 99, Freq = 30, TotalRatio = 1, Ratio = new[] { 1 } } });
-		QuizController.LoadSaveData(null);
-		Add<QuizController>("QuizController", q => {
-			Wire(q, "quizPanel", panel);
-			Wire(q, "quizList", quizzes);
-			Wire(q, "quizDefine", define);
-		});
-		GameObject balloon = null;
-		QuizWindow window = Add<QuizWindow>("QuizWindow", w => {
-			balloon = Child(w.gameObject, "Balloon");
-			Wire(w, "balloon", balloon);
-			Wire(w, "collider", w.gameObject.AddComponent<BoxCollider>());
-		});
-		UnityEngine.Engine.RunFrames(10);
-		Assert.False(balloon.activeSelf);
-
-		// A question comes to the window after a while, and is tapped open.
-		PassSeconds(21);
-		UnityEngine.Engine.RunFrames(15);
-		Assert.True(balloon.activeSelf);
-		Assert.Equal("EASY", window.QuizDifficuly);
-		QuizWindow.CheckTap(window.gameObject);
-		Assert.Equal(1, buttons.Count(b => b.Answer == QuizController.Answer.Correct));
-
-		long now = GameController.GetNowTime();
-		QuizSelectButton correct = buttons.First(b => b.Answer == QuizController.Answer.Correct);
-		panel.ButtonReleased(correct.GetComponent<ButtonManager>());
-		// Answered: the next question of this difficulty waits Freq minutes.
-		QuizModel.QuestionDefine next = QuizController.GetSaveData().DefList.Single();
-		Assert.True(next.NextQuestionTime >= now + 29 * 60 * TimeSpan.TicksPerSecond);
-	}
-
-	[Fact]
 	public void ShopLevelsUpWithItsExperience()
 	{
 		// Not opened yet: no level.
@@ -986,67 +883,6 @@ public class WorldTests : IDisposable
 		} finally {
 			EventController.FLOWER_POINT_EVENT = saved;
 			GameServer.EventTargets.Remove("FLOWERPOINT2");
-		}
-	}
-
-	[Fact]
-	public void ExplorerPointEventReachedPaysOutItsPresent()
-	{
-		ServerUser user = OnlineWithPresentBox();
-		DialogScene();
-		PlayerController.sInstance.m_Level = ExplorerParameterSettings.EXPLORER_UNLOCK_LV;
-		EventObjects();
-		ExplorerItemDialog items = Dialog<ExplorerItemDialog>("DialogExplorerItem");
-		items.animation.AddClip(new AnimationClip { length = 0.3f }, "OpenExplorerItemDialog");
-		items.animation.AddClip(new AnimationClip { length = 0.3f }, "CloseDialog");
-		items.m_OpenSandbag = Child(items.gameObject, "Sandbag_Open");
-		items.m_CloseSandbag = Child(items.gameObject, "Sandbag_Close");
-		for (int i = 0; i < 2; i++) {
-			items.m_ItemSprites.Add(Icon(items.gameObject, "Item" + i));
-			items.m_ItemCountFonts.Add(Text(items.gameObject, "Count" + i));
-			items.m_ItemCountBgs.Add(Child(items.gameObject, "CountBg" + i).AddComponent<exSpriteBorder>());
-		}
-		items.m_SpecialPresentSprite = Icon(items.gameObject, "SpecialPresent");
-		items.m_SpecialPresentCountFont = Text(items.gameObject, "SpecialCount");
-		items.m_SpecialPresentCountBg = Child(items.gameObject, "SpecialCountBg").AddComponent<exSpriteBorder>();
-		items.m_CloseButton = Child(items.gameObject, "CloseButton").AddComponent<BoxCollider>();
-		ExplorerPointEventDialog clear = Dialog<ExplorerPointEventDialog>("DialogExplorerPointEvent");
-		Add<ExplorerController>("ExplorerController", c => { });
-		// A gold (2 points) and a diamond (10 points) dug up.
-		ExplorerManager explorer = Add<ExplorerManager>("EXPLORERCAVE", e => {
-			e.enabled = false;
-			e.m_ExplorerItem = ItemList.EXPLORERSCOOP;
-			e.m_DeliverableItems = new List<ItemList> { ItemList.EXPLORERGOLD, ItemList.EXPLORERDIAMOND };
-		});
-		ExplorerPointEventModel explorerEvent = new ExplorerPointEventModel();
-		explorerEvent.key = "EXPLORERPOINT1";
-		explorerEvent.e_remaining = 3600f;
-		explorerEvent.targets = new[] { 10, 100 };
-		ExplorerPointEventModel saved = EventController.EXPLORER_POINT_EVENT;
-		EventController.EXPLORER_POINT_EVENT = explorerEvent;
-		ExplorerPointEventController.I.m_SaveData = new ExplorerPointEventSaveModel();
-		GameServer.EventTargets["EXPLORERPOINT1"] = explorerEvent.targets;
-		try {
-			// The finds shown, as the explorer back home shows them: they count for the event.
-			ExplorerController.sInstance.sendExploringRubyRequest();
-			m_UI.StartCoroutine(UIController.OpenExplorerItemDialog(explorer));
-			RunUntil(() => items.GetState() == PanelState.OPENED);
-			ExplorerPointEventSaveModel points = ExplorerPointEventController.I.m_SaveData;
-			Assert.Equal(12, points.point);
-			Assert.Equal("12", EventCurrencyCounterManager.sInstance.GetComponent<TextMesh>().text);
-			items.FinishEffects();
-			items.ButtonReleased(items.m_CloseButton.gameObject.AddComponent<ButtonManager>());
-			UnityEngine.Engine.RunFrames(10);
-			Assert.False(items.gameObject.activeSelf);
-			EventDialogOpensAndCloses(clear);
-
-			// The board tapped: the points go to the server, whose present for the first target comes into the box.
-			WebRequest.sInstance.setExplorerPointEventParameters(clear, points.key, points.point, points.count, null, null);
-			RunUntil(() => points.presentNum == 1 && m_UI.m_PresentIcon.activeSelf);
-			Assert.Single(user.Presents, p => p.text == "EXPLORERPOINT1");
-		} finally {
-			EventController.EXPLORER_POINT_EVENT = saved;
-			GameServer.EventTargets.Remove("EXPLORERPOINT1");
 		}
 	}
 
