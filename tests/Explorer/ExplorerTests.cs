@@ -1,8 +1,11 @@
-// The explorers and events: the explorer cave and its finds, the point events, the quiz and the ship, played from the start (GameRun).
+// The explorers and events: the explorer cave and its finds, the point events, the quiz and the ship, played from the start (GameRun);
+// the cat food of a friend's island (whose visit the start does not reach yet) through the game's own classes.
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
@@ -145,5 +148,68 @@ public class ExplorerTests
 			Assert.Contains("[start] the point is on Game/Ship", log);
 			Assert.Contains("[start] window in front: DialogMoveFriendIsland", log);
 		}
+	}
+
+	// The cat food touched asks the server what it holds (on a friend's island whose id is not a tenth one: 100 coins), and the
+	// island can't be touched until DialogNekocan shows it.
+	[Fact]
+	public void CatFoodTouchedOnceShowsWhatTheServerGives()
+	{
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Repo(), "src", "Resources"));
+		UnityEngine.Engine.Reset();
+		GameServer.Start();
+		try {
+			Singleton<HTTP>.I.HttpHostType = HTTP_HOST.LOCALHOST;
+			Singleton<HTTP>.I.Start();
+			new GameObject("WebRequest").AddComponent<WebRequest>();
+			WebRequest.sInstance.CreateUserData();
+			RunUntil(() => WebRequest.sInstance.m_CreateFlag);
+			GameObject dialog = new GameObject("DialogNekocan");
+			dialog.SetActive(false);
+			dialog.AddComponent<Animation>();
+			NekocanItemDialog nekocan = dialog.AddComponent<NekocanItemDialog>();
+			nekocan.m_usedMaterial = new Material[0];
+			// The item's icon, hidden when coins are given.
+			nekocan.m_ItemSprite = new GameObject("Item", typeof(exSprite)).AddComponent<ItemIconSprite>();
+			nekocan.m_ItemSprite.gameObject.SetActive(false);
+			nekocan.m_ItemCountFont = new GameObject("Count", typeof(TextMesh)).AddComponent<TextMeshHelper>();
+			nekocan.m_ItemCountBg = new GameObject("CountBg").AddComponent<exSpriteBorder>();
+			nekocan.m_CloseButton = dialog.AddComponent<BoxCollider>();
+			GameObject can = new GameObject("NekocanBase", typeof(Animation));
+			can.transform.parent = dialog.transform;
+			Transform item = new GameObject("Item").transform;
+			item.parent = can.transform;
+			new GameObject("Coin").transform.parent = item;
+			UIController.AddDialog(dialog);
+			CatFood food = new GameObject("CATFOOD").AddComponent<CatFood>();
+			// On the island of the friend of id 2.
+			FriendIslandController.MoveIslandUserId = "2";
+
+			food.Tap();
+			Assert.False(TouchController.m_TouchableFlag);
+			RunUntil(() => dialog.activeSelf);
+			Assert.True(TouchController.m_TouchableFlag);
+			Assert.Equal("100", nekocan.m_ItemCountFont.GetComponent<TextMesh>().text);
+			Assert.True(can.transform.Find("Item/Coin").gameObject.activeSelf);
+			Assert.Equal(0, GameServer.Users.Single().Gold);
+		} finally {
+			FriendIslandController.MoveIslandUserId = null;
+			GameServer.Stop();
+			UnityEngine.Engine.Reset();
+		}
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 500 && !done(); i++) {
+			UnityEngine.Engine.RunFrames(1);
+			System.Threading.Thread.Sleep(5);
+		}
+		Assert.True(done());
+	}
+
+	static string Repo([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", ".."));
 	}
 }
