@@ -33,4 +33,6 @@ public class ServerUser
 	public HashSet<string> Serials = new HashSet<string>();
 	public List<ServerPresent> Presents = new List<ServerPresent>();
 	public Dictionary<string, int> EventPresents = new Dictionary<string, int>();
+	public int Explorings;
+	public Dictionary<int, int[]> EventCurrency = new Dictionary<int, int[]>();
 }
