@@ -132,7 +132,7 @@ public class ExplorerTests
 			string log = run.Play(Play("wait 25", "tap 600 480", "wait 1", "tap 330 370", "wait 1", "tap 480 320", "wait 2", "tap 600 480", "wait 1"));
 			string panel = log.Split('\n').Single(l => l.StartsWith("[start] window in front: QuizPanel"));
 			string[] answers = panel.Substring(panel.IndexOf('(') + 1).TrimEnd(')', '\r').Split(" | ");
-			Assert.Equal(4, answers.Length);
+			Assert.Equal(5, answers.Length);
 			Assert.Contains(answers, a => a == "リンゴ" || a == "ニワトリ");
 			Assert.Contains("[start] the point is on UI/QuizPanel/Select0", log);
 			Assert.Contains("[start] window in front: none", log);
