@@ -1,4 +1,6 @@
-// Stands in for the Unity engine: AudioSource, holds its clip and settings (no sound).
+// Stands in for the Unity engine: AudioSource, holds its clip and settings; playing says so in the log (no sound).
+using System;
+
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -9,7 +11,12 @@ namespace UnityEngine
 		public bool mute { get; set; }
 		public bool loop { get; set; }
 
-		public void Play() { }
-		public void PlayOneShot(AudioClip clip) { }
+		public void Play() { Played(clip); }
+		public void PlayOneShot(AudioClip clip) { Played(clip); }
+
+		void Played(AudioClip played)
+		{
+			Console.WriteLine("[sound] " + gameObject.name + " plays " + (played != null ? played.name : "no clip") + (mute ? " (muted)" : ""));
+		}
 	}
 }

@@ -31,12 +31,12 @@ namespace UnityEngine
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Dictionary<string, string> responseHeaders { get { return m_Headers; } }
 
-		// The bundle's contents cannot be read here: a downloaded bundle holds no assets.
+		// The bundle's contents cannot be read here: a downloaded bundle is named after its file and holds no assets but a sound's (AssetBundle).
 		public AssetBundle assetBundle
 		{
 			get
 			{
-				if (m_Bundle == null && isDone && m_Error == null) m_Bundle = new AssetBundle();
+				if (m_Bundle == null && isDone && m_Error == null) m_Bundle = new AssetBundle { name = Path.GetFileName(new Uri(url).AbsolutePath).Split('.')[0] };
 				return m_Bundle;
 			}
 		}
