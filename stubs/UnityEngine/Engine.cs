@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -26,6 +27,15 @@ namespace UnityEngine
 		static AsyncOperation s_PendingOp;
 		static bool s_InEndOfFrame;
 
+		// The project's script execution order (a project setting): in a frame, scripts of a later order start after the others.
+		public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+
+		static int Order(MonoBehaviour mb)
+		{
+			int order;
+			return ExecutionOrder.TryGetValue(mb.GetType(), out order) ? order : 0;
+		}
+
 		// Seconds that one frame lasts.
 		public static float FrameTime { get; set; } = 1f / 30f;
 		// Called with the scene name when Application.LoadLevel(Async) loads a scene: the host builds its objects.
@@ -45,7 +55,7 @@ namespace UnityEngine
 			Input.NewFrame();
 			if (s_InputSteps.Count > 0) s_InputSteps.Dequeue()();
 			LoadPendingLevel();
-			foreach (MonoBehaviour mb in Live())
+			foreach (MonoBehaviour mb in Live().OrderBy(Order))
 			{
 				if (mb.m_Started || !mb.isActiveAndEnabled || !mb.m_Awoken) continue;
 				mb.m_Started = true;
@@ -64,8 +74,11 @@ namespace UnityEngine
 				if (m != null) Call(inv.m_Owner, m, null);
 			}
 			ResumeCoroutines();
+			// The animations move on by the frame's time and send their events, as the engine evaluates them before LateUpdate.
+			foreach (Animation animation in Object.FindObjectsOfType<Animation>()) animation.Sync();
 			Each("LateUpdate");
 			Each("OnGUI");
+			GUILayout.EndPass();
 			DestroyDue();
 			s_InEndOfFrame = true;
 			ResumeCoroutines();
@@ -86,6 +99,7 @@ namespace UnityEngine
 			s_InputSteps.Clear();
 			s_PendingLevel = null;
 			iPhoneKeyboard.s_Open = null;
+			GUILayout.EndPass();
 			HasQuit = s_QuitAsked = false;
 			FrameTime = 1f / 30f;
 			Time.Reset();
@@ -125,6 +139,10 @@ namespace UnityEngine
 			iPhoneKeyboard.s_Open = null;
 			return true;
 		}
+
+		// Clicks the on-screen GUI control of this label ("LABEL" or "ROW/LABEL", GUILayout) in the next frame; true once one had the click.
+		public static void ClickGUI(string label) { s_InputSteps.Enqueue(() => { GUILayout.s_Click = label; GUILayout.s_Clicked = false; }); }
+		public static bool GUIClicked { get { return GUILayout.s_Clicked; } }
 
 		public static void PressKey(KeyCode key) { s_InputSteps.Enqueue(() => Input.SetKey(key, true)); }
 		public static void ReleaseKey(KeyCode key) { s_InputSteps.Enqueue(() => Input.SetKey(key, false)); }

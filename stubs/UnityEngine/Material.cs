@@ -3,6 +3,9 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
+		// A blank material, for the host's art that is not here.
+		internal Material() { }
+
 		public Material(Material source)
 		{
 			name = source.name;
