@@ -11,7 +11,7 @@ public static class StartProgram
 	const int ScreenWidth = 960, ScreenHeight = 640;
 	const int FramesWithoutInput = 600;
 	const string Commands = "tap X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS [X2 Y2] | pinch X Y FROM TO | type TEXT | key NAME (a KeyCode, e.g. Escape)"
-		+ " | frames N | wait SECONDS | pause | resume | quit";
+		+ " | press LABEL (an on-screen GUI control, e.g. DebugMenu, or ROW/LABEL, e.g. Level/+10) | frames N | wait SECONDS | pause | resume | quit";
 
 	// Frames run at the pace of the game's clock, so that the server's answers come in the game's time as on a device; unpaced
 	// (START_UNPACED, as the tests run it), each frame waits for the answers on their way instead.
@@ -43,6 +43,8 @@ public static class StartProgram
 		string data = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
 		Default("GAME_SERVER_DATA", Path.Combine(data, "GameServer.json"));
 		Default("UNITY_PLACEHOLDER_PREFABS", "1");
+		// A development build (START_DEVELOPMENT_BUILD=1) has the game's debug menu.
+		Property.debugMenu = Environment.GetEnvironmentVariable("START_DEVELOPMENT_BUILD") == "1";
 		Directory.CreateDirectory(data);
 		try {
 			Console.WriteLine("[start] game server stand-in at " + GameServer.Start());
@@ -76,15 +78,17 @@ public static class StartProgram
 		Console.WriteLine("> " + string.Join(" ", w));
 		try {
 			DialogBase before = Singleton<DialogManager>.I.ForefrontPanel;
+			string wordsBefore = before != null ? Words(before.gameObject) : null;
 			PlayerController player = PlayerController.sInstance;
 			int[] items = player != null ? (int[])player.m_ItemCount?.Clone() : null;
 			int[] counts = Array.ConvertAll(Counts, c => player != null ? SceneBuilder.Get<int>(player, c) : 0);
 			var said = new HashSet<FieldText>(Says());
 			Command(w, line.Trim());
 			DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
-			if (after != before) Console.WriteLine("[start] window in front: " + (after != null ? after.name + Words(after.gameObject) : "none"));
+			if (after != before || after != null && Words(after.gameObject) != wordsBefore) Console.WriteLine("[start] window in front: " + (after != null ? after.name + Words(after.gameObject) : "none"));
 			foreach (FieldText t in Says())
 				if (!said.Contains(t)) Console.WriteLine("[start] the island says: " + SceneBuilder.Get<TextMeshHelper>(t, "m_Text")?.GetComponent<TextMesh>()?.text);
+			Tutorial();
 			// What the player got or spent.
 			for (int i = 0; items != null && player == PlayerController.sInstance && i < items.Length; i++)
 				if (player.m_ItemCount[i] != items[i])
@@ -131,6 +135,13 @@ public static class StartProgram
 			Engine.Touch2(centre - half * f(4), centre + half * f(4), false);
 			Run(16);
 			Console.WriteLine("[start] camera size: " + GameObject.Find("GameCamera")?.GetComponent<Camera>().orthographicSize);
+			break;
+		case "press":
+			// The on-screen GUI control of this label (the debug menu's), clicked in the next frame.
+			string label = line.Substring(6).Trim();
+			Engine.ClickGUI(label);
+			Run(4);
+			Console.WriteLine(Engine.GUIClicked ? "[start] pressed " + label : "[start] no control " + label + " on the screen");
 			break;
 		case "type":
 			// The text for the on-screen keyboard that is open.
@@ -205,8 +216,30 @@ public static class StartProgram
 		return gc != null && gc.m_GameTextBox != null ? gc.m_GameTextBox.GetComponentsInChildren<FieldText>() : new FieldText[0];
 	}
 
-	// What the cats do at the decoration parts.
+	// What the tutorial's cat says (each speech once), and where its arrow points when that changes.
+	static readonly HashSet<SpeechManager> s_Spoken = new HashSet<SpeechManager>();
+	static string s_Pointed;
+
+	static void Tutorial()
+	{
+		foreach (SpeechManager speech in Object.FindObjectsOfType(typeof(SpeechManager)))
+			if (speech.m_SpeechBg.activeSelf && s_Spoken.Add(speech))
+				Console.WriteLine("[start] the tutorial says: " + SceneBuilder.Get<string>(speech, "m_SpeechText")?.Replace("\n", " "));
+		string pointed = null;
+		foreach (TutorialArrowObject arrow in Object.FindObjectsOfType(typeof(TutorialArrowObject))) {
+			Transform at = arrow.transform.parent.parent;
+			Camera camera = GameObject.Find(arrow.transform.root.name == "UI" ? "UICamera" : "GameCamera").GetComponent<Camera>();
+			Vector3 point = camera.WorldToScreenPoint(arrow.transform.position);
+			pointed = (at != null ? at.name : "the island") + ", at " + (int)point.x + " " + (int)point.y;
+		}
+		if (pointed != s_Pointed && pointed != null) Console.WriteLine("[start] the tutorial points at " + pointed);
+		s_Pointed = pointed;
+	}
+
+	// What the cats do at the decoration parts, and their moods (where they are on the screen).
 	static readonly Dictionary<Character, CharacterState> s_CatStates = new Dictionary<Character, CharacterState>();
+	static readonly Dictionary<Character, CharaAnime> s_CatMoods = new Dictionary<Character, CharaAnime>();
+	static readonly CharaAnime[] Moods = { CharaAnime.Tumble, CharaAnime.SleepBegin, CharaAnime.Wait, CharaAnime.Glad, CharaAnime.Angry, CharaAnime.Surprise };
 
 	static void Cats()
 	{
@@ -217,6 +250,12 @@ public static class StartProgram
 			if (cat.State != was && (part || was.ToString().Contains("Decoparts")))
 				Console.WriteLine("[start] cat " + cat.name + ": " + (part ? cat.State.ToString() : "leaves the part, " + cat.State));
 			s_CatStates[cat] = cat.State;
+			CharaAnime mood = cat.GetComponent<CharacterAnimeManager>().CurrentAnime, before;
+			s_CatMoods.TryGetValue(cat, out before);
+			GameObject camera = GameObject.Find("GameCamera");
+			Vector3 at = camera != null ? camera.GetComponent<Camera>().WorldToScreenPoint(cat.transform.position) : Vector3.zero;
+			if (mood != before && Array.IndexOf(Moods, mood) >= 0) Console.WriteLine("[start] cat " + cat.name + ": " + mood + ", at " + (int)at.x + " " + (int)at.y);
+			s_CatMoods[cat] = mood;
 		}
 	}
 
