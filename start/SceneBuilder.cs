@@ -52,6 +52,12 @@ public class SceneBuilder
 		return go;
 	}
 
+	// A root object made so far, by its name.
+	public GameObject Root(string name)
+	{
+		return m_Roots.Find(go => go.name == name);
+	}
+
 	public GameObject Prefab(GameObject prefab)
 	{
 		m_Prefabs.Add(prefab);

@@ -14,6 +14,8 @@ public static partial class Scenes
 		http.AssetHostName = SceneBuilder.Get<string[]>(http, "m_AssetHostList")[(int)http.HttpHostType];
 		UnityEngine.Object.DontDestroyOnLoad(http);
 		b.Obj("WebRequest", null, typeof(WebRequest));
+		// The boot scene asks the server which tutorial steps to skip; the controller stays for the game scene.
+		UnityEngine.Object.DontDestroyOnLoad(b.Obj("TutorialSkipController", null, typeof(TutorialSkipController)));
 		Camera titleCamera = Cam(b, "TitleCamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight, typeof(TitleCamera));
 		Camera openingCamera = Cam(b, "OpeningCamera", UIOrigin + new Vector3(0f, 0f, -1000f), UIHalfHeight);
 

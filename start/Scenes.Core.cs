@@ -5,8 +5,69 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	// The speeches of the tutorial's cats (TutorialController's prefabs), one layout each.
+	static readonly string[] Speeches = { "m_SpeechCat", "m_SpeechNoBgCat", "m_SpeechAkindoCat", "m_SpeechVisitorCat", "m_SpeechSailorCat",
+		"m_SpeechSailorCatNoImg", "m_SpeechFunassyi" };
+
+	// The tutorial: its controller's line of steps (Resources/Tutorial/MainLine), the cats' speeches, the explaining window with its
+	// close button, the dark background, the guiding hand and arrows; the prefabs lie under an inactive holder, out of the running scene.
 	static void Core(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		TutorialController tc = b.Root("Managers").transform.Find("TutorialController").GetComponent<TutorialController>();
+		// The tutorial starts its line once the game has loaded the save that holds its progress (the project's script execution order).
+		Engine.ExecutionOrder[typeof(TutorialController)] = 100;
+		// The tutorial's speeches and window are in the interface, where the controller stands.
+		tc.transform.position = UIOrigin;
+		tc.m_UICamera = b.Root("UICamera").GetComponent<Camera>();
+		tc.m_ShopButton = ui.transform.Find("SHOP")?.gameObject;
+		tc.m_OrderLineButton = ui.transform.Find("OrderLine").gameObject;
+
+		GameObject prefabs = new GameObject("TutorialPrefabs");
+		prefabs.SetActive(false);
+		b.Prefab(prefabs);
+		// The stand-in has no shader to make a material from: the speeches' atlas material is a blank one.
+		Material atlas = (Material)Activator.CreateInstance(typeof(Material), true);
+		foreach (string field in Speeches) {
+			GameObject speech = b.Obj(field.Substring(2), prefabs.transform, typeof(SpeechManager));
+			SpeechManager sm = speech.GetComponent<SpeechManager>();
+			sm.m_SpeechBg = b.Obj("SpeechBg", speech.transform);
+			sm.m_SpeechTextMesh = b.Obj("SpeechText", sm.m_SpeechBg.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+			sm.m_NextButton = b.Obj("NextButton", speech.transform);
+			sm.m_ShopOrderAtlasMat = atlas;
+			// A tap anywhere on the screen goes on with the speech.
+			ButtonManager next = b.Button("ColliderBox", speech.transform, speech, Vector3.zero, new Vector2(960f, 640f));
+			next.m_SoundType = ButtonManager.SoundType.NONE;
+			SceneBuilder.Set(tc, field, speech);
+		}
+		GameObject arrow = b.Obj("Arrow", prefabs.transform);
+		b.Obj("Image", arrow.transform, typeof(MeshRenderer), typeof(TutorialArrowObject));
+		TutorialLine line = tc.gameObject.AddComponent<TutorialLine>();
+		line.tutorialList = Resources.Load<TutorialList>("Tutorial/MainLine");
+		SceneBuilder.Set(line, "uiArrowPrefab", arrow);
+		SceneBuilder.Set(line, "gameArrowPrefab", arrow);
+
+		// The window that explains a step, closed by its button once the step's demonstration has played.
+		GameObject paper = b.Obj("TutorialPaper", ui.transform, typeof(exSpriteBorder), typeof(TutorialBackGround), typeof(Animation));
+		paper.transform.localPosition = new Vector3(0f, 0f, -20f);
+		tc.m_BgPaper = paper.GetComponent<exSpriteBorder>();
+		tc.m_TutoDialogTitle = b.Obj("Title", b.Obj("TitleBg", paper.transform).transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+		tc.m_TutoDialogComment = b.Obj("CommentText", paper.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+		ButtonManager close = b.Button("CloseButton", paper.transform, paper, UI(300f, 200f), new Vector2(80f, 80f));
+		close.gameObject.AddComponent<Animation>();
+		tc.m_CloseButton = close.gameObject.AddComponent<exSprite>();
+		paper.GetComponent<TutorialBackGround>().m_CloseButton = close.gameObject;
+		tc.m_BgBlack = b.Obj("TutorialBlack", ui.transform, typeof(TutorialBlackBackGround)).GetComponent<TutorialBlackBackGround>();
+		tc.m_BgBlack.m_BackGround = tc.m_BgBlack.gameObject.AddComponent<exSprite>();
+		tc.m_BgBlack.gameObject.SetActive(false);
+
+		// A step's demonstration (m_animeXPrefab) holds its TutorialAnime_X, whose clip Tutorial_X lasts three seconds.
+		foreach (System.Reflection.FieldInfo f in typeof(TutorialController).GetFields()) {
+			Type anime = typeof(TutorialController).Assembly.GetType("TutorialAnime_" + f.Name.Replace("m_anime", "").Replace("Prefab", ""));
+			if (!f.Name.StartsWith("m_anime") || anime == null) continue;
+			GameObject demo = b.Obj(f.Name.Substring(2), prefabs.transform, anime, typeof(Animation));
+			demo.GetComponent<Animation>().clip = new AnimationClip { name = "Tutorial_" + anime.Name.Substring("TutorialAnime_".Length), length = 3f };
+			f.SetValue(tc, demo);
+		}
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.
@@ -37,7 +98,29 @@ public static partial class Scenes
 
 	static void CoreWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
-		CatClips(SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab"));
-		PopupPaths(b, ui.GetComponent<UIController>(), "m_ExperienceGauge:Experience:FriendIslandBG/FriendName");
+		GameObject cat = SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab");
+		CatClips(cat);
+		// A cat is touched as TouchController checks it: tagged Chara, with a collider of its size.
+		cat.tag = "Chara";
+		cat.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+		// Its shadow stays on the ground when it jumps.
+		b.Obj("Shadow", cat.transform);
+		UIController uic = ui.GetComponent<UIController>();
+		PopupPaths(b, uic, "m_ExperienceGauge:Experience:FriendIslandBG/FriendName");
+		// The level-up window (the debug menu's levels open it) shows the unlocked animal's picture.
+		Paths(b, ui.transform, "DialogLevelUp/AnimalBox/MainItem");
+		// The shop's icon holds a badge of each kind (the tutorial's arrow points at their parent), unless the shop's part made them.
+		if (uic.m_ShopBadges.Length == 0) {
+			Transform shop = ui.transform.Find("SHOP") ?? ui.transform;
+			uic.m_ShopBadges = new UIController.BadgeContainer[Enum.GetNames(typeof(UIController.BadgeType)).Length];
+			for (int i = 0; i < uic.m_ShopBadges.Length; i++) {
+				GameObject badge = b.Obj("Badge" + (UIController.BadgeType)i, shop, typeof(exSprite));
+				badge.GetComponent<exSprite>().width = badge.GetComponent<exSprite>().height = 40f;
+				TextMeshHelper text = b.Obj("Text", badge.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+				b.Wire(text, text.transform, 1);
+				uic.m_ShopBadges[i] = new UIController.BadgeContainer { badge = badge.GetComponent<exSprite>(), text = text };
+				badge.SetActive(false);
+			}
+		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stands in for the game's server: what each API path answers, in the shape of the game's *Model classes.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -59,7 +60,8 @@ public static partial class GameServer
 		{ "/fishing/getachieve", c => new { acceptCount = 0, achieve1 = c.Int("achieve1"), achieve2 = c.Int("achieve2"), achieve3 = c.Int("achieve3") } },
 		{ "/achievement/deposit", U((c, u) => new { addRubyNum = 0, isDeposit = u.Achievements.Add(c.Int("id")), alreadyDeposit = false }) },
 		{ "/function/getfunctionnote", c => new { elements = new object[0] } },
-		{ "/tutorialskip/getskipnote", c => new { elements = new object[0] } },
+		// The tutorial steps that the server says to skip: the note in TutorialSkipNote.json beside the server's data file, or none.
+		{ "/tutorialskip/getskipnote", c => SkipNote() },
 		{ "/friend/follow", U((c, u) => Other(c, "targetUserId", f => u.Follows.Add(f.Id) ? new { alreadyFriend = f.Follows.Contains(u.Id) } : Err(ERR_FRIEND_ALREADY_FOLLOW, "already followed"))) },
 		{ "/friend/forcefollow", U((c, u) => Other(c, "targetUserId", f => { u.Follows.Add(f.Id); return new { alreadyFriend = f.Follows.Contains(u.Id) }; })) },
 		{ "/friend/unfollow", U((c, u) => Other(c, "targetUserId", f => { u.Follows.Remove(f.Id); return new { alreadyFriend = false }; })) },
@@ -122,6 +124,12 @@ public static partial class GameServer
 		JsonObject answer = with == null ? new JsonObject() : JsonSerializer.SerializeToNode(with, s_Json).AsObject();
 		answer["error"] = new JsonArray(code.ToString(), message);
 		return answer;
+	}
+
+	static object SkipNote()
+	{
+		string file = string.IsNullOrEmpty(DataFile) ? null : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(DataFile)), "TutorialSkipNote.json");
+		return file != null && File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : new { elements = new object[0] };
 	}
 
 	static object Me(ServerUser u) { return new { id = u.Id, gold = u.Gold }; }
