@@ -12,19 +12,19 @@ namespace UnityEngine
 		// Placeholder behaviour: a prefab that is not here loads as a blank GameObject outside the scene, one per path,
 		// whose GetComponent adds the asked component on first ask (set UNITY_PLACEHOLDER_PREFABS to use it).
 		static readonly Dictionary<string, GameObject> s_Placeholders = new Dictionary<string, GameObject>();
-		// The game's sounds (paths under Sound/) are not here: each is a blank clip of its name, one per path.
+		// Likewise the game's sounds (paths under Sound/): each is a blank clip of its name, one per path.
 		static readonly Dictionary<string, AudioClip> s_Sounds = new Dictionary<string, AudioClip>();
 
 		public static Object Load(string path, Type type)
 		{
 			Object found = AssetFile.Load(path, type) ?? LoadText(path, type);
-			if (found == null && path.StartsWith("Sound/") && type.IsAssignableFrom(typeof(AudioClip)))
+			if (found != null || Environment.GetEnvironmentVariable("UNITY_PLACEHOLDER_PREFABS") == null) return found;
+			if (path.StartsWith("Sound/") && type.IsAssignableFrom(typeof(AudioClip)))
 			{
 				AudioClip clip;
 				if (!s_Sounds.TryGetValue(path, out clip)) s_Sounds[path] = clip = AudioClip.Blank(Path.GetFileName(path));
 				return clip;
 			}
-			if (found != null || Environment.GetEnvironmentVariable("UNITY_PLACEHOLDER_PREFABS") == null) return found;
 			if (type != typeof(Object) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return null;
 			GameObject go;
 			if (!s_Placeholders.TryGetValue(path, out go))
