@@ -13,12 +13,18 @@ public sealed class GameRun : IDisposable
 	// The first play of a new device: the agreement, the title, the opening story and the fall, up to the island.
 	public static readonly string[] FirstPlay = { "tap 480 260", "tap 480 180", "wait 4", "tap 480 120", "wait 3",
 		"tap 480 400", "wait 3", "tap 480 400", "wait 3", "tap 480 400", "wait 3", "tap 480 400", "wait 3", "wait 25" };
+	// After the first play, the tutorial's first steps as a new player goes through them: the welcome speech, the sowing speech and its two
+	// windows (the fields are grown: the step leaves the sowing out and has moved the camera onto the first field), and the shop clerk's
+	// speech; then the island is the player's, the tutorial's arrow on the shop.
+	public static readonly string[] TutorialStart = { "wait 2", "tap 480 320", "wait 3", "tap 480 320", "wait 5", "tap 780 520", "wait 3",
+		"tap 780 520", "wait 3", "tap 480 320", "wait 1" };
 	// A device that played before: the title's Start, up to the island.
 	public static readonly string[] NextPlay = { "wait 4", "tap 480 120", "wait 20" };
 	static string s_Saved;
 
 	public readonly string Data = Path.Combine(Path.GetTempPath(), "game-run-" + Guid.NewGuid().ToString("N"));
 	string m_Server;
+	bool m_Development;
 
 	GameRun(string from, Action<JsonObject> change)
 	{
@@ -40,8 +46,9 @@ public sealed class GameRun : IDisposable
 		return new GameRun(null, null);
 	}
 
-	// A device whose first play (made once) is saved and backed up; change edits its saved data first.
-	public static GameRun Saved(Action<JsonObject> change = null)
+	// A device whose first play (made once) is saved and backed up, past the tutorial unless inTutorial (the tutorial's welcome is then
+	// where the first play left it); change edits its saved data first.
+	public static GameRun Saved(Action<JsonObject> change = null, bool inTutorial = false)
 	{
 		if (s_Saved == null) {
 			using (GameRun first = NewDevice()) {
@@ -52,13 +59,29 @@ public sealed class GameRun : IDisposable
 				s_Saved = saved;
 			}
 		}
-		return new GameRun(s_Saved, change);
+		return new GameRun(s_Saved, save => {
+			if (!inTutorial) PastTutorial(save);
+			change?.Invoke(save);
+		});
+	}
+
+	// A player's save past the tutorial: the main line's progress is done ("[Quit]"), as TutorialLine keeps it in the save.
+	public static void PastTutorial(JsonObject save)
+	{
+		save["tutorial"]["progress"]["MainLine"] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
 	}
 
 	// A second device on the first one's server stand-in (its data file).
 	public GameRun OnServerOf(GameRun first)
 	{
 		m_Server = Path.Combine(first.Data, "GameServer.json");
+		return this;
+	}
+
+	// The launches are of a development build (START_DEVELOPMENT_BUILD): the game has its debug menu.
+	public GameRun DevelopmentBuild()
+	{
+		m_Development = true;
 		return this;
 	}
 
@@ -73,6 +96,8 @@ public sealed class GameRun : IDisposable
 		info.Environment["START_UNPACED"] = "1";
 		info.Environment.Remove("GAME_SERVER_DATA");
 		if (m_Server != null) info.Environment["GAME_SERVER_DATA"] = m_Server;
+		info.Environment.Remove("START_DEVELOPMENT_BUILD");
+		if (m_Development) info.Environment["START_DEVELOPMENT_BUILD"] = "1";
 		using (Process process = Process.Start(info)) {
 			var error = process.StandardError.ReadToEndAsync();
 			process.StandardInput.Write(string.Join("\n", lines.Append("quit")) + "\n");

@@ -1,7 +1,9 @@
-// Tests of issue 13 (part core): a cat changes state on the engine's frames, a tap reaches the object under it through TouchController, GameController saves on pause.
+// The core part: a cat's walk and sleep on the engine's frames; from the start, the debug menu, a tapped cat, pinch zoom, music, sounds and
+// achievements; GameController saves on pause.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -139,25 +141,68 @@ public class CoreTests : IDisposable
 		Assert.Equal(new[] { CharacterState.Walk, CharacterState.Sleep, CharacterState.Walk, CharacterState.Sleep }, seen.GetRange(0, 4));
 	}
 
+	// The debug menu of a development build, opened before each press (a press closes it): coins, rubies from the server, items, a cat
+	// more, a cat that jumps to the middle of the screen and reacts to a tap, and a level up; a closed menu has no buttons to press.
 	[Fact]
-	public void TapOnCatReachesItThroughTouchController()
+	public void DebugMenuOfADevelopmentBuildAndATappedCat()
 	{
-		UnityEngine.Engine.SetScreenSize(960, 640);
-		MainScene();
-		Character cat = NewCat(new CatParam { WaitInWalking = 100, GladInWalkingTap = 100 }, 855);
-		GameObject go = new GameObject("TouchController");
-		go.SetActive(false);
-		TouchController touch = go.AddComponent<TouchController>();
-		touch.m_GameCamera = NewCamera("GameCamera", cat.transform.position);
-		touch.m_TouchAssistCamera = NewCamera("TouchAssistCamera", cat.transform.position);
-		touch.m_UICamera = NewCamera("UICamera", new Vector3(0f, 1000f));
-		go.SetActive(true);
-		UnityEngine.Engine.RunFrames(3);
-		Assert.NotEqual(CharaAnime.Glad, cat.GetComponent<CharacterAnimeManager>().CurrentAnime);
+		using (GameRun run = GameRun.Saved().DevelopmentBuild())
+		{
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press Money/10000", "press DebugMenu", "press Money/10000", "press DebugMenu",
+				"press Ruby/1000", "press DebugMenu", "press Item/PICK&AX 999", "press DebugMenu", "press Cat Add/+1", "wait 3", "press DebugMenu",
+				"press Cat Jump To Center/x1", "wait 2.5", "tap 520 360", "wait 0.5", "tap 520 360", "wait 1", "press DebugMenu", "press Level/+3", "wait 1" }).ToArray());
+			Assert.Contains("[start] no control Money/10000 on the screen", log);
+			Assert.Contains("[start] money: 500 -> 10500", log);
+			Assert.Contains("[start] level: 1 -> 4", log);
+			Assert.Contains("[start] ruby: 0 -> 1000", log);
+			Assert.Contains("[start] PICKAX: 0 -> 999", log);
+			Assert.Equal(4, (int)run.SaveData()["user"]["all_cat"]);
+			// The cat that came down in the middle is under the taps (a tumbling cat does not react), and shows its mood.
+			string tapped = log.Substring(log.IndexOf("> tap 520 360"));
+			tapped = tapped.Substring(0, tapped.IndexOf("> press DebugMenu"));
+			Assert.Contains("[start] the point is on Game/CatController/", tapped);
+			Assert.Matches(": (Glad|Tumble|Angry|Surprise), at 520 360", tapped);
+		}
+	}
 
-		UnityEngine.Engine.Tap(new Vector2(480f, 320f));
-		UnityEngine.Engine.RunFrames(2);
-		Assert.Equal(CharaAnime.Glad, cat.GetComponent<CharacterAnimeManager>().CurrentAnime);
+	// Two fingers apart zoom in, together zoom out; the camera goes back within its bounds (sizes 5 to 14) once the fingers are lifted.
+	[Fact]
+	public void PinchZoomsWithinTheCamerasBounds()
+	{
+		using (GameRun run = GameRun.Saved())
+		{
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "pinch 480 320 100 300", "pinch 480 320 100 400", "pinch 480 320 100 400", "wait 2",
+				"pinch 480 320 100 100", "pinch 480 320 400 20", "pinch 480 320 400 20", "pinch 480 320 400 20", "wait 2", "pinch 480 320 100 100" }).ToArray());
+			float[] sizes = log.Split('\n').Where(l => l.StartsWith("[start] camera size: "))
+				.Select(l => float.Parse(l.Substring(21), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			Assert.Equal(8, sizes.Length);
+			Assert.InRange(sizes[0], 4f, 7.9f);
+			Assert.InRange(sizes[3], 4.99f, 5.01f);
+			Assert.True(sizes[5] > sizes[4] && sizes[6] > 14f);
+			Assert.InRange(sizes[7], 13.99f, 14.01f);
+		}
+	}
+
+	// The game's music of the island and a tap's sound reach a sound object; the harvest counts toward the achievements of the list,
+	// the first harvest (two crops) reaches FARM, which stays unsent: nobody is signed in to Google Play. Without a development build
+	// there is no debug menu.
+	[Fact]
+	public void MusicSoundsAndAchievementsOfAHarvest()
+	{
+		using (GameRun run = GameRun.Saved())
+		{
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 360 120", "wait 1", "press DebugMenu" }).ToArray());
+			Assert.Contains("[sound] BGM(Clone) plays BGM_Game_DL", log);
+			string harvest = log.Substring(log.IndexOf("> tap 360 120"));
+			Assert.Contains("[start] WHEAT: 0 -> 2", harvest);
+			Assert.Matches(@"\[sound\] SE\(Clone\) plays SE\d+", harvest);
+			Assert.Contains("[start] no control DebugMenu on the screen", log);
+			var records = run.SaveData()["achievement"]["records"];
+			Assert.Equal(2, (int)records["FARM"]["c"]);
+			Assert.Equal(2, (int)records["WHEAT"]["c"]);
+			Assert.False((bool)records["FARM"]["u"]);
+			Assert.Empty(run.Server()[0]["Achievements"].AsArray());
+		}
 	}
 
 	[Fact]

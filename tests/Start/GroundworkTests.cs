@@ -10,7 +10,7 @@ public class GroundworkTests
 	public void ASecondRunContinuesTheIsland()
 	{
 		using (GameRun run = GameRun.NewDevice()) {
-			Assert.Contains("[start] WHEAT: 0 -> 2", run.Play(GameRun.FirstPlay.Concat(new[] { "tap 360 120", "wait 1" }).ToArray()));
+			Assert.Contains("[start] WHEAT: 0 -> 2", run.Play(GameRun.FirstPlay.Concat(GameRun.TutorialStart).Concat(new[] { "tap 480 320", "wait 1" }).ToArray()));
 			string log = run.Play(GameRun.NextPlay);
 			Assert.Contains("[start] loading scene game", log);
 			Assert.DoesNotContain("no session", log);
