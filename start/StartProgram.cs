@@ -227,10 +227,11 @@ public static class StartProgram
 				Console.WriteLine("[start] the tutorial says: " + SceneBuilder.Get<string>(speech, "m_SpeechText")?.Replace("\n", " "));
 		string pointed = null;
 		foreach (TutorialArrowObject arrow in Object.FindObjectsOfType(typeof(TutorialArrowObject))) {
+			// On a part it points at (its parent's parent), or placed on the island (under the tutorial's line).
 			Transform at = arrow.transform.parent.parent;
 			Camera camera = GameObject.Find(arrow.transform.root.name == "UI" ? "UICamera" : "GameCamera").GetComponent<Camera>();
 			Vector3 point = camera.WorldToScreenPoint(arrow.transform.position);
-			pointed = (at != null ? at.name : "the island") + ", at " + (int)point.x + " " + (int)point.y;
+			pointed = (at.GetComponent<TutorialLine>() == null ? at.name : "the island") + ", at " + (int)point.x + " " + (int)point.y;
 		}
 		if (pointed != s_Pointed && pointed != null) Console.WriteLine("[start] the tutorial points at " + pointed);
 		s_Pointed = pointed;

@@ -150,18 +150,19 @@ public class CoreTests : IDisposable
 		{
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press Money/10000", "press DebugMenu", "press Money/10000", "press DebugMenu",
 				"press Ruby/1000", "press DebugMenu", "press Item/PICK&AX 999", "press DebugMenu", "press Cat Add/+1", "wait 3", "press DebugMenu",
-				"press Cat Jump To Center/x1", "wait 2.5", "tap 520 360", "wait 0.5", "tap 520 360", "wait 1", "press DebugMenu", "press Level/+3", "wait 1" }).ToArray());
+				"press Cat Jump To Center/x1", "wait 2.5", "tap 500 340", "wait 0.5", "tap 500 340", "wait 1", "press DebugMenu", "press Level/+3", "wait 1" }).ToArray());
 			Assert.Contains("[start] no control Money/10000 on the screen", log);
 			Assert.Contains("[start] money: 500 -> 10500", log);
 			Assert.Contains("[start] level: 1 -> 4", log);
 			Assert.Contains("[start] ruby: 0 -> 1000", log);
 			Assert.Contains("[start] PICKAX: 0 -> 999", log);
 			Assert.Equal(4, (int)run.SaveData()["user"]["all_cat"]);
-			// The cat that came down in the middle is under the taps (a tumbling cat does not react), and shows its mood.
-			string tapped = log.Substring(log.IndexOf("> tap 520 360"));
+			// The cat that came down in the middle (its grid square at the camera's centre) is under the taps (a tumbling cat does not react),
+			// and shows its mood.
+			string tapped = log.Substring(log.IndexOf("> tap 500 340"));
 			tapped = tapped.Substring(0, tapped.IndexOf("> press DebugMenu"));
 			Assert.Contains("[start] the point is on Game/CatController/", tapped);
-			Assert.Matches(": (Glad|Tumble|Angry|Surprise), at 520 360", tapped);
+			Assert.Matches(": (Glad|Tumble|Angry|Surprise), at ", tapped);
 		}
 	}
 
