@@ -123,7 +123,7 @@ public class ExplorerTests
 		}
 	}
 
-	// A question comes to the house's window: its panel offers four answers, the right one among them (at level 1, the apple tree's
+	// A question comes to the house's window: its panel offers four answers and the question, the right answer among them (at level 1, the apple tree's
 	// apple or the egg's chicken); once one is chosen, the panel closes from its background and the window waits for the next question.
 	[Fact]
 	public void QuizComesToTheWindowAndIsAnswered()
