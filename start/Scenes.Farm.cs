@@ -1,6 +1,7 @@
 // The farm's part of the game scene: fields, flower beds, trees, rocks, the island's extension and the level-up.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -25,6 +26,31 @@ public static partial class Scenes
 		}
 		uic.m_ShopBadges = badges;
 		LevelUp(b, ui.transform.Find("DialogLevelUp").GetComponent<LvUpDialog>());
+		RockStarItem(b, ui.transform.Find("DialogRockStarItem").GetComponent<RockStarItemDialog>());
+	}
+
+	// DialogRockStarItem shows the item a star rock gave and its count, each part playing its own clip; its close button is enabled
+	// when the window's opening clip is over (FinishEffects).
+	static void RockStarItem(SceneBuilder b, RockStarItemDialog dialog)
+	{
+		dialog.m_CloseButton = dialog.transform.Find("CloseButton").GetComponent<BoxCollider>();
+		AnimationClip open = new AnimationClip { name = "OpenRockStarItemDialog", length = 0.5f };
+		open.AddEvent(new AnimationEvent { time = 0.5f, functionName = "FinishEffects" });
+		dialog.GetComponent<Animation>().AddClip(open, open.name);
+		dialog.m_ItemSprite = b.Obj("Item", dialog.transform, typeof(exSprite), typeof(ItemIconSprite)).GetComponent<ItemIconSprite>();
+		dialog.m_ItemCountFont = b.Obj("Count", dialog.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+		dialog.m_ItemCountBg = b.Obj("CountBg", dialog.transform, typeof(exSpriteBorder)).GetComponent<exSpriteBorder>();
+		dialog.m_Crackers = b.Obj("Crackers", dialog.transform).transform;
+	}
+
+	// Each part of a window that plays its parts' clips (RockStarItemDialog.StartAnimation) has its own.
+	static void PartClips(Transform window)
+	{
+		foreach (Transform part in window) {
+			Animation clips = part.GetComponent<Animation>() ?? part.gameObject.AddComponent<Animation>();
+			if (clips.clip == null) clips.clip = new AnimationClip { name = part.name + "Animation", length = 0.5f };
+			PartClips(part);
+		}
 	}
 
 	// The level-up window shows the items the new level unlocks: six icons, or the livestock box for a shed and its animals.
@@ -51,13 +77,11 @@ public static partial class Scenes
 		b.Obj("Name", box, typeof(TextMesh), typeof(TextMeshHelper));
 	}
 
-	// The items of a kind, in the order of the item list (the order they unlock in).
+	// The items of a kind, in the order they unlock in (a popup shows as many of its first icons as the level has unlocked).
 	static ItemList[] ItemsOf(ShopType type)
 	{
-		var items = new List<ItemList>();
-		foreach (ItemListParam.InnerClass item in Resources.Load<ItemListParam>("ItemListParam.param").Param)
-			if (item.ShopType == type) items.Add(item.ObjectName);
-		return items.ToArray();
+		return Resources.Load<ItemListParam>("ItemListParam.param").Param.Where(item => item.ShopType == type)
+			.OrderBy(item => item.UnLockLevel).Select(item => item.ObjectName).ToArray();
 	}
 
 	// A popup of items to drag (tagged UIObject, with a collider and the clips TouchController plays), each with its count.
@@ -108,23 +132,132 @@ public static partial class Scenes
 		return star;
 	}
 
-	// A field shows one of its four experience stars when harvested.
+	// A field shows one of its first four experience stars when harvested, all five in the fountain of a lucky harvest.
 	static void FarmPrefabs()
 	{
 		GameObject uiStar = (GameObject)Resources.Load("start/UIExpStar");
 		uiStar.GetComponent<exSprite>();
 		uiStar.GetComponent<UIExpStarAnimation>();
 		GameObject field = (GameObject)Resources.Load("FIELD");
-		GameObject[] stars = new GameObject[4];
-		for (int i = 0; i < stars.Length; i++) {
-			stars[i] = Star("ExpStar" + i, field.transform, uiStar, "ExpStar_" + i);
-			stars[i].SetActive(false);
-		}
 		FieldManager fm = field.GetComponent<FieldManager>();
-		fm.m_ExpStarList = stars;
+		fm.m_ExpStarList = Stars(field.transform, uiStar, 5);
 		// A field is empty until the save says what grows on it.
 		fm.m_State = FieldManager.FieldState.NONE;
 		fm.m_GrowItem = ItemList.NONE;
+	}
+
+	// The flower bed: the sprout's texture at each of its three growing steps, the harvest with the fountain of stars of a lucky harvest,
+	// the five experience stars and the flower event's effect (a prefab of its own).
+	static void FlowerBedPrefab(SceneBuilder b, GameObject uiStar)
+	{
+		GameObject prefab = (GameObject)Resources.Load("FLOWERBED");
+		FlowerBedManager bed = prefab.GetComponent<FlowerBedManager>();
+		SceneBuilder.Set(bed, "m_TextureOffsets", new Vector2[3]);
+		SceneBuilder.Get<exSprite>(bed, "m_Texture").gameObject.AddComponent<MeshRenderer>();
+		SceneBuilder.Set(bed, "m_ExpStarList", Stars(prefab.transform, uiStar, 5));
+		Fountain(b, SceneBuilder.Get<GameObject>(bed, "m_Harvest"), typeof(FlowerSeedFountainManager));
+		Unmade(prefab, SceneBuilder.Get<UIFlowerEventAnimation>(bed, "m_UIFlowerEvent"));
+		SceneBuilder.Set(bed, "m_UIFlowerEvent", Resources.Load("start/UIFlowerEvent", typeof(UIFlowerEventAnimation)));
+		bed.m_GrowState = FlowerBedManager.GrowState.NONE;
+		bed.m_GrowItem = ItemList.NONE;
+	}
+
+	static GameObject[] Stars(Transform parent, GameObject uiStar, int count)
+	{
+		GameObject[] stars = new GameObject[count];
+		for (int i = 0; i < count; i++) {
+			stars[i] = Star("ExpStar" + i, parent, uiStar, "ExpStar_" + i);
+			stars[i].SetActive(false);
+		}
+		return stars;
+	}
+
+	// The fountain of stars that a lucky harvest shows from level 10 on (the harvest's child "fountain"), hidden until then.
+	static void Fountain(SceneBuilder b, GameObject harvest, Type manager)
+	{
+		GameObject fountain = b.Obj("fountain", harvest.transform, typeof(ParticleEmitter), typeof(ParticleAnimator), manager);
+		SceneBuilder.Set(fountain.GetComponent(manager), "m_Emitter", fountain.GetComponent<ParticleEmitter>());
+		fountain.SetActive(false);
+	}
+
+	// The fruit trees, by TreeManager.m_TreeId: each bears eight fruits (Fruit_0..7, shown when ripe), picked by a tap, each with the star
+	// that adds its experience; the tree's own ObjectManager keeps its place in the save.
+	static void FruitTrees(SceneBuilder b, GameObject uiStar)
+	{
+		string[] fruits = { "BANANA", "APPLE", "CACAO", "COCONUT", "PEAR" };
+		for (int id = 0; id < fruits.Length; id++) {
+			GameObject prefab = (GameObject)Resources.Load(fruits[id] + "TREE");
+			TreeManager tree = prefab.GetComponent<TreeManager>();
+			tree.m_TreeId = id;
+			tree.m_GrowItem = (ItemListProperty)(ItemList)Enum.Parse(typeof(ItemList), fruits[id]);
+			tree.m_ThisObjectManager = prefab.GetComponent<ObjectManager>();
+			for (int i = 0; i < tree.m_Fruits.Length; i++) {
+				Unmade(prefab, tree.m_Fruits[i]);
+				GameObject fruit = b.Obj("Fruit_" + i, prefab.transform, typeof(exSprite), typeof(BoxCollider), typeof(FruitManager));
+				fruit.tag = "GameObject";
+				fruit.transform.localPosition = new Vector3(-1.2f + 0.8f * (i % 4), 2f + i / 4, -0.5f);
+				tree.m_Fruits[i] = fruit.GetComponent<exSprite>();
+				FruitManager picked = fruit.GetComponent<FruitManager>();
+				picked.m_GrowItem = tree.m_GrowItem;
+				picked.m_GetItem = (GameObject)Resources.Load("start/GetItem");
+				Star("ExpStar_0", fruit.transform, uiStar).SetActive(false);
+				fruit.SetActive(false);
+			}
+		}
+		Paths(b, ((GameObject)Resources.Load("start/GetItem")).transform, "UIGetItemOption", "BackLight", "Particle");
+	}
+
+	// The rocks, each holding its own ObjectManager. A broken star rock shows its present, tapped to get it: LocalItem, the item the rock
+	// holds, or NetworkItem; the star rocks that come later are copies of its prefab (GameController.m_RockStar).
+	static void Rocks(SceneBuilder b, GameController gc)
+	{
+		foreach (string name in new[] { "ROCK", "ROCKSTAR" }) {
+			GameObject prefab = (GameObject)Resources.Load(name);
+			RockManager rock = prefab.GetComponent<RockManager>();
+			rock.m_ObjectManager = prefab.GetComponent<ObjectManager>();
+			Unmade(prefab, rock.m_LocalItem, rock.m_LocalPresent.transform, rock.m_NetworkPresent.transform);
+			rock.m_LocalPresent = Present(b, prefab, "LocalItem", typeof(ItemIconSprite));
+			rock.m_LocalItem = rock.m_LocalPresent.GetComponent<ItemIconSprite>();
+			rock.m_NetworkPresent = Present(b, prefab, "NetworkItem");
+		}
+		gc.m_RockStar = (GameObject)Resources.Load("ROCKSTAR");
+		gc.m_RockStar.GetComponent<RockManager>().m_RockType = RockManager.RockType.STAR;
+	}
+
+	// Removes the blank parts that the wiring gave a prefab where the start makes parts of its own.
+	static void Unmade(GameObject prefab, params Component[] parts)
+	{
+		foreach (Component part in parts)
+			if (part != null && part.transform.parent == prefab.transform) UnityEngine.Object.DestroyImmediate(part.gameObject);
+	}
+
+	static GameObject Present(SceneBuilder b, GameObject rock, string name, params Type[] more)
+	{
+		GameObject present = b.Obj(name, rock.transform, new[] { typeof(BoxCollider), typeof(exSprite) }.Concat(more).ToArray());
+		present.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		present.transform.localPosition = new Vector3(0f, 1.5f, -1f);
+		present.SetActive(false);
+		return present;
+	}
+
+	// The timber that a felled tree drops flies to the storage as a crop does (UICrop).
+	static void ObstacleTrees()
+	{
+		GameObject crop = (GameObject)Resources.Load("start/UICrop");
+		crop.GetComponent<UICropAnimation>();
+		foreach (string name in new[] { "TREE1", "TREE2", "TREE3" })
+			((GameObject)Resources.Load(name)).GetComponent<ObstacleTreeManager>().m_ExplorerTimberPrefab.m_AnimeManager.m_UICropObj = crop;
+	}
+
+	// The cat's pickaxe clip ("destroy") strikes the rock at its sixth frame: as the clip's art does, each frame sends AnimeEvent with its number.
+	static void PickaxClip(CatController cats)
+	{
+		exSpriteAnimClip clip = new exSpriteAnimClip { name = "destroy" };
+		for (int i = 0; i < 7; i++) {
+			clip.frameInfos.Add(new ex2D.exFrameInfo { length = 0.1f });
+			clip.eventInfos.Add(new ex2D.exEventInfo { time = 0.1f * i, methodName = "AnimeEvent", param = i });
+		}
+		SceneBuilder.Get<GameObject>(cats, "characterPrefab").GetComponent<exSpriteAnimation>().animations.Add(clip);
 	}
 
 	// The signboards where the island is extended (MapController.m_KanbanList, by signboard id; the bridge's is 4), the broken bridge and
@@ -171,5 +304,13 @@ public static partial class Scenes
 		AnimationClip shown = new AnimationClip { name = "CloseButtonAnimation", length = 0.5f };
 		shown.AddEvent(new AnimationEvent { time = 0.5f, functionName = "SetEnableCollider" });
 		close.gameObject.AddComponent<Animation>().AddClip(shown, shown.name);
+		GameObject uiStar = (GameObject)Resources.Load("start/UIExpStar");
+		FlowerBedPrefab(b, uiStar);
+		Fountain(b, ((GameObject)Resources.Load("FIELD")).GetComponent<FieldManager>().m_Harvest, typeof(CropFountainManager));
+		FruitTrees(b, uiStar);
+		Rocks(b, map.GetComponent<GameController>());
+		ObstacleTrees();
+		PartClips(ui.transform.Find("DialogRockStarItem"));
+		PickaxClip(island.transform.Find("CatController").GetComponent<CatController>());
 	}
 }
