@@ -46,7 +46,7 @@ public static partial class GameServer
 		{ "/gold/add", U((c, u) => { u.Gold += c.Int("amount"); return My(u); }) },
 		// The ruby packs offered (yen); buying one goes through the store, which answers unpaid.
 		{ "/gold/purchaseitemlist", c => new { goldItems = new[] { 10, 30, 60, 120, 250, 500 }.Select((n, i) => new { productId = "com.example.catisland.ruby" + (i + 1), goldCount = n, price = n * 12, priceTaxInclude = n * 12, exchangeRate = 1 }).ToList() } },
-		{ "/rockstar/getparameter", c => new { maxStarNum = 3, interval = 3600, itemList = new[] { new { id = 1, count = 1, weight = 10 }, new { id = 2, count = 100, weight = 90 } } } },
+		{ "/rockstar/getparameter", c => RockStarSettings() },
 		{ "/rockstar/getitem", U(Reward("rock")) },
 		{ "/catfood/getitem", U(Reward("targetUser")) },
 		{ "/flower/getitem", U(Reward("targetUser")) },
