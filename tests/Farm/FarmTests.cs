@@ -1,5 +1,6 @@
 // The farm part, played from the start's scene: seeds planted on the fields from the harvest popup, grown and harvested, the
-// experience of a harvest leveling up into DialogLevelUp, a rock struck with the PICKAX and the island extended at a signboard.
+// experience of a harvest leveling up into DialogLevelUp, flower beds sown and picked, a fruit tree watered and picked, a tree cut
+// with the AX, rocks and star rocks broken with the PICKAX and the island extended at a signboard.
 using System;
 using System.IO;
 using System.Linq;
@@ -86,20 +87,153 @@ public class FarmTests
 		}
 	}
 
-	// The rock by the fields takes a PICKAX: without one a caution offers it, with one it is spent on the rock.
+	// The rock by the fields (map 229) takes a PICKAX: without one a caution offers it; with one, a cat breaks the rock, which leaves the map.
 	[Fact]
-	public void RockIsStruckWithAPickax()
+	public void RockIsBrokenWithAPickax()
 	{
 		using (GameRun run = GameRun.Saved()) {
-			string[] rock = { "drag 800 100 300 300", "wait 2", "tap 740 240", "wait 1" };
-			string log = run.Play(Play(rock.Concat(new[] { "tap 550 390", "wait 2" }).ToArray()));
-			Assert.Contains("[start] the point is on UI/PickaxPopUp/PICKAX", log);
-			Assert.Contains("[start] window in front: DialogCaution", log);
-
-			Edit(run, s => s["user"]["itemcount"][75] = 2);
-			log = run.Play(Play(rock.Concat(new[] { "drag 550 390 690 220", "wait 5" }).ToArray()));
+			string log = Strike(run, new[] { "drag 800 100 300 300", "wait 2", "tap 740 240", "wait 1" }, "PickaxPopUp/PICKAX", "550 390", "690 220");
 			Assert.Contains("[start] PICKAX: 2 -> 1", log);
+			Assert.Contains("[start] experience: 0 -> 10", log);
+			Assert.Null(Placed(run.SaveData(), 229));
 		}
+	}
+
+	// An obstacle reached by its commands opens the popup of its tool: a tap on the tool with none of it opens the caution that offers it;
+	// with two, the tool dragged onto the obstacle sends a cat. What the second launch printed.
+	static string Strike(GameRun run, string[] reach, string tool, string at, string obstacle)
+	{
+		string log = run.Play(Play(reach.Concat(new[] { "tap " + at, "wait 2" }).ToArray()));
+		Assert.Contains("[start] the point is on UI/" + tool, log);
+		Assert.Contains("[start] window in front: DialogCaution", log);
+		Edit(run, s => s["user"]["itemcount"][(int)Enum.Parse<ItemList>(tool.Split('/')[1])] = 2);
+		return run.Play(Play(reach.Concat(new[] { "drag " + at + " " + obstacle, "wait 15" }).ToArray()));
+	}
+
+	// The type of what stands at a map id in the save (map.grid2), or null.
+	static int? Placed(JsonObject save, int mapId)
+	{
+		JsonNode grid = save["map"]["grid2"];
+		JsonArray ids = grid["mapIdAndExtended"].AsArray();
+		for (int i = 0; i < ids.Count; i++)
+			if (Math.Abs((int)ids[i]) == mapId) return (int)grid["type"][i];
+		return null;
+	}
+
+	// Places an item at a map id of the first area, as the shop's purchase leaves it (the save keeps the map ids in order).
+	static void Place(JsonObject save, int mapId, ItemList item)
+	{
+		JsonNode grid = save["map"]["grid2"];
+		JsonArray ids = grid["mapIdAndExtended"].AsArray(), types = grid["type"].AsArray();
+		int at = 0;
+		while (at < ids.Count && Math.Abs((int)ids[at]) < mapId) at++;
+		ids.Insert(at, mapId);
+		types.Insert(at, (int)item);
+	}
+
+	// Two flower beds (map 220 under (520, 360), 280 under (680, 440)) at level 32, where the popup shows the three seeds: a seed the
+	// player has none of is refused with a caution; the spring seed and the good one are sown on the two beds; a bed that grows takes
+	// no seed. Once their time is over, each bed blooms into one of the florist's flowers, and a flower picked for the first time opens
+	// DialogNewFlower.
+	[Fact]
+	public void FlowerSeedsAreSownOnTwoBedsAndTheirFlowersPicked()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			Place(save, 220, ItemList.FLOWERBED);
+			Place(save, 280, ItemList.FLOWERBED);
+			save["user"]["lv"] = 32;
+			save["user"]["itemcount"][(int)ItemList.FLORISTSEEDSPRINGNORMAL] = 2;
+			save["user"]["itemcount"][(int)ItemList.FLORISTSEEDSPRINGGOOD] = 1;
+		})) {
+			string log = run.Play(Play("tap 520 360", "wait 1", "drag 190 306 520 176", "wait 2", "tap 780 520", "wait 2",
+				"tap 520 176", "wait 1", "drag 420 491 520 176", "wait 2", "tap 680 256", "wait 1", "drag 450 416 680 176", "wait 2",
+				"tap 520 96", "wait 1", "drag 420 411 520 96", "wait 1"));
+			Assert.Contains("[start] window in front: DialogCaution", log);
+			Assert.Single(log.Split('\n'), l => l.StartsWith("[start] FLORISTSEEDSPRINGNORMAL: 2 -> 1"));
+			Assert.Contains("[start] FLORISTSEEDSPRINGGOOD: 1 -> 0", log);
+			JsonNode beds = run.SaveData()["flowerBed"];
+			Assert.Equal(new[] { (int)ItemList.FLORISTSEEDSPRINGNORMAL, (int)ItemList.FLORISTSEEDSPRINGGOOD }, beds["item"].AsArray().Select(i => (int)i));
+
+			Edit(run, s => s["flowerBed"]["time"] = new JsonArray("1", "1"));
+			log = run.Play(Play("tap 520 360", "wait 3", "tap 780 520", "wait 2", "tap 680 440", "wait 3"));
+			Assert.Contains("[start] window in front: DialogNewFlower", log);
+			JsonObject save = run.SaveData();
+			Assert.All(save["flowerBed"]["item"].AsArray(), i => Assert.Equal(-1, (int)i));
+			var picked = save["flowerBed"]["n_record"].AsObject();
+			Assert.Equal(2, picked.Sum(f => (int)f.Value["count"]));
+			Assert.All(picked, f => Assert.StartsWith("FLORIST", f.Key));
+			Assert.Equal(2, picked.Sum(f => (int)save["user"]["itemcount"][(int)Enum.Parse<ItemList>(f.Key)]));
+		}
+	}
+
+	// An apple tree (map 311, under (840, 440)) is watered from its popup's watering can and grows; a growing tree has no fruit to pick.
+	// Once its time is over it bears fruit, picked by a tap each.
+	[Fact]
+	public void AppleTreeIsWateredAndItsFruitPicked()
+	{
+		using (GameRun run = GameRun.Saved(save => Place(save, 311, ItemList.APPLETREE))) {
+			string log = run.Play(Play("tap 840 440", "wait 1", "drag 618 508 768 248", "wait 3", "tap 768 248", "wait 1"));
+			Assert.Contains("[start] the point is on Game/ValuableTreeBox/APPLETREE", log);
+			Assert.DoesNotContain("APPLE:", log);
+			string[] tree = ((string)run.SaveData()["tree"]["tree_time"][0]).Split(',');
+			Assert.Equal("311", tree[0]);
+			Assert.NotEqual("0", tree[2]);
+
+			Edit(run, s => s["tree"]["tree_time"][0] = "311,0,1,0,0,0,0,0,0,0,0,0");
+			log = run.Play(Play("wait 2", "tap 840 440", "wait 2", "tap 840 440", "wait 2"));
+			Assert.Contains("[start] APPLE: 0 -> 1", log);
+			Assert.Contains("[start] APPLE: 1 -> 2", log);
+			Assert.Contains("[start] experience: 2 -> 4", log);
+		}
+	}
+
+	// The tree of the first area (map 226) is cut with the AX: without one a caution offers it; with one a cat fells the tree, which
+	// drops its timber and leaves the map.
+	[Fact]
+	public void ObstacleTreeIsCutWithTheAx()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			string log = Strike(run, new[] { "drag 800 100 300 300", "wait 2", "tap 500 360", "wait 1" }, "AXPopUp/AX", "310 538", "450 340");
+			Assert.Contains("[start] AX: 2 -> 1", log);
+			Assert.Contains("[start] EXPLORERTIMBER: 0 -> 1", log);
+			Assert.Contains("[start] experience: 0 -> 10", log);
+			Assert.Null(Placed(run.SaveData(), 226));
+		}
+	}
+
+	// The star rock past the river (map 764), reached once the bridge is built (extension 20): broken with a PICKAX, it shows the
+	// item it holds (two white benches); its present tapped puts them in the box and opens DialogRockStarItem. When the server's
+	// interval has passed, new star rocks come up to the server's most, each holding an item of the server's list (RockStar.json).
+	[Fact]
+	public void StarRockGivesItsItemAndNewOnesHoldTheServersItems()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["map"]["extend_area"] = new JsonArray(20);
+			save["user"]["itemcount"][(int)ItemList.PICKAX] = 2;
+			save["rockstar"]["rock_star_list"][0]["itemId"] = (int)ItemList.WHITEBENCH;
+			save["rockstar"]["rock_star_list"][0]["itemCount"] = 2;
+		})) {
+			string log = run.Play(Play("drag 800 450 100 100", "drag 800 450 100 100", "drag 500 300 264 391", "wait 1", "tap 480 250", "wait 1",
+				"drag 340 420 480 250", "wait 20", "tap 480 310", "wait 2", "tap 780 520", "wait 2"));
+			Assert.Contains("[start] PICKAX: 2 -> 1", log);
+			Assert.Contains("[start] window in front: DialogRockStarItem (2)", log);
+			Assert.Contains("[start] window in front: none", log);
+			JsonObject save = run.SaveData();
+			Assert.Equal(2, (int)save["akindoshop"]["box_item_list3"]["WHITEBENCH"]);
+			Assert.Empty(save["rockstar"]["rock_star_list"].AsArray());
+
+			Edit(run, s => s["user"]["starrock_create_time"] = "1");
+			run.Play(Play("wait 3"));
+			JsonNode server = JsonNode.Parse(File.ReadAllText(Path.Combine(Repo(), "stubs", "GameServer", "RockStar.json")));
+			JsonArray rocks = run.SaveData()["rockstar"]["rock_star_list"].AsArray();
+			Assert.Equal((int)server["maxStarNum"], rocks.Count);
+			Assert.All(rocks, r => Assert.Contains(server["itemList"].AsArray(), i => (int)i["id"] == (int)r["itemId"] && (int)i["count"] == (int)r["itemCount"]));
+		}
+	}
+
+	static string Repo([System.Runtime.CompilerServices.CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", ".."));
 	}
 
 	// Signboard 0 opens at level 10; its DialogExtendField takes the price, and once the work's time is over the area is extended.
