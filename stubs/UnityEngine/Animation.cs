@@ -46,6 +46,7 @@ namespace UnityEngine
 				if (o != s) { o.m_Enabled = false; o.m_Time = 0f; }
 			}
 			s.m_Enabled = true;
+			if (s.m_Clip.endScale.HasValue) transform.localScale = s.m_Clip.endScale.Value;
 			return true;
 		}
 
