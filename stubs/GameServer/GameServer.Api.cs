@@ -53,10 +53,10 @@ public static partial class GameServer
 		{ "/event/getfunassyiitem", U(Reward("targetUser")) },
 		{ "/explorer/rubylottery", U((c, u) => new { IS_WIN = false, RUBY_COUNT = 0 }) },
 		{ "/event/eventcurrencystatus", c => new { eventId = c.Int("eventId"), itemId = c.Int("itemId"), count = c.Int("count"), totalCount = c.Int("totalCount") } },
-		{ "/fishing/seteventparam", c => new { versionId = c.Int("version"), alreadyGotPresentNum = 0 } },
+		{ "/fishing/seteventparam", U((c, u) => new { versionId = c.Int("version"), alreadyGotPresentNum = EventPresents(u, "FISHING", "FISHING" + c.Int("version"), c.Int("length")) }) },
 		{ "/flower/seteventparam", U(EventPoints) },
 		{ "/explorer/seteventparam", U(EventPoints) },
-		{ "/fishing/getachieve", c => new { acceptCount = 0, achieve1 = c.Int("achieve1"), achieve2 = c.Int("achieve2"), achieve3 = c.Int("achieve3") } },
+		{ "/fishing/getachieve", U(FishingAchieve) },
 		{ "/achievement/deposit", U((c, u) => new { addRubyNum = 0, isDeposit = u.Achievements.Add(c.Int("id")), alreadyDeposit = false }) },
 		{ "/function/getfunctionnote", c => new { elements = new object[0] } },
 		{ "/tutorialskip/getskipnote", c => new { elements = new object[0] } },
@@ -248,14 +248,42 @@ public static partial class GameServer
 	// The points of an event sent: each target reached puts a present of 10 rubies into the box, once.
 	static object EventPoints(Call c, ServerUser u)
 	{
+		return new { key = c["key"], alreadyGotPresentNum = EventPresents(u, c["key"], c["key"], c.Int("point")) };
+	}
+
+	// The presents of the event's targets (EventTargets[targetsKey]) that the points reach, given once a key; how many were given.
+	static int EventPresents(ServerUser u, string targetsKey, string key, int point)
+	{
 		int[] targets;
-		int reached = EventTargets.TryGetValue(c["key"], out targets) ? targets.Count(t => t <= c.Int("point")) : 0;
+		int reached = EventTargets.TryGetValue(targetsKey, out targets) ? targets.Count(t => t <= point) : 0;
 		int got;
-		u.EventPresents.TryGetValue(c["key"], out got);
-		for (; got < reached; got++)
-			u.Presents.Add(new ServerPresent { id = u.Presents.Select(p => p.id).DefaultIfEmpty(1).Max() + 1, text = c["key"], type = "gold", nm = "Ruby", count = "10", createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
-		u.EventPresents[c["key"]] = got;
-		return new { key = c["key"], alreadyGotPresentNum = got };
+		u.EventPresents.TryGetValue(key, out got);
+		for (; got < reached; got++) Present(u, key, 10);
+		u.EventPresents[key] = got;
+		return got;
+	}
+
+	static void Present(ServerUser u, string text, int rubies)
+	{
+		u.Presents.Add(new ServerPresent { id = u.Presents.Select(p => p.id).DefaultIfEmpty(1).Max() + 1, text = text, type = "gold", nm = "Ruby", count = rubies.ToString(), createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+	}
+
+	// A fish's achievements sent: each one reached (1) or shown (2) and not yet rewarded puts a present of a ruby into the box; all the
+	// reached ones come back accepted (3).
+	static object FishingAchieve(Call c, ServerUser u)
+	{
+		int accepted = 0;
+		int[] states = new int[3];
+		for (int i = 0; i < 3; i++) {
+			states[i] = c.Int("achieve" + (i + 1));
+			if (states[i] != 1 && states[i] != 2) continue;
+			if (u.FishAchievements.Add(c["fishId"] + ":" + (i + 1))) {
+				Present(u, "FISHING_ACHIEVE", 1);
+				accepted++;
+			}
+			states[i] = 3;
+		}
+		return new { acceptCount = accepted, achieve1 = states[0], achieve2 = states[1], achieve3 = states[2] };
 	}
 
 	static object Followers(Call c, ServerUser u)

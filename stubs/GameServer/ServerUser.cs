@@ -24,6 +24,8 @@ public class ServerUser
 	public HashSet<int> Follows = new HashSet<int>();
 	public HashSet<int> Liked = new HashSet<int>();
 	public HashSet<int> Achievements = new HashSet<int>();
+	// The fish achievements rewarded, "fishId:number".
+	public HashSet<string> FishAchievements = new HashSet<string>();
 	public List<ServerPresent> Presents = new List<ServerPresent>();
 	public Dictionary<string, int> EventPresents = new Dictionary<string, int>();
 }
