@@ -57,6 +57,7 @@ public static partial class Scenes
 		case "APPLETREE": case "BANANATREE": case "CACAOTREE": case "COCONUTTREE": case "PEARTREE": return new[] { typeof(TreeManager) };
 		case "ROCK": case "ROCKSTAR": return new[] { typeof(RockManager) };
 		case "TREE1": case "TREE2": case "TREE3": return new[] { typeof(ObstacleTreeManager) };
+		case "FISHROD1": case "FISHROD2": return new[] { typeof(FishingRod), typeof(RodAnimeSprite) };
 		}
 		if (Array.IndexOf(Facilities.Split(' '), name) >= 0) return new[] { typeof(ProcessingFacilityManager) };
 		if (name.Contains("TILE") && !name.Contains("FENCE")) return new[] { typeof(DecoPartTile) };

@@ -266,6 +266,7 @@ public class FishingPoint : MonoBehaviour
                         }
                         StartCoroutine(_HintDialog(targetFish.m_FishInfo.Name));
                     }
+                    _SetFishingCollider(false);
                     break;
                 }
 
