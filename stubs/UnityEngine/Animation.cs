@@ -52,6 +52,7 @@ namespace UnityEngine
 			}
 			s.m_Enabled = true;
 			s_Playing.Add(this);
+			if (s.m_Clip.endScale.HasValue) transform.localScale = s.m_Clip.endScale.Value;
 			return true;
 		}
 
