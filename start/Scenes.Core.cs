@@ -109,7 +109,8 @@ public static partial class Scenes
 		PopupPaths(b, uic, "m_ExperienceGauge:Experience:FriendIslandBG/FriendName");
 		// The level-up window (the debug menu's levels open it) shows the unlocked animal's picture.
 		Paths(b, ui.transform, "DialogLevelUp/AnimalBox/MainItem");
-		// The shop's icon holds a badge of each kind (the tutorial's arrow points at their parent), unless the shop's part made them.
+		// The shop's icon holds a badge of each kind (UIController.BadgeType: a level-up's unlocked items, the events' parts; the tutorial's
+		// arrow points at their parent).
 		if (uic.m_ShopBadges.Length == 0) {
 			Transform shop = ui.transform.Find("SHOP") ?? ui.transform;
 			uic.m_ShopBadges = new UIController.BadgeContainer[Enum.GetNames(typeof(UIController.BadgeType)).Length];

@@ -114,14 +114,6 @@ public static partial class Scenes
 		helper.m_Icons = icons.ToArray();
 		helper.m_Bg = b.Obj("Bg", popup.transform, typeof(exSprite)).GetComponent<exSprite>();
 
-		// The shop button's badges (UIController.BadgeType), which the Snoopy and Funassyi events light; the shop part may have made them.
-		if (uic.m_ShopBadges.Length == 0) {
-			Transform shop = ui.transform.Find("SHOP") ?? ui.transform;
-			uic.m_ShopBadges = Array.ConvertAll(Enum.GetNames(typeof(UIController.BadgeType)), type => new UIController.BadgeContainer {
-				badge = b.Obj("Badge" + type, shop, typeof(exSprite)).GetComponent<exSprite>(),
-				text = b.Obj("BadgeText" + type, shop, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>() });
-		}
-
 		// The finds' window shows up to eight finds and the rubies the lottery gave; its close button works once the finds are shown.
 		ExplorerItemDialog finds = ui.transform.Find("DialogExplorerItem").GetComponent<ExplorerItemDialog>();
 		for (int i = 0; i < 8; i++) {

@@ -16,15 +16,6 @@ public static partial class Scenes
 		uic.m_TreePopUp = Popup(b, ui, "TreePopUp", null, "WateringCan");
 		uic.m_AXPopUp = Popup(b, ui, "AXPopUp", null, "AX");
 		uic.m_PickaxPopUp = Popup(b, ui, "PickaxPopUp", null, "PICKAX");
-		// The shop icon's badges (UIController.BadgeType), which count the items a level-up unlocks.
-		var badges = new UIController.BadgeContainer[Enum.GetNames(typeof(UIController.BadgeType)).Length];
-		for (int i = 0; i < badges.Length; i++) {
-			GameObject badge = b.Obj("ShopBadge" + (UIController.BadgeType)i, ui.transform, typeof(exSprite));
-			badges[i] = new UIController.BadgeContainer { badge = badge.GetComponent<exSprite>(),
-				text = b.Obj("Text", badge.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>() };
-			badge.SetActive(false);
-		}
-		uic.m_ShopBadges = badges;
 		LevelUp(b, ui.transform.Find("DialogLevelUp").GetComponent<LvUpDialog>());
 		RockStarItem(b, ui.transform.Find("DialogRockStarItem").GetComponent<RockStarItemDialog>());
 	}

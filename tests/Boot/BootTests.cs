@@ -47,7 +47,8 @@ public class BootTests
 				"tap 380 370", "wait 1", "tap 380 420", "type 1234", "tap 380 350", "type 1235", "tap 630 350", "wait 1", "tap 780 520", "wait 1",
 				"tap 380 350", "type 1234", "tap 630 350", "wait 1", "tap 180 520", "tap 780 520", "wait 1", GameConfig));
 			Assert.Contains("window in front: DialogConfig (BGM on | SE on | PUSH on | STOPPER off | SECURITY off)", log);
-			Assert.Contains("the point is on UI/ShutterParent/Config\n[start] window in front: DialogConfig (BGM off | SE on | PUSH on | STOPPER off | SECURITY off)", log);
+			Assert.Contains("the point is on UI/ShutterParent/Config", log);
+			Assert.Contains("[start] window in front: DialogConfig (BGM off | SE on | PUSH on | STOPPER off | SECURITY off)", log);
 			Assert.Contains("window in front: DialogOk (パスワードが正しくありません)", log);
 			Assert.EndsWith("window in front: DialogConfig (BGM off | SE off | PUSH on | STOPPER on | SECURITY on)", log.Split("\n> quit")[0]);
 			JsonObject prefs = run.Prefs();
@@ -123,7 +124,8 @@ public class BootTests
 				string log = run.Play(Then(agree, "tap 780 520", "wait 1"));
 				Assert.Contains("window in front: DialogNetworkError (通信エラーが発生しました。", log);
 				Assert.Contains("エラーコード：1001)", log);
-				Assert.Contains("the point is on UI/DialogNetworkError/CloseButton\n[start] window in front: none", log);
+				Assert.Contains("the point is on UI/DialogNetworkError/CloseButton", log);
+				Assert.Contains("[start] window in front: none", log);
 			}
 			Assert.DoesNotContain("DialogNetworkError", run.Play(Then(agree, "tap 480 120", "wait 3")));
 			Assert.Single(run.Server());

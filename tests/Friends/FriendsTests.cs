@@ -35,7 +35,7 @@ public class FriendsTests
 			Assert.Matches("window in front: DialogOutputSimple \\(.*" + code, log);
 			Assert.Contains("window in front: DialogCopy (招待コードをコピーしました)", log);
 
-			log = invited.Play(Then(GameRun.FirstPlay, Friend, "wait 2", Second, "wait 2", First, "type WRONG123", Second, "wait 2", Close, "wait 2",
+			log = invited.Play(Then(GameRun.FirstPlay.Concat(GameRun.TutorialStart).ToArray(), Friend, "wait 2", Second, "wait 2", First, "type WRONG123", Second, "wait 2", Close, "wait 2",
 				First, "type " + code.ToLowerInvariant(), Second, "wait 3", First, "wait 3", First, "wait 10", Home, "wait 10", Close, "wait 2",
 				Presents, "wait 3", First, "wait 3"));
 			Assert.Contains("window in front: DialogNetworkError (This invite code is wrong.", log);
