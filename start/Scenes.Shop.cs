@@ -11,10 +11,103 @@ public static partial class Scenes
 		b.Button("SHOP", ui.transform, ui, UI(400f, 250f), new Vector2(100f, 100f)).MethodToEnded = "Open";
 		GameObject facility = b.Obj("FacilityPopUp", ui.transform, typeof(ProcessingFacilityUI2));
 		SceneBuilder.Set(ui.GetComponent<UIController>(), "m_FacilityPopUp", facility);
+		FacilityPopUp(b, facility.GetComponent<ProcessingFacilityUI2>());
+		// The caution's ruby buttons (pay the shortage in rubies, or buy rubies) and the materials a facility lacks, each with its count.
+		CautionDialog caution = ui.transform.Find("DialogCaution").GetComponent<CautionDialog>();
+		caution.m_UseRubyButton = b.Button("RubyButton", caution.transform, caution.gameObject, UI(0f, -150f), new Vector2(200f, 80f)).gameObject;
+		caution.m_AddRubyButton = b.Button("AddRuby", caution.transform, caution.gameObject, UI(0f, -150f), new Vector2(200f, 80f)).gameObject;
+		Paths(b, caution.m_AddRubyButton.transform, "RubyText");
+		caution.m_FacilityMaterialItems = b.Obj("FacilityMaterialItems", caution.transform).transform;
+		for (int i = 0; i < 4; i++) Paths(b, caution.m_FacilityMaterialItems, "Item_" + i + "/CounterBorder/CounterText");
+		ShopWindow(b, ui.transform.Find("DialogSHOP").GetComponent<ShopDialog>());
+		foreach (string name in Facilities.Split(' ')) FacilityPrefab(b, name);
+		// The buttons that place, turn, put away or take back what is moved or bought; AssistButtons lays them out about the object.
+		AssistButtons assist = ui.transform.Find("AssistButtons").GetComponent<AssistButtons>();
+		Transform buttons = b.Obj("ButtonsParent", assist.transform).transform;
+		assist.m_DecideButton = b.Button("DecideButton", buttons, assist.gameObject, UI(0f, 0f), new Vector2(90f, 90f)).gameObject;
+		assist.m_CancelButton = b.Button("CancelButton", buttons, assist.gameObject, UI(0f, 0f), new Vector2(90f, 90f)).gameObject;
+		assist.m_TurnButton = b.Button("TurnButton", buttons, assist.gameObject, UI(0f, 0f), new Vector2(90f, 90f)).gameObject;
+		assist.m_InBoxButton = b.Button("InBoxButton", buttons, assist.gameObject, UI(0f, 0f), new Vector2(90f, 90f)).gameObject;
 		AnimalHouse(b, "CHICKENCOOP", DomesticAnimalManager.AnimalType.CHICKEN, ItemList.EGG, typeof(Chicken));
 		AnimalHouse(b, "APIARY", DomesticAnimalManager.AnimalType.BEE, ItemList.HONEY, typeof(Bee));
 		AnimalHouse(b, "COWPASTURE", DomesticAnimalManager.AnimalType.COW, ItemList.MILK, typeof(Cow));
 		AnimalHouse(b, "PIGPEN", DomesticAnimalManager.AnimalType.PIG, ItemList.PORK, typeof(Pig));
+	}
+
+	// The facility popup: the goods of its menu (chosen on press), the button that makes the chosen good, and below, the reserve:
+	// the frames of the goods waiting to be made, the timer of the first, the ruby buttons that make it now or add a frame.
+	static void FacilityPopUp(SceneBuilder b, ProcessingFacilityUI2 popup)
+	{
+		Transform at = popup.transform;
+		b.Button("CloseButton", at, popup.gameObject, UI(300f, 200f), new Vector2(80f, 80f));
+		popup.m_MenuItemButton = new GameObject[8];
+		for (int i = 0; i < popup.m_MenuItemButton.Length; i++) {
+			ButtonManager menu = b.Button("MenuItem" + i, at, popup.gameObject, UI(0f, 0f), new Vector2(120f, 120f));
+			menu.MethodToInvoke = "ButtonPressed";
+			menu.gameObject.AddComponent<exSpriteBorder>();
+			menu.gameObject.AddComponent<Animation>();
+			menu.gameObject.AddComponent<FacilityButton>();
+			Paths(b, menu.transform, "Item", "Key/Star/Level", "Key/Fish/Level", "ItemCount", "Bg");
+			popup.m_MenuItemButton[i] = menu.gameObject;
+		}
+		ButtonManager cook = b.Button("CookButton", at, popup.gameObject, UI(0f, -150f), new Vector2(200f, 80f));
+		cook.MethodToInvoke = "ButtonPressed";
+		cook.MethodToMoved = "ButtonMoved";
+		cook.gameObject.AddComponent<CookButtonAnimationManager>().m_ButtonSprite = cook.gameObject.AddComponent<exSprite>();
+		GameObject reserve = b.Obj("ReserveAnimation", at, typeof(FacilityReserveAnimation));
+		reserve.transform.localPosition = new Vector3(0f, -240f, 0f);
+		popup.m_ReserveAnimation = reserve.GetComponent<FacilityReserveAnimation>();
+		popup.m_ReserveFrameList = new GameObject[9];
+		popup.m_ReserveItemList = new exSprite[9];
+		for (int i = 0; i < popup.m_ReserveFrameList.Length; i++) {
+			popup.m_ReserveFrameList[i] = b.Obj("Frame" + i, reserve.transform);
+			popup.m_ReserveFrameList[i].transform.localPosition = new Vector3(-320f + 80f * i, 0f, 0f);
+			popup.m_ReserveItemList[i] = b.Obj("ReserveItem", popup.m_ReserveFrameList[i].transform, typeof(exSprite), typeof(Animation)).GetComponent<exSprite>();
+		}
+		popup.m_ReserveGrowMeter = b.Obj("GrowMeter", b.Obj("Meter", reserve.transform).transform, typeof(exSpriteBorder)).GetComponent<exSpriteBorder>();
+		popup.m_ReserveShortTimeBtn = b.Button("ShortTimeBtn", reserve.transform, popup.gameObject, UI(380f, -180f), new Vector2(100f, 80f)).gameObject;
+		popup.m_ReserveAddSpace = b.Button("AddSpace", reserve.transform, popup.gameObject, UI(0f, -240f), new Vector2(80f, 80f)).gameObject;
+		popup.m_ReserveAddSpaceRubyFont = b.Obj("RubyCount", b.Obj("RubyBase", popup.m_ReserveAddSpace.transform).transform, typeof(TextMeshHelper))
+			.GetComponent<TextMeshHelper>();
+	}
+
+	// The shelves that ShopDialog.SetShelf lays out from the top, in its order.
+	static readonly string[] ShopShelves = { "m_BuildingShelf0", "m_BuildingShelf1", "m_BuildingShelf2", "m_BuildingShelf3", "m_BuildingShelf4",
+		"m_BuildingShelf5", "m_BuildingShelf6", "m_BuildingShelf7", "m_BuildingShelf8", "m_AnimalShelf0", "m_AnimalShelf1", "m_TreeShelf",
+		"m_ToolShelf", "m_NyankoShelf" };
+
+	// The SHOP window: its shelves scroll up and down; an item of a shelf is a copy of the shop item prefab, whose icon is the button
+	// that chooses it; the clerk's speech then offers it with the purchase button.
+	static void ShopWindow(SceneBuilder b, ShopDialog shop)
+	{
+		// The shelves lie right of the window's middle, the first two in view.
+		GameObject scroll = b.Obj("ScrollObj", b.Obj("Shelves", shop.transform).transform);
+		scroll.transform.parent.localPosition = new Vector3(100f, 150f, 0f);
+		shop.m_ScrollObj = scroll;
+		shop.m_ScrollState = ScrollState.HEIGHT;
+		b.Button("Scroller", shop.transform, shop.gameObject, UI(0f, 0f), new Vector2(960f, 640f), "Scroller").transform.localPosition = new Vector3(0f, 0f, 10f);
+		shop.m_Shelfs = Array.ConvertAll(ShopShelves, name => b.Obj(name.Substring(2), scroll.transform));
+		for (int i = 0; i < ShopShelves.Length; i++) SceneBuilder.Set(shop, ShopShelves[i], shop.m_Shelfs[i]);
+		foreach (string name in new[] { "m_DecoPartShelf", "m_SeasonShelf", "m_FishingShelf", "m_SnoopyShelf", "m_FunassyiShelf" })
+			SceneBuilder.Set(shop, name, b.Obj(name.Substring(2), scroll.transform));
+		GameObject item = b.Prefab((GameObject)Resources.Load("start/ShopItem"));
+		ShopItemManager manager = item.AddComponent<ShopItemManager>();
+		// (The icon stays inactive in the prefab, where it could be touched, until a copy's SetUI shows it.)
+		ButtonManager icon = b.Button("ItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
+		icon.gameObject.SetActive(false);
+		manager.m_ItemIcon = icon.gameObject.AddComponent<exSprite>();
+		manager.m_ItemIcon.atlas = new exAtlas();
+		manager.m_BoxCollider = icon.GetComponent<BoxCollider>();
+		b.Wire(manager, item.transform, 1);
+		shop.m_ShopItemObj = shop.m_ShopItem = manager;
+		shop.m_GetItem = GetItemEffect(b);
+		GameObject speech = b.Obj("AkindoSpeech", shop.transform, typeof(ShopAkindo));
+		speech.transform.localPosition = new Vector3(0f, 0f, -10f);
+		speech.SetActive(false);
+		ShopAkindo akindo = speech.GetComponent<ShopAkindo>();
+		shop.m_AkindoSpeech = akindo;
+		akindo.m_BuyButton = b.Button("PurchaseButton", speech.transform, shop.gameObject, UI(150f, -205f) + Vector3.back * 11f, new Vector2(200f, 80f)).gameObject;
+		akindo.m_NotBuyButton = b.Button("NonPurchaseButton", speech.transform, shop.gameObject, UI(-150f, -205f) + Vector3.back * 11f, new Vector2(200f, 80f)).gameObject;
 	}
 
 	// An animal house's prefab holds its animals (inactive until bought or restored) under "GameObject", the places they walk
@@ -32,12 +125,10 @@ public static partial class Scenes
 		for (int i = 0; i < points.Length; i++) points[i] = new Vector2(-1.2f + 2.4f * i / (points.Length - 1), 0.5f);
 		SceneBuilder.Set(manager, "points", points);
 		manager.m_CompletionItem = new GameObject[count];
-		manager.m_ExpStarList = new GameObject[count];
+		manager.m_ExpStarList = ExpStars(b, house.transform, count);
 		for (int i = 0; i < count; i++) {
 			manager.m_CompletionItem[i] = b.Obj("CompletionItem" + i, house.transform);
 			manager.m_CompletionItem[i].SetActive(false);
-			manager.m_ExpStarList[i] = b.Obj("ExpStar" + i, house.transform, typeof(ExperienceStar));
-			manager.m_ExpStarList[i].SetActive(false);
 			// The animals, touched as the island's objects are.
 			// (Made inactive, so that they wake in the copies only.)
 			GameObject animal = b.Obj(type.ToString(), manager.m_AnimalsObject.transform);
@@ -61,6 +152,50 @@ public static partial class Scenes
 		b.Wire(manager, house.transform, 1);
 	}
 
+	// A facility's prefab: its id, its sprite, the marks of the goods it made (under "CompletionItems", which PurchaseSet keeps shown),
+	// their stars, and the cover it wears while it is built.
+	static void FacilityPrefab(SceneBuilder b, string name)
+	{
+		GameObject prefab = b.Prefab((GameObject)Resources.Load(name));
+		ProcessingFacilityManager facility = prefab.AddComponent<ProcessingFacilityManager>();
+		facility.m_ProcessingFacilityId = new GetFacilityInfoInName(name).GetFacilityId();
+		facility.m_ThisSprite = prefab.AddComponent<exSprite>();
+		facility.m_ThisSprite.atlas = new exAtlas();
+		Transform marks = b.Obj("CompletionItems", prefab.transform).transform;
+		for (int i = 0; i < facility.m_CompletionItem.Length; i++) {
+			GameObject mark = b.Obj("CompletionItem" + i, marks);
+			mark.SetActive(false);
+			facility.m_CompletionItem[i] = mark.AddComponent<exSprite>();
+			facility.m_CompletionItem[i].atlas = new exAtlas();
+		}
+		facility.m_ExpStarList = ExpStars(b, prefab.transform, facility.m_ExpStarList.Length);
+		facility.m_GetItem = GetItemEffect(b);
+		facility.m_BuildingCover = b.Obj("BuildingCover", prefab.transform);
+		Paths(b, facility.m_BuildingCover.transform, "CoverLeft/Panel/BuildingIcon", "isPresent", "Cat", "isBuilding");
+		// The cat that hammers on the cover, and the one that works the facility: each facility's own.
+		GameObject cat = facility.m_BuildingCover.transform.Find("Cat").gameObject;
+		cat.AddComponent<exSprite>().atlas = new exAtlas();
+		cat.AddComponent<exSpriteAnimation>();
+		facility.m_BuildingCat = cat.AddComponent<CatBuildingAnimationManager>();
+		GameObject worker = b.Obj("FacilityChara", prefab.transform);
+		facility.m_FacilityChara = worker.AddComponent<FacilityCharaManager>();
+		facility.m_FacilityChara.m_ThisAnimation = worker.AddComponent<exSpriteAnimation>();
+		SceneBuilder.Set(facility.m_FacilityChara, "m_ParentFalicity", facility);
+		b.Wire(facility, prefab.transform, 1);
+	}
+
+	// Experience stars, shown when a good is collected (kept together, so that showing all of a facility's parts shows none of them).
+	static GameObject[] ExpStars(SceneBuilder b, Transform parent, int count)
+	{
+		GameObject[] stars = new GameObject[count];
+		Transform box = b.Obj("ExpStars", parent).transform;
+		for (int i = 0; i < count; i++) {
+			stars[i] = b.Obj("ExpStar" + i, box, typeof(ExperienceStar));
+			stars[i].SetActive(false);
+		}
+		return stars;
+	}
+
 	// The effect of an item flying to the storage (UIGetItemAnimation): a prefab with the parts that it finds.
 	static GameObject GetItemEffect(SceneBuilder b)
 	{
@@ -80,13 +215,21 @@ public static partial class Scenes
 		feed.AddComponent<exSprite>().atlas = new exAtlas();
 		feed.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
 		Clips(feed, 0.2f, "SelectObjectAnimation", "ReleaseObjectAnimation");
-		// The facility window shows four goods.
+		// The facility window shows four goods, each with the four materials it takes and their numbers; it stays closed until a facility opens it.
 		GameObject facility = SceneBuilder.Get<GameObject>(ui.GetComponent<UIController>(), "m_FacilityPopUp");
 		var infos = new List<ProcessingFacilityUI2.Informations>();
 		for (int i = 0; i < 4; i++) {
 			infos.Add(new ProcessingFacilityUI2.Informations());
-			b.Wire(infos[i], b.Obj("Info" + i, facility.transform).transform, 1);
+			Transform info = b.Obj("Info" + i, facility.transform).transform;
+			infos[i].m_Material = new ItemIconSprite[4];
+			for (int j = 0; j < 4; j++) {
+				Transform material = b.Obj("Material" + j, info).transform;
+				Paths(b, material, "Number");
+				infos[i].m_Material[j] = material.GetComponent<ItemIconSprite>();
+			}
+			b.Wire(infos[i], info, 1);
 		}
 		facility.GetComponent<ProcessingFacilityUI2>().m_Infos = infos;
+		facility.SetActive(false);
 	}
 }

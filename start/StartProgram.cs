@@ -227,10 +227,18 @@ public static class StartProgram
 			if (!Paced) Engine.WaitForRequests(TimeSpan.FromSeconds(10));
 			Engine.RunFrames(1);
 			SceneBuilder.Complete();
+			Closed();
 			Cats();
 			TimeSpan ahead = start.AddSeconds(i * Engine.FrameTime) - DateTime.UtcNow;
 			if (Paced && ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
 		}
+	}
+
+	// A window that has closed has played its close clip, which in the game scales it away: it is no longer touched.
+	static void Closed()
+	{
+		foreach (DialogBase window in Object.FindObjectsOfType(typeof(DialogBase)))
+			if (window.GetState() == PanelState.FINISH_CLOSE && Singleton<DialogManager>.I.ForefrontPanel != window) window.gameObject.SetActive(false);
 	}
 
 	static void Default(string name, string value)
