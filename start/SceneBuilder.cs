@@ -174,12 +174,22 @@ public class SceneBuilder
 			return inner;
 		}
 		if (type.Assembly == s_Game || type == typeof(Camera)) {
-			// The scene's one of a kind (a controller, a window, a camera) or its object of the field's name; else the component's own part.
-			Component found = s_Made.Find(m => m != null && type.IsInstanceOfType(m) && (Unique(type) || string.Equals(m.name, child, StringComparison.OrdinalIgnoreCase)));
+			// The scene's one of a kind (a controller, a window, a camera) or its object of the field's name (not another window's); else the
+			// component's own part.
+			Component found = s_Made.Find(m => m != null && type.IsInstanceOfType(m) && (Unique(type)
+				|| string.Equals(m.name, child, StringComparison.OrdinalIgnoreCase) && Window(m.transform) == Window(parent)));
 			if (found != null) return found;
 			if (depth >= 2) return null;
 		}
 		return Blank(Obj(child, parent, type)).GetComponent(type);
+	}
+
+	// The window that a part belongs to, if any.
+	static DialogBase Window(Transform t)
+	{
+		for (; t != null; t = t.parent)
+			if (t.GetComponent<DialogBase>() != null) return t.GetComponent<DialogBase>();
+		return null;
 	}
 
 	// A class of which a scene holds one: a camera, a window, or one that keeps its instance (sInstance, Singleton<T>).

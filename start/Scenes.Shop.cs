@@ -20,6 +20,7 @@ public static partial class Scenes
 		caution.m_FacilityMaterialItems = b.Obj("FacilityMaterialItems", caution.transform).transform;
 		for (int i = 0; i < 4; i++) Paths(b, caution.m_FacilityMaterialItems, "Item_" + i + "/CounterBorder/CounterText");
 		ShopWindow(b, ui.transform.Find("DialogSHOP").GetComponent<ShopDialog>());
+		Coins(b, ui);
 		foreach (string name in Facilities.Split(' ')) FacilityPrefab(b, name);
 		// The buttons that place, turn, put away or take back what is moved or bought; AssistButtons lays them out about the object.
 		AssistButtons assist = ui.transform.Find("AssistButtons").GetComponent<AssistButtons>();
@@ -32,6 +33,38 @@ public static partial class Scenes
 		AnimalHouse(b, "APIARY", DomesticAnimalManager.AnimalType.BEE, ItemList.HONEY, typeof(Bee));
 		AnimalHouse(b, "COWPASTURE", DomesticAnimalManager.AnimalType.COW, ItemList.MILK, typeof(Cow));
 		AnimalHouse(b, "PIGPEN", DomesticAnimalManager.AnimalType.PIG, ItemList.PORK, typeof(Pig));
+	}
+
+	// The coins' and the rubies' counters: their add buttons open the coin shop, and the ruby shop behind its parental gate. The coin
+	// shop sells coins for rubies, which DialogUseRuby spends (or makes a good now, or adds a reserve frame); the ruby shop's items
+	// go to the store.
+	static void Coins(SceneBuilder b, GameObject ui)
+	{
+		b.Button("AddMoney", ui.transform.Find("Money"), ui, UI(-330f, 280f), new Vector2(80f, 60f)).MethodToEnded = "Open";
+		b.Button("AddRuby", ui.transform.Find("Ruby"), ui, UI(-130f, 280f), new Vector2(80f, 60f)).MethodToEnded = "Open";
+		Transform money = ui.transform.Find("DialogAddMoney"), ruby = ui.transform.Find("DialogAddRuby");
+		for (int i = 0; i < 6; i++) {
+			Vector3 at = UI(-250f + 250f * (i % 3), 60f - 180f * (i / 3));
+			b.Button("Button_money0" + (i + 1), money, money.gameObject, at, new Vector2(200f, 150f));
+			b.Button("Button_item0" + (i + 1), ruby, ruby.gameObject, at, new Vector2(200f, 150f));
+		}
+		UseRubyDialog use = ui.transform.Find("DialogUseRuby").GetComponent<UseRubyDialog>();
+		use.m_NormalButtonList = b.Obj("NormalButtonList", use.transform);
+		b.Button("ButtonOK", use.m_NormalButtonList.transform, use.gameObject, UI(0f, -150f), new Vector2(200f, 80f));
+		GameObject skip = b.Obj("SkipTimeButtonList", use.transform), single = b.Obj("SkipTimeSingleButtonList", use.transform);
+		b.Button("ButtonOK", skip.transform, use.gameObject, UI(-150f, -150f), new Vector2(200f, 80f));
+		b.Button("ButtonOKAll", skip.transform, use.gameObject, UI(150f, -150f), new Vector2(200f, 80f));
+		b.Button("ButtonOK", single.transform, use.gameObject, UI(0f, -150f), new Vector2(200f, 80f));
+		SceneBuilder.Set(use, "m_SkipTimeButtonList", skip);
+		SceneBuilder.Set(use, "m_SkipTimeSingleButtonList", single);
+		// The parental gate: the answer is typed on the keyboard that its field opens (two digits at most), then checked.
+		Transform gate = ui.transform.Find("DialogChargeProtection");
+		GameObject answer = b.Button("InputAnswer", gate, gate.gameObject, UI(0f, -50f), new Vector2(300f, 80f)).gameObject;
+		Keyboard keyboard = answer.AddComponent<Keyboard>();
+		keyboard.info = new Keyboard.OpenInfo { text_length_max = 2 };
+		b.Obj("Text", answer.transform, typeof(TextMesh));
+		gate.GetComponent<ChargeProtectionDialog>().m_InputAnswer = keyboard;
+		b.Button("OKButton", gate, gate.gameObject, UI(0f, -170f), new Vector2(200f, 80f));
 	}
 
 	// The facility popup: the goods of its menu (chosen on press), the button that makes the chosen good, and below, the reserve:

@@ -156,6 +156,20 @@ public static class StartProgram
 			Engine.Pause(w[0] == "pause");
 			Run(4);
 			break;
+		case "dbgw":
+			foreach (Component owner in GameObject.Find("UI").GetComponentsInChildren<MonoBehaviour>(true)) {
+				Transform root = owner.transform; while (root != null && root.GetComponent<DialogBase>() == null && root.name != "FacilityPopUp") root = root.parent;
+				if (root == null) continue;
+				for (Type ty = owner.GetType(); ty != null && ty != typeof(MonoBehaviour); ty = ty.BaseType)
+					foreach (var fi in ty.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)) {
+						object v = fi.GetValue(owner);
+						Transform tt = v is Component ? ((Component)v).transform : v is GameObject ? ((GameObject)v).transform : null;
+						if (tt == null || v is DialogBase) continue;
+						bool inside = false; for (Transform u = tt; u != null; u = u.parent) if (u == root) inside = true;
+						if (!inside && tt.root.name == "UI") Console.WriteLine("[dbgw] " + root.name + " " + owner.GetType().Name + "." + fi.Name + " -> " + tt.name + " in " + (tt.parent != null ? tt.parent.name : "-"));
+					}
+			}
+			break;
 		case "quit":
 			Engine.Quit();
 			break;
@@ -234,11 +248,13 @@ public static class StartProgram
 		}
 	}
 
-	// A window that has closed has played its close clip, which in the game scales it away: it is no longer touched.
+	// A window that has closed, or is closing behind the one in front (no longer stacked), has played its close clip, which in the game
+	// scales it away: it is no longer touched.
 	static void Closed()
 	{
+		DialogManager dialogs = Singleton<DialogManager>.I;
 		foreach (DialogBase window in Object.FindObjectsOfType(typeof(DialogBase)))
-			if (window.GetState() == PanelState.FINISH_CLOSE && Singleton<DialogManager>.I.ForefrontPanel != window) window.gameObject.SetActive(false);
+			if (window.GetState() >= PanelState.START_CLOSE && dialogs.ForefrontPanel != window && !dialogs.HasOpenedDialog(window)) window.gameObject.SetActive(false);
 	}
 
 	static void Default(string name, string value)

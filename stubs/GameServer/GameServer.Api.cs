@@ -87,7 +87,7 @@ public static partial class GameServer
 		{ "/usersetting/resetpassword", U((c, u) => c["nowpassword"] != u.SettingPassword ? Err(ERR_UNKNOWN, "wrong password") : Set(() => u.SettingPassword = null, Ok)) },
 		{ "/usersetting/setstopper", U((c, u) => Set(() => u.Stopper = "1", Ok)) },
 		{ "/usersetting/resetstopper", U((c, u) => Set(() => u.Stopper = "0", Ok)) },
-		{ "/userage/my", U((c, u) => new { userAge = Age(u), noPayment = false, thisMonthYen = 0, unlockLimit = false, unlockLimitYen = 0 }) },
+		{ "/userage/my", U((c, u) => new { userAge = Age(u), ageLimit = AgeLimit(u), noPayment = false, thisMonthYen = 0, unlockLimit = false, unlockLimitYen = 0 }) },
 		{ "/userage/updatebirthday", U(UpdateBirthday) },
 		{ "/userage/unlocklimit", U((c, u) => Ok) },
 		{ "/sns/twitterdeposit", U((c, u) => u.TwitterDeposited ? Err(ERR_SNS_TWITTER_ALREADY_DEPOSIT, "already deposited") : Set(() => u.TwitterDeposited = true, new { type = 2, itemId = 0, count = 100 })) },
@@ -304,11 +304,22 @@ public static partial class GameServer
 		return new { agreement = 1, birthday = u.Birthday == null ? null : new { date = u.Birthday, timezone_type = 3, timezone = "UTC" } };
 	}
 
+	// The purchase limits of the user's age bracket (by the birthday it keeps): none set yet, under 16, under 20, adult.
+	static object AgeLimit(ServerUser u)
+	{
+		if (u.Birthday == null) return new { name = "notset", fromAge = 0, toAge = 0, community = false, charge = false, chargeLimit = 0 };
+		DateTime birthday = DateTime.Parse(u.Birthday);
+		int age = DateTime.Today.Year - birthday.Year - (birthday.Date > DateTime.Today.AddYears(birthday.Year - DateTime.Today.Year) ? 1 : 0);
+		if (age < 16) return new { name = "under16", fromAge = 0, toAge = 15, community = false, charge = true, chargeLimit = 5000 };
+		if (age < 20) return new { name = "under20", fromAge = 16, toAge = 19, community = true, charge = true, chargeLimit = 10000 };
+		return new { name = "adult", fromAge = 20, toAge = 200, community = true, charge = true, chargeLimit = 50000 };
+	}
+
 	static object UpdateBirthday(Call c, ServerUser u)
 	{
 		DateTime birthday;
 		if (!DateTime.TryParse(c["birthday"], out birthday) || birthday > DateTime.Now) return Err(ERR_USERAGE_INVALID_BIRTH, "invalid birthday");
 		u.Birthday = birthday.ToString("yyyy-MM-dd HH:mm:ss");
-		return new { userAge = Age(u) };
+		return new { userAge = Age(u), ageLimit = AgeLimit(u) };
 	}
 }
