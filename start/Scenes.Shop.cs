@@ -21,6 +21,7 @@ public static partial class Scenes
 		for (int i = 0; i < 4; i++) Paths(b, caution.m_FacilityMaterialItems, "Item_" + i + "/CounterBorder/CounterText");
 		ShopWindow(b, ui.transform.Find("DialogSHOP").GetComponent<ShopDialog>());
 		Coins(b, ui);
+		OrderShop(b, island, ui);
 		foreach (string name in Facilities.Split(' ')) FacilityPrefab(b, name);
 		// The buttons that place, turn, put away or take back what is moved or bought; AssistButtons lays them out about the object.
 		AssistButtons assist = ui.transform.Find("AssistButtons").GetComponent<AssistButtons>();
@@ -33,6 +34,91 @@ public static partial class Scenes
 		AnimalHouse(b, "APIARY", DomesticAnimalManager.AnimalType.BEE, ItemList.HONEY, typeof(Bee));
 		AnimalHouse(b, "COWPASTURE", DomesticAnimalManager.AnimalType.COW, ItemList.MILK, typeof(Cow));
 		AnimalHouse(b, "PIGPEN", DomesticAnimalManager.AnimalType.PIG, ItemList.PORK, typeof(Pig));
+	}
+
+	// The order shop (the cat house, whose clerk waits at the map's point 193) stands below the chicken coop; its visitors are cats that
+	// walk from the spawner by the line's start to the places before its counter, the first of which is served when the house or the
+	// cat is touched.
+	static void OrderShop(SceneBuilder b, GameObject island, GameObject ui)
+	{
+		Transform shop = island.transform.Find("OrderShop");
+		shop.localPosition = new Vector3(-22f, -7f, -17f);
+		GameObject house = b.Obj("CATHOUSE", shop, typeof(MeshCollider), typeof(ButtonManager));
+		house.tag = "GameObject";
+		house.transform.localScale = new Vector3(3f, 2f, 1f);
+		ButtonManager button = house.GetComponent<ButtonManager>();
+		button.CallBackClass = Managers.Find("ShopOrderManager").gameObject;
+		button.MethodToEnded = "ButtonReleased";
+		shop.GetComponent<OrderShopPositionManager>().m_Collider = house.GetComponent<MeshCollider>();
+		Managers.Find("TutorialController").GetComponent<TutorialController>().m_CatHouse = house;
+		// The line: the visitors wait below the shop, one behind the other; the cats wait at the spawner until they come.
+		ShopLineManager line = Managers.Find("ShopLineManager").GetComponent<ShopLineManager>();
+		line.m_SpownerBox = b.Obj("SpownerBox", line.transform).transform;
+		line.m_SpownerBox.localPosition = new Vector3(-34f, -14f, -24f);
+		line.m_LineStartBox = b.Obj("LineStartBox", line.transform).transform;
+		line.m_LineStartBox.localPosition = new Vector3(-29f, -12f, -22f);
+		var places = new List<Vector3>();
+		var before = new List<Vector3>();
+		for (int i = 0; i < 5; i++) {
+			places.Add(new Vector3(-23f - i, -9f - 0.5f * i, -19f - 0.5f * i));
+			before.Add(places[i] + new Vector3(-0.5f, -0.5f, -0.5f));
+		}
+		SceneBuilder.Set(line, "m_VisitorPosition", places);
+		SceneBuilder.Set(line, "m_VisitorPrePosition", before);
+		for (int i = 0; i < 6; i++) {
+			GameObject cat = b.Obj("Cat_" + i, line.transform, typeof(BoxCollider), typeof(exSprite), typeof(exSpriteAnimation), typeof(OrderShopCatManager));
+			cat.tag = "OrderChara";
+			cat.transform.localPosition = line.m_SpownerBox.localPosition;
+			cat.GetComponent<BoxCollider>().size = new Vector3(1.2f, 1.5f, 1f);
+			OrderShopCatManager visitor = cat.GetComponent<OrderShopCatManager>();
+			visitor.m_CharaState = OrderShopCharaManager.State.WAITDEFAULT;
+			visitor.m_OrderId = 0;
+			visitor.m_OptionList = b.Obj("Options", cat.transform).transform;
+			b.Obj("MABUTA", visitor.m_OptionList, typeof(exSprite), typeof(CatOptionManager)).GetComponent<CatOptionManager>().m_OptionType = CatOptionManager.PartType.SPECIAL;
+		}
+		ShopOrderWindow(b, ui.transform.Find("DialogShopOrder").GetComponent<ShopOrderDialog>());
+	}
+
+	// The order window: the goods the visitor orders (with their counts), and below, the player's goods that fill it, one at a touch (or
+	// a hint button that tells where a missing good comes from); its hurt button shows the shop's level.
+	static void ShopOrderWindow(SceneBuilder b, ShopOrderDialog order)
+	{
+		Transform at = order.transform;
+		b.Button("HurtButton", at, order.gameObject, UI(-300f, 200f), new Vector2(100f, 80f));
+		order.m_KagoCollider = b.Obj("KagoCollider", at).transform;
+		order.m_OrderSpriteBase = new Transform[4];
+		order.m_OrderCountFont = new TextMeshHelper[4];
+		order.m_OrderAddCounter = new Transform[4];
+		order.m_ItemCheckMark = new GameObject[4];
+		order.m_ShopItemSprite = new exSprite[4];
+		order.m_SoldOutItemSprite = new exSprite[4];
+		order.m_ShopItemCount = new OrderUserItem[4];
+		for (int i = 0; i < 4; i++) {
+			Transform line = b.Obj("Order" + i, at).transform;
+			order.m_OrderSpriteBase[i] = b.Obj("SpriteBase", line).transform;
+			order.m_OrderCountFont[i] = b.Obj("CountFont", line, typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+			order.m_OrderAddCounter[i] = b.Obj("AddCounter", line).transform;
+			Paths(b, order.m_OrderAddCounter[i], "Count");
+			order.m_ItemCheckMark[i] = b.Obj("CheckMark", line);
+			// The player's good: touched, it goes to the order.
+			Transform slot = b.Obj("ShopItem" + i, at).transform;
+			slot.localPosition = new Vector3(-300f + 200f * i, -200f, 0f);
+			GameObject good = b.Obj("Item", slot, typeof(BoxCollider), typeof(exSprite), typeof(ItemIconSprite), typeof(Animation), typeof(OrderUserItem));
+			good.tag = "UIObject";
+			good.GetComponent<BoxCollider>().size = new Vector3(150f, 150f, 1f);
+			Clips(good, 0.2f, "SelectObjectAnimation", "ReleaseObjectAnimation");
+			OrderUserItem item = good.GetComponent<OrderUserItem>();
+			order.m_ShopItemSprite[i] = item.m_ThisSprite = good.GetComponent<exSprite>();
+			order.m_ShopItemCount[i] = item;
+			order.m_SoldOutItemSprite[i] = b.Obj("SoldOutItem", slot, typeof(exSprite)).GetComponent<exSprite>();
+			item.m_Counter = b.Obj("Counter", slot, typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+			item.m_SoldOut = b.Obj("SoldOut", slot);
+			item.m_HatenaIconSprite = b.Obj("HatenaIcon", slot, typeof(exSprite)).GetComponent<exSprite>();
+			item.m_HintIconSprite = b.Obj("HintIcon", slot, typeof(exSprite)).GetComponent<exSprite>();
+			item.m_HintButton = b.Button("HintButton", slot, good, UI(-300f + 200f * i, -200f) + Vector3.back * 5f, new Vector2(100f, 100f)).gameObject;
+			item.m_HintButton.transform.localPosition = new Vector3(0f, 0f, -5f);
+			item.m_BagCollider = order.m_KagoCollider;
+		}
 	}
 
 	// The coins' and the rubies' counters: their add buttons open the coin shop, and the ruby shop behind its parental gate. The coin
@@ -123,7 +209,9 @@ public static partial class Scenes
 		for (int i = 0; i < ShopShelves.Length; i++) SceneBuilder.Set(shop, ShopShelves[i], shop.m_Shelfs[i]);
 		foreach (string name in new[] { "m_DecoPartShelf", "m_SeasonShelf", "m_FishingShelf", "m_SnoopyShelf", "m_FunassyiShelf" })
 			SceneBuilder.Set(shop, name, b.Obj(name.Substring(2), scroll.transform));
+		// (The prefab lies far away, where its buttons are never touched; its copies lie on the shelves.)
 		GameObject item = b.Prefab((GameObject)Resources.Load("start/ShopItem"));
+		item.transform.position = new Vector3(0f, 100000f, 0f);
 		ShopItemManager manager = item.AddComponent<ShopItemManager>();
 		// (The icon stays inactive in the prefab, where it could be touched, until a copy's SetUI shows it.)
 		ButtonManager icon = b.Button("ItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
@@ -131,6 +219,11 @@ public static partial class Scenes
 		manager.m_ItemIcon = icon.gameObject.AddComponent<exSprite>();
 		manager.m_ItemIcon.atlas = new exAtlas();
 		manager.m_BoxCollider = icon.GetComponent<BoxCollider>();
+		// The extension of the shop shows as its own icon, which copies of this one make.
+		ButtonManager extend = b.Button("ExtendShop", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
+		extend.gameObject.AddComponent<exSprite>().atlas = new exAtlas();
+		manager.m_ExtendShop = extend.gameObject.AddComponent<ExtendShopIconManager>();
+		b.Wire(manager.m_ExtendShop, extend.transform, 1);
 		b.Wire(manager, item.transform, 1);
 		shop.m_ShopItemObj = shop.m_ShopItem = manager;
 		shop.m_GetItem = GetItemEffect(b);
@@ -240,7 +333,7 @@ public static partial class Scenes
 	static void ShopWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
 		UIController uic = ui.GetComponent<UIController>();
-		PopupPaths(b, uic, "m_AnimalPopUp:UI/Counter/Count", "m_ObjectMoveAssistButtons:ButtonsParent");
+		PopupPaths(b, uic, "m_AnimalPopUp:UI/Counter/Count", "m_ObjectMoveAssistButtons:ButtonsParent", "m_OrderLineButton:Icon");
 		// The feed of the animal popup is dragged to the animals; the popup keeps the house it was opened on.
 		uic.m_AnimalPopUp.AddComponent<AnimalPopUp>();
 		GameObject feed = uic.m_AnimalPopUp.transform.Find("UI").gameObject;
