@@ -209,9 +209,7 @@ public static partial class Scenes
 		for (int i = 0; i < ShopShelves.Length; i++) SceneBuilder.Set(shop, ShopShelves[i], shop.m_Shelfs[i]);
 		foreach (string name in new[] { "m_DecoPartShelf", "m_SeasonShelf", "m_FishingShelf", "m_SnoopyShelf", "m_FunassyiShelf" })
 			SceneBuilder.Set(shop, name, b.Obj(name.Substring(2), scroll.transform));
-		// (The prefab lies far away, where its buttons are never touched; its copies lie on the shelves.)
 		GameObject item = b.Prefab((GameObject)Resources.Load("start/ShopItem"));
-		item.transform.position = new Vector3(0f, 100000f, 0f);
 		ShopItemManager manager = item.AddComponent<ShopItemManager>();
 		// (The icon stays inactive in the prefab, where it could be touched, until a copy's SetUI shows it.)
 		ButtonManager icon = b.Button("ItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
@@ -226,6 +224,8 @@ public static partial class Scenes
 		b.Wire(manager.m_ExtendShop, extend.transform, 1);
 		b.Wire(manager, item.transform, 1);
 		shop.m_ShopItemObj = shop.m_ShopItem = manager;
+		// (The prefab lies far away, where its buttons are never touched; its copies lie on the shelves.)
+		item.transform.position = new Vector3(0f, 100000f, 0f);
 		shop.m_GetItem = GetItemEffect(b);
 		GameObject speech = b.Obj("AkindoSpeech", shop.transform, typeof(ShopAkindo));
 		speech.transform.localPosition = new Vector3(0f, 0f, -10f);

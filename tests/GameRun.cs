@@ -25,13 +25,17 @@ public sealed class GameRun : IDisposable
 		Directory.CreateDirectory(Data);
 		if (from != null)
 			foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
-		if (change != null) {
-			JsonObject prefs = Prefs();
-			JsonObject save = SaveData();
-			change(save);
-			prefs["savedata"] = save.ToJsonString();
-			File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), prefs.ToJsonString());
-		}
+		if (change != null) Edit(change);
+	}
+
+	// Edits the game's save, as the next launch finds it.
+	public void Edit(Action<JsonObject> change)
+	{
+		JsonObject prefs = Prefs();
+		JsonObject save = SaveData();
+		change(save);
+		prefs["savedata"] = save.ToJsonString();
+		File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), prefs.ToJsonString());
 	}
 
 	// A new device, before its first boot.
@@ -65,6 +69,14 @@ public sealed class GameRun : IDisposable
 	// One launch of the application on this device: the typed commands, then quit; what it printed.
 	public string Play(params string[] lines)
 	{
+		return Play(lines, null);
+	}
+
+	// A launch where the player answers what the game shows: after the commands, answer sees each printed line until it returns the
+	// commands that answer it (a window's question, say); they are typed, then quit. The commands end with "wait 0", whose echo
+	// answer sees last: unanswered then, the launch quits.
+	public string Play(string[] lines, Func<string, string[]> answer)
+	{
 		string start = Path.Combine(Repo(), "start", "bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name, "net10.0", "Start.dll");
 		ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
 		info.ArgumentList.Add(start);
@@ -75,9 +87,18 @@ public sealed class GameRun : IDisposable
 		if (m_Server != null) info.Environment["GAME_SERVER_DATA"] = m_Server;
 		using (Process process = Process.Start(info)) {
 			var error = process.StandardError.ReadToEndAsync();
-			process.StandardInput.Write(string.Join("\n", lines.Append("quit")) + "\n");
-			process.StandardInput.Close();
-			string log = process.StandardOutput.ReadToEnd();
+			process.StandardInput.Write(string.Join("\n", lines.Append(answer == null ? "quit" : "wait 0")) + "\n");
+			if (answer == null) process.StandardInput.Close();
+			var log = new System.Text.StringBuilder();
+			string line;
+			while ((line = process.StandardOutput.ReadLine()) != null) {
+				log.AppendLine(line);
+				string[] reply = answer == null ? null : answer(line) ?? (line == "> wait 0" ? new string[0] : null);
+				if (reply == null) continue;
+				process.StandardInput.Write(string.Join("\n", reply.Append("quit")) + "\n");
+				process.StandardInput.Close();
+				answer = null;
+			}
 			if (!process.WaitForExit(600000)) process.Kill(true);
 			return log + error.Result;
 		}

@@ -346,67 +346,6 @@ public class WorldTests : IDisposable
 		Assert.Equal(exp + Row(ItemList.WHEAT).ExperiencePoint, PlayerController.GetExperience());
 	}
 
-	// A chicken coop with one chicken, as the map places it.
-	DomesticAnimalManager NewChickenCoop(out AnimalManager chicken)
-	{
-		AnimalManager animal = null;
-		DomesticAnimalManager coop = Add<DomesticAnimalManager>("CHICKENCOOP", d => {
-			GameObject go = d.gameObject;
-			Wire(d, "points", new[] { new Vector2(0f, 0f), new Vector2(1f, 0f) });
-			d.m_AnimalType = DomesticAnimalManager.AnimalType.CHICKEN;
-			d.m_GrowItem = ItemList.EGG;
-			d.m_AnimalsObject = Child(go, "GameObject");
-			d.m_CompletionItem = new[] { Child(go, "Egg0"), Child(go, "Egg1") };
-			d.m_ExpStarList = ExpStars(go);
-			d.m_GetItem = GetItemEffect();
-			GameObject hen = Child(d.m_AnimalsObject, "CHICKEN");
-			hen.AddComponent<exSprite>();
-			animal = hen.AddComponent<AnimalManager>();
-			animal.m_Parent = go.transform;
-			animal.m_AnimalType = AnimalManager.AnimalType.CHICKEN;
-			animal.m_GrowItem = ItemList.EGG;
-			animal.m_PopUp = Child(hen, "PopUp");
-			animal.m_StarEmitter = Child(hen, "Stars").AddComponent<ParticleEmitter>();
-			hen.AddComponent<Chicken>();
-		});
-		chicken = animal;
-		return coop;
-	}
-
-	[Fact]
-	public void ChickenFedLaysAnEggThatGoesIntoTheStorage()
-	{
-		Dialog<UseRubyDialog>("DialogUseRuby");
-		Counter(m_UI.m_AnimalPopUp, "UI");
-		AnimalManager chicken;
-		DomesticAnimalManager coop = NewChickenCoop(out chicken);
-		UnityEngine.Engine.RunFrames(1);
-		Assert.Equal(AnimalManager.AnimalState.NONE, chicken.m_State);
-
-		// A chicken eats wheat only.
-		PlayerController.AddItemCount(ItemList.CORN, 1);
-		Assert.False(chicken.CheckType("CORN"));
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
-
-		PlayerController.AddItemCount(ItemList.WHEAT, 1);
-		Assert.True(chicken.CheckType("WHEAT"));
-		Assert.Equal(AnimalManager.AnimalState.GROWING, chicken.m_State);
-		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.False(coop.HasCompletionItem);
-
-		PassSeconds(Row(ItemList.EGG).WaitTime + 1);
-		Assert.Equal(AnimalManager.AnimalState.FINISH, chicken.m_State);
-		Assert.True(coop.HasCompletionItem);
-		Assert.Equal(1, coop.GetCompletionItemCount());
-
-		int exp = PlayerController.GetExperience();
-		coop.GetCompletionItem();
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.EGG));
-		Assert.False(coop.HasCompletionItem);
-		Assert.Equal(AnimalManager.AnimalState.NONE, chicken.m_State);
-		Assert.Equal(exp + Row(ItemList.EGG).ExperiencePoint, PlayerController.GetExperience());
-	}
-
 	// The shop: the line of visitors with one cat at the counter, the order dialog open on its order.
 	ShopOrderManager NewShop(int orderId)
 	{
@@ -445,37 +384,6 @@ public class WorldTests : IDisposable
 		UnityEngine.Engine.RunFrames(1);
 		shop.SelectOrder(orderId);
 		return shop;
-	}
-
-	[Fact]
-	public void ShopOrderFilledForMoneyAndExperience()
-	{
-		OrderList.InnerClass order = GameController.sInstance.m_OrderList.Param[0];
-		Assert.Equal(ItemList.WHEAT, order.Order_0);
-		Assert.Equal(ItemList.CORN, order.Order_1);
-		ShopOrderManager shop = NewShop(0);
-		PlayerController.AddItemCount(ItemList.WHEAT, order.OrderCount_0);
-		PlayerController.AddItemCount(ItemList.CORN, order.OrderCount_1);
-		int money = PlayerController.GetMoney();
-		int exp = PlayerController.GetExperience();
-
-		for (int i = 0; i < order.OrderCount_0; i++) {
-			Assert.True(shop.AddItem(0, ItemList.WHEAT));
-		}
-		// A line of the order takes no more than it asks for.
-		Assert.False(shop.AddItem(0, ItemList.WHEAT));
-		for (int i = 0; i < order.OrderCount_1 - 1; i++) {
-			Assert.True(shop.AddItem(1, ItemList.CORN));
-		}
-		Assert.Equal(money, PlayerController.GetMoney());
-		Assert.Equal(order.OrderCount_0, PlayerController.GetItemCount(ItemList.WHEAT));
-
-		Assert.True(shop.AddItem(1, ItemList.CORN));
-		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(0, PlayerController.GetItemCount(ItemList.CORN));
-		Assert.Equal(money + order.Money, PlayerController.GetMoney());
-		Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
-		Assert.Empty(ShopLineManager.sInstance.m_VisitCats);
 	}
 
 	FlowerBedManager NewFlowerBed()
@@ -852,23 +760,6 @@ public class WorldTests : IDisposable
 		Assert.True(next.NextQuestionTime >= now + 29 * 60 * TimeSpan.TicksPerSecond);
 	}
 
-	[Fact]
-	public void ShopLevelsUpWithItsExperience()
-	{
-		// Not opened yet: no level.
-		Assert.Equal(-1, ShopLevelController.GetShopLevel());
-		ShopLevelController.Open();
-		ShopLevelController.AddShopExperience(0);
-		int level = ShopLevelController.GetShopLevel();
-		int need = ShopLevelController.GetNextLevelExperience() - ShopLevelController.GetExperience();
-		Assert.True(need > 0);
-		ShopLevelController.AddShopExperience(need - 1);
-		Assert.Equal(level, ShopLevelController.GetShopLevel());
-		ShopLevelController.AddShopExperience(1);
-		Assert.Equal(level + 1, ShopLevelController.GetShopLevel());
-		Assert.Equal(0, ShopLevelController.GetExperience());
-	}
-
 	// The event board and the event counter of the UI, as the island has them.
 	void EventObjects()
 	{
@@ -1142,53 +1033,5 @@ public class WorldTests : IDisposable
 			UnityEngine.Engine.SceneLoader = null;
 			FriendIslandController.CancelMoveIsland();
 		}
-	}
-
-	[Fact]
-	public void BreadFactoryBakesBreadIntoTheStorage()
-	{
-		Dialog<UseRubyDialog>("DialogUseRuby");
-		m_UI.m_FacilityPopUp = Child(m_UI.gameObject, "FacilityPopUp");
-		m_UI.m_FacilityPopUp.SetActive(false);
-		m_UI.m_FacilityPopUp.AddComponent<ProcessingFacilityUI2>();
-		// The storage (the shutter) shows what the factory takes.
-		Add<ShutterParentManager>("Shutter", p => p.enabled = false);
-		Add<ShutterNormalManager>("ShutterNormal", n => {
-			n.enabled = false;
-			n.m_ItemListObject = Child(n.gameObject, "ItemList").transform;
-			n.m_ShutterTanaBg = Child(n.gameObject, "TanaBg").transform;
-			n.m_ShutterTanaHeader = Child(n.gameObject, "TanaHeader");
-		});
-		ProcessingFacilityManager factory = Add<ProcessingFacilityManager>("BREADFACTORY", f => {
-			GameObject go = f.gameObject;
-			f.m_ProcessingFacilityId = new GetFacilityInfoInItemList(ItemList.BREADFACTORY).GetFacilityId();
-			go.AddComponent<ObjectManager>();
-			f.m_ThisSprite = Child(go, "Sprite").AddComponent<exSprite>();
-			for (int i = 0; i < f.m_CompletionItem.Length; i++) {
-				f.m_CompletionItem[i] = Child(go, "Completion" + i).AddComponent<exSprite>();
-				f.m_CompletionItem[i].gameObject.SetActive(false);
-			}
-			f.m_ExpStarList = ExpStars(go);
-			f.m_GetItem = GetItemEffect();
-			f.m_FacilityChara = Child(go, "FacilityChara").AddComponent<FacilityCharaManager>();
-			f.m_FacilityChara.m_ThisAnimation = f.m_FacilityChara.gameObject.AddComponent<exSpriteAnimation>();
-			Wire(f, "m_RunStartPoint", Child(go, "RunStart").transform);
-			Wire(f, "m_RunFinishPoint", Child(go, "RunFinish").transform);
-		});
-		UnityEngine.Engine.RunFrames(1);
-
-		// Bread ordered from the factory's menu: it takes its wheat and bakes for the bread's time.
-		PlayerController.AddItemCount(ItemList.WHEAT, Row(ItemList.BREAD).MaterialCount_0);
-		Assert.True(factory.SetItem((int)ItemList.BREAD));
-		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(new[] { ItemList.BREAD }, factory.GetWaitItemList());
-		PassSeconds(Row(ItemList.BREAD).WaitTime + 1);
-		Assert.Empty(factory.GetWaitItemList());
-		Assert.Equal(1, factory.GetCompletionItemCount());
-
-		// Tapped: the bread goes into the storage.
-		factory.OnTap();
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.BREAD));
-		Assert.Equal(0, factory.GetCompletionItemCount());
 	}
 }

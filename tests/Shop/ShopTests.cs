@@ -1,0 +1,205 @@
+// The shop's jobs, played from the start as a player plays them: the animals, buying in the SHOP window, the bread factory, the
+// order shop and its level, and the coins and rubies.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+[Collection("Engine")]
+public class ShopTests
+{
+	// The SHOP window: opened, the clerk's speech put away; the purchase button of the clerk's offer.
+	static readonly string[] OpenShop = { "tap 880 570", "wait 2", "tap 780 520", "wait 1" };
+	const string Purchase = "tap 630 115";
+	// The bread factory bought: dragged to a free place, then placed.
+	static readonly string[] BuyBreadFactory = OpenShop.Concat(new[] { "tap 360 470", "wait 1", Purchase, "wait 2",
+		"drag 520 280 600 380", "wait 1", "tap 500 270", "wait 3" }).ToArray();
+
+	static string[] Play(params string[] lines)
+	{
+		return GameRun.NextPlay.Concat(lines).ToArray();
+	}
+
+	static string Ago(int seconds)
+	{
+		return DateTime.Now.AddSeconds(-seconds).Ticks.ToString();
+	}
+
+	// The log from a line on.
+	static string From(string log, string line)
+	{
+		return log.Substring(log.IndexOf(line, StringComparison.Ordinal));
+	}
+
+	static void Server(GameRun run, Action<JsonObject> change)
+	{
+		JsonArray users = run.Server();
+		change(users[0].AsObject());
+		File.WriteAllText(Path.Combine(run.Data, "GameServer.json"), users.ToJsonString());
+	}
+
+	// The hens' first egg is laid: collected from the coop; the feed dragged from the coop's popup without wheat is refused, with
+	// wheat from a field it feeds the hen that laid.
+	[Fact]
+	public void HensFedFromTheCoopsPopupLayEggsThatAreCollected()
+	{
+		long before = DateTime.Now.Ticks;
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 0;
+			save["animal"]["time"][0] = "0,0,0,1," + Ago(3000);
+			save["field"]["time"] = new JsonArray(Ago(300), Ago(300), Ago(300), Ago(300));
+		})) {
+			string log = run.Play(Play("drag 480 400 480 230", "wait 2", "tap 760 113", "wait 1",
+				"tap 760 113", "wait 1", "drag 650 483 760 140", "wait 1", "tap 780 520", "wait 1",
+				"drag 480 230 480 400", "wait 2", "tap 360 120", "wait 1",
+				"drag 480 400 480 230", "wait 2", "tap 760 113", "wait 1", "drag 650 483 760 140", "wait 1"));
+			Assert.Contains("[start] EGG: 0 -> 1", log);
+			Assert.Contains("[start] experience: 0 -> 2", log);
+			Assert.Contains("[start] window in front: DialogCaution", From(log, "> drag 650 483 760 140"));
+			Assert.Contains("[start] WHEAT: 0 -> 2", log);
+			Assert.Contains("[start] WHEAT: 2 -> 1", log.Substring(log.LastIndexOf("> drag 480 400 480 230", StringComparison.Ordinal)));
+			string hen = run.SaveData()["animal"]["time"].AsArray().Select(t => (string)t).Single(t => t.StartsWith("0,0,0,"));
+			Assert.True(long.Parse(hen.Split(',')[4]) > before, hen);
+		}
+	}
+
+	// A building chosen in the SHOP window is placed with the move-assist buttons and paid then; with too few coins the next purchase
+	// shows the caution with the coins missing on its counter.
+	[Fact]
+	public void ShopSellsABuildingPlacedWithTheAssistButtonsAndCautionsWithTooFewCoins()
+	{
+		using (GameRun run = GameRun.Saved(save => save["user"]["money"] = 250)) {
+			string log = run.Play(Play(BuyBreadFactory.Concat(OpenShop).Concat(new[] { "tap 360 150", "wait 1", Purchase, "wait 1" }).ToArray()));
+			Assert.Contains("[start] money: 250 -> 50", log);
+			string caution = From(log, "> tap 360 150");
+			Assert.Contains("[start] window in front: DialogCaution (30 | ", caution);
+			Assert.DoesNotContain("Exception", caution);
+			Assert.Contains(run.SaveData()["facility"]["time"].AsArray(), t => ((string)t).StartsWith("17,1,False,"));
+			Assert.Equal(50, (int)run.SaveData()["user"]["money"]);
+		}
+	}
+
+	// The bread factory, built, opens its popup: bread is chosen and made from three wheat, the next one lacks wheat; made, it is
+	// collected with its experience.
+	[Fact]
+	public void BreadFactoryMakesBreadChosenInItsPopup()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["money"] = 250;
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 5;
+		})) {
+			run.Play(Play(BuyBreadFactory));
+			run.Edit(save => Facility(save, "17,1,False," + Ago(120)));
+			string log = run.Play(Play("tap 600 320", "wait 8", "tap 480 180", "wait 2", "tap 355 535", "wait 1", "tap 480 170", "wait 1",
+				"tap 480 170", "wait 1"));
+			Assert.Contains("[start] experience: 0 -> 60", log);
+			Assert.Contains("[start] WHEAT: 5 -> 2", log);
+			Assert.Contains("[start] window in front: DialogCaution (1 | ", From(log, "[start] WHEAT: 5 -> 2"));
+			run.Edit(save => Facility(save, "17,0,False," + Ago(400)));
+			log = run.Play(Play("tap 600 320", "wait 1"));
+			Assert.Contains("[start] BREAD: 0 -> 1", log);
+			Assert.Contains("[start] experience: 60 -> 63", log);
+		}
+	}
+
+	// The bread factory's (facility 17's) times: built or making from then on.
+	static void Facility(JsonObject save, string time)
+	{
+		JsonArray times = save["facility"]["time"].AsArray();
+		int i = times.Select(t => (string)t).ToList().FindIndex(t => t.StartsWith("17,"));
+		times[i] = time;
+	}
+
+	// A visitor cat at the order shop: an order lacking carrots shows the hint of where they come from; the order at the counter is
+	// filled from the player's goods, one at a touch and no more than it asks, for its coins and experience.
+	[Fact]
+	public void ShopOrderFilledForCoinsAndExperience()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 5;
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 3;
+			save["user"]["itemcount"][(int)ItemList.CORN] = 2;
+			save["ordershop"]["opened"] = true;
+			save["ordershop"]["visitor_data"] = new JsonArray(Visitor(0), Visitor(1));
+		})) {
+			string log = run.Play(Play("wait 5", "tap 590 130", "wait 2", "tap 180 120", "wait 1", "tap 780 520", "wait 1", "tap 780 520", "wait 1",
+				"tap 680 240", "wait 2", "tap 180 120", "tap 180 120", "tap 180 120", "tap 180 120", "tap 380 120", "tap 380 120", "wait 6"));
+			Assert.Contains("[start] window in front: DialogShopOrder (2 | 0 | 2 | 3 | 40 | 6", log);
+			Assert.Contains("[start] window in front: DialogCaution", From(log, "> tap 180 120"));
+			Assert.Contains("[start] window in front: DialogShopOrder (3 | 3 | 2 | 2 | 30 | 5", log);
+			Assert.Contains("[start] WHEAT: 3 -> 0", log);
+			Assert.Contains("[start] CORN: 2 -> 0", log);
+			Assert.Contains("[start] money: 500 -> 530", log);
+			Assert.Contains("[start] experience: 0 -> 5", log);
+		}
+	}
+
+	static JsonObject Visitor(int order)
+	{
+		return new JsonObject { ["OrderId"] = order, ["x"] = -29f, ["y"] = -12f, ["z"] = -22f, ["CatColor"] = new JsonArray(1f, 0.9f, 0f, 1f),
+			["OptionList"] = new JsonArray(), ["FlowerColor"] = new JsonArray(1f, 0.3f, 0.3f, 1f),
+			["SpecialItems"] = new JsonArray(new JsonObject { ["ItemId"] = -1, ["ItemCount"] = 0, ["HideIcon"] = false }) };
+	}
+
+	// The order window's hurt button shows the shop's level with the experience it lacks; extending the shop in the SHOP window
+	// raises it.
+	[Fact]
+	public void ShopLevelShownAndRaisedByExtendingTheShop()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 5;
+			save["user"]["money"] = 2000;
+			save["ordershop"]["opened"] = true;
+			save["ordershop"]["visitor_data"] = new JsonArray(Visitor(0));
+		})) {
+			string log = run.Play(Play(new[] { "wait 5", "tap 650 175", "wait 2", "tap 180 520", "wait 2", "tap 780 520", "wait 1", "tap 780 520", "wait 1" }
+				.Concat(OpenShop).Concat(new[] { "tap 600 470", "wait 1", Purchase, "wait 9" }).ToArray()));
+			Assert.Matches(new Regex(@"\[start\] window in front: DialogShopLevel \(RANKTITLE1 .*\| 50\)"), log);
+			Assert.Contains("[start] money: 2000 -> 1000", log);
+			JsonNode shop = run.SaveData()["ordershop"];
+			Assert.Equal(1, (int)shop["max_shop_lv"]);
+			Assert.Equal(50, (int)shop["shop_exp"]);
+		}
+	}
+
+	// The coin shop sells coins for rubies, which the server stand-in keeps; with too few rubies it shows how many are missing.
+	[Fact]
+	public void RubiesBuyCoinsInTheCoinShop()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			Server(run, user => user["Gold"] = 15);
+			string[] buy = { "tap 230 380", "wait 1", "tap 480 170", "wait 2" };
+			string log = run.Play(Play(new[] { "tap 150 600", "wait 1" }.Concat(buy).Concat(buy).ToArray()));
+			Assert.Contains("[start] window in front: DialogAddMoney", log);
+			Assert.Contains("[start] money: 500 -> 10500", log);
+			Assert.Contains("[start] ruby: 15 -> 5", log);
+			Assert.Contains("[start] window in front: DialogCaution (ルビーショップ | 5 | ", log);
+			Assert.Equal(5, (int)run.Server()[0]["Gold"]);
+		}
+	}
+
+	// The ruby counter's shop opens behind the parental gate, which a wrong answer does not pass; its item goes to the store,
+	// which leaves it unpaid.
+	[Fact]
+	public void RubyPurchasePassesTheParentalGateAndStaysUnpaid()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			Server(run, user => user["Birthday"] = "1990-01-01 00:00:00");
+			string question = null;
+			string log = run.Play(Play("tap 350 600", "wait 2", "tap 480 270", "type 0", "tap 480 150", "wait 1", "tap 780 520", "wait 1",
+				"tap 350 600", "wait 2"), line => {
+				Match m = Regex.Match(line, @"(\d) x (\d)=");
+				if (m.Success) question = (int.Parse(m.Groups[1].Value) * int.Parse(m.Groups[2].Value)).ToString();
+				return line != "> wait 0" ? null : new[] { "tap 480 270", "type " + question, "tap 480 150", "wait 3", "tap 230 380", "wait 3" };
+			});
+			MatchCollection gates = Regex.Matches(log, @"window in front: DialogChargeProtection \(");
+			Assert.Equal(2, gates.Count);
+			Assert.True(log.IndexOf("[start] window in front: DialogAddRuby (", StringComparison.Ordinal) > gates[1].Index);
+			Assert.Contains("jp.brarovik.nyankoprivatechannel/purchase", From(log, "> tap 230 380"));
+			Assert.DoesNotContain("[start] ruby:", log);
+			Assert.Equal(0, (int)run.Server()[0]["Gold"]);
+		}
+	}
+}
