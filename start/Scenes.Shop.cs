@@ -138,9 +138,11 @@ public static partial class Scenes
 		use.m_NormalButtonList = b.Obj("NormalButtonList", use.transform);
 		b.Button("ButtonOK", use.m_NormalButtonList.transform, use.gameObject, UI(0f, -150f), new Vector2(200f, 80f));
 		GameObject skip = b.Obj("SkipTimeButtonList", use.transform), single = b.Obj("SkipTimeSingleButtonList", use.transform);
-		b.Button("ButtonOK", skip.transform, use.gameObject, UI(-150f, -150f), new Vector2(200f, 80f));
-		b.Button("ButtonOKAll", skip.transform, use.gameObject, UI(150f, -150f), new Vector2(200f, 80f));
-		b.Button("ButtonOK", single.transform, use.gameObject, UI(0f, -150f), new Vector2(200f, 80f));
+		// (The skip buttons show the goods they finish: one, or all that wait.)
+		Paths(b, b.Button("ButtonOK", skip.transform, use.gameObject, UI(-150f, -150f), new Vector2(200f, 80f)).transform, "ItemSprite");
+		Paths(b, b.Button("ButtonOKAll", skip.transform, use.gameObject, UI(150f, -150f), new Vector2(200f, 80f)).transform,
+			"Items/Item0", "Items/Item1", "Items/Item2");
+		Paths(b, b.Button("ButtonOK", single.transform, use.gameObject, UI(0f, -150f), new Vector2(200f, 80f)).transform, "ItemSprite");
 		SceneBuilder.Set(use, "m_SkipTimeButtonList", skip);
 		SceneBuilder.Set(use, "m_SkipTimeSingleButtonList", single);
 		// The parental gate: the answer is typed on the keyboard that its field opens (two digits at most), then checked.
@@ -158,6 +160,8 @@ public static partial class Scenes
 	static void FacilityPopUp(SceneBuilder b, ProcessingFacilityUI2 popup)
 	{
 		Transform at = popup.transform;
+		// A part of the interface, it holds what it was made with only (DialogUseRuby asks it which manager it is).
+		popup.tag = "UI";
 		b.Button("CloseButton", at, popup.gameObject, UI(300f, 200f), new Vector2(80f, 80f));
 		popup.m_MenuItemButton = new GameObject[8];
 		for (int i = 0; i < popup.m_MenuItemButton.Length; i++) {
