@@ -203,9 +203,9 @@ public static partial class Scenes
 	// that chooses it; the clerk's speech then offers it with the purchase button.
 	static void ShopWindow(SceneBuilder b, ShopDialog shop)
 	{
-		// The shelves lie right of the window's middle, the first two in view.
+		// The shelves lie right of the window's middle, the first two in view, behind the window's buttons.
 		GameObject scroll = b.Obj("ScrollObj", b.Obj("Shelves", shop.transform).transform);
-		scroll.transform.parent.localPosition = new Vector3(100f, 150f, 0f);
+		scroll.transform.parent.localPosition = new Vector3(100f, 150f, 5f);
 		shop.m_ScrollObj = scroll;
 		shop.m_ScrollState = ScrollState.HEIGHT;
 		b.Button("Scroller", shop.transform, shop.gameObject, UI(0f, 0f), new Vector2(960f, 640f), "Scroller").transform.localPosition = new Vector3(0f, 0f, 10f);
