@@ -30,6 +30,8 @@ public static partial class Scenes
 		assist.m_CancelButton = b.Button("CancelButton", buttons, assist.gameObject, UI(0f, 0f), new Vector2(90f, 90f)).gameObject;
 		assist.m_TurnButton = b.Button("TurnButton", buttons, assist.gameObject, UI(0f, 0f), new Vector2(90f, 90f)).gameObject;
 		assist.m_InBoxButton = b.Button("InBoxButton", buttons, assist.gameObject, UI(0f, 0f), new Vector2(90f, 90f)).gameObject;
+		// Hidden until an object is moved (UIController.OpenObjectMoveAssistButtons).
+		assist.gameObject.SetActive(false);
 		AnimalHouse(b, "CHICKENCOOP", DomesticAnimalManager.AnimalType.CHICKEN, ItemList.EGG, typeof(Chicken));
 		AnimalHouse(b, "APIARY", DomesticAnimalManager.AnimalType.BEE, ItemList.HONEY, typeof(Bee));
 		AnimalHouse(b, "COWPASTURE", DomesticAnimalManager.AnimalType.COW, ItemList.MILK, typeof(Cow));

@@ -77,7 +77,7 @@ public class FishingTests
 		// Short of coins: the rebuild's caution tells how many more.
 		using (GameRun poor = Level30(save => save["user"]["money"] = 9000)) {
 			string log = Play(poor, new[] { Broken, "wait 2", "tap 480 170", "wait 2" });
-			Assert.Contains("[start] window in front: DialogBuildingExtend (10000 | 再建 | 釣り場を再建しますか？", log);
+			Assert.Contains("[start] window in front: DialogBuildingExtend (10000 | 拡張 | 釣り場を再建しますか？", log);
 			Assert.Contains("コインが1000枚足りません", log);
 			Assert.DoesNotContain("[start] money:", log);
 		}

@@ -92,7 +92,8 @@ public class ShopTests
 		})) {
 			run.Play(Play(BuyBreadFactory));
 			run.Edit(save => Facility(save, "17,1,False," + Ago(120)));
-			string log = run.Play(Play("tap 600 320", "wait 8", "tap 480 180", "wait 2", "tap 355 535", "wait 1", "tap 480 170", "wait 1",
+			// The popup's first opening brings the clerk's speech about bread: a tap puts it away.
+			string log = run.Play(Play("tap 600 320", "wait 8", "tap 480 180", "wait 2", "tap 355 535", "wait 1", "tap 355 535", "wait 1", "tap 480 170", "wait 1",
 				"tap 480 170", "wait 1"));
 			Assert.Contains("[start] experience: 0 -> 60", log);
 			Assert.Contains("[start] WHEAT: 5 -> 2", log);
@@ -194,9 +195,12 @@ public class ShopTests
 				if (m.Success) question = (int.Parse(m.Groups[1].Value) * int.Parse(m.Groups[2].Value)).ToString();
 				return line != "> wait 0" ? null : new[] { "tap 480 270", "type " + question, "tap 480 150", "wait 3", "tap 230 380", "wait 3" };
 			});
-			MatchCollection gates = Regex.Matches(log, @"window in front: DialogChargeProtection \(");
-			Assert.Equal(2, gates.Count);
-			Assert.True(log.IndexOf("[start] window in front: DialogAddRuby (", StringComparison.Ordinal) > gates[1].Index);
+			// The gate comes before the ruby shop each time the ruby counter is tapped.
+			string[] taps = log.Split("> tap 350 600");
+			Assert.Equal(3, taps.Length);
+			Assert.Contains("window in front: DialogChargeProtection (", taps[1]);
+			Assert.Contains("window in front: DialogChargeProtection (", taps[2]);
+			Assert.Contains("[start] window in front: DialogAddRuby (", taps[2].Substring(taps[2].IndexOf("DialogChargeProtection (", StringComparison.Ordinal)));
 			Assert.Contains("jp.brarovik.nyankoprivatechannel/purchase", From(log, "> tap 230 380"));
 			Assert.DoesNotContain("[start] ruby:", log);
 			Assert.Equal(0, (int)run.Server()[0]["Gold"]);
