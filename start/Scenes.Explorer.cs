@@ -61,8 +61,11 @@ public static partial class Scenes
 		EventObjects(b, island);
 		// The Funassyi moles that come up while the pear event runs: touched, they drop a pear.
 		AnimalController animals = island.transform.Find("AnimalController").GetComponent<AnimalController>();
-		animals.m_FunassyiMole = FunassyiMolePrefab("FunassyiMole", false);
-		animals.m_BigFunassyiMole = FunassyiMolePrefab("BigFunassyiMole", true);
+		animals.m_FunassyiMole = MolePrefab<FunassyiMoleAnimationManager>(b, "FunassyiMole", false);
+		animals.m_BigFunassyiMole = MolePrefab<FunassyiMoleAnimationManager>(b, "BigFunassyiMole", true);
+		// The moles that come up on the island's empty ground: touched, they drop a flower seed.
+		animals.m_Mole = MolePrefab<MoleAnimationManager>(b, "Mole", false);
+		animals.m_BigMole = MolePrefab<MoleAnimationManager>(b, "BigMole", true);
 
 		// The ship anchors at the seaside (GameCamera.POSITION_SEASIDE looks at it), its hull to the right of where it stands: touching it sets sail.
 		GameObject ship = island.transform.Find("Ship").gameObject;
@@ -181,13 +184,13 @@ public static partial class Scenes
 		SceneBuilder.Set(window.GetComponent<QuizWindow>(), "collider", window.GetComponent<BoxCollider>());
 	}
 
-	static FunassyiMoleAnimationManager FunassyiMolePrefab(string name, bool big)
+	static T MolePrefab<T>(SceneBuilder b, string name, bool big) where T : Component
 	{
-		GameObject mole = (GameObject)Resources.Load("start/" + name);
+		GameObject mole = b.Prefab((GameObject)Resources.Load("start/" + name));
 		mole.tag = "FieldAnimal";
 		mole.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
-		mole.GetComponent<FunassyiMoleAnimationManager>().m_IsBigAnimal = big;
-		return mole.GetComponent<FunassyiMoleAnimationManager>();
+		SceneBuilder.Set(mole.GetComponent<T>(), "m_IsBigAnimal", big);
+		return mole.GetComponent<T>();
 	}
 
 	// The cat food that appears on a friend's island: touched (its tag), it gives what the server draws (DialogNekocan).

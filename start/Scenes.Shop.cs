@@ -128,7 +128,7 @@ public static partial class Scenes
 	// go to the store.
 	static void Coins(SceneBuilder b, GameObject ui)
 	{
-		b.Button("AddMoney", ui.transform.Find("Money"), ui, UI(-330f, 280f), new Vector2(80f, 60f)).MethodToEnded = "Open";
+		b.Button("AddMoney", ui.transform.Find("Money"), ui, UI(-30f, 280f), new Vector2(80f, 60f)).MethodToEnded = "Open";
 		b.Button("AddRuby", ui.transform.Find("Ruby"), ui, UI(-130f, 280f), new Vector2(80f, 60f)).MethodToEnded = "Open";
 		Transform money = ui.transform.Find("DialogAddMoney"), ruby = ui.transform.Find("DialogAddRuby");
 		for (int i = 0; i < 6; i++) {

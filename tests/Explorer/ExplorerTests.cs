@@ -125,11 +125,12 @@ public class ExplorerTests
 
 	// A question comes to the house's window: its panel offers four answers and the question, the right answer among them (at level 1, the apple tree's
 	// apple or the egg's chicken); once one is chosen, the panel closes from its background and the window waits for the next question.
+	// The first question comes 5 to 20 s of the clock after the island is up: the frames of a test run outrun the clock, so it waits a minute.
 	[Fact]
 	public void QuizComesToTheWindowAndIsAnswered()
 	{
 		using (GameRun run = GameRun.Saved()) {
-			string log = run.Play(Play("wait 25", "tap 600 480", "wait 1", "tap 330 370", "wait 1", "tap 480 320", "wait 2", "tap 600 480", "wait 1"));
+			string log = run.Play(Play("wait 60", "tap 600 480", "wait 1", "tap 330 370", "wait 1", "tap 480 320", "wait 2", "tap 600 480", "wait 1"));
 			string panel = log.Split('\n').Single(l => l.StartsWith("[start] window in front: QuizPanel"));
 			string[] answers = panel.Substring(panel.IndexOf('(') + 1).TrimEnd(')', '\r').Split(" | ");
 			Assert.Equal(5, answers.Length);

@@ -141,7 +141,7 @@ public class FishingTests
 				new[] { "tap 605 535", "wait 1", "tap 480 170", "wait 3" }, Cast(true),
 				new[] { "wait 60", Close, "wait 3", Bait, "wait 2", Close, "wait 2", "pause" });
 			Assert.Contains("[start] the point is on UI/FishingRodPopUp/Info/RepairButton", log);
-			Assert.Contains("[start] window in front: DialogUseRuby (2 |", log);
+			Assert.Contains("[start] window in front: DialogUseRuby (ルビー2個で竿の修理を終わらせますか？ | 2 |", log);
 			Assert.Contains("[start] ruby: 5 -> 3", log);
 			Assert.Contains("[start] FISHBAIT1: 1 -> 0", log);
 			Assert.DoesNotContain("[start] FISHFISH", log);

@@ -24,7 +24,7 @@ public class FriendsTests
 	}
 
 	// One device shows its code and copies it; another enters a wrong code, then the right one, is sent to the inviter's island
-	// (LINE matching), comes home, and finds the invite's rubies in its box; the inviter gets them too.
+	// (LINE matching), comes home (where the tutorial's clerk speaks again), and finds the invite's rubies in its box; the inviter gets them too.
 	[Fact]
 	public void AFriendInvitedByCodeVisitsTheInviter()
 	{
@@ -37,7 +37,7 @@ public class FriendsTests
 
 			log = invited.Play(Then(GameRun.FirstPlay.Concat(GameRun.TutorialStart).ToArray(), Friend, "wait 2", Second, "wait 2", First, "type WRONG123", Second, "wait 2", Close, "wait 2",
 				First, "type " + code.ToLowerInvariant(), Second, "wait 3", First, "wait 3", First, "wait 10", Home, "wait 10", Close, "wait 2",
-				Presents, "wait 3", First, "wait 3"));
+				"tap 480 320", "wait 1", Presents, "wait 3", First, "wait 3"));
 			Assert.Contains("window in front: DialogNetworkError (This invite code is wrong.", log);
 			Assert.Contains("window in front: DialogErrorMessage (Invite", log);
 			Assert.Contains("window in front: DialogLineMatchingMenu", log);

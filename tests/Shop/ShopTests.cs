@@ -172,7 +172,7 @@ public class ShopTests
 		using (GameRun run = GameRun.Saved()) {
 			Server(run, user => user["Gold"] = 15);
 			string[] buy = { "tap 230 380", "wait 1", "tap 480 170", "wait 2" };
-			string log = run.Play(Play(new[] { "tap 150 600", "wait 1" }.Concat(buy).Concat(buy).ToArray()));
+			string log = run.Play(Play(new[] { "tap 450 600", "wait 1" }.Concat(buy).Concat(buy).ToArray()));
 			Assert.Contains("[start] window in front: DialogAddMoney", log);
 			Assert.Contains("[start] money: 500 -> 10500", log);
 			Assert.Contains("[start] ruby: 15 -> 5", log);
