@@ -148,9 +148,15 @@ public class CoreTests : IDisposable
 	{
 		using (GameRun run = GameRun.Saved().DevelopmentBuild())
 		{
+			// The player taps the cat where it came down, beside the shutter's clip column at x 480 (the game waits for the taps).
+			string cat = null;
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press Money/10000", "press DebugMenu", "press Money/10000", "press DebugMenu",
 				"press Ruby/1000", "press DebugMenu", "press Item/PICK&AX 999", "press DebugMenu", "press Cat Add/+1", "wait 3", "press DebugMenu",
-				"press Cat Jump To Center/x1", "wait 2.5", "tap 500 340", "wait 0.5", "tap 500 340", "wait 1", "press DebugMenu", "press Level/+3", "wait 1" }).ToArray());
+				"press Cat Jump To Center/x1", "wait 2.5" }).ToArray(), line => {
+					if (line.StartsWith("[start] pressed Cat Jump To Center")) cat = "";
+					else if (cat != null && line.StartsWith("[start] cat ")) cat = string.Join(" ", line.Substring(line.LastIndexOf(" at ") + 4).Split(' ').Select(p => int.Parse(p) + 20));
+					return line == "> wait 0" ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "wait 1", "press DebugMenu", "press Level/+3", "wait 1" } : null;
+				});
 			Assert.Contains("[start] no control Money/10000 on the screen", log);
 			Assert.Contains("[start] money: 500 -> 10500", log);
 			Assert.Contains("[start] level: 1 -> 4", log);
@@ -159,7 +165,7 @@ public class CoreTests : IDisposable
 			Assert.Equal(4, (int)run.SaveData()["user"]["all_cat"]);
 			// The cat that came down in the middle (its grid square at the camera's centre) is under the taps (a tumbling cat does not react),
 			// and shows its mood.
-			string tapped = log.Substring(log.IndexOf("> tap 500 340"));
+			string tapped = log.Substring(log.IndexOf("> tap " + cat));
 			tapped = tapped.Substring(0, tapped.IndexOf("> press DebugMenu"));
 			Assert.Contains("[start] the point is on Game/CatController/", tapped);
 			Assert.Matches(": (Glad|Tumble|Angry|Surprise), at ", tapped);
