@@ -127,8 +127,8 @@ public class ObjectManager : MonoBehaviour
         m_MapId = mapId;
 
         var p = MapController.m_MapGrid[mapId].m_MapPoint;
-        // 奥行きは猫と同じ尺度（猫はz=y-0.01、入場座標(-2,1,-0.01)がこのマスの猫の位置）
-        transform.localPosition = new Vector3(p.x, p.y - 1, p.y);
+        // 奥行きは猫と同じ尺度（猫はz=y-0.01、入場座標(-2,1,1)がこのマスの猫の位置）
+        transform.localPosition = CharacterStateBase.NormalizePosition(p.x, p.y - 1);
         MapController.SetObjectType(mapId, EdgeLength(), objectType, this);
 
         m_Lifted = false;
