@@ -6,7 +6,7 @@ using UnityEngine;
 public class CharacterState_Decoparts_Slope : CharacterState_DecopartsBase
 {
 	public CharacterState_Decoparts_Slope(Character chara, CharacterAnimeManager anime)
-        : base(chara, anime, CharacterState.Decoparts_Rafflesia)
+        : base(chara, anime, CharacterState.Decoparts_Slope)
     {
         // pass
     }
