@@ -13,7 +13,7 @@ public class TextMeshHelper : MonoBehaviour {
 	public float OutlineOffset = 1f;
 
 	public string text {
-		get{ return m_TextMesh.text; }
+		get{ return GetComponent<TextMesh>().text; }
 		set{ SetText(value); }
 	}
 
