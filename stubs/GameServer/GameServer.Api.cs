@@ -1,6 +1,7 @@
 // Stands in for the game's server: what each API path answers, in the shape of the game's *Model classes.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -33,7 +34,7 @@ public static partial class GameServer
 		{ "/friendisland/myisland", U((c, u) => new { myIsland = Info(u) }) },
 		{ "/friendisland/create", U((c, u) => { u.IslandName = c["name"]; return new { success = true }; }) },
 		{ "/friendisland/changename", U((c, u) => { u.IslandName = c["name"]; return Ok; }) },
-		{ "/friendisland/setislanddeco", U((c, u) => Ok) },
+		{ "/friendisland/setislanddeco", U(SetIslandDeco) },
 		{ "/friendisland/addlike", U(AddLike) },
 		{ "/friendisland/getfriendislandinformation", U((c, u) => Other(c, "friendUserId", f => new { friendIsland = Info(f) })) },
 		{ "/present/list", U((c, u) => PresentList(u, null)) },
@@ -133,8 +134,20 @@ public static partial class GameServer
 		return new
 		{
 			friendDetail = new { userId = u.Id, name = u.IslandName, likeCount = u.LikeCount, lv = u.Level, shopLv = 1, extendFieldLv = 1, address = "" },
-			fireworks = new { typeId = 0, on = false, limit = 0 },
+			fireworks = new { typeId = u.DecoType, on = u.DecoEnd > DateTime.Now, limit = Math.Max(0, (int)(u.DecoEnd - DateTime.Now).TotalSeconds) },
 		};
+	}
+
+	// An island deco lasts the minutes of its row in the deco list that the server shares with the game (IslandDecoShopList).
+	static object SetIslandDeco(Call c, ServerUser u)
+	{
+		string list = Path.Combine(Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH") ?? "", "IslandDecoShopList.param.json");
+		JsonArray rows = File.Exists(list) ? JsonNode.Parse(File.ReadAllText(list))["m_Param"].AsArray() : new JsonArray();
+		int type = c.Int("islandDecoType");
+		if (type < 0 || type >= rows.Count) return Err(ERR_UNKNOWN, "no such island deco");
+		u.DecoType = type;
+		u.DecoEnd = DateTime.Now.AddMinutes((int)rows[type]["m_TimeMin"]);
+		return new { my = Me(u) };
 	}
 
 	static object Other(Call c, string field, Func<ServerUser, object> api)

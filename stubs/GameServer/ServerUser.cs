@@ -1,4 +1,5 @@
 // Stands in for the game's server: one user as the stand-in keeps it, in memory and in its data file.
+using System;
 using System.Collections.Generic;
 
 public class ServerUser
@@ -15,6 +16,9 @@ public class ServerUser
 	public string SaveData;
 	public string IslandName = "";
 	public int LikeCount;
+	// The island deco set on the island, and when it ends.
+	public int DecoType;
+	public DateTime DecoEnd;
 	public string Email;
 	public string Password;
 	public string SettingPassword;
