@@ -22,6 +22,15 @@ public class CharacterState_Walk : CharacterStateBase
 			TryUseDecoparts();
 			yield return null;
 
+			// 遊んでから間があいたら、ときどき空いているデコパーツへ向かう
+			var decoparts = GameController.GetDiffTime(character.LastUseDecopartsTime) < character.UseDecopartsInterval || Random.Range(0, 4) > 0
+				? null : DecopartsManager.GetVisitableDecoparts();
+			if (decoparts != null)
+			{
+				ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.aa(decoparts.GetComponent<ObjectManager>()));
+				yield return null;
+			}
+
 			int per = Random.Range(0, 100);
 			int grid = _GetNextGrid();
 			if (per < Param.TumbleInWalking)

@@ -271,6 +271,17 @@ public class DecopartsManager : MonoBehaviour
         return null;
     }
 
+    /// <summary>
+    /// 猫が遊びに行けるデコパーツを一つ選ぶ
+    /// </summary>
+    /// <returns>なければnull</returns>
+    public static DecopartsManager GetVisitableDecoparts()
+    {
+        sAllDecoparts.RemoveAll(d => d == null);
+        var visitable = sAllDecoparts.FindAll(d => d.CanUsing() && d.IsReady() && !d.IsAllBusy() && d.GetEntryPoints().Length > 0);
+        return visitable.Count > 0 ? visitable[Random.Range(0, visitable.Count)] : null;
+    }
+
     public static void ResetStaticValues()
     {
         sAllDecoparts.Clear();
