@@ -1,31 +1,171 @@
 // The decoration part of the game scene: the decoration parts that cats play on, and the island deco shop.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
 {
 	static Dictionary<string, Type> s_PartClasses;
+	// The items whose part class has another name: the items' names and the classes', their states and icons pair them.
+	const string PartItems = "BLACKBENCH:Bench BLUEBENCH:Bench BROWNBENCH:Bench REDBENCH:Bench YELLOWBENCH:Bench TIREBLUE:Tire TIREPINK:Tire "
+		+ "TIRERED:Tire TIREYELLOW:Tire BALLTOSSGAMEBLUE:BallTossGame BALLTOSSGAMERED:BallTossGame BALLTOSSGAMEWHITE:BallTossGame "
+		+ "BALLTOSSGAMEYELLOW:BallTossGame TABLEBROWN:Table TABLEDARKBROWN:Table TABLELIGHTBLUE:Table TABLERED:Table TABLEWHITE:Table "
+		+ "TABLEYELLOW:Table FLOWERPINK:Rafflesia FLOWERLIGHTBLUE:Flower FLOWERPURPLE:Flower FLOWERRED:Flower FLOWERWHITE:Flower FLOWERYELLOW:Flower "
+		+ "DEPTSPRINGNYANKO:DeptSpring DEPTSPRINGPANDA:DeptSpring DEPTMERRYGOROUND:MerryGoround MERRYGOROUNDCHRISTMAS:MerryGoround "
+		+ "CHRISTMASCLOCKTOWER:ClockTower MORTARANDMALLET2:MortarAndMallet FUNASSYITRAMPOLINE2:FunassyiTrampoline FUNASSYIPEAR2:FunassyiPear "
+		+ "SNOOPYSNOWMANBLUE:SnowMan2 SNOOPYSNOWMANPINK:SnowMan2 SNOOPYSNOWMANPURPLE:SnowMan2 SNOOPYSPRING:Spring SNOOPYSWING:Balanco "
+		+ "FLOWERHOUSE:AppleHouse MUSHROOMHOUSE:DecoHouse MUSHROOMHOUSEAUTUMN:DecoHouse WOODHOUSE:DecoHouse STRAWHOUSE:DecoHouse "
+		+ "SWEETSHOUSE:DecoHouse NYANKOMODELHOUSE:DecoHouse HALLOWEENHOUSE:DecoHouse EUROPEANHOUSE:DecoHouse2 BRICKHOUSE:HouseWithChimney "
+		+ "NORTHEUROHOUSE1:NorthEuroHouse NORTHEUROPICNICSEAT:Picnicseat MUSHROOM:BigMushroom TRAMPOLINEMUSHROOM:Trampoline "
+		+ "HALLOWEENGAZEBO:WeddingGazebo CANDLEGHOST:CampFireDance CINDERELLACASTLE:Castle SWEETSCASTLE:Castle ICECASTLE:SnowCastle2 "
+		+ "REDLEAVESPOND:BigPond REDLEAVESSWING:Balanco EASTERSTAGE:Stage EASTEREGGARCH:Woodgate FLOWERARCH:Woodgate BALLOONARCH:Woodgate "
+		+ "CHRISTMASWREATHARCH:Woodgate SCHOOLPIPECHAIRBACK:SchoolChairBack WEDDINGCHAIRBACK:SchoolChairBack";
+	// How many entries, seats and routes a part's blank prefab gets.
+	const int PartPoints = 2;
 
 	static void Deco(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		// The island deco shop: six items (Button0..5), each with its name, its price on a label, a sold-out label and its icon.
+		GameObject shop = ui.transform.Find("DialogIslandDecoShop").gameObject;
+		GameObject[] items = new GameObject[6];
+		for (int i = 0; i < items.Length; i++) {
+			items[i] = b.Button("Button" + i, shop.transform, shop, UI(-250f + 250f * (i % 3), 60f - 160f * (i / 3)), new Vector2(200f, 140f)).gameObject;
+			Paths(b, items[i].transform, "Name", "MoneySpace/Price", "MoneySpace/CoinIcon", "SoldOutSpace/SoldOut", "SoldOutSpace/Remain", "Decoparts/Icon");
+		}
+		shop.GetComponent<IslandDecoShopDialog>().m_ButtonObjects = items;
+		// Its preview buys the item or goes back.
+		GameObject preview = ui.transform.Find("DialogPreviewIslandDeco").gameObject;
+		b.Button("ButtonOK", preview.transform, preview, UI(-120f, -200f), new Vector2(200f, 80f));
+		b.Button("ButtonByeBye", preview.transform, preview, UI(120f, -200f), new Vector2(200f, 80f));
+		// The island menus open the shop: the fireworks icon of the islands' map and the deco button of my island's menu.
+		GameObject map = ui.transform.Find("DialogMoveFriendIsland").gameObject;
+		b.Button("Fireworks", map.transform, map, UI(-380f, 240f), new Vector2(100f, 100f));
+		GameObject mine = ui.transform.Find("DialogMyIslandMenu").gameObject;
+		b.Button("DecoButton", mine.transform, mine, UI(-300f, -230f), new Vector2(160f, 80f));
 	}
 
-	// A decoration part's prefab holds the class of its name (SLOPE: Slope).
+	// A decoration item's prefab holds its part class (SLOPE: Slope), with the points that the class's fields name.
 	static void DecoPrefab(string name, GameObject prefab)
+	{
+		Type part = PartClass(name);
+		if (part != null) DecoPart(prefab, part);
+		// Once placed, an item is touched where its sprite's touch mask is opaque (TouchController.ColliderChange): its blank art covers it.
+		Texture2D mask = new Texture2D(1, 1);
+		mask.SetPixel(0, 0, Color.white);
+		prefab.GetComponent<exSprite>().atlas.touchTexture = mask;
+	}
+
+	public static Type PartClass(string item)
 	{
 		if (s_PartClasses == null) {
 			s_PartClasses = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 			foreach (Type t in typeof(DecopartsManager).Assembly.GetTypes())
 				if (typeof(DecopartsManager).IsAssignableFrom(t) && !t.IsAbstract) s_PartClasses[t.Name] = t;
+			foreach (string pair in PartItems.Split(' ')) s_PartClasses[pair.Split(':')[0]] = s_PartClasses[pair.Split(':')[1]];
 		}
 		Type part;
-		if (s_PartClasses.TryGetValue(name, out part)) prefab.GetComponent(part);
-		// The pink flowers that the island starts with are rafflesias: their class holds their entry points.
-		if (name == "FLOWERPINK") prefab.GetComponent<Rafflesia>();
+		return s_PartClasses.TryGetValue(item, out part) ? part : null;
+	}
+
+	// The part on a blank prefab, before its ObjectManager: its entries, seats and routes lie about the part, where a cat reaches them,
+	// at the cats' depth (a point's z is its y, as a part stands at its own), as the prefab's data would place them.
+	public static DecopartsManager DecoPart(GameObject prefab, Type part)
+	{
+		DecopartsManager decoparts = (DecopartsManager)prefab.GetComponent(part);
+		int k = 0;
+		Points(decoparts, prefab.transform, -1, ref k);
+		return decoparts;
+	}
+
+	// The serialized fields of a part or of its inner data, i the entry or seat they belong to (-1: the part's own).
+	static void Points(object target, Transform at, int i, ref int k)
+	{
+		const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		for (Type t = target.GetType(); t != typeof(DecopartsManager) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(fields)) {
+				if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+				object value = f.GetValue(target);
+				object made = Point(f.Name, f.FieldType, value, at, i, k++, target is Component);
+				if (made != null && made != value) f.SetValue(target, made);
+			}
+		}
+	}
+
+	static object Point(string name, Type type, object value, Transform at, int i, int k, bool own)
+	{
+		if (name.Contains("Scale") || name.Contains("Vel")) return null;
+		if (type == typeof(Vector3)) {
+			Vector3 v = (Vector3)value;
+			if (v == Vector3.zero && !name.Contains("Offset")) v = PartPoint(name, Math.Max(i, 0), k);
+			return new Vector3(v.x, v.y, v.y);
+		}
+		if (type == typeof(float)) return !own && (float)value == 0f ? (name.Contains("Timing") ? 0.5f : 1f) : null;
+		if (type == typeof(int)) return !own && (int)value == 0 && name.ToLower().Contains("ratio") ? 1 : null;
+		Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && typeof(IList).IsAssignableFrom(type) ? type.GetGenericArguments()[0] : null;
+		if (element != null && (element.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(element) || Serialized(element))) {
+			IList list = (IList)value ?? (IList)(type.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(type));
+			if (list.Count == 0) {
+				IList items = type.IsArray ? Array.CreateInstance(element, PartPoints) : list;
+				for (int n = 0; n < PartPoints; n++) {
+					object item = element.IsValueType ? Activator.CreateInstance(element) : null;
+					if (element == typeof(float)) item = name.Contains("Timing") ? 0.5f : 1f;
+					else if (element == typeof(int)) item = name.Contains("Point") || name.Contains("Index") ? 0 : 1;
+					else if (element == typeof(GameObject)) item = Blank(name + n, at);
+					else if (typeof(Component).IsAssignableFrom(element) && !element.IsAbstract) item = Blank(name + n, at).AddComponent(element);
+					else if (Serialized(element)) item = Activator.CreateInstance(element);
+					if (type.IsArray) items[n] = item;
+					else items.Add(item);
+				}
+				list = items;
+			}
+			for (int n = 0; n < list.Count; n++) {
+				object made = Point(name, element, list[n], at, i < 0 ? n : i, k, own);
+				if (made != null) list[n] = made;
+			}
+			return list;
+		}
+		if (value != null && Serialized(type)) {
+			int inner = 0;
+			Points(value, at, i, ref inner);
+			return value;
+		}
+		return null;
+	}
+
+	// Inner data of a part, as Unity keeps it in the prefab.
+	static bool Serialized(Type type)
+	{
+		return type.IsClass && type.Assembly == typeof(DecopartsManager).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(type)
+			&& (type.Attributes & TypeAttributes.Serializable) != 0;
+	}
+
+	// Where a point of a part lies: entries and exits at the walking points next to the part's corners (the first where a cat stands
+	// on the part's own grid), the other points on the part, each field a little apart.
+	static Vector3 PartPoint(string name, int i, int k)
+	{
+		Vector3 entry = new Vector3(-2f + 4f * (i % 2), 1f + 2f * (i / 2 % 2), 0f);
+		string n = name.ToLower();
+		if (n.Contains("entry") || n.Contains("exit")) return entry;
+		return new Vector3(entry.x * 0.5f, entry.y + 0.05f * k, 0f);
+	}
+
+	static GameObject Blank(string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		return go;
 	}
 
 	static void DecoWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		// The cat's shadow is its child "Shadow", which the parts' states move and hide.
+		GameObject cat = SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab");
+		// A cat that played on a part plays on one again after a while.
+		cat.GetComponent<Character>().UseDecopartsInterval = 20;
+		cat.GetComponent<CharacterAnimeManager>().shadow = Blank("Shadow", cat.transform);
+		cat.transform.Find("Shadow").gameObject.AddComponent<exSprite>();
 	}
 }

@@ -19,6 +19,11 @@ namespace UnityEngine
 			return m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		}
 
+		public void SetPixel(int x, int y, Color color)
+		{
+			m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)] = color;
+		}
+
 		// Nothing is drawn on screen here, so the pixels read stay as they are.
 		public void ReadPixels(Rect source, int destX, int destY) { }
 
