@@ -22,8 +22,21 @@ public static partial class Scenes
 		+ "HALLOWEENGAZEBO:WeddingGazebo CANDLEGHOST:CampFireDance CINDERELLACASTLE:Castle SWEETSCASTLE:Castle ICECASTLE:SnowCastle2 "
 		+ "REDLEAVESPOND:BigPond REDLEAVESSWING:Balanco EASTERSTAGE:Stage EASTEREGGARCH:Woodgate FLOWERARCH:Woodgate BALLOONARCH:Woodgate "
 		+ "CHRISTMASWREATHARCH:Woodgate SCHOOLPIPECHAIRBACK:SchoolChairBack WEDDINGCHAIRBACK:SchoolChairBack";
-	// How many entries, seats and routes a part's blank prefab gets.
-	const int PartPoints = 2;
+	// How many entries, seats and routes a part's blank prefab gets: two, or as many as its places ("Part:count").
+	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4";
+	static int s_Points;
+	// The parts made of moving pieces that they find among their children: "Part:path/Piece*count".
+	// "Part:path/Piece*count(child,child)".
+	const string PartPieces = "CoffeeCup:Cups/Cup*4(back,back2,front,front2,star,stand) MerryGoround:MerryGoroundHorse*4 "
+		+ "RockingReindeer:RockingReindeerManager Seesaw:SeesawBoard(grip1,grip2,seat1,seat2,cushion1,cushion2) TrainMini:Trains/Train*3 "
+		+ "HalloweenCoffin:CoffinGhost Stage:micstand*2 FunassyiStage:micstand*2 IceStage:micstand*2 Balanco:sit BalancoDouble:sit";
+	static readonly SceneBuilder s_Pieces = new SceneBuilder();
+	// The values of a part's prefab that its class leaves at zero: a trampoline's fall, spring, push and squash.
+	const string Bounce = "param1=-40,param2=-400,param3=40,param4=-2,param5=0.3,param6=-0.5";
+	const string PartValues = "Trampoline:" + Bounce + " PuddingTrampoline:" + Bounce + " FunassyiTrampoline:" + Bounce;
+	// The parts that keep their queue or their moving view in a component beside them: "Part:Component,Component".
+	const string PartCompanions = "Balanco:BalancoView BalancoDouble:BalancoViewDouble CoffeeCup:QueueSystem DeptFerris:QueueSystem,DeptFerrisView "
+		+ "Ferris:QueueSystem,FerrisView Joyanokane:QueueSystem MerryGoround:QueueSystem NyankoBus:QueueSystem";
 
 	static void Deco(SceneBuilder b, GameObject island, GameObject ui)
 	{
@@ -74,8 +87,41 @@ public static partial class Scenes
 	public static DecopartsManager DecoPart(GameObject prefab, Type part)
 	{
 		DecopartsManager decoparts = (DecopartsManager)prefab.GetComponent(part);
+		string count = Array.Find(PartCounts.Split(' '), c => c.StartsWith(part.Name + ":"));
+		s_Points = count != null ? int.Parse(count.Split(':')[1]) : 2;
 		int k = 0;
 		Points(decoparts, prefab.transform, -1, ref k);
+		string values = Array.Find(PartValues.Split(' '), c => c.StartsWith(part.Name + ":"));
+		foreach (string value in values != null ? values.Split(':')[1].Split(',') : new string[0])
+			SceneBuilder.Set(decoparts, value.Split('=')[0], float.Parse(value.Split('=')[1], System.Globalization.CultureInfo.InvariantCulture));
+		string companions = Array.Find(PartCompanions.Split(' '), c => c.StartsWith(part.Name + ":"));
+		foreach (string companion in companions != null ? companions.Split(':')[1].Split(',') : new string[0]) {
+			Component c = prefab.GetComponent(part.Assembly.GetType(companion));
+			int n = 0;
+			Points(c, prefab.transform, -1, ref n);
+			// A queue hands its first cat to the part's own state.
+			QueueSystem queue = c as QueueSystem;
+			if (queue != null) queue.transitionState = (CharacterState)Enum.Parse(typeof(CharacterState), "Decoparts_" + part.Name);
+		}
+		foreach (string pieces in PartPieces.Split(' ')) {
+			string[] p = pieces.Split('(')[0].Split(':', '*');
+			string[] inner = pieces.Contains("(") ? pieces.Split('(')[1].TrimEnd(')').Split(',') : new string[0];
+			if (p[0] != part.Name) continue;
+			Transform parent = prefab.transform;
+			string[] path = p[1].Split('/');
+			for (int i = 0; i < path.Length - 1; i++) parent = Piece(path[i], parent).transform;
+			Type piece = part.Assembly.GetType(path[path.Length - 1]);
+			for (int i = 0; i < (p.Length > 2 ? int.Parse(p[2]) : 1); i++) {
+				GameObject go = Piece(path[path.Length - 1] + (p.Length > 2 ? i.ToString() : ""), parent);
+				foreach (string child in inner) Piece(child, go.transform);
+				if (piece == null) continue;
+				Component c = go.AddComponent(piece);
+				s_Pieces.Wire(c, go.transform, 1);
+				int n = 0;
+				Points(c, go.transform, -1, ref n);
+			}
+		}
+		foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true)) OffScene(t.gameObject);
 		return decoparts;
 	}
 
@@ -83,7 +129,7 @@ public static partial class Scenes
 	static void Points(object target, Transform at, int i, ref int k)
 	{
 		const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		for (Type t = target.GetType(); t != typeof(DecopartsManager) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType) {
+		for (Type t = target.GetType(); t != null && t != typeof(DecopartsManager) && t.Assembly == typeof(DecopartsManager).Assembly; t = t.BaseType) {
 			foreach (FieldInfo f in t.GetFields(fields)) {
 				if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 				object value = f.GetValue(target);
@@ -107,14 +153,17 @@ public static partial class Scenes
 		if (element != null && (element.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(element) || Serialized(element))) {
 			IList list = (IList)value ?? (IList)(type.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(type));
 			if (list.Count == 0) {
-				IList items = type.IsArray ? Array.CreateInstance(element, PartPoints) : list;
-				for (int n = 0; n < PartPoints; n++) {
+				IList items = type.IsArray ? Array.CreateInstance(element, s_Points) : list;
+				for (int n = 0; n < s_Points; n++) {
 					object item = element.IsValueType ? Activator.CreateInstance(element) : null;
 					if (element == typeof(float)) item = name.Contains("Timing") ? 0.5f : 1f;
 					else if (element == typeof(int)) item = name.Contains("Point") || name.Contains("Index") ? 0 : 1;
-					else if (element == typeof(GameObject)) item = Blank(name + n, at);
-					else if (typeof(Component).IsAssignableFrom(element) && !element.IsAbstract) item = Blank(name + n, at).AddComponent(element);
-					else if (Serialized(element)) item = Activator.CreateInstance(element);
+					else if (element == typeof(GameObject)) item = Piece(name + n, at);
+					else if (typeof(Component).IsAssignableFrom(element) && !element.IsAbstract) item = Piece(name + n, at).AddComponent(element);
+					else if (Serialized(element)) {
+						item = Activator.CreateInstance(element);
+						s_Pieces.Wire(item, at, 1);
+					}
 					if (type.IsArray) items[n] = item;
 					else items.Add(item);
 				}
@@ -147,8 +196,20 @@ public static partial class Scenes
 	{
 		Vector3 entry = new Vector3(-2f + 4f * (i % 2), 1f + 2f * (i / 2 % 2), 0f);
 		string n = name.ToLower();
-		if (n.Contains("entry") || n.Contains("exit")) return entry;
+		if (n.Contains("entry") || n.Contains("exit") || n.Contains("wait")) return entry;
 		return new Vector3(entry.x * 0.5f, entry.y + 0.05f * k, 0f);
+	}
+
+	// A child of a part's prefab: the prefab is an asset, whose objects come alive in its copies only.
+	static GameObject Piece(string name, Transform parent)
+	{
+		return OffScene(s_Pieces.Obj(name, parent));
+	}
+
+	static GameObject OffScene(GameObject go)
+	{
+		((List<GameObject>)typeof(Engine).GetField("s_GameObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(go);
+		return go;
 	}
 
 	static GameObject Blank(string name, Transform parent)
@@ -165,7 +226,10 @@ public static partial class Scenes
 		GameObject cat = SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab");
 		// A cat that played on a part plays on one again after a while.
 		cat.GetComponent<Character>().UseDecopartsInterval = 20;
-		cat.GetComponent<CharacterAnimeManager>().shadow = Blank("Shadow", cat.transform);
-		cat.transform.Find("Shadow").gameObject.AddComponent<exSprite>();
+		CharacterAnimeManager anime = cat.GetComponent<CharacterAnimeManager>();
+		anime.shadow = Blank("Shadow", cat.transform);
+		anime.shadow.AddComponent<exSprite>();
+		// Its eyelids, nail and stamping dust, which the parts' animations show.
+		b.Wire(anime, cat.transform, 1);
 	}
 }
