@@ -104,7 +104,7 @@ public static partial class Scenes
 		cat.tag = "Chara";
 		cat.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
 		// Its shadow stays on the ground when it jumps.
-		b.Obj("Shadow", cat.transform);
+		Paths(b, cat.transform, "Shadow");
 		UIController uic = ui.GetComponent<UIController>();
 		PopupPaths(b, uic, "m_ExperienceGauge:Experience:FriendIslandBG/FriendName");
 		// The level-up window (the debug menu's levels open it) shows the unlocked animal's picture.
