@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -52,11 +53,14 @@ public static partial class Scenes
 		GameObject preview = ui.transform.Find("DialogPreviewIslandDeco").gameObject;
 		b.Button("ButtonOK", preview.transform, preview, UI(-120f, -200f), new Vector2(200f, 80f));
 		b.Button("ButtonByeBye", preview.transform, preview, UI(120f, -200f), new Vector2(200f, 80f));
-		// The island menus open the shop: the fireworks icon of the islands' map and the deco button of my island's menu.
+		// The SHOP window's decoration tab (Header/TabDecopart) scrolls it to the decorations' shelves, sold from level 10 (SeasenDecoAdd).
+		Transform header = b.Obj("Header", ui.transform.Find("DialogSHOP")).transform;
+		ButtonManager tab = b.Button("TabDecopart", header, null, UI(-380f, 290f) + Vector3.back * 50f, new Vector2(120f, 50f));
+		tab.CallBackClass = tab.gameObject;
+		SceneBuilder.Set(tab.gameObject.AddComponent<DialogTabJumper>(), "m_UnlockLevel", 10);
+		// The islands' map opens the shop by its fireworks icon (my island's menu, by its DecoButton: the friends part's).
 		GameObject map = ui.transform.Find("DialogMoveFriendIsland").gameObject;
 		b.Button("Fireworks", map.transform, map, UI(-380f, 240f), new Vector2(100f, 100f));
-		GameObject mine = ui.transform.Find("DialogMyIslandMenu").gameObject;
-		b.Button("DecoButton", mine.transform, mine, UI(-300f, -230f), new Vector2(160f, 80f));
 	}
 
 	// A decoration item's prefab holds its part class (SLOPE: Slope), with the points that the class's fields name.
@@ -208,8 +212,34 @@ public static partial class Scenes
 		return go;
 	}
 
+	// The colours of the decorations' colour variations (GameController.ColorVariationDeco), as many as its variations: blank, white.
+	const string DecoColors = "PINWHEELCOLOR:10 TIRECOLOR:4 GOTHICFENCECOLOR:4 PARKFENCECOLOR:6 BALLTOSSGAMECOLOR:4 HEARTFENCECOLOR:6 JAPANESETILE:4";
+
 	static void DecoWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		GameController gc = b.Root("GameController").GetComponent<GameController>();
+		foreach (string colors in DecoColors.Split(' '))
+			SceneBuilder.Set(gc, colors.Split(':')[0], Enumerable.Repeat(Color.white, int.Parse(colors.Split(':')[1])).ToArray());
+		// A decoration's icon in the SHOP wears up to two option sprites (ShopIconHelper: a house's closed door, a pinwheel's wheel):
+		// the shop item's icon and the clerk's.
+		ShopDialog shop = ui.transform.Find("DialogSHOP").GetComponent<ShopDialog>();
+		IconOptions(b, shop.m_ShopItemObj, "m_ItemIconOptions", shop.m_ShopItemObj.m_ItemIcon);
+		IconOptions(b, shop.m_AkindoSpeech, "m_ItemOptions", SceneBuilder.Get<exSprite>(shop.m_AkindoSpeech, "m_IconTexture"));
+		// The decoration tab and the campaigns' tabs bring their shelves to the top row.
+		var tabs = new Dictionary<DialogTabJumper, GameObject> { { shop.transform.Find("Header/TabDecopart").GetComponent<DialogTabJumper>(), shop.m_DecoPartShelf } };
+		foreach (string campaign in new[] { "Snoopy", "Funassyi" })
+			tabs[SceneBuilder.Get<DialogTabJumper>(shop, "m_" + campaign + "CampaignTabJumber")] = SceneBuilder.Get<GameObject>(shop, "m_" + campaign + "Shelf");
+		foreach (KeyValuePair<DialogTabJumper, GameObject> tab in tabs) {
+			SceneBuilder.Set(tab.Key, "m_TargetDialog", shop);
+			SceneBuilder.Set(tab.Key, "m_TargetTransform", tab.Value.transform);
+			SceneBuilder.Set(tab.Key, "m_Offset", 150f);
+			// A tab is its board and its words, shown faint below its level, and its collider.
+			SceneBuilder.Set(tab.Key, "m_Sprites", new[] { b.Obj("Board", tab.Key.transform, typeof(exSprite)).GetComponent<exSprite>() });
+			TextMeshHelper text = b.Obj("Text", tab.Key.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+			b.Wire(text, text.transform, 1);
+			SceneBuilder.Set(tab.Key, "m_Text", text);
+			SceneBuilder.Set(tab.Key, "m_Collider", tab.Key.GetComponent<BoxCollider>());
+		}
 		// The cat's shadow is its child "Shadow", which the parts' states move and hide.
 		GameObject cat = SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab");
 		// A cat that played on a part plays on one again after a while.
@@ -219,5 +249,11 @@ public static partial class Scenes
 		anime.shadow = cat.transform.Find("Shadow").gameObject;
 		// Its eyelids, nail and stamping dust, which the parts' animations show.
 		b.Wire(anime, cat.transform, 1);
+	}
+
+	static void IconOptions(SceneBuilder b, object owner, string field, exSprite icon)
+	{
+		SceneBuilder.Set(owner, field, new[] { b.Obj("Option0", icon.transform, typeof(exSprite)).GetComponent<exSprite>(),
+			b.Obj("Option1", icon.transform, typeof(exSprite)).GetComponent<exSprite>() });
 	}
 }
