@@ -1,4 +1,4 @@
-// Tests of issue 6 (part decoparts-1): a bench placed on the island draws a cat that sits on it and leaves; the rules a decopart's job rests on.
+// Tests of issue 6 (part decoparts-1): the rules a decopart's job rests on (its jobs are played from the start in tests/Deco).
 using System;
 using System.IO;
 using System.Reflection;
@@ -114,49 +114,12 @@ public abstract class DecopartsIsland : IDisposable
 [Collection("Engine")]
 public class DecopartsATests : DecopartsIsland
 {
-	// A bench with one seat, the cat always sitting (never diving) for one second.
+	// A bench with one seat (its points at the cats' depth, z as y), the cat always sitting (never diving) for one second.
 	static Bench PlaceBench()
 	{
 		return Place<Bench>(857, ItemList.WHITEBENCH,
-			("entryPoints", new[] { new Vector3(-2f, 1f, -0.01f) }), ("actionPoints", new[] { new Vector3(-1f, 1.2f, -0.01f) }),
+			("entryPoints", new[] { new Vector3(-2f, 1f, 1f) }), ("actionPoints", new[] { new Vector3(-1f, 1.2f, 1.2f) }),
 			("divePro", 0), ("minSitTime", 1f), ("maxSitTime", 1f));
-	}
-
-	[Fact]
-	public void BenchDrawsCatThatSitsAndLeaves()
-	{
-		Bench bench = PlaceBench();
-		Character cat = Cat(855);
-		UnityEngine.Engine.RunFrames(1);
-		CatController.GotoFreeCatToDecoparts(bench.GetComponent<ObjectManager>(), true);
-		Assert.True(RunUntil(() => cat.State == CharacterState.GotoDecoparts, 5));
-
-		Assert.True(RunUntil(() => cat.State == CharacterState.Decoparts_Bench, 300));
-		Assert.True(bench.IsBusy());
-		Assert.True(RunUntil(() => cat.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Sit, 50));
-
-		Assert.True(RunUntil(() => cat.State == CharacterState.Walk, 100));
-		Assert.False(bench.IsBusy());
-	}
-
-	// A house whose cat state was missing, its entry at the cat's point of its own grid (-2, 1): the cat reaches it, sits inside and comes out.
-	[Fact]
-	public void AppleHouseAtItsEntryDrawsCatThatGoesInAndComesOut()
-	{
-		GameObject closed = new GameObject("CloseDoor"), open = new GameObject("OpenDoor");
-		AppleHouse house = Place<AppleHouse>(857, ItemList.FLOWERHOUSE, ("m_EntryPoint", new Vector3(-2f, 1f, -0.01f)),
-			("m_ThresholdPoint", new Vector3(-1.5f, 1.3f, -0.01f)), ("m_StayPoint", new Vector3(-1f, 1.6f, -0.01f)),
-			("m_MinStayCount", 1), ("m_MaxStayCount", 1), ("m_CloseDoorObject", closed), ("m_OpenDoorObject", open));
-		house.gameObject.AddComponent<Animation>();
-		Character cat = Cat(855);
-		UnityEngine.Engine.RunFrames(1);
-		CatController.GotoFreeCatToDecoparts(house.GetComponent<ObjectManager>(), true);
-
-		Assert.True(RunUntil(() => cat.State == CharacterState.Decoparts_AppleHouse, 300));
-		Assert.True(RunUntil(() => cat.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Sit, 100));
-		Assert.True(closed.activeSelf);
-		Assert.True(RunUntil(() => cat.State == CharacterState.Walk, 200));
-		Assert.False(house.IsBusy());
 	}
 
 	// The rules the job rests on: a busy part turns a second cat away; a part lifted while a cat plays on it sends the cat off.
