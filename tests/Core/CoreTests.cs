@@ -154,7 +154,8 @@ public class CoreTests : IDisposable
 				"press Ruby/1000", "press DebugMenu", "press Item/PICK&AX 999", "press DebugMenu", "press Cat Add/+1", "wait 3", "press DebugMenu",
 				"press Cat Jump To Center/x1", "wait 2.5" }).ToArray(), line => {
 					if (line.StartsWith("[start] pressed Cat Jump To Center")) cat = "";
-					else if (cat != null && line.StartsWith("[start] cat ")) cat = string.Join(" ", line.Substring(line.LastIndexOf(" at ") + 4).Split(' ').Select(p => int.Parse(p) + 20));
+					else if (cat != null && System.Text.RegularExpressions.Regex.IsMatch(line, "^\\[start\\] cat .*, at -?\\d+ -?\\d+$"))
+						cat = string.Join(" ", line.Substring(line.LastIndexOf(" at ") + 4).Split(' ').Select(p => int.Parse(p) + 20));
 					return line == "> wait 0" ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "wait 1", "press DebugMenu", "press Level/+3", "wait 1" } : null;
 				});
 			Assert.Contains("[start] no control Money/10000 on the screen", log);
