@@ -148,15 +148,17 @@ public class CoreTests : IDisposable
 	{
 		using (GameRun run = GameRun.Saved().DevelopmentBuild())
 		{
-			// The player taps the cat where it came down, beside the shutter's clip column at x 480 (the game waits for the taps).
+			// The player taps the cat where it came down (it comes down on one of two squares), beside the shutter's clip column at x 480
+			// (the game waits for the taps).
 			string cat = null;
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press Money/10000", "press DebugMenu", "press Money/10000", "press DebugMenu",
 				"press Ruby/1000", "press DebugMenu", "press Item/PICK&AX 999", "press DebugMenu", "press Cat Add/+1", "wait 3", "press DebugMenu",
 				"press Cat Jump To Center/x1", "wait 2.5" }).ToArray(), line => {
-					if (line.StartsWith("[start] pressed Cat Jump To Center")) cat = "";
+					if (line.StartsWith("[start] pressed Cat Jump To Center")) cat = "500 340";
 					else if (cat != null && System.Text.RegularExpressions.Regex.IsMatch(line, "^\\[start\\] cat .*, at -?\\d+ -?\\d+$"))
 						cat = string.Join(" ", line.Substring(line.LastIndexOf(" at ") + 4).Split(' ').Select(p => int.Parse(p) + 20));
-					return line == "> wait 0" ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "wait 1", "press DebugMenu", "press Level/+3", "wait 1" } : null;
+					return line == "> wait 0" ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "tap 500 340", "wait 0.5", "tap 540 380", "wait 1", "press DebugMenu",
+						"press Level/+3", "wait 1" } : null;
 				});
 			Assert.Contains("[start] no control Money/10000 on the screen", log);
 			Assert.Contains("[start] money: 500 -> 10500", log);
