@@ -199,7 +199,8 @@ public class CoreTests : IDisposable
 	[Fact]
 	public void MusicSoundsAndAchievementsOfAHarvest()
 	{
-		using (GameRun run = GameRun.Saved())
+		// The wheat of the field under the tap (map 102) is ripe: its planted time lies in the past.
+		using (GameRun run = GameRun.Saved(save => save["field"]["time"][2] = "1"))
 		{
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 360 120", "wait 1", "press DebugMenu" }).ToArray());
 			Assert.Contains("[sound] BGM(Clone) plays BGM_Game_DL", log);
