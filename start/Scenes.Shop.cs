@@ -43,18 +43,18 @@ public static partial class Scenes
 	// cat is touched.
 	static void OrderShop(SceneBuilder b, GameObject island, GameObject ui)
 	{
-		Transform shop = island.transform.Find("OrderShop");
+		Transform shop = island.transform.Find("OrderShop"), managers = b.Root("Managers").transform;
 		shop.localPosition = new Vector3(-22f, -7f, -17f);
 		GameObject house = b.Obj("CATHOUSE", shop, typeof(MeshCollider), typeof(ButtonManager));
 		house.tag = "GameObject";
 		house.transform.localScale = new Vector3(3f, 2f, 1f);
 		ButtonManager button = house.GetComponent<ButtonManager>();
-		button.CallBackClass = Managers.Find("ShopOrderManager").gameObject;
+		button.CallBackClass = managers.Find("ShopOrderManager").gameObject;
 		button.MethodToEnded = "ButtonReleased";
 		shop.GetComponent<OrderShopPositionManager>().m_Collider = house.GetComponent<MeshCollider>();
-		Managers.Find("TutorialController").GetComponent<TutorialController>().m_CatHouse = house;
+		managers.Find("TutorialController").GetComponent<TutorialController>().m_CatHouse = house;
 		// The line: the visitors wait below the shop, one behind the other; the cats wait at the spawner until they come.
-		ShopLineManager line = Managers.Find("ShopLineManager").GetComponent<ShopLineManager>();
+		ShopLineManager line = managers.Find("ShopLineManager").GetComponent<ShopLineManager>();
 		line.m_SpownerBox = b.Obj("SpownerBox", line.transform).transform;
 		line.m_SpownerBox.localPosition = new Vector3(-34f, -14f, -24f);
 		line.m_LineStartBox = b.Obj("LineStartBox", line.transform).transform;
@@ -348,7 +348,7 @@ public static partial class Scenes
 		feed.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
 		Clips(feed, 0.2f, "SelectObjectAnimation", "ReleaseObjectAnimation");
 		// The facility window shows four goods, each with the four materials it takes and their numbers; it stays closed until a facility opens it.
-		GameObject facility = SceneBuilder.Get<GameObject>(ui.GetComponent<UIController>(), "m_FacilityPopUp");
+		GameObject facility = SceneBuilder.Get<GameObject>(uic, "m_FacilityPopUp");
 		var infos = new List<ProcessingFacilityUI2.Informations>();
 		for (int i = 0; i < 4; i++) {
 			infos.Add(new ProcessingFacilityUI2.Informations());

@@ -9,8 +9,6 @@ public static partial class Scenes
 	// The 2D interface lies at this point of the world, away from the island, seen by the title and UI cameras.
 	public static readonly Vector3 UIOrigin = new Vector3(5000f, 0f, 0f);
 	const float UIHalfHeight = 320f;
-	// The game scene's managers (ShopOrderManager, TutorialController, ...), which the parts' objects link to.
-	static Transform Managers;
 
 	static Camera Cam(SceneBuilder b, string name, Vector3 position, float size, params Type[] more)
 	{
@@ -155,7 +153,6 @@ public static partial class Scenes
 		Parts(b, island.transform, "AnimalController:AnimalController", "CatController:CatController", "ExplorerController:ExplorerController",
 			"OrderShop:OrderShopPositionManager", "Ship:ShipController");
 		GameObject managers = b.Obj("Managers", null);
-		Managers = managers.transform;
 		// The sound manager made at boot stays (DontDestroyOnLoad): a second one would load the sounds again.
 		Parts(b, managers.transform, "ServerStatusController:ServerStatusController",
 			"AchievementController:AchievementController", "TutorialController:TutorialController",

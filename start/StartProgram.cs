@@ -170,20 +170,6 @@ public static class StartProgram
 			Engine.Pause(w[0] == "pause");
 			Run(4);
 			break;
-		case "dbgw":
-			foreach (Component owner in GameObject.Find("UI").GetComponentsInChildren<MonoBehaviour>(true)) {
-				Transform root = owner.transform; while (root != null && root.GetComponent<DialogBase>() == null && root.name != "FacilityPopUp") root = root.parent;
-				if (root == null) continue;
-				for (Type ty = owner.GetType(); ty != null && ty != typeof(MonoBehaviour); ty = ty.BaseType)
-					foreach (var fi in ty.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)) {
-						object v = fi.GetValue(owner);
-						Transform tt = v is Component ? ((Component)v).transform : v is GameObject ? ((GameObject)v).transform : null;
-						if (tt == null || v is DialogBase) continue;
-						bool inside = false; for (Transform u = tt; u != null; u = u.parent) if (u == root) inside = true;
-						if (!inside && tt.root.name == "UI") Console.WriteLine("[dbgw] " + root.name + " " + owner.GetType().Name + "." + fi.Name + " -> " + tt.name + " in " + (tt.parent != null ? tt.parent.name : "-"));
-					}
-			}
-			break;
 		case "quit":
 			Engine.Quit();
 			break;
