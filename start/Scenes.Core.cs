@@ -8,8 +8,11 @@ public static partial class Scenes
 	// The speeches of the tutorial's cats (TutorialController's prefabs), one layout each.
 	static readonly string[] Speeches = { "m_SpeechCat", "m_SpeechNoBgCat", "m_SpeechAkindoCat", "m_SpeechVisitorCat", "m_SpeechSailorCat",
 		"m_SpeechSailorCatNoImg", "m_SpeechFunassyi" };
+	// The tutorial's lines (Resources/Tutorial/<Line>), each a TutorialLine on the controller's object; "Line:friend" runs on a friend's
+	// island too (TutorialLine.IsEnableInFriendIsland).
+	const string TutorialLines = "MainLine";
 
-	// The tutorial: its controller's line of steps (Resources/Tutorial/MainLine), the cats' speeches, the explaining window with its
+	// The tutorial: its controller's lines of steps (TutorialLines), the cats' speeches, the explaining window with its
 	// close button, the dark background, the guiding hand and arrows; the prefabs lie under an inactive holder, out of the running scene.
 	static void Core(SceneBuilder b, GameObject island, GameObject ui)
 	{
@@ -41,10 +44,13 @@ public static partial class Scenes
 		}
 		GameObject arrow = b.Obj("Arrow", prefabs.transform);
 		b.Obj("Image", arrow.transform, typeof(MeshRenderer), typeof(TutorialArrowObject));
-		TutorialLine line = tc.gameObject.AddComponent<TutorialLine>();
-		line.tutorialList = Resources.Load<TutorialList>("Tutorial/MainLine");
-		SceneBuilder.Set(line, "uiArrowPrefab", arrow);
-		SceneBuilder.Set(line, "gameArrowPrefab", arrow);
+		foreach (string name in TutorialLines.Split(' ')) {
+			TutorialLine line = tc.gameObject.AddComponent<TutorialLine>();
+			line.tutorialList = Resources.Load<TutorialList>("Tutorial/" + name.Split(':')[0]);
+			line.IsEnableInFriendIsland = name.EndsWith(":friend");
+			SceneBuilder.Set(line, "uiArrowPrefab", arrow);
+			SceneBuilder.Set(line, "gameArrowPrefab", arrow);
+		}
 
 		// The window that explains a step, closed by its button once the step's demonstration has played.
 		GameObject paper = b.Obj("TutorialPaper", ui.transform, typeof(exSpriteBorder), typeof(TutorialBackGround), typeof(Animation));
