@@ -266,6 +266,8 @@ public static class StartProgram
 			GameObject camera = GameObject.Find("GameCamera");
 			Vector3 at = camera != null ? camera.GetComponent<Camera>().WorldToScreenPoint(cat.transform.position) : Vector3.zero;
 			if (mood != before && Array.IndexOf(Moods, mood) >= 0) Console.WriteLine("[start] cat " + cat.name + ": " + mood + ", at " + (int)at.x + " " + (int)at.y);
+			// A cat that the debug menu made jump: where it comes down.
+			if (was == CharacterState.DebugJump && cat.State != was) Console.WriteLine("[start] cat " + cat.name + ": comes down, at " + (int)at.x + " " + (int)at.y);
 			s_CatMoods[cat] = mood;
 		}
 	}

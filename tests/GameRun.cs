@@ -117,21 +117,26 @@ public sealed class GameRun : IDisposable
 		info.Environment.Remove("START_DEVELOPMENT_BUILD");
 		if (m_Development) info.Environment["START_DEVELOPMENT_BUILD"] = "1";
 		using (Process process = Process.Start(info)) {
-			var error = process.StandardError.ReadToEndAsync();
-			process.StandardInput.Write(string.Join("\n", lines.Append(answer == null ? "quit" : "wait 0")) + "\n");
-			if (answer == null) process.StandardInput.Close();
-			var log = new System.Text.StringBuilder();
-			string line;
-			while ((line = process.StandardOutput.ReadLine()) != null) {
-				log.AppendLine(line);
-				string[] reply = answer == null ? null : answer(line) ?? (line == "> wait 0" ? new string[0] : null);
-				if (reply == null) continue;
-				process.StandardInput.Write(string.Join("\n", reply.Append("quit")) + "\n");
-				process.StandardInput.Close();
-				answer = null;
+			// A test whose answer throws ends the launch too: it would keep the server stand-in's port from the next one.
+			try {
+				var error = process.StandardError.ReadToEndAsync();
+				process.StandardInput.Write(string.Join("\n", lines.Append(answer == null ? "quit" : "wait 0")) + "\n");
+				if (answer == null) process.StandardInput.Close();
+				var log = new System.Text.StringBuilder();
+				string line;
+				while ((line = process.StandardOutput.ReadLine()) != null) {
+					log.AppendLine(line);
+					string[] reply = answer == null ? null : answer(line) ?? (line == "> wait 0" ? new string[0] : null);
+					if (reply == null) continue;
+					process.StandardInput.Write(string.Join("\n", reply.Append("quit")) + "\n");
+					process.StandardInput.Close();
+					answer = null;
+				}
+				if (!process.WaitForExit(600000)) process.Kill(true);
+				return log + error.Result;
+			} finally {
+				if (!process.HasExited) process.Kill(true);
 			}
-			if (!process.WaitForExit(600000)) process.Kill(true);
-			return log + error.Result;
 		}
 	}
 

@@ -142,22 +142,21 @@ public class CoreTests : IDisposable
 	}
 
 	// The debug menu of a development build, opened before each press (a press closes it): coins, rubies from the server, items, a cat
-	// more, a cat that jumps to the middle of the screen and reacts to a tap, and a level up; a closed menu has no buttons to press.
+	// more, the free cats that jump to the middle of the screen, one of which reacts to a tap, and a level up; a closed menu has no buttons
+	// to press.
 	[Fact]
 	public void DebugMenuOfADevelopmentBuildAndATappedCat()
 	{
 		using (GameRun run = GameRun.Saved().DevelopmentBuild())
 		{
-			// The player taps the cat where it came down (it comes down on one of two squares), beside the shutter's clip column at x 480
-			// (the game waits for the taps).
+			// The player taps a cat where the start says that it came down (the game waits for the taps).
 			string cat = null;
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press Money/10000", "press DebugMenu", "press Money/10000", "press DebugMenu",
 				"press Ruby/1000", "press DebugMenu", "press Item/PICK&AX 999", "press DebugMenu", "press Cat Add/+1", "wait 3", "press DebugMenu",
-				"press Cat Jump To Center/x1", "wait 2.5" }).ToArray(), line => {
-					if (line.StartsWith("[start] pressed Cat Jump To Center")) cat = "500 340";
-					else if (cat != null && System.Text.RegularExpressions.Regex.IsMatch(line, "^\\[start\\] cat .*, at -?\\d+ -?\\d+$"))
-						cat = string.Join(" ", line.Substring(line.LastIndexOf(" at ") + 4).Split(' ').Select(p => int.Parse(p) + 20));
-					return line == "> wait 0" ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "tap 500 340", "wait 0.5", "tap 540 380", "wait 1", "press DebugMenu",
+				"press Cat Jump To Center/xAllFreeCat", "wait 4" }).ToArray(), line => {
+					System.Text.RegularExpressions.Match down = System.Text.RegularExpressions.Regex.Match(line, "^\\[start\\] cat .*: comes down, at (-?\\d+) (-?\\d+)$");
+					if (cat == null && down.Success) cat = (int.Parse(down.Groups[1].Value) + 20) + " " + (int.Parse(down.Groups[2].Value) + 20);
+					return line == "> wait 0" && cat != null ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "wait 1", "press DebugMenu",
 						"press Level/+3", "wait 1" } : null;
 				});
 			Assert.Contains("[start] no control Money/10000 on the screen", log);
@@ -166,12 +165,12 @@ public class CoreTests : IDisposable
 			Assert.Contains("[start] ruby: 0 -> 1000", log);
 			Assert.Contains("[start] PICKAX: 0 -> 999", log);
 			Assert.Equal(4, (int)run.SaveData()["user"]["all_cat"]);
-			// The cat that came down in the middle (its grid square at the camera's centre) is under the taps (a tumbling cat does not react),
-			// and shows its mood.
+			// A cat that came down in the middle (its grid square at the camera's centre) is under the taps and shows its mood.
+			Assert.NotNull(cat);
 			string tapped = log.Substring(log.IndexOf("> tap " + cat));
 			tapped = tapped.Substring(0, tapped.IndexOf("> press DebugMenu"));
 			Assert.Contains("[start] the point is on Game/CatController/", tapped);
-			Assert.Matches(": (Glad|Tumble|Angry|Surprise), at ", tapped);
+			Assert.Matches(": (Glad|Angry|Surprise), at ", tapped);
 		}
 	}
 
