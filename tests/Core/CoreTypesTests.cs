@@ -41,7 +41,7 @@ public class CoreTypesTests
 			Property.LanguageIndex = Property.LANGUAGES.EN;
 			Assert.Equal("Cat Island", GameString.GetString("GAME_TITLE"));
 			Assert.Equal("apple Tree", GameString.GetStringInSentence("APPLETREE"));
-			Assert.Equal("Connection failed.\nPlease try again.", GameString.GetString("CAUTION0", false, true));
+			Assert.Equal("A network error occurred.\nPlease try again.", GameString.GetString("NETWORK_ERROR_FATAL", false));
 			Assert.Equal("ねこの島", GameString.GetJpString("GAME_TITLE"));
 			Assert.Equal("NO_SUCH_KEY", GameString.GetString("NO_SUCH_KEY"));
 			Assert.Null(GameString.GetString("NO_SUCH_KEY", false));

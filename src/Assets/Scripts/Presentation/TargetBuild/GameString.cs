@@ -23,8 +23,9 @@ public static class GameString
 					return sTable;
 				}
 				string[] lines = asset.text.Replace("\r", string.Empty).Split('\n');
+				// 一行一文言のファイルなので、改行は "\n" の文字で書かれている: 読む時に改行にする
 				for (int i = 1; i < lines.Length; i++) {
-					string[] columns = lines[i].Split('\t');
+					string[] columns = lines[i].Replace("\\n", "\n").Split('\t');
 					if (columns.Length > 1 && columns[0].Length > 0) {
 						sTable[columns[0]] = columns;
 					}
