@@ -1,0 +1,83 @@
+// The jobs that stopped on the rows of src/Resources: the SHOP window at a high level, the order shop's fish and flower bed
+// orders, a facility's CookButton before a good is chosen, and NYANKO on the SHOP window's cat shelf.
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using Xunit;
+
+[Collection("Engine")]
+public class ShopDataTests
+{
+	static string[] Play(params string[] lines)
+	{
+		return GameRun.NextPlay.Concat(lines).ToArray();
+	}
+
+	// A level-30 island whose fishing point is rebuilt.
+	static void FishingIsland(JsonObject save)
+	{
+		save["user"]["lv"] = 30;
+		save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 4);
+		save["fishing"]["brokenInfo"]["hasExtended"] = true;
+	}
+
+	// Past level 25 the SHOP window's walk to the next building finds ODENSTAND (its price and level on the building shelf) and the
+	// shelves are laid out.
+	[Fact]
+	public void ShopOpensAtLevel30WithTheNextBuilding()
+	{
+		using (GameRun run = GameRun.Saved(save => save["user"]["lv"] = 30)) {
+			string log = run.Play(Play("tap 880 570", "wait 2"));
+			string shop = log.Substring(log.IndexOf("> tap 880 570"));
+			Assert.DoesNotContain("Exception", shop);
+			Assert.Contains("| 10000 | 59 |", shop);
+		}
+	}
+
+	// The order shop loaded at level 30 with the fishing point rebuilt: its visitors bring a fish order and a flower bed order.
+	[Fact]
+	public void OrderShopWithTheFishingPointRebuiltGetsFishAndFlowerBedOrders()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			FishingIsland(save);
+			save["ordershop"]["opened"] = true;
+		})) {
+			string log = run.Play(Play("wait 3", "pause"));
+			Assert.DoesNotContain("Exception", log);
+			JsonArray orders = JsonNode.Parse(File.ReadAllText(Path.Combine(Resources(), "OrderList.param.json")))["m_Param"].AsArray();
+			int[] visitors = run.SaveData()["ordershop"]["visitor_data"].AsArray().Select(v => (int)v["OrderId"]).ToArray();
+			Assert.Contains(visitors, id => (int?)orders[id]["m_OrderFishMinLevel"] > 0);
+			Assert.Contains(visitors, id => (int?)orders[id]["m_OrderFlowerBedMinLevel"] > 0);
+		}
+	}
+
+	// The bait factory's CookButton pressed before a good is chosen reads the materials of the target's row (WHEAT: none).
+	[Fact]
+	public void FacilityCookButtonBeforeAChoice()
+	{
+		using (GameRun run = GameRun.Saved(FishingIsland)) {
+			string log = run.Play(Play("tap 320 240", "wait 3", "tap 480 170", "wait 1"));
+			string cook = log.Substring(log.IndexOf("> tap 480 170"));
+			Assert.Contains("[start] the point is on UI/FacilityPopUp/CookButton", cook);
+			Assert.DoesNotContain("Exception", cook);
+		}
+	}
+
+	// NYANKO lies on the SHOP window's cat shelf below the animals, at the price of a fourth cat.
+	[Fact]
+	public void NyankoIsBoughtFromItsShelf()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			string log = run.Play(Play("tap 880 570", "wait 2", "tap 780 520", "wait 1", "drag 480 100 480 450", "wait 1",
+				"tap 480 120", "wait 1", "tap 630 115", "wait 2"));
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO/ItemIcon", log);
+			Assert.Contains("[start] money: 500 -> 400", log);
+		}
+	}
+
+	static string Resources([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src", "Resources"));
+	}
+}
