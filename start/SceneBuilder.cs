@@ -18,6 +18,8 @@ public class SceneBuilder
 	readonly List<GameObject> m_Roots = new List<GameObject>();
 	// Prefabs made with the scene: wired as its objects are, never woken.
 	readonly List<GameObject> m_Prefabs = new List<GameObject>();
+	// The prefabs that a scene built: the engine hands back the same object for a path at each build of a scene, and it is built once.
+	static readonly HashSet<GameObject> s_Built = new HashSet<GameObject>();
 
 	// A component that a blank object's GetComponent added gets its fields set as well.
 	static SceneBuilder()
@@ -60,8 +62,14 @@ public class SceneBuilder
 
 	public GameObject Prefab(GameObject prefab)
 	{
-		m_Prefabs.Add(prefab);
+		if (!m_Prefabs.Contains(prefab)) m_Prefabs.Add(prefab);
 		return prefab;
+	}
+
+	// Whether an earlier build of a scene built this prefab (else it is built now).
+	public static bool Built(GameObject prefab)
+	{
+		return !s_Built.Add(prefab);
 	}
 
 	public T Add<T>(string name, Transform parent) where T : Component

@@ -22,8 +22,14 @@ public static partial class Scenes
 		explorer.m_Deliverables = new exSprite[0];
 		// The truck the explorer rides into the cave, with its sandbag.
 		GameObject truck = b.Obj("TruckParent", cave.transform, typeof(ExplorerTruck), typeof(exSprite), typeof(exSpriteAnimation));
+		// (Each of its parts has the clips into the cave and out of it, which ExplorerTruck plays by their index.)
 		truck.GetComponent<exSpriteAnimation>().animations.Add(new exSpriteAnimClip { name = "TruckMove" });
-		Paths(b, truck.transform, "truck_front", "truck_wheel");
+		truck.GetComponent<exSpriteAnimation>().animations.Add(new exSpriteAnimClip { name = "TruckMoveBack" });
+		foreach (string part in new[] { "truck_front", "truck_wheel" }) {
+			List<exSpriteAnimClip> clips = b.Obj(part, truck.transform, typeof(exSprite), typeof(exSpriteAnimation)).GetComponent<exSpriteAnimation>().animations;
+			clips.Add(new exSpriteAnimClip { name = part + "_Move" });
+			clips.Add(new exSpriteAnimClip { name = part + "_MoveBack" });
+		}
 		truck.GetComponent<ExplorerTruck>().sandbag = b.Obj("sandbag", truck.transform, typeof(Animation));
 		truck.GetComponent<ExplorerTruck>().roundTime = 2f;
 		truck.GetComponent<ExplorerTruck>().truckSpeed = 1f;
@@ -33,6 +39,7 @@ public static partial class Scenes
 		factory.tag = "GameObject";
 		factory.transform.localPosition = new Vector3(5f, -1f, 0f);
 		factory.GetComponent<ProcessingFacilityManager>().m_ProcessingFacilityId = 24;
+		factory.GetComponent<ProcessingFacilityManager>().m_GetItem = GetItemEffect(b);
 		// The scoops made wait there hidden, until the player takes them.
 		Transform made = b.Obj("Completion", factory.transform).transform;
 		exSprite[] scoops = factory.GetComponent<ProcessingFacilityManager>().m_CompletionItem;
@@ -201,6 +208,7 @@ public static partial class Scenes
 		food.GetComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 1f);
 		food.GetComponent<CatFood>();
 		food.GetComponent<ObjectManager>();
+		food.GetComponent<CatFoodPlace>();
 		return food;
 	}
 

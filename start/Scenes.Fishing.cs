@@ -34,6 +34,7 @@ public static partial class Scenes
 		factory.transform.localPosition = new Vector3(6f, 1f, 0f);
 		factory.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 1f);
 		factory.GetComponent<ProcessingFacilityManager>().m_ProcessingFacilityId = 16;
+		factory.GetComponent<ProcessingFacilityManager>().m_GetItem = GetItemEffect(b);
 		// The goods made, shown when done: hidden, and below a holder (the restore shows the facility's own children).
 		Transform made = b.Obj("CompletionItems", factory.transform).transform;
 		for (int i = 0; i < 9; i++) {

@@ -87,6 +87,7 @@ public static partial class Scenes
 	{
 		Transform at = order.transform;
 		b.Button("HurtButton", at, order.gameObject, UI(-300f, 200f), new Vector2(100f, 80f));
+		order.m_GetSpecialItemObj = SpecialItemPrefab(b);
 		order.m_KagoCollider = b.Obj("KagoCollider", at).transform;
 		order.m_OrderSpriteBase = new Transform[4];
 		order.m_OrderCountFont = new TextMeshHelper[4];
@@ -121,6 +122,28 @@ public static partial class Scenes
 			item.m_HintButton.transform.localPosition = new Vector3(0f, 0f, -5f);
 			item.m_BagCollider = order.m_KagoCollider;
 		}
+	}
+
+	// The present box that a filled order's special items come out of (UISpecialItemManager): its lid "PresentFuta" and its "Item", each
+	// with the clips of the items' places (OrderShopCatManager.SPECIAL_ITEM_MAX_COUNT, and the axes', at most), and the counter of the items.
+	static GameObject SpecialItemPrefab(SceneBuilder b)
+	{
+		GameObject box = b.Prefab((GameObject)Resources.Load("start/GetSpecialItem"));
+		if (SceneBuilder.Built(box)) return box;
+		box.AddComponent<Animation>();
+		UISpecialItemManager manager = box.AddComponent<UISpecialItemManager>();
+		GameObject lid = b.Obj("PresentFuta", box.transform, typeof(Animation));
+		GameObject item = b.Obj("Item", box.transform, typeof(Animation), typeof(exSprite));
+		manager.m_GetItem = item.GetComponent<exSprite>();
+		manager.m_GetItem.atlas = new exAtlas();
+		manager.m_CounterBase = b.Obj("CounterBase", box.transform, typeof(exSpriteBorder)).GetComponent<exSpriteBorder>();
+		manager.m_ItemCountText = b.Obj("Count", manager.m_CounterBase.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+		for (int i = 0; i < 3; i++) {
+			Clips(box, 1f, "GetSpecialItemBox_" + i);
+			Clips(lid, 1f, "GetSpecialItemFuta_" + i);
+			Clips(item, 1f, "GetSpecialItem_" + i, "GetEventCurrency_" + i);
+		}
+		return box;
 	}
 
 	// The coins' and the rubies' counters: their add buttons open the coin shop, and the ruby shop behind its parental gate. The coin
@@ -216,6 +239,26 @@ public static partial class Scenes
 		foreach (string name in new[] { "m_DecoPartShelf", "m_SeasonShelf", "m_FishingShelf", "m_SnoopyShelf", "m_FunassyiShelf" })
 			SceneBuilder.Set(shop, name, b.Obj(name.Substring(2), scroll.transform));
 		GameObject item = b.Prefab((GameObject)Resources.Load("start/ShopItem"));
+		if (SceneBuilder.Built(item)) {
+			// Built by an earlier scene: its buttons call this scene's window.
+			foreach (ButtonManager button in item.GetComponentsInChildren<ButtonManager>(true)) button.CallBackClass = shop.gameObject;
+			shop.m_ShopItemObj = shop.m_ShopItem = item.GetComponent<ShopItemManager>();
+		} else {
+			ShopItemPrefab(b, shop, item);
+		}
+		shop.m_GetItem = GetItemEffect(b);
+		GameObject speech = b.Obj("AkindoSpeech", shop.transform, typeof(ShopAkindo));
+		speech.transform.localPosition = new Vector3(0f, 0f, -10f);
+		speech.SetActive(false);
+		ShopAkindo akindo = speech.GetComponent<ShopAkindo>();
+		shop.m_AkindoSpeech = akindo;
+		akindo.m_BuyButton = b.Button("PurchaseButton", speech.transform, shop.gameObject, UI(150f, -205f) + Vector3.back * 11f, new Vector2(200f, 80f)).gameObject;
+		akindo.m_NotBuyButton = b.Button("NonPurchaseButton", speech.transform, shop.gameObject, UI(-150f, -205f) + Vector3.back * 11f, new Vector2(200f, 80f)).gameObject;
+	}
+
+	// The shop item prefab: its icon, and the extension of the shop's own icon.
+	static void ShopItemPrefab(SceneBuilder b, ShopDialog shop, GameObject item)
+	{
 		ShopItemManager manager = item.AddComponent<ShopItemManager>();
 		// (The icon stays inactive in the prefab, where it could be touched, until a copy's SetUI shows it.)
 		ButtonManager icon = b.Button("ItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
@@ -232,14 +275,6 @@ public static partial class Scenes
 		shop.m_ShopItemObj = shop.m_ShopItem = manager;
 		// (The prefab lies far away, where its buttons are never touched; its copies lie on the shelves.)
 		item.transform.position = new Vector3(0f, 100000f, 0f);
-		shop.m_GetItem = GetItemEffect(b);
-		GameObject speech = b.Obj("AkindoSpeech", shop.transform, typeof(ShopAkindo));
-		speech.transform.localPosition = new Vector3(0f, 0f, -10f);
-		speech.SetActive(false);
-		ShopAkindo akindo = speech.GetComponent<ShopAkindo>();
-		shop.m_AkindoSpeech = akindo;
-		akindo.m_BuyButton = b.Button("PurchaseButton", speech.transform, shop.gameObject, UI(150f, -205f) + Vector3.back * 11f, new Vector2(200f, 80f)).gameObject;
-		akindo.m_NotBuyButton = b.Button("NonPurchaseButton", speech.transform, shop.gameObject, UI(-150f, -205f) + Vector3.back * 11f, new Vector2(200f, 80f)).gameObject;
 	}
 
 	// An animal house's prefab holds its animals (inactive until bought or restored) under "GameObject", the places they walk
@@ -247,6 +282,7 @@ public static partial class Scenes
 	static void AnimalHouse(SceneBuilder b, string name, DomesticAnimalManager.AnimalType type, ItemList good, Type action)
 	{
 		GameObject house = b.Prefab((GameObject)Resources.Load(name));
+		if (SceneBuilder.Built(house)) return;
 		DomesticAnimalManager manager = house.AddComponent<DomesticAnimalManager>();
 		manager.m_AnimalType = type;
 		manager.m_GrowItem = (ItemListProperty)good;
@@ -289,6 +325,7 @@ public static partial class Scenes
 	static void FacilityPrefab(SceneBuilder b, string name)
 	{
 		GameObject prefab = b.Prefab((GameObject)Resources.Load(name));
+		if (SceneBuilder.Built(prefab)) return;
 		ProcessingFacilityManager facility = prefab.AddComponent<ProcessingFacilityManager>();
 		facility.m_ProcessingFacilityId = new GetFacilityInfoInName(name).GetFacilityId();
 		facility.m_ThisSprite = prefab.AddComponent<exSprite>();

@@ -100,6 +100,11 @@ public static partial class Scenes
 			dialog.transform.localPosition = Vector3.zero;
 			// Each window closes by its close button, at the same point.
 			b.Button("CloseButton", dialog.transform, dialog, UI(300f, 200f), new Vector2(80f, 80f)).transform.localPosition = new Vector3(300f, 200f, 0f);
+			// Its backdrop, behind its parts and before the windows and the interface behind it, takes the taps that fall on the window.
+			GameObject backdrop = b.Obj("Backdrop", dialog.transform, typeof(BoxCollider));
+			backdrop.tag = "UI";
+			backdrop.transform.localPosition = new Vector3(0f, 0f, 20f);
+			backdrop.GetComponent<BoxCollider>().size = new Vector3(960f, 640f, 1f);
 			dialog.SetActive(false);
 			dialogs.Add(dialog);
 		}
