@@ -31,6 +31,8 @@ public static partial class Scenes
 			clips.Add(new exSpriteAnimClip { name = part + "_MoveBack" });
 		}
 		truck.GetComponent<ExplorerTruck>().sandbag = b.Obj("sandbag", truck.transform, typeof(Animation));
+		// (It holds what it was made with only, as the tagged objects do: it has no clips of the truck's.)
+		truck.GetComponent<ExplorerTruck>().sandbag.tag = "NonColorChangGameObject";
 		truck.GetComponent<ExplorerTruck>().roundTime = 2f;
 		truck.GetComponent<ExplorerTruck>().truckSpeed = 1f;
 		// The scoop factory beside it: a facility.
