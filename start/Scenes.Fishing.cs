@@ -283,11 +283,14 @@ public static partial class Scenes
 		b.Button("FishingBackButton", speech.Find("Info"), shop.gameObject, UI(100f, -200f), new Vector2(160f, 70f));
 		Paths(b, speech, "Info/TipsText", "Info/ItemIcon", "Info/CounterText", "Info/ItemName", "Info/PriceIcon/PriceText", "Info/FishingBuyButton/Text",
 			"Info/FishingBackButton/Text", "Info/Status");
+		// The rod's speech opens over the clerk's (ShopDialog leaves the clerk's open): it lies in front of the clerk's and its buttons.
+		speech.localPosition = new Vector3(0f, 0f, -20f);
 		speech.gameObject.SetActive(false);
 		Transform equip = b.Obj("FishingEquipSpeech", shop).transform;
 		b.Button("FishingEquipButton", b.Obj("Info", equip).transform, shop.gameObject, UI(-100f, -200f), new Vector2(160f, 70f));
 		b.Button("FishingNonEquipButton", equip.Find("Info"), shop.gameObject, UI(100f, -200f), new Vector2(160f, 70f));
 		Paths(b, equip, "Info/ItemIcon", "Info/ItemName");
+		equip.localPosition = new Vector3(0f, 0f, -20f);
 		equip.gameObject.SetActive(false);
 		Paths(b, ui.Find("DialogGetFishingRod"), "Item", "Name");
 		// A shelf item's button (unless the shop part made it), that shows a rod at the counter.
