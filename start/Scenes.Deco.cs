@@ -24,7 +24,8 @@ public static partial class Scenes
 		+ "REDLEAVESPOND:BigPond REDLEAVESSWING:Balanco EASTERSTAGE:Stage EASTEREGGARCH:Woodgate FLOWERARCH:Woodgate BALLOONARCH:Woodgate "
 		+ "CHRISTMASWREATHARCH:Woodgate SCHOOLPIPECHAIRBACK:SchoolChairBack WEDDINGCHAIRBACK:SchoolChairBack";
 	// How many entries, seats and routes a part's blank prefab gets: two, or as many as its places ("Part:count").
-	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4";
+	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4"
+		+ " Turret2:7 VictoryStand:5";
 	static int s_Points;
 	// The parts made of moving pieces that they find among their children: "Part:path/Piece*count".
 	// "Part:path/Piece*count(child,child)".
@@ -32,12 +33,20 @@ public static partial class Scenes
 		+ "RockingReindeer:RockingReindeerManager Seesaw:SeesawBoard(grip1,grip2,seat1,seat2,cushion1,cushion2) TrainMini:Trains/Train*3 "
 		+ "HalloweenCoffin:CoffinGhost Stage:micstand*2 FunassyiStage:micstand*2 IceStage:micstand*2 Balanco:sit BalancoDouble:sit";
 	static readonly SceneBuilder s_Pieces = new SceneBuilder();
-	// The values of a part's prefab that its class leaves at zero: a trampoline's fall, spring, push and squash.
+	// The values of a part's prefab that its class leaves at zero or None: a trampoline's fall, spring, push and squash; a slide's
+	// users at a time; what a cat does at each entry or seat, by the names the code reads.
 	const string Bounce = "param1=-40,param2=-400,param3=40,param4=-2,param5=0.3,param6=-0.5";
-	const string PartValues = "Trampoline:" + Bounce + " PuddingTrampoline:" + Bounce + " FunassyiTrampoline:" + Bounce;
+	const string PartValues = "Trampoline:" + Bounce + " PuddingTrampoline:" + Bounce + " FunassyiTrampoline:" + Bounce
+		+ " Slide:maxUseCount=1 SnowSlide2:maxUseCount=1 BigMushroom:animeTypes=Sit|Sleeping VictoryStand:types=Toss|Second|Third|Audience|Audience"
+		+ " TrainMini:defs.imageName=|,defs.charaAnime=SitSide_WithoutTail"
+		// A big wheel's gondola is boarded at -100..-90 degrees and left at 260..265 (a lap on): one there, one across.
+		+ " Ferris:FerrisView.gondolaPositionAngle=-95|85 DeptFerris:DeptFerrisView.gondolaPositionAngle=-95|85";
+	// The clips that a part's own Animation plays by name, "Part:Clip>Event,Clip", with the events that they send to the part.
+	const string PartAnimations = "Fujisan:SunlizeStart>OnAppearSun,SunlizeEnd>OnHidSun,SunlizeToDefault Turret2:TurretMove";
 	// The parts that keep their queue or their moving view in a component beside them: "Part:Component,Component".
 	const string PartCompanions = "Balanco:BalancoView BalancoDouble:BalancoViewDouble CoffeeCup:QueueSystem DeptFerris:QueueSystem,DeptFerrisView "
-		+ "Ferris:QueueSystem,FerrisView Joyanokane:QueueSystem MerryGoround:QueueSystem NyankoBus:QueueSystem";
+		+ "Ferris:QueueSystem,FerrisView Joyanokane:QueueSystem MerryGoround:QueueSystem NyankoBus:QueueSystem"
+		+ " Spring:SpringView";
 
 	static void Deco(SceneBuilder b, GameObject island, GameObject ui)
 	{
@@ -53,6 +62,8 @@ public static partial class Scenes
 		GameObject preview = ui.transform.Find("DialogPreviewIslandDeco").gameObject;
 		b.Button("ButtonOK", preview.transform, preview, UI(-120f, -200f), new Vector2(200f, 80f));
 		b.Button("ButtonByeBye", preview.transform, preview, UI(120f, -200f), new Vector2(200f, 80f));
+		// The ball toss games' referee, beside the GameController (BallTossGameManager: a Singleton of the scene).
+		b.Obj("BallTossGameManager", null, typeof(BallTossGameManager));
 		// The SHOP window's decoration tab (Header/TabDecopart) scrolls it to the decorations' shelves, sold from level 10 (SeasenDecoAdd).
 		Transform header = b.Obj("Header", ui.transform.Find("DialogSHOP")).transform;
 		ButtonManager tab = b.Button("TabDecopart", header, null, UI(-380f, 290f) + Vector3.back * 50f, new Vector2(120f, 50f));
@@ -96,8 +107,15 @@ public static partial class Scenes
 		int k = 0;
 		Points(decoparts, prefab.transform, -1, ref k);
 		string values = Array.Find(PartValues.Split(' '), c => c.StartsWith(part.Name + ":"));
-		foreach (string value in values != null ? values.Split(':')[1].Split(',') : new string[0])
-			SceneBuilder.Set(decoparts, value.Split('=')[0], float.Parse(value.Split('=')[1], System.Globalization.CultureInfo.InvariantCulture));
+		foreach (string value in values != null ? values.Split(':')[1].Split(',') : new string[0]) PartValue(decoparts, value.Split('='));
+		// The clips that its Animation plays by name, each sending its events at its end.
+		string clips = Array.Find(PartAnimations.Split(' '), c => c.StartsWith(part.Name + ":"));
+		foreach (string clip in clips != null ? clips.Split(':')[1].Split(',') : new string[0]) {
+			string[] events = clip.Split('>');
+			AnimationClip made = new AnimationClip { name = events[0], length = 1f };
+			foreach (string e in events.Skip(1)) made.AddEvent(new AnimationEvent { time = 1f, functionName = e });
+			(prefab.GetComponent<Animation>() ?? prefab.AddComponent<Animation>()).AddClip(made, made.name);
+		}
 		string companions = Array.Find(PartCompanions.Split(' '), c => c.StartsWith(part.Name + ":"));
 		foreach (string companion in companions != null ? companions.Split(':')[1].Split(',') : new string[0]) {
 			Component c = prefab.GetComponent(part.Assembly.GetType(companion));
@@ -127,6 +145,27 @@ public static partial class Scenes
 		}
 		OffScene(prefab);
 		return decoparts;
+	}
+
+	// A value of a part's field, "field=value" or an array's "field=value|value", by the field's type (a number, an enum's name).
+	// "field.inner=value": the inner field of each of the field's items.
+	static void PartValue(object target, string[] value)
+	{
+		string[] path = value[0].Split(new[] { '.' }, 2);
+		FieldInfo f = null;
+		for (Type t = target.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField(path[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		if (path.Length > 1) {
+			// "Companion.field=value": a field of the component beside the part.
+			IList inner = f != null ? (IList)f.GetValue(target) : new[] { ((Component)target).gameObject.GetComponent(target.GetType().Assembly.GetType(path[0])) };
+			foreach (object item in inner) PartValue(item, new[] { path[1], value[1] });
+			return;
+		}
+		Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+		object[] items = value[1].Split('|').Select(v => element.IsEnum ? Enum.Parse(element, v)
+			: Convert.ChangeType(v, element, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		Array array = Array.CreateInstance(element, items.Length);
+		Array.Copy(items, array, items.Length);
+		f.SetValue(target, f.FieldType.IsArray ? array : items[0]);
 	}
 
 	// The serialized fields of a part or of its inner data, i the entry or seat they belong to (-1: the part's own).
@@ -247,6 +286,8 @@ public static partial class Scenes
 		CharacterAnimeManager anime = cat.GetComponent<CharacterAnimeManager>();
 		Paths(b, cat.transform, "Shadow");
 		anime.shadow = cat.transform.Find("Shadow").gameObject;
+		// Its reflection on the salt flat's water mirror (CharacterState_Decoparts_SalarDeUyuni).
+		b.Obj("Reflection", cat.transform, typeof(exSprite));
 		// Its eyelids, nail and stamping dust, which the parts' animations show.
 		b.Wire(anime, cat.transform, 1);
 	}
