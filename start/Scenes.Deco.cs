@@ -25,7 +25,8 @@ public static partial class Scenes
 		+ "CHRISTMASWREATHARCH:Woodgate SCHOOLPIPECHAIRBACK:SchoolChairBack WEDDINGCHAIRBACK:SchoolChairBack";
 	// How many entries, seats and routes a part's blank prefab gets: two, or as many as its places ("Part:count").
 	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4"
-		+ " Turret2:7 VictoryStand:5";
+		// The ski lift's stops: the cat boards at stop 10 and leaves the lift at 16, 0 to 7 (CharacterState_Decoparts_Ski), the lift's end at 8.
+		+ " Turret2:7 VictoryStand:5 Canvas:3 Ski:17";
 	static int s_Points;
 	// The parts made of moving pieces that they find among their children: "Part:path/Piece*count".
 	// "Part:path/Piece*count(child,child)".
@@ -38,9 +39,14 @@ public static partial class Scenes
 	const string Bounce = "param1=-40,param2=-400,param3=40,param4=-2,param5=0.3,param6=-0.5";
 	const string PartValues = "Trampoline:" + Bounce + " PuddingTrampoline:" + Bounce + " FunassyiTrampoline:" + Bounce
 		+ " Slide:maxUseCount=1 SnowSlide2:maxUseCount=1 BigMushroom:animeTypes=Sit|Sleeping VictoryStand:types=Toss|Second|Third|Audience|Audience"
-		+ " TrainMini:defs.imageName=|,defs.charaAnime=SitSide_WithoutTail"
+		+ " TrainMini:defs.imageName=|,defs.charaAnime=SitSide_WithoutTail CoffeeCup:defs.imageName=|,defs.charaAnime=SitSide_WithoutTail"
 		// A big wheel's gondola is boarded at -100..-90 degrees and left at 260..265 (a lap on): one there, one across.
-		+ " Ferris:FerrisView.gondolaPositionAngle=-95|85 DeptFerris:DeptFerrisView.gondolaPositionAngle=-95|85";
+		+ " Ferris:FerrisView.gondolaPositionAngle=-95|85 DeptFerris:DeptFerrisView.gondolaPositionAngle=-95|85"
+		// A ski run's points are skied (SkiLeft), the wears' twelve runs alike.
+		+ " Ski:spurRoute01_01" + Skied + "spurRoute01_02" + Skied + "spurRoute01_03" + Skied + "spurRoute01_04" + Skied + "spurRoute02_01" + Skied
+		+ "spurRoute02_02" + Skied + "spurRoute02_03" + Skied + "spurRoute02_04" + Skied + "spurRoute03_01" + Skied + "spurRoute03_02" + Skied
+		+ "spurRoute03_03" + Skied + "spurRoute03_04.AnimeKind=SkiLeft";
+	const string Skied = ".AnimeKind=SkiLeft,";
 	// The clips that a part's own Animation plays by name, "Part:Clip>Event,Clip", with the events that they send to the part.
 	const string PartAnimations = "Fujisan:SunlizeStart>OnAppearSun,SunlizeEnd>OnHidSun,SunlizeToDefault Turret2:TurretMove";
 	// The parts that keep their queue or their moving view in a component beside them: "Part:Component,Component".

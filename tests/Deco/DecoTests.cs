@@ -80,7 +80,7 @@ public class DecoTests
 	}
 
 	// The parts that still can't take a cat (README, ### Deco): the test names every part that fails, and fails for any other.
-	static readonly string[] CantTakeACat = { "Balanco", "BalancoDouble", "BallTossGame", "Canvas", "Castle", "CoffeeCup", "DeptSpring",
+	static readonly string[] CantTakeACat = { "Balanco", "BalancoDouble", "BallTossGame", "Castle", "DeptSpring",
 		"EatBesideTable", "EatOnBench", "Fountain2", "FunassyiStage", "FunassyiTrampoline", "HalloweenCastle", "HalloweenCoffin", "IceRink", "IceStage",
 		"Joyanokane", "JungleGym", "MikeStand", "PuddingTrampoline", "Ski", "SnowCastle2", "Stage", "Trampoline" };
 	static readonly StringWriter s_Log = new StringWriter();
