@@ -24,6 +24,8 @@ public static partial class Scenes
 		tc.m_UICamera = b.Root("UICamera").GetComponent<Camera>();
 		tc.m_ShopButton = ui.transform.Find("SHOP")?.gameObject;
 		tc.m_OrderLineButton = ui.transform.Find("OrderLine").gameObject;
+		// The first play's placing of bought fields and buildings on their preset places (SaveDataManager inits it, its Awake keeps it).
+		b.Obj("ForceDispositionManager", tc.transform.parent, typeof(ForceDispositionManager));
 
 		GameObject prefabs = new GameObject("TutorialPrefabs");
 		prefabs.SetActive(false);
