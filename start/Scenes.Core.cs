@@ -19,11 +19,24 @@ public static partial class Scenes
 		TutorialController tc = b.Root("Managers").transform.Find("TutorialController").GetComponent<TutorialController>();
 		// The tutorial starts its line once the game has loaded the save that holds its progress (the project's script execution order).
 		Engine.ExecutionOrder[typeof(TutorialController)] = 100;
-		// The tutorial's speeches and window are in the interface, where the controller stands.
-		tc.transform.position = UIOrigin;
+		// The tutorial's speeches and window are in the interface, where the controller stands, in front of the windows (DialogManager stacks them from z -600; a speech over the
+		// order window takes the tap that puts it away).
+		tc.transform.position = UIOrigin + new Vector3(0f, 0f, -900f);
 		tc.m_UICamera = b.Root("UICamera").GetComponent<Camera>();
 		tc.m_ShopButton = ui.transform.Find("SHOP")?.gameObject;
 		tc.m_OrderLineButton = ui.transform.Find("OrderLine").gameObject;
+		// The order list's button (UIController.Open: DialogOrderLine), at the bottom right, shown once the tutorial unlocks it.
+		tc.m_OrderLineButton.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+		tc.m_OrderLineButton.tag = "Button";
+		tc.m_OrderLineButton.transform.position = UI(400f, -220f);
+		ButtonManager orderLine = tc.m_OrderLineButton.AddComponent<ButtonManager>();
+		orderLine.CallBackClass = ui;
+		orderLine.MethodToEnded = "Open";
+		// The order shop's mat, where the first visitor stands at the counter (ShopLineManager's m_VisitorPosition[0]): the order form's step
+		// waits for a visitor on it.
+		ShopLineManager shopLine = b.Root("Managers").transform.Find("ShopLineManager").GetComponent<ShopLineManager>();
+		shopLine.m_Mat = b.Obj("Mat", shopLine.transform).transform;
+		shopLine.m_Mat.localPosition = new Vector3(-23f, -9f, -19f);
 		// The first play's placing of bought fields and buildings on their preset places (SaveDataManager inits it, its Awake keeps it).
 		b.Obj("ForceDispositionManager", tc.transform.parent, typeof(ForceDispositionManager));
 
@@ -76,6 +89,9 @@ public static partial class Scenes
 			demo.GetComponent<Animation>().clip = new AnimationClip { name = "Tutorial_" + anime.Name.Substring("TutorialAnime_".Length), length = 3f };
 			f.SetValue(tc, demo);
 		}
+		// The main line's windows show a still picture: blank art.
+		foreach (string picture in new[] { "m_twiceCropPrefab", "m_bakeryPrefab", "m_orderFormPrefab" })
+			SceneBuilder.Set(tc, picture, b.Obj(picture.Substring(2), prefabs.transform));
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.
