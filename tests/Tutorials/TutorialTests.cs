@@ -4,6 +4,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [Collection("Engine")]
@@ -67,6 +69,73 @@ public class TutorialTests
 			Assert.DoesNotContain(Says("SPEECH1"), log);
 			Assert.Contains(Says("SPEECH2"), log);
 			Assert.Equal("Seed", Step(run));
+		}
+	}
+	// The clerk's field: the SHOP's FIELD bought in the tutorial goes to the first play's preset places (ForceDispositionManager), sold by
+	// four, and the line goes on with the clerk's cat (AddCat comes before the astragalus).
+	[Fact]
+	public void TheFieldBoughtInTheTutorialGoesToItsPlaceAndTheClerkAsksForACat()
+	{
+		using (GameRun run = GameRun.NewDevice()) {
+			string log = run.Play(GameRun.FirstPlay.Concat(GameRun.TutorialStart)
+				.Concat(new[] { "tap 880 570", "wait 2", "tap 780 520", "tap 120 470", "tap 630 115", "wait 3" }).ToArray());
+			int bought = log.IndexOf("[start] money: 500 -> 460", StringComparison.Ordinal);
+			Assert.True(bought >= 0, "the field was not bought");
+			Assert.True(log.IndexOf(Says("AKINDOSPEECH3"), bought, StringComparison.Ordinal) > 0, "no clerk's cat speech");
+			Assert.DoesNotContain(Says("AKINDOSPEECH4"), log);
+			Assert.DoesNotContain("Exception", log);
+			JsonArray fields = run.SaveData()["field"]["map_id"].AsArray();
+			foreach (int place in new[] { 12, 13, 42, 43 }) Assert.Contains(fields, f => (int)f == place);
+			Assert.Equal("AddCat", Step(run));
+		}
+	}
+
+	// A saved main line at the given step, the order shop open.
+	static GameRun AtStep(string step)
+	{
+		return GameRun.Saved(save => {
+			save["tutorial"]["progress"]["MainLine"] = new JsonObject { ["name"] = step, ["subState"] = 0 };
+			save["ordershop"]["opened"] = true;
+		}, true);
+	}
+
+	// The order step: the cat's speech, a visitor walks to the counter and the arrow points at the order shop (the run goes on until it
+	// does); the visitor tapped opens the order window, over which the visitor's speech is put away by a tap.
+	[Fact]
+	public void TheOrderStepsVisitorOpensTheOrderWindowUnderItsSpeech()
+	{
+		using (GameRun run = AtStep("Order")) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 20" }).ToArray(), line => {
+				Match arrow = Regex.Match(line, @"^\[start\] the tutorial points at the island, at (-?\d+) (-?\d+)");
+				if (!arrow.Success) return null;
+				int x = int.Parse(arrow.Groups[1].Value) + 180, y = int.Parse(arrow.Groups[2].Value) - 280;
+				return new[] { "tap " + x + " " + y, "wait 3", "tap 480 320", "wait 1" };
+			});
+			Assert.Contains(Says("SPEECH7"), log);
+			int order = log.IndexOf("[start] window in front: DialogShopOrder", StringComparison.Ordinal);
+			Assert.True(order >= 0, "the order window did not open");
+			Assert.True(log.IndexOf(Says("SPEECH8"), order, StringComparison.Ordinal) > 0, "no visitor's speech");
+			Assert.Contains("[start] the point is on SpeechVisitorCat(Clone)/ColliderBox", log);
+			Assert.Equal("Order", Step(run));
+		}
+	}
+
+	// The order form, the main line's last step: two visitors come, the cat's speech and the arrow on the order list's button; the list
+	// opened, the next speech and, the list closed, the window that explains it; closed, the line is over, kept so in the save.
+	[Fact]
+	public void TheOrderFormEndsTheMainLine()
+	{
+		using (GameRun run = AtStep("UnlockOrderFormButton")) {
+			string log = run.Play(GameRun.NextPlay, line => line != Says("SPEECH14") ? null : new[] { "tap 480 320", "wait 2", "tap 880 100",
+				"wait 3", "tap 480 320", "wait 3", "tap 780 520", "wait 3", "tap 780 520", "wait 3" });
+			string[] order = { Says("SPEECH14"), "[start] the tutorial points at OrderLine", "[start] window in front: DialogOrderLine", Says("SPEECH15"),
+				"[start] window in front: TutorialPaper (" + GameString.GetString("PARTINGTUTORIALTITLE1") };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.Equal("[Quit]", Step(run));
 		}
 	}
 }
