@@ -10,7 +10,7 @@ public static partial class Scenes
 		"m_SpeechSailorCatNoImg", "m_SpeechFunassyi" };
 	// The tutorial's lines (Resources/Tutorial/<Line>), each a TutorialLine on the controller's object; "Line:friend" runs on a friend's
 	// island too (TutorialLine.IsEnableInFriendIsland).
-	const string TutorialLines = "MainLine";
+	const string TutorialLines = "MainLine LetsFishing FishingLostBait FishingRepairRod FishingCreateBait FishingEquipRod FishingBuyRod FishingBuyBambooRod FishingOrder FishingGoldenFish Funassyi";
 
 	// The tutorial: its controller's lines of steps (TutorialLines), the cats' speeches, the explaining window with its
 	// close button, the dark background, the guiding hand and arrows; the prefabs lie under an inactive holder, out of the running scene.
@@ -74,6 +74,14 @@ public static partial class Scenes
 			demo.GetComponent<Animation>().clip = new AnimationClip { name = "Tutorial_" + anime.Name.Substring("TutorialAnime_".Length), length = 3f };
 			f.SetValue(tc, demo);
 		}
+		TutorialFishing(ui);
+	}
+
+	// The fishing tutorials' arrows find the bait popup's bait by its path under the popup's size holder (Tutorial_LetsFishing.WAIT_TAP_BAIT).
+	static void TutorialFishing(GameObject ui)
+	{
+		Transform popup = ui.transform.Find("FishingPopUp");
+		popup.Find("FISHBAIT1").parent = popup.Find("SizeLocater");
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.
