@@ -74,14 +74,22 @@ public static partial class Scenes
 			demo.GetComponent<Animation>().clip = new AnimationClip { name = "Tutorial_" + anime.Name.Substring("TutorialAnime_".Length), length = 3f };
 			f.SetValue(tc, demo);
 		}
-		TutorialFishing(ui);
+		TutorialFishing(b, ui);
 	}
 
-	// The fishing tutorials' arrows find the bait popup's bait by its path under the popup's size holder (Tutorial_LetsFishing.WAIT_TAP_BAIT).
-	static void TutorialFishing(GameObject ui)
+	// The fishing tutorials' arrows find the bait popup's bait by its path under the popup's size holder (Tutorial_LetsFishing.WAIT_TAP_BAIT),
+	// and a facility's goods as Button_0, Button_1, ... of the facility popup's front page (TutorialUtility.GetFacilityItem), the name that
+	// the popup's ButtonPressed tells the tutorial (Tutorial_FishingLostBait.WAIT_TAP_BUTTON_0).
+	static void TutorialFishing(SceneBuilder b, GameObject ui)
 	{
 		Transform popup = ui.transform.Find("FishingPopUp");
 		popup.Find("FISHBAIT1").parent = popup.Find("SizeLocater");
+		ProcessingFacilityUI2 facility = SceneBuilder.Get<GameObject>(ui.GetComponent<UIController>(), "m_FacilityPopUp").GetComponent<ProcessingFacilityUI2>();
+		facility.m_FrontPage = b.Obj("FrontPage", facility.transform);
+		for (int i = 0; i < facility.m_MenuItemButton.Length; i++) {
+			facility.m_MenuItemButton[i].name = "Button_" + i;
+			facility.m_MenuItemButton[i].transform.parent = facility.m_FrontPage.transform;
+		}
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.
