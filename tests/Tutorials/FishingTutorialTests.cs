@@ -1,0 +1,130 @@
+// The fishing tutorial's lines and the Funassyi line as a player goes through them from the start: LetsFishing from the broken point
+// to the first cast, its progress kept across a restart; the lost bait's line, which waits for LetsFishing, to the bait factory's
+// first bait; the Funassyi line, locked below its level, through its speeches to its end.
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using Xunit;
+
+[Collection("Engine")]
+public class FishingTutorialTests
+{
+	static FishingTutorialTests()
+	{
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
+	}
+
+	static string SrcDir([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src"));
+	}
+
+	static string Says(string key)
+	{
+		return "[start] the tutorial says: " + GameString.GetString(key, false, true).Replace("\n", " ");
+	}
+
+	static string Window(string title)
+	{
+		return "[start] window in front: TutorialPaper (" + GameString.GetString(title);
+	}
+
+	static JsonNode Progress(GameRun run, string line)
+	{
+		return run.SaveData()["tutorial"]["progress"][line];
+	}
+
+	static void Quit(JsonObject save, params string[] lines)
+	{
+		foreach (string line in lines) save["tutorial"]["progress"][line] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
+	}
+
+	// A device at level 30 whose first area is extended, the Funassyi line done, its save changed further.
+	static GameRun Level30(Action<JsonObject> change)
+	{
+		return GameRun.Saved(save => {
+			save["user"]["lv"] = 30;
+			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 4);
+			Quit(save, "Funassyi");
+			change(save);
+		});
+	}
+
+	static void Expect(string log, params string[] order)
+	{
+		int at = 0;
+		foreach (string line in order) {
+			at = log.IndexOf(line, at, StringComparison.Ordinal);
+			Assert.True(at >= 0, "not in order: " + line);
+		}
+		Assert.DoesNotContain("Exception: System.NullReferenceException", log);
+	}
+
+	// The clerk points at the broken point; the player rebuilds it (a restart while it is built goes on from there); built, the clerk
+	// gives a rod and bait, the how-to window, the arrow on the point: its bucket, the bait, the fight's window, the sea: the line ends.
+	[Fact]
+	public void LetsFishingGoesFromTheBrokenPointToTheFirstCast()
+	{
+		using (GameRun run = Level30(save => save["user"]["money"] = 20000)) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 480 320", "wait 3", "tap 480 320", "wait 2", "tap 480 170", "wait 2" }).ToArray());
+			Expect(log, Says("AKINDOSPEECH17"), "[start] the tutorial points at BrokenFishingPoint", "DialogBuildingExtend", "[start] money: 20000 -> 10000");
+			Assert.Equal("LetsFishing", (string)Progress(run, "LetsFishing")["name"]);
+			Assert.Equal(2, (int)Progress(run, "LetsFishing")["subState"]);
+
+			run.Edit(save => {
+				JsonNode broken = save["fishing"]["brokenInfo"];
+				broken["extendStartTime"] = (long.Parse((string)broken["extendStartTime"]) - 61 * TimeSpan.TicksPerSecond).ToString();
+			});
+			log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 480 320", "wait 6", "tap 780 520", "wait 4", "tap 860 160", "wait 2",
+				"tap 480 380", "wait 10", "tap 780 520", "wait 3", "tap 233 320", "wait 2" }).ToArray());
+			Expect(log, Says("AKINDOSPEECH18"), Window("FISHINGTUTORIALTITLE1"), "> tap 860 160",
+				"[start] the tutorial points at FISHBAIT1", Window("FISHINGBATTLETUTORIALTITLE1"), "[start] the tutorial points at SeaCollider");
+			Assert.DoesNotContain(Says("AKINDOSPEECH17"), log);
+			Assert.Equal("[Quit]", (string)Progress(run, "LetsFishing")["name"]);
+			Assert.Equal("FISHROD1", (string)run.SaveData()["fishing"]["useRod"]);
+		}
+	}
+
+	// Past LetsFishing, with no bait: the bait's caution closed brings the clerk's speech and the arrow on the bait factory; its popup's
+	// first good and the cook button make bait and end the line.
+	[Fact]
+	public void TheLostBaitLineTeachesTheBaitFactoryAfterLetsFishing()
+	{
+		using (GameRun run = Level30(save => {
+			Quit(save, "LetsFishing");
+			save["fishing"]["brokenInfo"]["hasExtended"] = true;
+			save["fishing"]["useRod"] = "FISHROD1";
+			save["fishing"]["rod"]["FISHROD1"] = new JsonObject { ["isBuy"] = true, ["count"] = 5, ["hasTapped"] = true, ["time"] = "" };
+			save["user"]["itemcount"][(int)ItemList.FISHBAIT1] = 0;
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 5;
+		})) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 2", "tap 780 520", "wait 4",
+				"tap 480 320", "wait 6", "tap 480 250", "wait 3", "tap 280 600", "wait 2", "tap 480 170", "wait 3" }).ToArray());
+			Expect(log, "[start] window in front: DialogCaution", Says("AKINDOSPEECH19"), "[start] the tutorial points at FISHBAITFACTORY",
+				"[start] the tutorial points at Button_0", "[start] WHEAT: 5 -> 3");
+			Assert.Equal("[Quit]", (string)Progress(run, "FishingLostBait")["name"]);
+		}
+	}
+
+	// Below level 27 the Funassyi line waits; at 27, with the event on (ServerStatus.json) and the pears gathered, each speech put away
+	// brings the next, Funa's then the pear's, to the line's end.
+	[Fact]
+	public void TheFunassyiLineWaitsForItsLevelThenSpeaksToItsEnd()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 26;
+			save["user"]["itemcount"][(int)ItemList.PEARFUNASSYITOTAL] = 2740;
+		})) {
+			string[] taps = Enumerable.Range(0, 34).SelectMany(i => new[] { "tap 480 320", "wait 1.5" }).ToArray();
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 480 320", "wait 3" }).ToArray());
+			Assert.DoesNotContain(Says("FUNASSYISPEECH1"), log);
+
+			run.Edit(save => save["user"]["lv"] = 27);
+			log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3" }).Concat(taps).ToArray());
+			Expect(log, Says("FUNASSYISPEECH1"), Says("SPEECH37"), Says("FUNASSYISPEECH2"), Says("SPEECH38"), Says("FUNASSYISPEECH15"), Says("SPEECH53"));
+			Assert.Equal("[Quit]", (string)Progress(run, "Funassyi")["name"]);
+		}
+	}
+}
