@@ -41,6 +41,12 @@ public class FishingTutorialTests
 		foreach (string line in lines) save["tutorial"]["progress"][line] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
 	}
 
+	// A save past every tutorial line (src/Resources/Tutorial), for the parts' tests of islands past the lines' levels.
+	public static void PastLines(JsonObject save)
+	{
+		Quit(save, Directory.GetFiles(Path.Combine(SrcDir(), "Resources", "Tutorial"), "*.json").Select(Path.GetFileNameWithoutExtension).ToArray());
+	}
+
 	// A device at level 30 whose first area is extended, the Funassyi line done, its save changed further.
 	static GameRun Level30(Action<JsonObject> change)
 	{
