@@ -10,7 +10,7 @@ public static partial class Scenes
 		"m_SpeechSailorCatNoImg", "m_SpeechFunassyi" };
 	// The tutorial's lines (Resources/Tutorial/<Line>), each a TutorialLine on the controller's object; "Line:friend" runs on a friend's
 	// island too (TutorialLine.IsEnableInFriendIsland).
-	const string TutorialLines = "MainLine";
+	const string TutorialLines = "MainLine LetsFishing FishingLostBait FishingRepairRod FishingCreateBait FishingEquipRod FishingBuyRod FishingBuyBambooRod FishingOrder FishingGoldenFish Funassyi";
 
 	// The tutorial: its controller's lines of steps (TutorialLines), the cats' speeches, the explaining window with its
 	// close button, the dark background, the guiding hand and arrows; the prefabs lie under an inactive holder, out of the running scene.
@@ -92,6 +92,22 @@ public static partial class Scenes
 		// The main line's windows show a still picture: blank art.
 		foreach (string picture in new[] { "m_twiceCropPrefab", "m_bakeryPrefab", "m_orderFormPrefab" })
 			SceneBuilder.Set(tc, picture, b.Obj(picture.Substring(2), prefabs.transform));
+		TutorialFishing(b, ui);
+	}
+
+	// The fishing tutorials' arrows find the bait popup's bait by its path under the popup's size holder (Tutorial_LetsFishing.WAIT_TAP_BAIT),
+	// and a facility's goods as Button_0, Button_1, ... of the facility popup's front page (TutorialUtility.GetFacilityItem), the name that
+	// the popup's ButtonPressed tells the tutorial (Tutorial_FishingLostBait.WAIT_TAP_BUTTON_0).
+	static void TutorialFishing(SceneBuilder b, GameObject ui)
+	{
+		Transform popup = ui.transform.Find("FishingPopUp");
+		popup.Find("FISHBAIT1").parent = popup.Find("SizeLocater");
+		ProcessingFacilityUI2 facility = SceneBuilder.Get<GameObject>(ui.GetComponent<UIController>(), "m_FacilityPopUp").GetComponent<ProcessingFacilityUI2>();
+		facility.m_FrontPage = b.Obj("FrontPage", facility.transform);
+		for (int i = 0; i < facility.m_MenuItemButton.Length; i++) {
+			facility.m_MenuItemButton[i].name = "Button_" + i;
+			facility.m_MenuItemButton[i].transform.parent = facility.m_FrontPage.transform;
+		}
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.
