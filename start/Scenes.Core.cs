@@ -10,7 +10,7 @@ public static partial class Scenes
 		"m_SpeechSailorCatNoImg", "m_SpeechFunassyi" };
 	// The tutorial's lines (Resources/Tutorial/<Line>), each a TutorialLine on the controller's object; "Line:friend" runs on a friend's
 	// island too (TutorialLine.IsEnableInFriendIsland).
-	const string TutorialLines = "MainLine";
+	const string TutorialLines = "MainLine AnimalLine BeeLine BananaLine IslandLine FlowerLine ExplorerLine FriendLine:friend OrderLine";
 
 	// The tutorial: its controller's lines of steps (TutorialLines), the cats' speeches, the explaining window with its
 	// close button, the dark background, the guiding hand and arrows; the prefabs lie under an inactive holder, out of the running scene.
@@ -74,6 +74,40 @@ public static partial class Scenes
 			demo.GetComponent<Animation>().clip = new AnimationClip { name = "Tutorial_" + anime.Name.Substring("TutorialAnime_".Length), length = 3f };
 			f.SetValue(tc, demo);
 		}
+		TutorialOtherLines(b, tc, prefabs, atlas, ui);
+	}
+
+	// The other lines' steps: the meteorite that falls on the cliff top (FallOfMeteorite, the camera's map 1248) and leaves a rock there,
+	// the materials whose pictures the bee, egg and fireworks steps change (TutorialController.UpdateResource), and the islands' map's
+	// recommended and connect buttons where the controller finds them for the arrows of InIslandMap (they keep their places).
+	static void TutorialOtherLines(SceneBuilder b, TutorialController tc, GameObject prefabs, Material atlas, GameObject ui)
+	{
+		Transform map = ui.transform.Find("DialogMoveFriendIsland");
+		Paths(b, map, "CenterTopAnchor/Title/Buttons", "LeftBottomAnchor");
+		map.Find("RecommendButton").parent = map.Find("CenterTopAnchor/Title/Buttons");
+		map.Find("ConnectButton").parent = map.Find("LeftBottomAnchor");
+		GameObject meteorite = b.Obj("Meteorite", prefabs.transform, typeof(TutorialMeteorite));
+		TutorialMeteorite met = meteorite.GetComponent<TutorialMeteorite>();
+		SceneBuilder.Set(met, "m_GusParticle", b.Obj("GusParticle", meteorite.transform, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>());
+		SceneBuilder.Set(met, "m_CenterParticle", b.Obj("CenterParticle", meteorite.transform, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>());
+		SceneBuilder.Set(met, "m_SmokeParticle", b.Obj("Smoke", prefabs.transform));
+		SceneBuilder.Set(met, "m_RockMapIDs", new[] { 1248 });
+		SceneBuilder.Set(met, "m_SmokeMapIDs", new[] { 1248 });
+		SceneBuilder.Set(met, "m_ToStarTime", 2f);
+		SceneBuilder.Set(met, "m_WaitSmokeTime", 1f);
+		tc.m_animeMeteorite = meteorite;
+		tc.m_HachimtsuKanseiMaterial = tc.m_HachimtsuKanseiMaterial ?? atlas;
+		tc.m_TamagoKanseiMaterial = tc.m_TamagoKanseiMaterial ?? atlas;
+		tc.m_HanabiTutorialMaterial = tc.m_HanabiTutorialMaterial ?? atlas;
+	}
+
+	// The island name's window wakes with the scene: the tutorial (InputIslandName) adds its callbacks before it first opens the window,
+	// to the lists that UpdateIslandNameDialog.Awake makes.
+	static void CoreAwake(GameObject ui)
+	{
+		GameObject window = ui.transform.Find("DialogIslandName").gameObject;
+		window.SetActive(true);
+		window.SetActive(false);
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.

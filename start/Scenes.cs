@@ -201,6 +201,7 @@ public static partial class Scenes
 		SettingsWired(b, island, ui);
 		CoreWired(b, island, ui);
 		b.Activate();
+		CoreAwake(ui);
 	}
 
 	// Inner objects found by path in the popups that UIController holds, "m_Field:path:path".

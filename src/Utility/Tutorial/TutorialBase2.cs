@@ -181,7 +181,7 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 		foreach (object value in names)
 		{
 			string s = Enum.GetName(s_type, value);
-			MethodInfo m = t.GetMethod(s);
+			MethodInfo m = t.GetMethod(s, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			tutorials[(int)value] = m;
 		}
 	}
