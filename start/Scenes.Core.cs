@@ -96,18 +96,37 @@ public static partial class Scenes
 		SceneBuilder.Set(met, "m_ToStarTime", 2f);
 		SceneBuilder.Set(met, "m_WaitSmokeTime", 1f);
 		tc.m_animeMeteorite = meteorite;
+		// The feeding's demonstration: the player's wheat counter, the popup's and the wheat's icons, and five hens, the first fed, each
+		// with its hungry and waiting clips.
+		TutorialAnime_Feedstuff feed = tc.m_animeFeedstuffPrefab.GetComponent<TutorialAnime_Feedstuff>();
+		feed.chickens = new exSpriteAnimation[5];
+		for (int i = 0; i < feed.chickens.Length; i++) {
+			feed.chickens[i] = b.Obj("Chicken" + i, feed.transform, typeof(exSprite), typeof(exSpriteAnimation)).GetComponent<exSpriteAnimation>();
+			foreach (string clip in new[] { "chicken_hungry", "chicken_wait" }) {
+				exSpriteAnimClip anime = new exSpriteAnimClip { name = clip };
+				anime.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
+				feed.chickens[i].animations.Add(anime);
+			}
+		}
+		feed.wheatIcon = b.Obj("WheatIcon", feed.transform);
+		feed.popupIcon = b.Obj("PopupIcon", feed.transform);
+		feed.counter1 = b.Obj("Counter1", feed.transform, typeof(TextMesh)).GetComponent<TextMesh>();
+		feed.counter2 = b.Obj("Counter2", feed.transform, typeof(TextMesh)).GetComponent<TextMesh>();
 		tc.m_HachimtsuKanseiMaterial = tc.m_HachimtsuKanseiMaterial ?? atlas;
 		tc.m_TamagoKanseiMaterial = tc.m_TamagoKanseiMaterial ?? atlas;
 		tc.m_HanabiTutorialMaterial = tc.m_HanabiTutorialMaterial ?? atlas;
 	}
 
-	// The island name's window wakes with the scene: the tutorial (InputIslandName) adds its callbacks before it first opens the window,
-	// to the lists that UpdateIslandNameDialog.Awake makes.
+	// The island name's and the SHOP's windows wake with the scene: the tutorial adds its callbacks to the lists that
+	// UpdateIslandNameDialog.Awake makes before it first opens the window (InputIslandName), and looks for an item on the SHOP's shelves
+	// (ShopDialog.sInstance) before the player opens it (LetsFlower).
 	static void CoreAwake(GameObject ui)
 	{
-		GameObject window = ui.transform.Find("DialogIslandName").gameObject;
-		window.SetActive(true);
-		window.SetActive(false);
+		foreach (string name in new[] { "DialogIslandName", "DialogSHOP" }) {
+			GameObject window = ui.transform.Find(name).gameObject;
+			window.SetActive(true);
+			window.SetActive(false);
+		}
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.

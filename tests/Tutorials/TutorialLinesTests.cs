@@ -1,0 +1,144 @@
+// The tutorial's other lines as a player reaches them from the start: each line started at the level its first step needs (the other
+// lines past), a step advanced by the player's action, and the line's progress in the save.
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using Xunit;
+
+[Collection("Engine")]
+public class TutorialLinesTests
+{
+	static TutorialLinesTests()
+	{
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
+	}
+
+	static string SrcDir([CallerFilePath] string path = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src"));
+	}
+
+	static string Says(string key)
+	{
+		return "[start] the tutorial says: " + GameString.GetString(key, false, true).Replace("\n", " ");
+	}
+
+	// A saved island at the level given, where only the line named runs: the other lines are past, as the main line is.
+	static GameRun Only(string line, int level, Action<JsonObject> change = null)
+	{
+		return GameRun.Saved(save => {
+			JsonObject progress = save["tutorial"]["progress"].AsObject();
+			foreach (string name in progress.Select(p => p.Key).ToArray())
+				if (name != line) progress[name] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
+			save["user"]["lv"] = level;
+			change?.Invoke(save);
+		});
+	}
+
+	static string Step(GameRun run, string line)
+	{
+		JsonNode step = run.SaveData()["tutorial"]["progress"][line];
+		return step["name"] + "/" + step["subState"];
+	}
+
+	static string[] Play(params string[] steps)
+	{
+		return GameRun.NextPlay.Concat(steps).ToArray();
+	}
+
+	// Below the bridge's level the island line waits; at level 20 the clerk asks for the broken bridge, the camera goes to it and the
+	// bridge's tap (its extension window) ends the step: the line goes on with the next one.
+	[Fact]
+	public void TheBridgesStepEndsWhenTheBridgeIsTapped()
+	{
+		using (GameRun run = Only("IslandLine", 10, save => {
+			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3);
+			save["tutorial"]["progress"]["IslandLine"] = new JsonObject { ["name"] = "RestoreBridge", ["subState"] = 0 };
+		})) {
+			Assert.DoesNotContain("[start] the tutorial says", run.Play(Play("wait 3")));
+			Assert.Equal("RestoreBridge/0", Step(run, "IslandLine"));
+			run.Edit(save => save["user"]["lv"] = 20);
+			string log = run.Play(Play("wait 3", "tap 480 320", "wait 4", "tap 440 370", "wait 2"));
+			Assert.Contains(Says("AKINDOSPEECH14"), log);
+			Assert.Contains("[start] window in front: DialogExtendField", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("ExtendShopAfter/0", Step(run, "IslandLine"));
+		}
+	}
+
+	// At level 5 the ship comes into port and the captain asks the island's name: an empty name is refused, the window closed
+	// without a name comes back at the ship's tap after a restart, and a name given goes to the server; the captain then points at
+	// the ship, whose tap opens the islands' map, where the friends' line asks for the recommended islands.
+	[Fact]
+	public void TheIslandsNameIsAskedAndTheShipLeadsToTheIslandsMap()
+	{
+		using (GameRun run = Only("FriendLine", 5)) {
+			string log = run.Play(Play("wait 8", "tap 480 320", "wait 2", "tap 480 320", "wait 3", "tap 420 360", "type", "tap 480 260",
+				"wait 2", "tap 780 520", "wait 2", "tap 780 520", "wait 2"));
+			Assert.Contains(Says("SPEECH22"), log);
+			Assert.Contains(Says("CAPTAINSPEECH1"), log);
+			Assert.Contains("[start] window in front: DialogOk (" + GameString.GetString("ERROR_INPUT_EMPTY"), log);
+			Assert.Equal("InputIslandName/4", Step(run, "FriendLine"));
+
+			log = run.Play(Play("drag 700 100 845 464", "wait 2", "tap 140 200", "wait 3", "tap 420 360", "type Neko", "tap 480 260", "wait 3",
+				"tap 480 320", "wait 2", "tap 480 320", "wait 3"));
+			Assert.Contains("[start] window in front: DialogIslandName", log);
+			Assert.Contains(Says("CAPTAINSPEECH2"), log);
+			Assert.Contains("[start] the tutorial points at Ship", log);
+			Assert.Equal("Neko", (string)run.Server()[0]["IslandName"]);
+
+			log = run.Play(Play("drag 700 100 845 464", "wait 2", "tap 140 200", "wait 6", "key Escape", "wait 2", "tap 140 200", "wait 5",
+				"tap 240 120", "wait 3"));
+			Assert.Contains(Says("CAPTAINSPEECH3"), log);
+			Assert.Contains("[start] the tutorial points at ConnectButton", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("InFriendIsland/0", Step(run, "FriendLine"));
+		}
+	}
+
+	// At level 25 with two flower beds: the clerk's flower speech, ten spring seeds given, the arrow on a bed; the bed's seed popup and
+	// a seed sown show the seeds' window, whose close ends the step.
+	[Fact]
+	public void TheFlowerLineGivesSeedsAndEndsWhenOneIsSown()
+	{
+		using (GameRun run = Only("FlowerLine", 25, save => {
+			JsonObject grid = save["map"]["grid2"].AsObject();
+			foreach (int map in new[] { 220, 280 }) {
+				JsonArray ids = grid["mapIdAndExtended"].AsArray();
+				int at = 0;
+				while (at < ids.Count && Math.Abs((int)ids[at]) < map) at++;
+				ids.Insert(at, map);
+				grid["type"].AsArray().Insert(at, (int)ItemList.FLOWERBED);
+			}
+		})) {
+			string log = run.Play(Play("wait 3", "tap 480 320", "wait 3", "tap 480 320", "wait 3", "tap 520 360", "wait 2",
+				"drag 420 491 520 176", "wait 8", "tap 780 520", "wait 3"));
+			Assert.Contains(Says("AKINDOSPEECH27"), log);
+			Assert.Contains("[start] FLORISTSEEDSPRINGNORMAL: 0 -> 10", log);
+			Assert.Contains("[start] the tutorial points at FLOWERBED", log);
+			Assert.Contains("[start] window in front: TutorialPaper (" + GameString.GetString("FLOWERSEEDTUTORIALTITLE2"), log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("FlowerOrder/0", Step(run, "FlowerLine"));
+		}
+	}
+
+	// At level 2 the animals' line shows the harvest's window; once closed, its arrow goes from one grown field of the first four to the
+	// next as each is harvested, and the fourth ends the step: the line goes on to the chickens' feed.
+	[Fact]
+	public void TheHarvestStepFollowsTheFieldsUntilTheLastIsHarvested()
+	{
+		using (GameRun run = Only("AnimalLine", 2, save => {
+			for (int i = 0; i < 4; i++) save["field"]["time"][i] = "1";
+		})) {
+			string log = run.Play(Play("wait 9", "tap 780 520", "wait 3", "tap 480 344", "wait 2", "tap 560 304", "wait 2", "tap 480 264",
+				"wait 2", "tap 400 304", "wait 2"));
+			Assert.Contains("[start] window in front: TutorialPaper (" + GameString.GetString("CUTTUTORIALTITLE1"), log);
+			Assert.Contains("[start] the tutorial points at FIELD, at 560 400", log);
+			Assert.Contains("[start] WHEAT: 6 -> 8", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.StartsWith("Feedstuff/", Step(run, "AnimalLine"));
+		}
+	}
+}
