@@ -25,13 +25,14 @@ public class TutorialLinesTests
 		return "[start] the tutorial says: " + GameString.GetString(key, false, true).Replace("\n", " ");
 	}
 
-	// A saved island at the level given, where only the line named runs: the other lines are past, as the main line is.
+	// A saved island at the level given, where only the line named runs, from its first step: the other lines are past, as the main line is.
 	static GameRun Only(string line, int level, Action<JsonObject> change = null)
 	{
 		return GameRun.Saved(save => {
 			JsonObject progress = save["tutorial"]["progress"].AsObject();
 			foreach (string name in progress.Select(p => p.Key).ToArray())
-				if (name != line) progress[name] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
+				progress[name] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
+			progress.Remove(line);
 			save["user"]["lv"] = level;
 			change?.Invoke(save);
 		});
