@@ -10,7 +10,8 @@ public static partial class Scenes
 		"m_SpeechSailorCatNoImg", "m_SpeechFunassyi" };
 	// The tutorial's lines (Resources/Tutorial/<Line>), each a TutorialLine on the controller's object; "Line:friend" runs on a friend's
 	// island too (TutorialLine.IsEnableInFriendIsland).
-	const string TutorialLines = "MainLine LetsFishing FishingLostBait FishingRepairRod FishingCreateBait FishingEquipRod FishingBuyRod FishingBuyBambooRod FishingOrder FishingGoldenFish Funassyi";
+	const string TutorialLines = "MainLine AnimalLine BeeLine BananaLine IslandLine FlowerLine ExplorerLine FriendLine:friend OrderLine LetsFishing "
+		+ "FishingLostBait FishingRepairRod FishingCreateBait FishingEquipRod FishingBuyRod FishingBuyBambooRod FishingOrder FishingGoldenFish Funassyi";
 
 	// The tutorial: its controller's lines of steps (TutorialLines), the cats' speeches, the explaining window with its
 	// close button, the dark background, the guiding hand and arrows; the prefabs lie under an inactive holder, out of the running scene.
@@ -93,6 +94,7 @@ public static partial class Scenes
 		foreach (string picture in new[] { "m_twiceCropPrefab", "m_bakeryPrefab", "m_orderFormPrefab" })
 			SceneBuilder.Set(tc, picture, b.Obj(picture.Substring(2), prefabs.transform));
 		TutorialFishing(b, ui);
+		TutorialOtherLines(b, tc, prefabs, atlas, ui);
 	}
 
 	// The fishing tutorials' arrows find the bait popup's bait by its path under the popup's size holder (Tutorial_LetsFishing.WAIT_TAP_BAIT),
@@ -107,6 +109,58 @@ public static partial class Scenes
 		for (int i = 0; i < facility.m_MenuItemButton.Length; i++) {
 			facility.m_MenuItemButton[i].name = "Button_" + i;
 			facility.m_MenuItemButton[i].transform.parent = facility.m_FrontPage.transform;
+		}
+	}
+
+	// The other lines' steps: the meteorite that falls on the cliff top (FallOfMeteorite, the camera's map 1248) and leaves a rock there,
+	// the materials whose pictures the bee, egg and fireworks steps change (TutorialController.UpdateResource), and the islands' map's
+	// recommended and connect buttons where the controller finds them for the arrows of InIslandMap (they keep their places).
+	static void TutorialOtherLines(SceneBuilder b, TutorialController tc, GameObject prefabs, Material atlas, GameObject ui)
+	{
+		Transform map = ui.transform.Find("DialogMoveFriendIsland");
+		Paths(b, map, "CenterTopAnchor/Title/Buttons", "LeftBottomAnchor");
+		map.Find("RecommendButton").parent = map.Find("CenterTopAnchor/Title/Buttons");
+		map.Find("ConnectButton").parent = map.Find("LeftBottomAnchor");
+		GameObject meteorite = b.Obj("Meteorite", prefabs.transform, typeof(TutorialMeteorite));
+		TutorialMeteorite met = meteorite.GetComponent<TutorialMeteorite>();
+		SceneBuilder.Set(met, "m_GusParticle", b.Obj("GusParticle", meteorite.transform, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>());
+		SceneBuilder.Set(met, "m_CenterParticle", b.Obj("CenterParticle", meteorite.transform, typeof(ParticleEmitter)).GetComponent<ParticleEmitter>());
+		SceneBuilder.Set(met, "m_SmokeParticle", b.Obj("Smoke", prefabs.transform));
+		SceneBuilder.Set(met, "m_RockMapIDs", new[] { 1248 });
+		SceneBuilder.Set(met, "m_SmokeMapIDs", new[] { 1248 });
+		SceneBuilder.Set(met, "m_ToStarTime", 2f);
+		SceneBuilder.Set(met, "m_WaitSmokeTime", 1f);
+		tc.m_animeMeteorite = meteorite;
+		// The feeding's demonstration: the player's wheat counter, the popup's and the wheat's icons, and five hens, the first fed, each
+		// with its hungry and waiting clips.
+		TutorialAnime_Feedstuff feed = tc.m_animeFeedstuffPrefab.GetComponent<TutorialAnime_Feedstuff>();
+		feed.chickens = new exSpriteAnimation[5];
+		for (int i = 0; i < feed.chickens.Length; i++) {
+			feed.chickens[i] = b.Obj("Chicken" + i, feed.transform, typeof(exSprite), typeof(exSpriteAnimation)).GetComponent<exSpriteAnimation>();
+			foreach (string clip in new[] { "chicken_hungry", "chicken_wait" }) {
+				exSpriteAnimClip anime = new exSpriteAnimClip { name = clip };
+				anime.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
+				feed.chickens[i].animations.Add(anime);
+			}
+		}
+		feed.wheatIcon = b.Obj("WheatIcon", feed.transform);
+		feed.popupIcon = b.Obj("PopupIcon", feed.transform);
+		feed.counter1 = b.Obj("Counter1", feed.transform, typeof(TextMesh)).GetComponent<TextMesh>();
+		feed.counter2 = b.Obj("Counter2", feed.transform, typeof(TextMesh)).GetComponent<TextMesh>();
+		tc.m_HachimtsuKanseiMaterial = tc.m_HachimtsuKanseiMaterial ?? atlas;
+		tc.m_TamagoKanseiMaterial = tc.m_TamagoKanseiMaterial ?? atlas;
+		tc.m_HanabiTutorialMaterial = tc.m_HanabiTutorialMaterial ?? atlas;
+	}
+
+	// The island name's and the SHOP's windows wake with the scene: the tutorial adds its callbacks to the lists that
+	// UpdateIslandNameDialog.Awake makes before it first opens the window (InputIslandName), and looks for an item on the SHOP's shelves
+	// (ShopDialog.sInstance) before the player opens it (LetsFlower).
+	static void CoreAwake(GameObject ui)
+	{
+		foreach (string name in new[] { "DialogIslandName", "DialogSHOP" }) {
+			GameObject window = ui.transform.Find(name).gameObject;
+			window.SetActive(true);
+			window.SetActive(false);
 		}
 	}
 
