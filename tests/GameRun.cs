@@ -75,10 +75,12 @@ public sealed class GameRun : IDisposable
 		});
 	}
 
-	// A player's save past the tutorial: the main line's progress is done ("[Quit]"), as TutorialLine keeps it in the save.
+	// A player's save past the tutorial: every line's progress (src/Resources/Tutorial) is done ("[Quit]"), as TutorialLine keeps it in
+	// the save.
 	public static void PastTutorial(JsonObject save)
 	{
-		save["tutorial"]["progress"]["MainLine"] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
+		foreach (string line in Directory.GetFiles(Path.Combine(Repo(), "src", "Resources", "Tutorial"), "*.json"))
+			save["tutorial"]["progress"][Path.GetFileNameWithoutExtension(line)] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
 	}
 
 	// A second device on the first one's server stand-in (its data file).

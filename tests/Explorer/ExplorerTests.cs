@@ -55,7 +55,6 @@ public class ExplorerTests
 	{
 		using (GameRun run = GameRun.Saved(save => {
 			save["user"]["lv"] = 34;
-			FishingTutorialTests.PastLines(save);
 			save["user"]["money"] = 20000;
 			save["map"]["extend_area"] = new JsonArray(20);
 		})) {
@@ -106,7 +105,6 @@ public class ExplorerTests
 	{
 		using (GameRun run = GameRun.Saved(save => {
 			save["user"]["lv"] = 35;
-			FishingTutorialTests.PastLines(save);
 			save["explorer"]["brokenInfo"]["hasExtended"] = true;
 			Explored(save, Finds);
 		})) {

@@ -142,7 +142,6 @@ public class FarmTests
 			Place(save, 220, ItemList.FLOWERBED);
 			Place(save, 280, ItemList.FLOWERBED);
 			save["user"]["lv"] = 32;
-			FishingTutorialTests.PastLines(save);
 			save["user"]["itemcount"][(int)ItemList.FLORISTSEEDSPRINGNORMAL] = 2;
 			save["user"]["itemcount"][(int)ItemList.FLORISTSEEDSPRINGGOOD] = 1;
 		})) {

@@ -24,7 +24,6 @@ public class FishingTests
 	{
 		return GameRun.Saved(save => {
 			save["user"]["lv"] = 30;
-			FishingTutorialTests.PastLines(save);
 			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 4);
 			change(save);
 		});

@@ -36,24 +36,18 @@ public class FishingTutorialTests
 		return run.SaveData()["tutorial"]["progress"][line];
 	}
 
-	static void Quit(JsonObject save, params string[] lines)
+	// A save past the tutorial (GameRun.PastTutorial) but for the line given: it starts when its level comes.
+	static void Open(JsonObject save, string line)
 	{
-		foreach (string line in lines) save["tutorial"]["progress"][line] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
+		save["tutorial"]["progress"].AsObject().Remove(line);
 	}
 
-	// A save past every tutorial line (src/Resources/Tutorial), for the parts' tests of islands past the lines' levels.
-	public static void PastLines(JsonObject save)
-	{
-		Quit(save, Directory.GetFiles(Path.Combine(SrcDir(), "Resources", "Tutorial"), "*.json").Select(Path.GetFileNameWithoutExtension).ToArray());
-	}
-
-	// A device at level 30 whose first area is extended, the Funassyi line done, its save changed further.
+	// A device at level 30 whose first area is extended, its save changed further.
 	static GameRun Level30(Action<JsonObject> change)
 	{
 		return GameRun.Saved(save => {
 			save["user"]["lv"] = 30;
 			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 4);
-			Quit(save, "Funassyi");
 			change(save);
 		});
 	}
@@ -73,7 +67,10 @@ public class FishingTutorialTests
 	[Fact]
 	public void LetsFishingGoesFromTheBrokenPointToTheFirstCast()
 	{
-		using (GameRun run = Level30(save => save["user"]["money"] = 20000)) {
+		using (GameRun run = Level30(save => {
+			Open(save, "LetsFishing");
+			save["user"]["money"] = 20000;
+		})) {
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 480 320", "wait 3", "tap 480 320", "wait 2", "tap 480 170", "wait 2" }).ToArray());
 			Expect(log, Says("AKINDOSPEECH17"), "[start] the tutorial points at BrokenFishingPoint", "DialogBuildingExtend", "[start] money: 20000 -> 10000");
 			Assert.Equal("LetsFishing", (string)Progress(run, "LetsFishing")["name"]);
@@ -99,7 +96,7 @@ public class FishingTutorialTests
 	public void TheLostBaitLineTeachesTheBaitFactoryAfterLetsFishing()
 	{
 		using (GameRun run = Level30(save => {
-			Quit(save, "LetsFishing");
+			Open(save, "FishingLostBait");
 			save["fishing"]["brokenInfo"]["hasExtended"] = true;
 			save["fishing"]["useRod"] = "FISHROD1";
 			save["fishing"]["rod"]["FISHROD1"] = new JsonObject { ["isBuy"] = true, ["count"] = 5, ["hasTapped"] = true, ["time"] = "" };
@@ -120,6 +117,7 @@ public class FishingTutorialTests
 	public void TheFunassyiLineWaitsForItsLevelThenSpeaksToItsEnd()
 	{
 		using (GameRun run = GameRun.Saved(save => {
+			Open(save, "Funassyi");
 			save["user"]["lv"] = 26;
 			save["user"]["itemcount"][(int)ItemList.PEARFUNASSYITOTAL] = 2740;
 		})) {
