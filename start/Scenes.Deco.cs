@@ -23,18 +23,29 @@ public static partial class Scenes
 		+ "HALLOWEENGAZEBO:WeddingGazebo CANDLEGHOST:CampFireDance CINDERELLACASTLE:Castle SWEETSCASTLE:Castle ICECASTLE:SnowCastle2 "
 		+ "REDLEAVESPOND:BigPond REDLEAVESSWING:Balanco EASTERSTAGE:Stage EASTEREGGARCH:Woodgate FLOWERARCH:Woodgate BALLOONARCH:Woodgate "
 		+ "CHRISTMASWREATHARCH:Woodgate SCHOOLPIPECHAIRBACK:SchoolChairBack WEDDINGCHAIRBACK:SchoolChairBack";
-	// How many entries, seats and routes a part's blank prefab gets: two, or as many as its places ("Part:count").
-	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4";
-	static int s_Points;
+	// How many entries, seats and routes a part's blank prefab gets: two, or as many as its places ("Part:count"), or as one field's
+	// indices reach ("Part.field:count").
+	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4"
+		+ " EatOnBench.Dangos:3 Balanco.cords:4 Balanco.cordAnchorOffsets:4 BalancoDouble.cords:4 BalancoDouble.cordAnchorOffsets:4";
+	static string s_Part;
 	// The parts made of moving pieces that they find among their children: "Part:path/Piece*count".
 	// "Part:path/Piece*count(child,child)".
 	const string PartPieces = "CoffeeCup:Cups/Cup*4(back,back2,front,front2,star,stand) MerryGoround:MerryGoroundHorse*4 "
 		+ "RockingReindeer:RockingReindeerManager Seesaw:SeesawBoard(grip1,grip2,seat1,seat2,cushion1,cushion2) TrainMini:Trains/Train*3 "
-		+ "HalloweenCoffin:CoffinGhost Stage:micstand*2 FunassyiStage:micstand*2 IceStage:micstand*2 Balanco:sit BalancoDouble:sit";
+		+ "HalloweenCoffin:GhostAnimation/CoffinGhost Stage:micstand*2 FunassyiStage:micstand*2 IceStage:micstand*2 Balanco:sit BalancoDouble:sit";
 	static readonly SceneBuilder s_Pieces = new SceneBuilder();
 	// The values of a part's prefab that its class leaves at zero: a trampoline's fall, spring, push and squash.
 	const string Bounce = "param1=-40,param2=-400,param3=40,param4=-2,param5=0.3,param6=-0.5";
-	const string PartValues = "Trampoline:" + Bounce + " PuddingTrampoline:" + Bounce + " FunassyiTrampoline:" + Bounce;
+	// A stage's performers dance and its singers sing; a spring's sprites play their clip; a bell's animations play theirs (and "pre_"
+	// before it); a table's food plays its eating clip.
+	const string Performs = "performances.firstActions.anime=Dance,performances.loopActions.anime=Dance,performances.lastActions.anime=Dance,"
+		+ "performances.singerFirstActions.anime=Sing,performances.singerLoopActions.anime=Sing,performances.singerLastActions.anime=Sing";
+	const string PartValues = "Trampoline:" + Bounce + " PuddingTrampoline:" + Bounce + " FunassyiTrampoline:" + Bounce
+		+ " Stage:" + Performs + " FunassyiStage:" + Performs + " IceStage:" + Performs + ",performances.wipeoutFirstActions.anime=Tumble,"
+		+ "performances.wipeoutLoopActions.anime=Tumble,performances.wipeoutLastActions.anime=Tumble"
+		+ " DeptSpring:m_FrontAnimation.defaultAnimation=Spring,m_BackAnimation.defaultAnimation=Spring Joyanokane:animations.clip=Bell"
+		+ " EatBesideTable:m_Foods.EatAnimNames=Eat0/Eat1/Eat2/Eat3"
+		+ " Balanco:BalancoView.sitObjectDefs.spriteNames=Sit0/Sit1 BalancoDouble:BalancoViewDouble.sitObjectDefs.spriteNames=Sit0/Sit1";
 	// The parts that keep their queue or their moving view in a component beside them: "Part:Component,Component".
 	const string PartCompanions = "Balanco:BalancoView BalancoDouble:BalancoViewDouble CoffeeCup:QueueSystem DeptFerris:QueueSystem,DeptFerrisView "
 		+ "Ferris:QueueSystem,FerrisView Joyanokane:QueueSystem MerryGoround:QueueSystem NyankoBus:QueueSystem";
@@ -91,16 +102,14 @@ public static partial class Scenes
 	public static DecopartsManager DecoPart(GameObject prefab, Type part)
 	{
 		DecopartsManager decoparts = (DecopartsManager)prefab.GetComponent(part);
-		string count = Array.Find(PartCounts.Split(' '), c => c.StartsWith(part.Name + ":"));
-		s_Points = count != null ? int.Parse(count.Split(':')[1]) : 2;
+		s_Part = part.Name;
 		int k = 0;
 		Points(decoparts, prefab.transform, -1, ref k);
-		string values = Array.Find(PartValues.Split(' '), c => c.StartsWith(part.Name + ":"));
-		foreach (string value in values != null ? values.Split(':')[1].Split(',') : new string[0])
-			SceneBuilder.Set(decoparts, value.Split('=')[0], float.Parse(value.Split('=')[1], System.Globalization.CultureInfo.InvariantCulture));
 		string companions = Array.Find(PartCompanions.Split(' '), c => c.StartsWith(part.Name + ":"));
 		foreach (string companion in companions != null ? companions.Split(':')[1].Split(',') : new string[0]) {
 			Component c = prefab.GetComponent(part.Assembly.GetType(companion));
+			Beside(c, decoparts);
+			Beside(decoparts, c);
 			int n = 0;
 			Points(c, prefab.transform, -1, ref n);
 			// A queue hands its first cat to the part's own state.
@@ -113,7 +122,12 @@ public static partial class Scenes
 			if (p[0] != part.Name) continue;
 			Transform parent = prefab.transform;
 			string[] path = p[1].Split('/');
-			for (int i = 0; i < path.Length - 1; i++) parent = Piece(path[i], parent).transform;
+			for (int i = 0; i < path.Length - 1; i++) {
+				parent = Piece(path[i], parent).transform;
+				// A piece on the way that a field of the part names is that field's component (its child is found on it).
+				FieldInfo f = part.GetField(path[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null && typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(decoparts, parent.gameObject.AddComponent(f.FieldType));
+			}
 			Type piece = part.Assembly.GetType(path[path.Length - 1]);
 			for (int i = 0; i < (p.Length > 2 ? int.Parse(p[2]) : 1); i++) {
 				GameObject go = Piece(path[path.Length - 1] + (p.Length > 2 ? i.ToString() : ""), parent);
@@ -125,8 +139,21 @@ public static partial class Scenes
 				Points(c, go.transform, -1, ref n);
 			}
 		}
+		string values = Array.Find(PartValues.Split(' '), c => c.StartsWith(part.Name + ":"));
+		foreach (string value in values != null ? values.Split(':')[1].Split(',') : new string[0])
+			Value(decoparts, prefab.transform, value.Split('=')[0].Split('.'), 0, value.Split('=')[1]);
 		OffScene(prefab);
 		return decoparts;
+	}
+
+	// A field of the part or of its companion that names the other's class is the one beside it, not the blank one that its wiring made.
+	static void Beside(Component owner, Component other)
+	{
+		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			if (f.FieldType == other.GetType() && f.GetValue(owner) != other) {
+				if (f.GetValue(owner) != null) UnityEngine.Object.DestroyImmediate(((Component)f.GetValue(owner)).gameObject);
+				f.SetValue(owner, other);
+			}
 	}
 
 	// The serialized fields of a part or of its inner data, i the entry or seat they belong to (-1: the part's own).
@@ -157,17 +184,22 @@ public static partial class Scenes
 		if (element != null && (element.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(element) || Serialized(element))) {
 			IList list = (IList)value ?? (IList)(type.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(type));
 			if (list.Count == 0) {
-				IList items = type.IsArray ? Array.CreateInstance(element, s_Points) : list;
-				for (int n = 0; n < s_Points; n++) {
+				string count = Array.Find(PartCounts.Split(' '), c => c.StartsWith(s_Part + "." + name + ":") || c.StartsWith(s_Part + ":"));
+				int points = count != null ? int.Parse(count.Split(':')[1]) : 2;
+				IList items = type.IsArray ? Array.CreateInstance(element, points) : list;
+				for (int n = 0; n < points; n++) {
 					object item = element.IsValueType ? Activator.CreateInstance(element) : null;
 					if (element == typeof(float)) item = name.Contains("Timing") ? 0.5f : 1f;
 					else if (element == typeof(int)) item = name.Contains("Point") || name.Contains("Index") ? 0 : 1;
 					else if (element == typeof(GameObject)) item = Piece(name + n, at);
+					else if (element == typeof(AnimationClip)) item = new AnimationClip { name = name + n, length = 1f };
 					else if (typeof(Component).IsAssignableFrom(element) && !element.IsAbstract) item = Piece(name + n, at).AddComponent(element);
 					else if (Serialized(element)) {
 						item = Activator.CreateInstance(element);
 						s_Pieces.Wire(item, at, 1);
 					}
+					// A sprite's art is a blank atlas.
+					if (item is exSprite) ((exSprite)item).atlas = new exAtlas();
 					if (type.IsArray) items[n] = item;
 					else items.Add(item);
 				}
@@ -185,6 +217,49 @@ public static partial class Scenes
 			return value;
 		}
 		return null;
+	}
+
+	// A value of the part's prefab (PartValues) on the field or property at its path, in each element of a list on the way; a component
+	// on the way that the prefab lacks is a child of the field's name; a component beside the part is named by its class.
+	static void Value(object target, Transform at, string[] path, int p, string value)
+	{
+		FieldInfo f = null;
+		for (Type t = target.GetType(); f == null && t != null; t = t.BaseType)
+			f = t.GetField(path[p], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		PropertyInfo property = f == null ? target.GetType().GetProperty(path[p]) : null;
+		if (f == null && property == null) {
+			// A component beside the part, by its class.
+			Value(((Component)target).gameObject.GetComponent(target.GetType().Assembly.GetType(path[p])), at, path, p + 1, value);
+			return;
+		}
+		Type type = f != null ? f.FieldType : property.PropertyType;
+		object made = f != null ? f.GetValue(target) : property.GetValue(target);
+		if (p + 1 < path.Length) {
+			if (made == null && typeof(Component).IsAssignableFrom(type)) made = Piece(path[p], at).AddComponent(type);
+			foreach (object item in made as IList ?? new[] { made }) Value(item, at, path, p + 1, value);
+		} else made = Typed(type, value.Split('/'), target);
+		if (f != null) f.SetValue(target, made);
+		else property.SetValue(target, made);
+	}
+
+	// A value of a field's type: an array of the values apart by '/', an enum's name, a blank clip of that name (a sprite clip in its
+	// animation's list).
+	static object Typed(Type type, string[] values, object owner)
+	{
+		if (type.IsArray) {
+			Array items = Array.CreateInstance(type.GetElementType(), values.Length);
+			for (int i = 0; i < values.Length; i++) items.SetValue(Typed(type.GetElementType(), new[] { values[i] }, owner), i);
+			return items;
+		}
+		if (type.IsEnum) return Enum.Parse(type, values[0]);
+		if (type == typeof(AnimationClip)) return new AnimationClip { name = values[0], length = 1f };
+		if (type == typeof(exSpriteAnimClip)) {
+			exSpriteAnimClip clip = new exSpriteAnimClip { name = values[0] };
+			clip.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
+			((exSpriteAnimation)owner).animations.Add(clip);
+			return clip;
+		}
+		return Convert.ChangeType(values[0], type, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	// Inner data of a part, as Unity keeps it in the prefab.

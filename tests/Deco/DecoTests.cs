@@ -81,9 +81,9 @@ public class DecoTests
 
 	// The parts that still can't take a cat (README, ### Deco): the test names every part that fails, and fails for any other.
 	static readonly string[] CantTakeACat = { "Balanco", "BalancoDouble", "BallTossGame", "BigMushroom", "Canvas", "Castle", "CinderellaBed", "CoffeeCup",
-		"DeptFerris", "DeptSpring", "EatBesideTable", "EatOnBench", "Ferris", "Fountain2", "Fujisan", "FunassyiStage", "FunassyiTrampoline",
-		"HalloweenCastle", "HalloweenCoffin", "IceRink", "IceStage", "Joyanokane", "JungleGym", "MikeStand", "PuddingTrampoline", "SalarDeUyuni",
-		"Ski", "Slide", "SnowCastle2", "SnowSlide2", "Stage", "TrainMini", "Trampoline", "Turret2", "VictoryStand" };
+		"DeptFerris", "Ferris", "Fountain2", "Fujisan", "FunassyiTrampoline",
+		"HalloweenCastle", "IceRink", "MikeStand", "PuddingTrampoline", "SalarDeUyuni",
+		"Ski", "Slide", "SnowCastle2", "SnowSlide2", "TrainMini", "Trampoline", "Turret2", "VictoryStand" };
 	static readonly StringWriter s_Log = new StringWriter();
 
 	// Every decoration part class, placed in turn on the start's island (its item's blank prefab, or one made as the start makes them):
