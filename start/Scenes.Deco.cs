@@ -184,7 +184,8 @@ public static partial class Scenes
 		if (element != null && (element.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(element) || Serialized(element))) {
 			IList list = (IList)value ?? (IList)(type.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(type));
 			if (list.Count == 0) {
-				string count = Array.Find(PartCounts.Split(' '), c => c.StartsWith(s_Part + "." + name + ":") || c.StartsWith(s_Part + ":"));
+				string count = Array.Find(PartCounts.Split(' '), c => c.StartsWith(s_Part + "." + name + ":"))
+					?? Array.Find(PartCounts.Split(' '), c => c.StartsWith(s_Part + ":"));
 				int points = count != null ? int.Parse(count.Split(':')[1]) : 2;
 				IList items = type.IsArray ? Array.CreateInstance(element, points) : list;
 				for (int n = 0; n < points; n++) {
