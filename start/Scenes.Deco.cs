@@ -26,7 +26,8 @@ public static partial class Scenes
 	// How many entries, seats and routes a part's blank prefab gets: two, or as many as its places ("Part:count"), or as one field's
 	// indices reach ("Part.field:count").
 	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4"
-		+ " EatOnBench.Dangos:3 Balanco.cords:4 Balanco.cordAnchorOffsets:4 BalancoDouble.cords:4 BalancoDouble.cordAnchorOffsets:4";
+		+ " EatOnBench.Dangos:3 Balanco.cords:4 Balanco.cordAnchorOffsets:4 BalancoDouble.cords:4 BalancoDouble.cordAnchorOffsets:4"
+		+ " JungleGym:8 JungleGym.m_Walks:1 JungleGym.m_SitParams:6 JungleGym.m_Sleeps:1";
 	static string s_Part;
 	// The parts made of moving pieces that they find among their children: "Part:path/Piece*count".
 	// "Part:path/Piece*count(child,child)".
