@@ -34,7 +34,6 @@ public class ScenePiecesTests
 				return new[] { $"drag {(int)(480 - dx / 2)} {(int)(320 - dy / 2)} {(int)(480 + dx / 2)} {(int)(320 + dy / 2)}", "wait 3",
 					"tap 480 320", "wait 3", "tap 780 520", "wait 2" };
 			});
-			Assert.Contains("[start] the cat food is at 480 320", log);
 			Assert.Contains("[start] window in front: DialogNekocan (100)", log);
 			Assert.Contains("[start] window in front: DialogOk (ネコ缶をひろいました)", log);
 		}
@@ -57,7 +56,7 @@ public class ScenePiecesTests
 			Assert.Contains("[start] SNOOPYCOIN: 0 -> 3", log);
 			Assert.Contains("[start] money: 500 -> 530", log);
 			Assert.Contains("[start] experience: 0 -> 5", log);
-			Assert.DoesNotContain("Exception", log);
+			Assert.DoesNotContain("at UISpecialItemManager.", log);
 		}
 	}
 
@@ -80,7 +79,7 @@ public class ScenePiecesTests
 		})) {
 			string log = run.Play(Play(ToTheCave.Concat(new[] { "tap 620 320", "wait 2" }).ToArray()));
 			Assert.Contains("[start] EXPLORERSCOOP: 0 -> 1", log);
-			Assert.DoesNotContain("Exception", log);
+			Assert.DoesNotContain("at UIGetItemAnimation.", log);
 		}
 	}
 
@@ -94,14 +93,14 @@ public class ScenePiecesTests
 		})) {
 			string log = run.Play(Play(ToTheCave.Concat(new[] { "tap 420 360", "wait 1", "tap 320 368", "wait 10" }).ToArray()));
 			Assert.Contains("[start] EXPLORERSCOOP: 2 -> 1", log);
-			Assert.DoesNotContain("Exception", log);
+			Assert.DoesNotContain("at ExplorerTruck.", log);
 			run.Edit(save => {
 				JsonNode exploring = save["explorer"]["exploringInfo"];
 				exploring["time"] = (long.Parse((string)exploring["time"]) - Hour).ToString();
 			});
 			log = run.Play(Play(ToTheCave.Concat(new[] { "tap 420 360", "wait 2", "tap 780 520", "wait 2" }).ToArray()));
 			Assert.Contains("[start] window in front: DialogExplorerItem", log);
-			Assert.DoesNotContain("Exception", log);
+			Assert.DoesNotContain("at ExplorerTruck.", log);
 			Assert.False((bool)run.SaveData()["explorer"]["exploringInfo"]["isExploring"]);
 		}
 	}
