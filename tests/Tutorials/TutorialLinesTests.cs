@@ -149,14 +149,14 @@ public class TutorialLinesTests
 	public void TheBeeLineLeadsThroughTheApiaryAndTheBeesPurchase()
 	{
 		using (GameRun run = Only("BeeLine", 5, save => save["user"]["money"] = 2000)) {
-			string[] shop = { "tap 880 570", "wait 2", "tap 780 520", "wait 1", "drag 480 100 480 450", "wait 1" };
-			string log = run.Play(Play(new[] { "wait 4", "tap 480 320", "wait 2" }.Concat(shop).Concat(new[] { "tap 120 120", "wait 1", "tap 630 115",
+			string[] shop = { "tap 880 570", "wait 2", "tap 780 520", "wait 1" };
+			string log = run.Play(Play(new[] { "wait 4", "tap 480 320", "wait 2" }.Concat(shop).Concat(new[] { "tap 120 510", "wait 1", "tap 630 115",
 				"wait 2", "drag 520 280 600 380", "wait 1", "tap 500 270", "wait 5", "tap 480 320", "wait 3" }).Concat(shop)
-				.Concat(new[] { "tap 360 120", "wait 1", "tap 630 115", "wait 3" }).ToArray()));
-			Assert.Contains("[start] the tutorial points at the island, at 120 31", log);
+				.Concat(new[] { "tap 360 510", "wait 1", "tap 630 115", "wait 3" }).ToArray()));
+			Assert.Contains("[start] the tutorial points at the island, at 120 610", log);
 			Assert.Contains("[start] money: 2000 -> 1600", log);
 			Assert.Contains(Says("AKINDOSPEECH5"), log);
-			Assert.Contains("[start] the tutorial points at the island, at 360 31", log);
+			Assert.Contains("[start] the tutorial points at the island, at 360 610", log);
 			Assert.Contains("[start] money: 1600 -> 1400", log);
 			Assert.DoesNotContain("Exception", log);
 			Assert.Equal("BeeComplete2/0", Step(run, "BeeLine"));
