@@ -292,6 +292,13 @@ public static partial class Scenes
 		Paths(b, equip, "Info/ItemIcon", "Info/ItemName");
 		equip.localPosition = new Vector3(0f, 0f, -20f);
 		equip.gameObject.SetActive(false);
+		// Each speech's backdrop, behind its buttons and in front of the clerk's, takes the taps that fall on the speech (not the clerk's buttons).
+		foreach (Transform at in new[] { speech, equip }) {
+			GameObject backdrop = b.Obj("Backdrop", at, typeof(BoxCollider));
+			backdrop.tag = "UI";
+			backdrop.transform.localPosition = new Vector3(0f, 0f, 1f);
+			backdrop.GetComponent<BoxCollider>().size = new Vector3(960f, 640f, 1f);
+		}
 		Paths(b, ui.Find("DialogGetFishingRod"), "Item", "Name");
 		// A shelf item's button (unless the shop part made it), that shows a rod at the counter.
 		Transform item = SceneBuilder.Get<ShopItemManager>(shop.GetComponent<ShopDialog>(), "m_ShopItemObj").transform;

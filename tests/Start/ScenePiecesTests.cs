@@ -117,4 +117,28 @@ public class ScenePiecesTests
 				> log.IndexOf("the point is on UI/DialogPresentBox/CloseButton", StringComparison.Ordinal));
 		}
 	}
+
+	// At level 30 with the point rebuilt, the SHOP opens on the Funassyi shelves; four scrolls up (each stopped by a tap on the shelves,
+	// which makes the clerk offer an item) bring the fishing shelf above them. A rod tapped there opens its speech in front of the
+	// clerk's: a tap on the clerk's NonPurchaseButton behind it falls on the rod's speech, and its buy button buys the rod.
+	[Fact]
+	public void ARodIsBoughtAtTheFishingCounterOverTheClerksSpeech()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 30;
+			save["user"]["money"] = 1000;
+			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 4);
+			save["fishing"]["brokenInfo"]["hasExtended"] = true;
+			save["fishing"]["level"] = 2;
+		})) {
+			string[] scroll = { "tap 120 420", "tap 120 120", "wait 1", "drag 480 450 480 100", "wait 1" };
+			string log = run.Play(Play(new[] { "tap 880 570", "wait 3" }.Concat(scroll).Concat(scroll).Concat(scroll)
+				.Concat(new[] { "drag 480 450 480 100", "wait 1", "tap 360 420", "wait 1", "tap 240 115", "wait 1", "tap 380 120", "wait 2" }).ToArray()));
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/FishingShelf/FISHROD2/ItemIcon", log);
+			Assert.Contains("[start] the point is on UI/DialogSHOP/FishingShopSpeech/Backdrop", log);
+			Assert.Contains("[start] window in front: DialogGetFishingRod", log);
+			Assert.Contains("[start] money: 1000 -> 500", log);
+			Assert.DoesNotContain("KeyNotFoundException", log);
+		}
+	}
 }
