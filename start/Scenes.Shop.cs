@@ -109,6 +109,8 @@ public static partial class Scenes
 			GameObject good = b.Obj("Item", slot, typeof(BoxCollider), typeof(exSprite), typeof(ItemIconSprite), typeof(Animation), typeof(OrderUserItem));
 			good.tag = "UIObject";
 			good.GetComponent<BoxCollider>().size = new Vector3(150f, 150f, 1f);
+			// The icon's size: the tutorial's arrow enlarges the good by a few pixels of it (TutorialBase2.SetAdvertiseTarget).
+			good.GetComponent<exSprite>().width = good.GetComponent<exSprite>().height = 150f;
 			Clips(good, 0.2f, "SelectObjectAnimation", "ReleaseObjectAnimation");
 			OrderUserItem item = good.GetComponent<OrderUserItem>();
 			order.m_ShopItemSprite[i] = item.m_ThisSprite = good.GetComponent<exSprite>();

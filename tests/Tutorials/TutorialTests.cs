@@ -91,32 +91,41 @@ public class TutorialTests
 	}
 
 	// A saved main line at the given step, the order shop open.
-	static GameRun AtStep(string step)
+	static GameRun AtStep(string step, Action<JsonObject> change = null)
 	{
 		return GameRun.Saved(save => {
 			save["tutorial"]["progress"]["MainLine"] = new JsonObject { ["name"] = step, ["subState"] = 0 };
 			save["ordershop"]["opened"] = true;
+			change?.Invoke(save);
 		}, true);
 	}
 
-	// The order step: the cat's speech, a visitor walks to the counter and the arrow points at the order shop (the run goes on until it
-	// does); the visitor tapped opens the order window, over which the visitor's speech is put away by a tap.
+	// The order step, played to its end: the cat's speech, a visitor walks to the counter and the arrow points at the order shop (the run
+	// goes on until it does); the visitor tapped opens the order window under the visitor's speech, put away by a tap, then the window that
+	// explains orders over it; closed, the player's three wheat and two corn (the harvest's) fill the order, which pays, and the clerk speaks
+	// of the bakery.
 	[Fact]
-	public void TheOrderStepsVisitorOpensTheOrderWindowUnderItsSpeech()
+	public void TheOrderStepIsPlayedToItsEnd()
 	{
-		using (GameRun run = AtStep("Order")) {
+		using (GameRun run = AtStep("Order", save => {
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 5;
+			save["user"]["itemcount"][(int)ItemList.CORN] = 2;
+		})) {
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 20" }).ToArray(), line => {
 				Match arrow = Regex.Match(line, @"^\[start\] the tutorial points at the island, at (-?\d+) (-?\d+)");
 				if (!arrow.Success) return null;
 				int x = int.Parse(arrow.Groups[1].Value) + 180, y = int.Parse(arrow.Groups[2].Value) - 280;
-				return new[] { "tap " + x + " " + y, "wait 3", "tap 480 320", "wait 1" };
+				return new[] { "tap " + x + " " + y, "wait 3", "tap 480 320", "wait 8", "tap 780 520", "wait 3",
+					"tap 180 120", "wait 1", "tap 180 120", "wait 1", "tap 180 120", "wait 1", "tap 445 120", "wait 1", "tap 445 120", "wait 8" };
 			});
-			Assert.Contains(Says("SPEECH7"), log);
-			int order = log.IndexOf("[start] window in front: DialogShopOrder", StringComparison.Ordinal);
-			Assert.True(order >= 0, "the order window did not open");
-			Assert.True(log.IndexOf(Says("SPEECH8"), order, StringComparison.Ordinal) > 0, "no visitor's speech");
-			Assert.Contains("[start] the point is on SpeechVisitorCat(Clone)/ColliderBox", log);
-			Assert.Equal("Order", Step(run));
+			string[] order = { Says("SPEECH7"), "[start] window in front: DialogShopOrder", Says("SPEECH8"),
+				"[start] window in front: TutorialPaper (" + GameString.GetString("ORDERTUTORIALTITLE1"), "[start] money: 500 -> 530", Says("AKINDOSPEECH8") };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.Equal("Bakery", Step(run));
 		}
 	}
 

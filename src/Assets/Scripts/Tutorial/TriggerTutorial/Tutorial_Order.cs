@@ -94,7 +94,7 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
 
 	public void DIALOG0()
 	{
-		OpenDialog("ORDERTUTORIALTITLE1","ORDERTUTORIALCOMMENT1",line.Controller.m_animeOrderPrefab,"Tutorial_Order");
+		OpenDialog("ORDERTUTORIALTITLE1","ORDERTUTORIALCOMMENT1",line.Controller.m_animeOrderPrefab,"Tutorial_Order",false);
 	}
 
 	public void SHOP0()
