@@ -92,6 +92,24 @@ public static partial class Scenes
 		// The main line's windows show a still picture: blank art.
 		foreach (string picture in new[] { "m_twiceCropPrefab", "m_bakeryPrefab", "m_orderFormPrefab" })
 			SceneBuilder.Set(tc, picture, b.Obj(picture.Substring(2), prefabs.transform));
+		MoveDemo(b, tc.m_animeAddDecoPartsPrefab);
+	}
+
+	// The moving's demonstration (SettingMoveObject's window): a part dragged by a hand past a rock, and the move-assist's buttons and
+	// arrows, which open with their "OpenPopUp" clip.
+	static void MoveDemo(SceneBuilder b, GameObject demo)
+	{
+		TutorialAnime_AddDecoParts anime = demo.GetComponent<TutorialAnime_AddDecoParts>();
+		foreach (string part in new[] { "assistButtons", "assistArrows" }) {
+			GameObject ui = b.Obj(part, demo.transform, typeof(Animation));
+			Clips(ui, 0.3f, "OpenPopUp");
+			SceneBuilder.Set(anime, part, ui.transform);
+		}
+		GameObject deco = b.Obj("decoparts", demo.transform, typeof(exSprite));
+		SceneBuilder.Set(anime, "decoparts", deco.transform);
+		SceneBuilder.Set(anime, "decopartsSprite", deco.GetComponent<exSprite>());
+		SceneBuilder.Set(anime, "hand", b.Obj("hand", demo.transform).transform);
+		SceneBuilder.Set(anime, "rock", b.Obj("rock", demo.transform).transform);
 	}
 
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.

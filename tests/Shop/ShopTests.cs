@@ -156,7 +156,7 @@ public class ShopTests
 			save["ordershop"]["visitor_data"] = new JsonArray(Visitor(0));
 		})) {
 			string log = run.Play(Play(new[] { "wait 5", "tap 650 175", "wait 2", "tap 180 520", "wait 2", "tap 780 520", "wait 1", "tap 780 520", "wait 1" }
-				.Concat(OpenShop).Concat(new[] { "tap 600 470", "wait 1", Purchase, "wait 9" }).ToArray()));
+				.Concat(OpenShop).Concat(new[] { "tap 840 470", "wait 1", Purchase, "wait 9" }).ToArray()));
 			Assert.Matches(new Regex(@"\[start\] window in front: DialogShopLevel \(RANKTITLE1 .*\| 50\)"), log);
 			Assert.Contains("[start] money: 2000 -> 1000", log);
 			JsonNode shop = run.SaveData()["ordershop"];
