@@ -129,6 +129,29 @@ public class TutorialTests
 		}
 	}
 
+	// The bakery bought from the SHOP's building shelf where the clerk's arrow points goes to its preset place; a coop bought next opens the
+	// move-assist, on which the clerk tells how to move things and its window explains it; the cat's speech 10, then the bakery's
+	// building done (the debug menu's hour), the cat asks for bread and the arrow points at the bakery.
+	[Fact]
+	public void TheBakeryBoughtInTheTutorialIsBuiltAndAskedForBread()
+	{
+		using (GameRun run = AtStep("Bakery").DevelopmentBuild()) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 600 470", "wait 1", "tap 630 115",
+				"wait 3", "tap 880 570", "wait 3", "tap 120 120", "wait 1", "tap 630 115", "wait 3", "tap 480 320", "wait 8", "tap 780 520", "wait 3",
+				"tap 480 320", "wait 3", "press DebugMenu", "press Time/+1h", "wait 5", "tap 480 320", "wait 3" }).ToArray());
+			string[] order = { Says("AKINDOSPEECH8"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/BuildingShelf0/BAKERY", "[start] money: 500 -> 300",
+				Says("AKINDOSPEECH10"), "[start] window in front: TutorialPaper (" + GameString.GetString("MOVETUTORIALTITLE1"), Says("SPEECH10"), Says("SPEECH12"),
+				"[start] the tutorial points at BAKERY" };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("CreateBread", Step(run));
+		}
+	}
+
 	// The order form, the main line's last step: two visitors come, the cat's speech and the arrow on the order list's button; the list
 	// opened, the next speech and, the list closed, the window that explains it; closed, the line is over, kept so in the save.
 	[Fact]
