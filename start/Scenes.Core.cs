@@ -93,6 +93,23 @@ public static partial class Scenes
 		foreach (string picture in new[] { "m_twiceCropPrefab", "m_bakeryPrefab", "m_orderFormPrefab" })
 			SceneBuilder.Set(tc, picture, b.Obj(picture.Substring(2), prefabs.transform));
 		MoveDemo(b, tc.m_animeAddDecoPartsPrefab);
+		s_BalloonCat = BalloonCat(b, prefabs.transform);
+	}
+
+	// The cat bought at the SHOP comes down under balloons (GameController.NyankoPurchase): the balloon, its cat and shadow sprites and
+	// its balloons (under "Cat/BalloonList"), which burst when it lands or is tapped.
+	static GameObject s_BalloonCat;
+
+	static GameObject BalloonCat(SceneBuilder b, Transform prefabs)
+	{
+		GameObject balloon = b.Obj("CatBalloon", prefabs, typeof(CatBalloonAnimationManager));
+		CatBalloonAnimationManager manager = balloon.GetComponent<CatBalloonAnimationManager>();
+		manager.m_CatSprite = b.Obj("Cat", balloon.transform, typeof(exSprite)).GetComponent<exSprite>();
+		manager.m_Shadow = b.Obj("Shadow", balloon.transform, typeof(exSprite)).GetComponent<exSprite>();
+		GameObject one = b.Obj("Balloon", b.Obj("BalloonList", manager.m_CatSprite.transform).transform, typeof(BalloonAnimationManager));
+		one.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		one.GetComponent<BalloonAnimationManager>().m_CatBalloonManager = manager;
+		return balloon;
 	}
 
 	// The moving's demonstration (SettingMoveObject's window): a part dragged by a hand past a rock, and the move-assist's buttons and
@@ -140,6 +157,7 @@ public static partial class Scenes
 
 	static void CoreWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		b.Root("GameController").GetComponent<GameController>().m_BalloonCat = s_BalloonCat;
 		GameObject cat = SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab");
 		CatClips(cat);
 		// A cat is touched as TouchController checks it: tagged Chara, with a collider of its size.

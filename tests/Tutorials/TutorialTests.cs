@@ -90,6 +90,25 @@ public class TutorialTests
 		}
 	}
 
+	// The clerk's cat: bought on the SHOP's NYANKO shelf where the arrow points, it comes down under its balloon (a tap on it hastens it),
+	// the cat says a new cat has come and, put away, the clerk asks for the astragalus.
+	[Fact]
+	public void TheCatBoughtInTheTutorialComesUnderItsBalloon()
+	{
+		using (GameRun run = AtStep("AddCat")) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 120", "wait 1", "tap 630 115",
+				"wait 15", "tap 480 320", "wait 5", "tap 480 320", "wait 5" }).ToArray());
+			string[] order = { Says("AKINDOSPEECH3"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO", "[start] money: 500 -> 400",
+				Says("SPEECH9"), Says("AKINDOSPEECH4") };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.Equal("PurchaseAstragalus", Step(run));
+		}
+	}
+
 	// A saved main line at the given step, the order shop open.
 	static GameRun AtStep(string step, Action<JsonObject> change = null)
 	{
