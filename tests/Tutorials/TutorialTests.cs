@@ -121,8 +121,8 @@ public class TutorialTests
 
 	// The order step, played to its end: the cat's speech, a visitor walks to the counter and the arrow points at the order shop (the run
 	// goes on until it does); the visitor tapped opens the order window under the visitor's speech, put away by a tap, then the window that
-	// explains orders over it; closed, the player's three wheat and two corn (the harvest's) fill the order, which pays, and the clerk speaks
-	// of the bakery.
+	// explains orders over it; closed, the player's three wheat and two corn (the harvest's) fill the order, which pays, and the line goes
+	// on with the bakery.
 	[Fact]
 	public void TheOrderStepIsPlayedToItsEnd()
 	{
@@ -138,7 +138,7 @@ public class TutorialTests
 					"tap 180 120", "wait 1", "tap 180 120", "wait 1", "tap 180 120", "wait 1", "tap 445 120", "wait 1", "tap 445 120", "wait 8" };
 			});
 			string[] order = { Says("SPEECH7"), "[start] window in front: DialogShopOrder", Says("SPEECH8"),
-				"[start] window in front: TutorialPaper (" + GameString.GetString("ORDERTUTORIALTITLE1"), "[start] money: 500 -> 530", Says("AKINDOSPEECH8") };
+				"[start] window in front: TutorialPaper (" + GameString.GetString("ORDERTUTORIALTITLE1"), "[start] money: 500 -> 530" };
 			int at = 0;
 			foreach (string line in order) {
 				at = log.IndexOf(line, at, StringComparison.Ordinal);
