@@ -95,6 +95,8 @@ public static partial class Scenes
 			SceneBuilder.Set(tc, picture, b.Obj(picture.Substring(2), prefabs.transform));
 		TutorialFishing(b, ui);
 		TutorialOtherLines(b, tc, prefabs, atlas, ui);
+		MoveDemo(b, tc.m_animeAddDecoPartsPrefab);
+		s_BalloonCat = BalloonCat(b, prefabs.transform);
 	}
 
 	// The fishing tutorials' arrows find the bait popup's bait by its path under the popup's size holder (Tutorial_LetsFishing.WAIT_TAP_BAIT),
@@ -164,6 +166,39 @@ public static partial class Scenes
 		}
 	}
 
+	// The cat bought at the SHOP comes down under balloons (GameController.NyankoPurchase): the balloon, its cat and shadow sprites and
+	// its balloons (under "Cat/BalloonList"), which burst when it lands or is tapped.
+	static GameObject s_BalloonCat;
+
+	static GameObject BalloonCat(SceneBuilder b, Transform prefabs)
+	{
+		GameObject balloon = b.Obj("CatBalloon", prefabs, typeof(CatBalloonAnimationManager));
+		CatBalloonAnimationManager manager = balloon.GetComponent<CatBalloonAnimationManager>();
+		manager.m_CatSprite = b.Obj("Cat", balloon.transform, typeof(exSprite)).GetComponent<exSprite>();
+		manager.m_Shadow = b.Obj("Shadow", balloon.transform, typeof(exSprite)).GetComponent<exSprite>();
+		GameObject one = b.Obj("Balloon", b.Obj("BalloonList", manager.m_CatSprite.transform).transform, typeof(BalloonAnimationManager));
+		one.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		one.GetComponent<BalloonAnimationManager>().m_CatBalloonManager = manager;
+		return balloon;
+	}
+
+	// The moving's demonstration (SettingMoveObject's window): a part dragged by a hand past a rock, and the move-assist's buttons and
+	// arrows, which open with their "OpenPopUp" clip.
+	static void MoveDemo(SceneBuilder b, GameObject demo)
+	{
+		TutorialAnime_AddDecoParts anime = demo.GetComponent<TutorialAnime_AddDecoParts>();
+		foreach (string part in new[] { "assistButtons", "assistArrows" }) {
+			GameObject ui = b.Obj(part, demo.transform, typeof(Animation));
+			Clips(ui, 0.3f, "OpenPopUp");
+			SceneBuilder.Set(anime, part, ui.transform);
+		}
+		GameObject deco = b.Obj("decoparts", demo.transform, typeof(exSprite));
+		SceneBuilder.Set(anime, "decoparts", deco.transform);
+		SceneBuilder.Set(anime, "decopartsSprite", deco.GetComponent<exSprite>());
+		SceneBuilder.Set(anime, "hand", b.Obj("hand", demo.transform).transform);
+		SceneBuilder.Set(anime, "rock", b.Obj("rock", demo.transform).transform);
+	}
+
 	// The butterfly that appears on the island is a prefab: it flies between twelve points.
 	static void Butterfly(SceneBuilder b, GameObject island)
 	{
@@ -192,6 +227,7 @@ public static partial class Scenes
 
 	static void CoreWired(SceneBuilder b, GameObject island, GameObject ui)
 	{
+		b.Root("GameController").GetComponent<GameController>().m_BalloonCat = s_BalloonCat;
 		GameObject cat = SceneBuilder.Get<GameObject>(island.transform.Find("CatController").GetComponent<CatController>(), "characterPrefab");
 		CatClips(cat);
 		// A cat is touched as TouchController checks it: tagged Chara, with a collider of its size.

@@ -90,33 +90,84 @@ public class TutorialTests
 		}
 	}
 
+	// The clerk's cat: bought on the SHOP's NYANKO shelf where the arrow points, it comes down under its balloon (a tap on it hastens it),
+	// the cat says a new cat has come and, put away, the clerk asks for the astragalus.
+	[Fact]
+	public void TheCatBoughtInTheTutorialComesUnderItsBalloon()
+	{
+		using (GameRun run = AtStep("AddCat")) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 120", "wait 1", "tap 630 115",
+				"wait 15", "tap 480 320", "wait 5", "tap 480 320", "wait 5" }).ToArray());
+			string[] order = { Says("AKINDOSPEECH3"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO", "[start] money: 500 -> 400",
+				Says("SPEECH9"), Says("AKINDOSPEECH4") };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.Equal("PurchaseAstragalus", Step(run));
+		}
+	}
+
 	// A saved main line at the given step, the order shop open.
-	static GameRun AtStep(string step)
+	static GameRun AtStep(string step, Action<JsonObject> change = null)
 	{
 		return GameRun.Saved(save => {
 			save["tutorial"]["progress"]["MainLine"] = new JsonObject { ["name"] = step, ["subState"] = 0 };
 			save["ordershop"]["opened"] = true;
+			change?.Invoke(save);
 		}, true);
 	}
 
-	// The order step: the cat's speech, a visitor walks to the counter and the arrow points at the order shop (the run goes on until it
-	// does); the visitor tapped opens the order window, over which the visitor's speech is put away by a tap.
+	// The order step, played to its end: the cat's speech, a visitor walks to the counter and the arrow points at the order shop (the run
+	// goes on until it does); the visitor tapped opens the order window under the visitor's speech, put away by a tap, then the window that
+	// explains orders over it; closed, the player's three wheat and two corn (the harvest's) fill the order, which pays, and the line goes
+	// on with the bakery.
 	[Fact]
-	public void TheOrderStepsVisitorOpensTheOrderWindowUnderItsSpeech()
+	public void TheOrderStepIsPlayedToItsEnd()
 	{
-		using (GameRun run = AtStep("Order")) {
+		using (GameRun run = AtStep("Order", save => {
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 5;
+			save["user"]["itemcount"][(int)ItemList.CORN] = 2;
+		})) {
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 20" }).ToArray(), line => {
 				Match arrow = Regex.Match(line, @"^\[start\] the tutorial points at the island, at (-?\d+) (-?\d+)");
 				if (!arrow.Success) return null;
 				int x = int.Parse(arrow.Groups[1].Value) + 180, y = int.Parse(arrow.Groups[2].Value) - 280;
-				return new[] { "tap " + x + " " + y, "wait 3", "tap 480 320", "wait 1" };
+				return new[] { "tap " + x + " " + y, "wait 3", "tap 480 320", "wait 8", "tap 780 520", "wait 3",
+					"tap 180 120", "wait 1", "tap 180 120", "wait 1", "tap 180 120", "wait 1", "tap 445 120", "wait 1", "tap 445 120", "wait 8" };
 			});
-			Assert.Contains(Says("SPEECH7"), log);
-			int order = log.IndexOf("[start] window in front: DialogShopOrder", StringComparison.Ordinal);
-			Assert.True(order >= 0, "the order window did not open");
-			Assert.True(log.IndexOf(Says("SPEECH8"), order, StringComparison.Ordinal) > 0, "no visitor's speech");
-			Assert.Contains("[start] the point is on SpeechVisitorCat(Clone)/ColliderBox", log);
-			Assert.Equal("Order", Step(run));
+			string[] order = { Says("SPEECH7"), "[start] window in front: DialogShopOrder", Says("SPEECH8"),
+				"[start] window in front: TutorialPaper (" + GameString.GetString("ORDERTUTORIALTITLE1"), "[start] money: 500 -> 530" };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.Equal("Bakery", Step(run));
+		}
+	}
+
+	// The bakery bought from the SHOP's building shelf where the clerk's arrow points goes to its preset place; a coop bought next opens the
+	// move-assist, on which the clerk tells how to move things and its window explains it; the cat's speech 10, then the bakery's
+	// building done (the debug menu's hour), the cat asks for bread and the arrow points at the bakery.
+	[Fact]
+	public void TheBakeryBoughtInTheTutorialIsBuiltAndAskedForBread()
+	{
+		using (GameRun run = AtStep("Bakery").DevelopmentBuild()) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 600 470", "wait 1", "tap 630 115",
+				"wait 3", "tap 880 570", "wait 3", "tap 120 120", "wait 1", "tap 630 115", "wait 3", "tap 480 320", "wait 8", "tap 780 520", "wait 3",
+				"tap 480 320", "wait 3", "press DebugMenu", "press Time/+1h", "wait 5", "tap 480 320", "wait 3" }).ToArray());
+			string[] order = { Says("AKINDOSPEECH8"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/BuildingShelf0/BAKERY", "[start] money: 500 -> 300",
+				Says("AKINDOSPEECH10"), "[start] window in front: TutorialPaper (" + GameString.GetString("MOVETUTORIALTITLE1"), Says("SPEECH10"), Says("SPEECH12"),
+				"[start] the tutorial points at BAKERY" };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("CreateBread", Step(run));
 		}
 	}
 
