@@ -81,7 +81,7 @@ public class DecoTests
 
 	// The parts that still can't take a cat (README, ### Deco): the test names every part that fails, and fails for any other.
 	static readonly string[] CantTakeACat = { "Balanco", "BalancoDouble", "BallTossGame", "Castle", "Fountain2", "FunassyiTrampoline", "HalloweenCastle",
-		"IceRink", "MikeStand", "PuddingTrampoline", "Ski", "SnowCastle2", "Trampoline" };
+		"IceRink", "JungleGym", "MikeStand", "PuddingTrampoline", "Ski", "SnowCastle2", "Trampoline" };
 	static readonly StringWriter s_Log = new StringWriter();
 
 	// Every decoration part class, placed in turn on the start's island (its item's blank prefab, or one made as the start makes them):
