@@ -44,22 +44,29 @@ public class DecoTests
 
 	// At level 10 the SHOP's decoration tab brings the decorations' shelves; a red bench bought there can't stand where it first comes
 	// ("ここに置こう"); dragged to an open spot, turned and decided, it is paid (the next one offered is cancelled), and cats sit on it.
-	// A tap on it calls a free cat, if one is left; a held press lifts it and it is put elsewhere, paid once, kept turned.
+	// A tap on it calls a free cat, if one is left; a held press lifts it and it is put elsewhere, paid once, kept turned. A cat that
+	// walks over the bench takes the held press: it is pressed again.
 	[Fact]
 	public void DecorationBoughtInTheShopIsPlacedTurnedAndMovedWithAHeldPress()
 	{
 		using (GameRun run = GameRun.Saved(save => { save["user"]["lv"] = 10; save["user"]["money"] = 1000; })) {
+			string[] hold = { "hold 400 280 1.5 480 380", "wait 1", "tap 330 320", "wait 2" };
+			string last = null;
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 880 570", "wait 3", "tap 260 610", "wait 2" })
 				.Concat(Enumerable.Repeat("drag 480 100 480 450", 16)).Concat(new[] { "wait 1", "tap 360 470", "wait 1", "tap 630 115", "wait 2",
 				"tap 420 230", "wait 1", "drag 520 280 600 380", "wait 1", "tap 700 270", "wait 1", "tap 500 270", "wait 2", "tap 480 270", "wait 1",
-				"tap 400 280", "wait 20", "hold 400 280 1.5 480 380", "wait 1", "tap 330 320", "wait 2" }).ToArray());
+				"tap 400 280", "wait 20", hold[0] }).ToArray(), line => {
+					bool held = last == "> " + hold[0];
+					last = line;
+					return !held ? null : line.EndsWith("/REDBENCH") ? hold.Skip(1).ToArray() : new[] { "wait 5" }.Concat(hold).ToArray();
+				});
 			Assert.Contains("the point is on UI/DialogSHOP/Shelves/ScrollObj/DecoPartShelfBase(Clone)/REDBENCH", log);
 			Assert.Contains("[start] the island says: ここに置こう", From(log, "> tap 420 230"));
 			Assert.Equal(new[] { "[start] money: 1000 -> 700" }, log.Split('\n').Where(l => l.Contains("money:")).Select(l => l.Trim()));
 			Assert.Contains(": Decoparts_Bench", From(log, "> tap 500 270"));
 			string tapped = From(log, "> tap 400 280");
 			Assert.Contains("the point is on GameController/ConnectDecoPart/REDBENCH", tapped);
-			Assert.Contains("the point is on GameController/ConnectDecoPart/REDBENCH", From(log, "> hold"));
+			Assert.Contains("the point is on GameController/ConnectDecoPart/REDBENCH", log.Substring(log.LastIndexOf("> hold")));
 			JsonObject save = run.SaveData();
 			JsonArray grid = save["map"]["grid2"]["mapIdAndExtended"].AsArray(), types = save["map"]["grid2"]["type"].AsArray();
 			Assert.Equal(new[] { 251 }, Enumerable.Range(0, grid.Count).Where(i => (int)types[i] == (int)ItemList.REDBENCH).Select(i => (int)grid[i]));
