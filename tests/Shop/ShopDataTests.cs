@@ -64,15 +64,18 @@ public class ShopDataTests
 		}
 	}
 
-	// NYANKO lies on the SHOP window's cat shelf below the animals, at the price of a fourth cat.
+	// NYANKO lies on the SHOP window's cat shelf below the animals, at the price of a fourth cat; at level 1 (three cats and the
+	// level table's one NYANKO row reached) the fourth is the last: the shelf then says it is looking for cats.
 	[Fact]
 	public void NyankoIsBoughtFromItsShelf()
 	{
 		using (GameRun run = GameRun.Saved()) {
 			string log = run.Play(Play("tap 880 570", "wait 2", "tap 780 520", "wait 1", "drag 480 100 480 450", "wait 1",
-				"tap 480 120", "wait 1", "tap 630 115", "wait 2"));
+				"tap 480 120", "wait 1", "tap 630 115", "wait 2", "tap 880 570", "wait 2"));
 			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO/ItemIcon", log);
 			Assert.Contains("[start] money: 500 -> 400", log);
+			Assert.DoesNotContain("ネコをさがし中", log.Substring(0, log.IndexOf("> tap 630 115")));
+			Assert.Contains("ネコをさがし中", log.Substring(log.LastIndexOf("> tap 880 570")));
 		}
 	}
 
