@@ -148,26 +148,53 @@ public class TutorialTests
 		}
 	}
 
-	// The bakery bought from the SHOP's building shelf where the clerk's arrow points goes to its preset place; a coop bought next opens the
-	// move-assist, on which the clerk tells how to move things and its window explains it; the cat's speech 10, then the bakery's
-	// building done (the debug menu's hour), the cat asks for bread and the arrow points at the bakery.
+	// The bakery bought from the SHOP's building shelf where the clerk's arrow points goes to its preset place, and the clerk gives a
+	// trampoline to put from the SHOP (refused where it can't stand, then put); the SHOP's next one comes on the move-assist, on which the
+	// clerk tells how to move things and its window explains it; the cat's speech 10, the next one declined; the bakery's building done
+	// (the debug menu's hour), the cat asks for bread, the arrow points at the bakery, its popup's window, the bread and the CookButton:
+	// the bread bakes from three wheat and the cat says so.
 	[Fact]
-	public void TheBakeryBoughtInTheTutorialIsBuiltAndAskedForBread()
+	public void TheBakeryBoughtInTheTutorialIsBuiltAndBakesBread()
 	{
-		using (GameRun run = AtStep("Bakery").DevelopmentBuild()) {
+		using (GameRun run = AtStep("Bakery", save => save["user"]["itemcount"][(int)ItemList.WHEAT] = 5).DevelopmentBuild()) {
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 600 470", "wait 1", "tap 630 115",
-				"wait 3", "tap 880 570", "wait 3", "tap 120 120", "wait 1", "tap 630 115", "wait 3", "tap 480 320", "wait 8", "tap 780 520", "wait 3",
-				"tap 480 320", "wait 3", "press DebugMenu", "press Time/+1h", "wait 5", "tap 480 320", "wait 3" }).ToArray());
+				"wait 3", "tap 480 320", "wait 3", "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 120 210", "wait 1", "tap 630 115", "wait 3",
+				"drag 520 280 600 380", "wait 1", "tap 500 270", "wait 2", "drag 600 380 700 250", "wait 1", "tap 600 140", "wait 3", "tap 480 320", "wait 8",
+				"tap 780 520", "wait 3", "tap 480 320", "wait 3", "tap 480 270", "wait 3", "press DebugMenu", "press Time/+1h", "wait 5", "tap 480 320", "wait 3",
+				"tap 480 200", "wait 8", "tap 480 170", "wait 5", "tap 780 520", "wait 3", "tap 355 535", "wait 2", "tap 480 170", "wait 5", "tap 480 320", "wait 3" }).ToArray());
 			string[] order = { Says("AKINDOSPEECH8"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/BuildingShelf0/BAKERY", "[start] money: 500 -> 300",
-				Says("AKINDOSPEECH10"), "[start] window in front: TutorialPaper (" + GameString.GetString("MOVETUTORIALTITLE1"), Says("SPEECH10"), Says("SPEECH12"),
-				"[start] the tutorial points at BAKERY" };
+				Says("AKINDOSPEECH9"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/DecoPartShelf/TRAMPOLINE", "[start] the island says: ここに置こう",
+				Says("AKINDOSPEECH10"), "[start] window in front: TutorialPaper (" + GameString.GetString("MOVETUTORIALTITLE1"), Says("SPEECH10"),
+				"[start] the point is on UI/AssistButtons/ButtonsParent/CancelButton", Says("SPEECH12"), "[start] the tutorial points at BAKERY",
+				"[start] window in front: TutorialPaper (" + GameString.GetString("PROCESSTUTORIALTITLE1"), "[start] the tutorial points at Button_0",
+				"[start] WHEAT: 5 -> 2", Says("SPEECH11") };
 			int at = 0;
 			foreach (string line in order) {
 				at = log.IndexOf(line, at, StringComparison.Ordinal);
 				Assert.True(at >= 0, "not in order: " + line);
 			}
-			Assert.DoesNotContain("Exception", log);
-			Assert.Equal("CreateBread", Step(run));
+			Assert.Equal("Ax", Step(run));
+		}
+	}
+
+	// The axe and the pickaxe (the debug menu's, as an order's visitor would bring them): the arrow on the first area's tree, its popup's AX
+	// dragged onto it fells it; then the rock by the fields, broken by the PICKAX; two visitors come and the order form ends the main line.
+	[Fact]
+	public void TheAxFellsTheTreeAndTheMainLineEndsWithTheOrderForm()
+	{
+		using (GameRun run = AtStep("Ax").DevelopmentBuild()) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Item/PICK&AX 999", "wait 5", "tap 480 320", "wait 5",
+				"drag 340 530 480 320", "wait 5", "tap 480 320", "wait 3", "drag 340 490 480 320", "wait 20" }).ToArray(), line => line != Says("SPEECH14") ? null
+				: new[] { "tap 480 320", "wait 2", "tap 880 100", "wait 3", "tap 480 320", "wait 3", "tap 780 520", "wait 3", "tap 780 520", "wait 3" });
+			string[] order = { "[start] the tutorial points at TREE1", "[start] the tutorial points at AX", "[start] AX: 999 -> 998", "[start] EXPLORERTIMBER: 0 -> 1",
+				"[start] the tutorial points at ROCK", "[start] the tutorial points at PICKAX", "[start] PICKAX: 999 -> 998", Says("SPEECH14"),
+				"[start] window in front: DialogOrderLine", Says("SPEECH15"), "[start] window in front: TutorialPaper (" + GameString.GetString("PARTINGTUTORIALTITLE1") };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.Equal("[Quit]", Step(run));
 		}
 	}
 

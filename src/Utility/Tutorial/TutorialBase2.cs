@@ -357,6 +357,7 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 	// チュートリアルを中止する
 	protected void QuitTutorial()
 	{
+		if (quit) return;
 		StopAllCoroutines();
 
 		_Clear();

@@ -211,7 +211,7 @@ public static class TutorialUtility
 
 		if (!GetIsExtends(id)) return false;
 		if (obj.m_MapId != 229) return false;
-		if (MapController.m_MapGrid[id].m_ObjectType != 38) return false;
+		if (MapController.m_MapGrid[id].m_ObjectType != (int)ItemList.ROCK) return false;
 
 		return true;
 	}
@@ -238,7 +238,7 @@ public static class TutorialUtility
 
 		if (!GetIsExtends(id)) return false;
 		if (obj.m_MapId != 226) return false;
-		if (MapController.m_MapGrid[id].m_ObjectType != 40) return false;
+		if (MapController.m_MapGrid[id].m_ObjectType != (int)ItemList.TREE1) return false;
 
 		return true;
 	}
