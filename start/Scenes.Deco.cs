@@ -50,6 +50,8 @@ public static partial class Scenes
 		+ " DeptSpring:m_FrontAnimation.defaultAnimation=Spring,m_BackAnimation.defaultAnimation=Spring Joyanokane:animations.clip=Bell"
 		+ " EatBesideTable:m_Foods.EatAnimNames=Eat0/Eat1/Eat2/Eat3"
 		+ " Balanco:BalancoView.sitObjectDefs.spriteNames=Sit0/Sit1 BalancoDouble:BalancoViewDouble.sitObjectDefs.spriteNames=Sit0/Sit1"
+		// A fountain's cat goes from point to point (each point's moveRatio) until it is on one where it ends (exit).
+		+ " Fountain2:movePoints.exit=false|true"
 		+ " Slide:maxUseCount=1 SnowSlide2:maxUseCount=1 BigMushroom:animeTypes=Sit/Sleeping VictoryStand:types=Toss/Second/Third/Audience/Audience"
 		+ " TrainMini:defs.imageName=/,defs.charaAnime=SitSide_WithoutTail CoffeeCup:defs.imageName=/,defs.charaAnime=SitSide_WithoutTail"
 		// A big wheel's gondola is boarded at -100..-90 degrees and left at 260..265 (a lap on): one there, one across.
@@ -263,7 +265,9 @@ public static partial class Scenes
 		object made = f != null ? f.GetValue(target) : property.GetValue(target);
 		if (p + 1 < path.Length) {
 			if (made == null && typeof(Component).IsAssignableFrom(type)) made = Piece(path[p], at).AddComponent(type);
-			foreach (object item in made as IList ?? new[] { made }) Value(item, at, path, p + 1, value);
+			// Values apart by '|' go to the elements of a list on the way in turn.
+			IList items = made as IList ?? new[] { made };
+			for (int n = 0; n < items.Count; n++) Value(items[n], at, path, p + 1, value.Split('|')[n % value.Split('|').Length]);
 		} else made = Typed(type, value.Split('/'), target);
 		if (f != null) f.SetValue(target, made);
 		else property.SetValue(target, made);
@@ -351,6 +355,12 @@ public static partial class Scenes
 		anime.shadow = cat.transform.Find("Shadow").gameObject;
 		// Its reflection on the salt flat's water mirror (CharacterState_Decoparts_SalarDeUyuni).
 		b.Obj("Reflection", cat.transform, typeof(exSprite));
+		// Its throw in the ball toss game lets the ball go at the clip's first frame (CharacterState_Decoparts_BallTossGame: CALLBACK_INFO(0)):
+		// as the clip's art does, the frame sends AnimeEvent with its number.
+		exSpriteAnimClip toss = new exSpriteAnimClip { name = "tamaire_body" };
+		toss.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
+		toss.eventInfos.Add(new ex2D.exEventInfo { time = 0f, methodName = "AnimeEvent", param = 0 });
+		cat.GetComponent<exSpriteAnimation>().animations.Add(toss);
 		// Its eyelids, nail and stamping dust, which the parts' animations show.
 		b.Wire(anime, cat.transform, 1);
 	}

@@ -106,7 +106,8 @@ namespace UnityEngine
 				result = dst;
 				return true;
 			}
-			if (type.IsSerializable && !(v is Delegate))
+			// Unity copies no dictionary.
+			if (type.IsSerializable && !(v is Delegate) && !(v is IDictionary))
 			{
 				object dst = RuntimeHelpers.GetUninitializedObject(type);
 				map[v] = dst;

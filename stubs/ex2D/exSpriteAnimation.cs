@@ -19,9 +19,11 @@ public class exSpriteAnimation : MonoBehaviour
 
 	exSprite sprite { get { return GetComponent<exSprite>(); } }
 
+	// A clip of no name (the cats' CharaAnime.None) is none, as a name that no clip has.
 	public exSpriteAnimState GetAnimation(string name)
 	{
 		exSpriteAnimState state;
+		if (name == null) return null;
 		if (m_States.TryGetValue(name, out state)) return state;
 		exSpriteAnimClip clip = animations.Find(c => c != null && c.name == name);
 		if (clip == null) return null;
