@@ -208,6 +208,11 @@ public static partial class Scenes
 		SceneBuilder.Set(butterfly, "m_EntryPoints", points);
 		SceneBuilder.Set(butterfly, "m_TurnPoints", points);
 		SceneBuilder.Set(butterfly, "m_WingColorSamples", new List<Color> { Color.white });
+		// It flies as its Sprite (the base that the tutorial's arrow follows), and is touched by its own collider (FieldAnimal).
+		SceneBuilder.Set(butterfly, "m_BaseTransform", butterfly.transform.Find("Sprite") ?? b.Obj("Sprite", butterfly.transform).transform);
+		butterfly.tag = "FieldAnimal";
+		butterfly.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		SceneBuilder.Set(butterfly, "m_Collider", butterfly.GetComponent<BoxCollider>());
 		island.transform.Find("AnimalController").GetComponent<AnimalController>().m_Butterfly = butterfly;
 	}
 
