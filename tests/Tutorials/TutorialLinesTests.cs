@@ -38,6 +38,17 @@ public class TutorialLinesTests
 		});
 	}
 
+	// An item placed on the island at a map id, in the save's placed items (kept in the order of their map ids).
+	static void Place(JsonObject save, int map, ItemList item)
+	{
+		JsonObject grid = save["map"]["grid2"].AsObject();
+		JsonArray ids = grid["mapIdAndExtended"].AsArray();
+		int at = 0;
+		while (at < ids.Count && Math.Abs((int)ids[at]) < map) at++;
+		ids.Insert(at, map);
+		grid["type"].AsArray().Insert(at, (int)item);
+	}
+
 	static string Step(GameRun run, string line)
 	{
 		JsonNode step = run.SaveData()["tutorial"]["progress"][line];
@@ -100,19 +111,15 @@ public class TutorialLinesTests
 	}
 
 	// At level 25 with two flower beds: the clerk's flower speech, ten spring seeds given, the arrow on a bed; the bed's seed popup and
-	// a seed sown show the seeds' window, whose close ends the step.
+	// a seed sown show the seeds' window, whose close ends the step. With a red rose and a florist (map 250), the next launch brings the
+	// rose's visitor (order 6004), the florist's speech, whose popup opened goes on to the butterfly's, and the butterfly tapped on its bed
+	// gives seeds and ends the line.
 	[Fact]
-	public void TheFlowerLineGivesSeedsAndEndsWhenOneIsSown()
+	public void TheFlowerLineGivesSeedsAndEndsWhenTheButterflyIsTapped()
 	{
 		using (GameRun run = Only("FlowerLine", 25, save => {
-			JsonObject grid = save["map"]["grid2"].AsObject();
-			foreach (int map in new[] { 220, 280 }) {
-				JsonArray ids = grid["mapIdAndExtended"].AsArray();
-				int at = 0;
-				while (at < ids.Count && Math.Abs((int)ids[at]) < map) at++;
-				ids.Insert(at, map);
-				grid["type"].AsArray().Insert(at, (int)ItemList.FLOWERBED);
-			}
+			Place(save, 220, ItemList.FLOWERBED);
+			Place(save, 280, ItemList.FLOWERBED);
 		})) {
 			string log = run.Play(Play("wait 3", "tap 480 320", "wait 3", "tap 480 320", "wait 3", "tap 520 360", "wait 2",
 				"drag 420 491 520 176", "wait 8", "tap 780 520", "wait 3"));
@@ -120,8 +127,24 @@ public class TutorialLinesTests
 			Assert.Contains("[start] FLORISTSEEDSPRINGNORMAL: 0 -> 10", log);
 			Assert.Contains("[start] the tutorial points at FLOWERBED", log);
 			Assert.Contains("[start] window in front: TutorialPaper (" + GameString.GetString("FLOWERSEEDTUTORIALTITLE2"), log);
-			Assert.DoesNotContain("Exception", log);
 			Assert.Equal("FlowerOrder/0", Step(run, "FlowerLine"));
+
+			run.Edit(save => {
+				Place(save, 250, ItemList.FLORIST);
+				save["facility"]["time"].AsArray().Add("23,0,False,0");
+				save["user"]["itemcount"][(int)ItemList.FLORISTROSERED] = 1;
+				// The rose's visitor waits for a free place at the counter: the first launch's visitors are gone.
+				save["ordershop"]["visitor_data"] = new JsonArray();
+			});
+			log = run.Play(Play("wait 3", "tap 480 320", "wait 15", "tap 480 320", "wait 2", "tap 600 400", "wait 2", "tap 480 320", "wait 4",
+				"tap 480 320", "wait 8", "tap 780 520", "wait 4", "tap 520 440", "wait 6", "tap 480 320", "wait 2"));
+			Assert.Contains(Says("SPEECH28"), log);
+			Assert.Contains(Says("AKINDOSPEECH33"), log);
+			Assert.Contains(Says("SPEECH29"), log);
+			Assert.Contains("[start] the point is on Game/AnimalController/ButterflyBox/Butterfly(Clone)", log);
+			Assert.Contains(Says("AKINDOSPEECH31"), log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.StartsWith("[Quit]/", Step(run, "FlowerLine"));
 		}
 	}
 
