@@ -148,6 +148,28 @@ public class TutorialLinesTests
 		}
 	}
 
+	// At level 9 the clerk asks for a banana tree: the SHOP's tree shelf (two scrolls down) holds it under the arrow; bought and placed, the
+	// watering's window and the arrow on the tree, kept across a restart; its popup's watering can dragged onto it ends the line.
+	[Fact]
+	public void TheBananaLineEndsWhenTheBoughtTreeIsWatered()
+	{
+		using (GameRun run = Only("BananaLine", 9, save => save["user"]["money"] = 2000)) {
+			string log = run.Play(Play("wait 3", "tap 480 320", "wait 2", "tap 880 570", "wait 4", "drag 480 100 480 450", "wait 2",
+				"drag 480 100 480 450", "wait 2", "tap 120 190", "wait 1", "tap 630 115", "wait 2", "drag 520 280 600 380", "wait 1", "tap 500 270",
+				"wait 14", "tap 780 520", "wait 3"));
+			Assert.Contains(Says("AKINDOSPEECHTREE1"), log);
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/TreeShelf/BANANATREE/ItemIcon", log);
+			Assert.Contains("[start] money: 2000 -> 1900", log);
+			Assert.Contains("[start] window in front: TutorialPaper (" + GameString.GetString("WATERINGTUTORIALTITLE1"), log);
+			Assert.Equal("BananaWatering/2", Step(run, "BananaLine"));
+
+			log = run.Play(Play("wait 3", "tap 600 350", "wait 1.5", "drag 450 508 600 330", "wait 5"));
+			Assert.Contains("[start] the tutorial points at WateringCan", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.StartsWith("[Quit]/", Step(run, "BananaLine"));
+		}
+	}
+
 	// At level 2 the animals' line shows the harvest's window; once closed, its arrow goes from one grown field of the first four to the
 	// next as each is harvested, and the fourth ends the step: the line goes on to the chickens' feed.
 	[Fact]
