@@ -13,8 +13,11 @@ public static partial class Scenes
 		GameObject locater = b.Obj("ExplorerLocater", island.transform);
 		locater.transform.position = CavePosition;
 		// The cave: touching it opens the scoop popup, or shows how far the explorer is, or gives the finds.
-		GameObject cave = b.Obj("ExplorerCave", locater.transform, typeof(BoxCollider), typeof(ExplorerManager));
+		GameObject cave = b.Obj("ExplorerCave", locater.transform, typeof(BoxCollider), typeof(ExplorerManager), typeof(Animation));
 		cave.tag = "GameObject";
+		// Its default clip plays as the explorer comes out of it, and the clip of that name and "_Off" after (CharacterState_Explorer).
+		cave.animation.clip = new AnimationClip { name = "ExplorerCave", length = 1f };
+		Clips(cave, 1f, "ExplorerCave_Off");
 		cave.GetComponent<BoxCollider>().size = new Vector3(5f, 4f, 1f);
 		ExplorerManager explorer = cave.GetComponent<ExplorerManager>();
 		explorer.m_SandbagParent = b.Obj("SandbagParent", b.Obj("box", b.Obj("cave", cave.transform).transform).transform, typeof(Animation));

@@ -170,6 +170,38 @@ public class TutorialLinesTests
 		}
 	}
 
+	// At level 35 with the bridge the clerk sends the player to the broken cave: its window pays the rebuilding; an hour later the scoop
+	// given, the camera on the cave, the scoop sent exploring and, an hour on (the debug menu's clock), the finds taken bring the
+	// jewelry studio's speech and the arrow on the SHOP, where the line waits for a JEWELRYSTUDIO that no shelf sells.
+	[Fact]
+	public void TheExplorerLineRebuildsTheCaveAndSendsTheScoop()
+	{
+		using (GameRun run = Only("ExplorerLine", 35, save => {
+			save["user"]["money"] = 20000;
+			save["map"]["extend_area"] = new JsonArray(20);
+		}).DevelopmentBuild()) {
+			string log = run.Play(Play("wait 3", "tap 480 320", "wait 4", "drag 700 500 100 100", "wait 1", "drag 700 500 100 100", "wait 3",
+				"tap 340 40", "wait 2", "tap 480 170", "wait 3"));
+			Assert.Contains(Says("AKINDOSPEECH34"), log);
+			Assert.Contains("[start] money: 20000 -> 10000", log);
+			Assert.Equal("LetsExplorer/3", Step(run, "ExplorerLine"));
+
+			run.Edit(save => save["explorer"]["brokenInfo"]["extendStartTime"] = (DateTime.Now.Ticks - TimeSpan.FromHours(2).Ticks).ToString());
+			log = run.Play(Play("wait 3", "tap 480 320", "wait 4"));
+			Assert.Contains("[start] EXPLORERSCOOP: 0 -> 1", log);
+			Assert.Equal("LetsExplorer/6", Step(run, "ExplorerLine"));
+
+			log = run.Play(Play("wait 3", "tap 480 355", "wait 2", "tap 380 368", "wait 10", "press DebugMenu", "wait 1", "press Time/+1h", "wait 5",
+				"tap 480 355", "wait 3", "tap 780 520", "wait 4", "tap 480 320", "wait 4"));
+			Assert.Contains("[start] EXPLORERSCOOP: 1 -> 0", log);
+			Assert.Contains("[start] window in front: DialogExplorerItem", log);
+			Assert.Contains(Says("AKINDOSPEECH36"), log);
+			Assert.Contains("[start] the tutorial points at SHOP", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("LetsExplorer/11", Step(run, "ExplorerLine"));
+		}
+	}
+
 	// At level 2 the animals' line shows the harvest's window; once closed, its arrow goes from one grown field of the first four to the
 	// next as each is harvested, and the fourth ends the step: the line goes on to the chickens' feed.
 	[Fact]
