@@ -11,19 +11,15 @@ using Xunit;
 [Collection("Engine")]
 public class FishingTutorialTests
 {
+	// GameString reads the resources that TutorialTests points at.
 	static FishingTutorialTests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
-	}
-
-	static string SrcDir([CallerFilePath] string path = "")
-	{
-		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src"));
+		RuntimeHelpers.RunClassConstructor(typeof(TutorialTests).TypeHandle);
 	}
 
 	static string Says(string key)
 	{
-		return "[start] the tutorial says: " + GameString.GetString(key, false, true).Replace("\n", " ");
+		return TutorialTests.Says(key);
 	}
 
 	static string Window(string title)

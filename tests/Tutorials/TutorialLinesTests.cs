@@ -10,29 +10,22 @@ using Xunit;
 [Collection("Engine")]
 public class TutorialLinesTests
 {
+	// GameString reads the resources that TutorialTests points at.
 	static TutorialLinesTests()
 	{
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(SrcDir(), "Resources"));
-	}
-
-	static string SrcDir([CallerFilePath] string path = "")
-	{
-		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", "..", "src"));
+		RuntimeHelpers.RunClassConstructor(typeof(TutorialTests).TypeHandle);
 	}
 
 	static string Says(string key)
 	{
-		return "[start] the tutorial says: " + GameString.GetString(key, false, true).Replace("\n", " ");
+		return TutorialTests.Says(key);
 	}
 
 	// A saved island at the level given, where only the line named runs, from its first step: the other lines are past, as the main line is.
 	static GameRun Only(string line, int level, Action<JsonObject> change = null)
 	{
 		return GameRun.Saved(save => {
-			JsonObject progress = save["tutorial"]["progress"].AsObject();
-			foreach (string name in progress.Select(p => p.Key).ToArray())
-				progress[name] = new JsonObject { ["name"] = "[Quit]", ["subState"] = -1 };
-			progress.Remove(line);
+			save["tutorial"]["progress"].AsObject().Remove(line);
 			save["user"]["lv"] = level;
 			change?.Invoke(save);
 		});

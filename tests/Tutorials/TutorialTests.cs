@@ -22,7 +22,7 @@ public class TutorialTests
 	}
 
 	// What the tutorial's cat says, as the start prints it.
-	static string Says(string key)
+	internal static string Says(string key)
 	{
 		return "[start] the tutorial says: " + GameString.GetString(key, false, true).Replace("\n", " ");
 	}
