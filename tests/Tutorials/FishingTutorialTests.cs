@@ -1,6 +1,6 @@
 // The fishing tutorial's lines and the Funassyi line as a player goes through them from the start: LetsFishing from the broken point
 // to the first cast, its progress kept across a restart; the lost bait's line, which waits for LetsFishing, to the bait factory's
-// first bait; the Funassyi line, locked below its level, through its speeches to its end.
+// first bait; the Funassyi line, locked below its level, through its speeches to its end; the golden fish line to the golden fish caught.
 using System;
 using System.IO;
 using System.Linq;
@@ -129,6 +129,27 @@ public class FishingTutorialTests
 			log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3" }).Concat(taps).ToArray());
 			Expect(log, Says("FUNASSYISPEECH1"), Says("SPEECH37"), Says("FUNASSYISPEECH2"), Says("SPEECH38"), Says("FUNASSYISPEECH15"), Says("SPEECH53"));
 			Assert.Equal("[Quit]", (string)Progress(run, "Funassyi")["name"]);
+		}
+	}
+
+	// At fishing level 2 with 15 experience the line turns the sea golden: the bait brings golden fish, and the one caught ends it.
+	[Fact]
+	public void TheGoldenFishLineEndsWithTheGoldenFishCaught()
+	{
+		using (GameRun run = Level30(save => {
+			Open(save, "FishingGoldenFish");
+			save["fishing"]["brokenInfo"]["hasExtended"] = true;
+			save["fishing"]["level"] = 2;
+			save["fishing"]["exp"] = 15;
+			save["fishing"]["useRod"] = "FISHROD1";
+			save["fishing"]["rod"]["FISHROD1"] = new JsonObject { ["isBuy"] = true, ["count"] = 5, ["hasTapped"] = true, ["time"] = "" };
+			save["user"]["itemcount"][(int)ItemList.FISHBAIT1] = 2;
+		})) {
+			string[] fight = Enumerable.Range(0, 60).SelectMany(i => new[] { "tap 480 320", "wait 0.4" }).ToArray();
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 10", "tap 234 222", "wait 5" })
+				.Concat(fight).Concat(new[] { "wait 3", "tap 680 70", "wait 5" }).ToArray());
+			Expect(log, "[start] FISHBAIT1: 2 -> 1", "[start] FISHFISHGOLD1: 0 -> 1");
+			Assert.Equal("[Quit]", (string)Progress(run, "FishingGoldenFish")["name"]);
 		}
 	}
 }
