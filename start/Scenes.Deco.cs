@@ -267,7 +267,8 @@ public static partial class Scenes
 			if (made == null && typeof(Component).IsAssignableFrom(type)) made = Piece(path[p], at).AddComponent(type);
 			// Values apart by '|' go to the elements of a list on the way in turn.
 			IList items = made as IList ?? new[] { made };
-			for (int n = 0; n < items.Count; n++) Value(items[n], at, path, p + 1, value.Split('|')[n % value.Split('|').Length]);
+			string[] values = value.Split('|');
+			for (int n = 0; n < items.Count; n++) Value(items[n], at, path, p + 1, values[n % values.Length]);
 		} else made = Typed(type, value.Split('/'), target);
 		if (f != null) f.SetValue(target, made);
 		else property.SetValue(target, made);
