@@ -356,12 +356,8 @@ public static partial class Scenes
 		anime.shadow = cat.transform.Find("Shadow").gameObject;
 		// Its reflection on the salt flat's water mirror (CharacterState_Decoparts_SalarDeUyuni).
 		b.Obj("Reflection", cat.transform, typeof(exSprite));
-		// Its throw in the ball toss game lets the ball go at the clip's first frame (CharacterState_Decoparts_BallTossGame: CALLBACK_INFO(0)):
-		// as the clip's art does, the frame sends AnimeEvent with its number.
-		exSpriteAnimClip toss = new exSpriteAnimClip { name = "tamaire_body" };
-		toss.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
-		toss.eventInfos.Add(new ex2D.exEventInfo { time = 0f, methodName = "AnimeEvent", param = 0 });
-		cat.GetComponent<exSpriteAnimation>().animations.Add(toss);
+		// Its throw in the ball toss game lets the ball go at the clip's first frame (CharacterState_Decoparts_BallTossGame: CALLBACK_INFO(0)).
+		cat.GetComponent<exSpriteAnimation>().animations.Add(EventClip("tamaire_body", 1, 0.2f));
 		// Its eyelids, nail and stamping dust, which the parts' animations show.
 		b.Wire(anime, cat.transform, 1);
 	}

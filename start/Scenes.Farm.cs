@@ -240,15 +240,10 @@ public static partial class Scenes
 			((GameObject)Resources.Load(name)).GetComponent<ObstacleTreeManager>().m_ExplorerTimberPrefab.m_AnimeManager.m_UICropObj = crop;
 	}
 
-	// The cat's pickaxe clip ("destroy") strikes the rock at its sixth frame: as the clip's art does, each frame sends AnimeEvent with its number.
+	// The cat's pickaxe clip ("destroy") strikes the rock at its sixth frame.
 	static void PickaxClip(CatController cats)
 	{
-		exSpriteAnimClip clip = new exSpriteAnimClip { name = "destroy" };
-		for (int i = 0; i < 7; i++) {
-			clip.frameInfos.Add(new ex2D.exFrameInfo { length = 0.1f });
-			clip.eventInfos.Add(new ex2D.exEventInfo { time = 0.1f * i, methodName = "AnimeEvent", param = i });
-		}
-		SceneBuilder.Get<GameObject>(cats, "characterPrefab").GetComponent<exSpriteAnimation>().animations.Add(clip);
+		SceneBuilder.Get<GameObject>(cats, "characterPrefab").GetComponent<exSpriteAnimation>().animations.Add(EventClip("destroy", 7, 0.1f));
 	}
 
 	// The signboards where the island is extended (MapController.m_KanbanList, by signboard id; the bridge's is 4), the broken bridge and

@@ -341,12 +341,7 @@ public static partial class Scenes
 		cat.GetComponent<CharacterAnimeManager>();
 		b.Wire(cat.GetComponent<Character>(), cat.transform, 1);
 		b.Obj("FishingRod", cat.transform);
-		exSpriteAnimClip cast = new exSpriteAnimClip { name = "FishingStart" };
-		for (int frame = 0; frame < 6; frame++) {
-			cast.frameInfos.Add(new ex2D.exFrameInfo { length = 0.1f });
-			cast.eventInfos.Add(new ex2D.exEventInfo { time = frame * 0.1f, methodName = "AnimeEvent", param = frame });
-		}
-		cat.GetComponent<exSpriteAnimation>().animations.Insert(0, cast);
+		cat.GetComponent<exSpriteAnimation>().animations.Insert(0, EventClip("FishingStart", 6, 0.1f));
 	}
 
 	// A field that the scene leaves empty and the wiring filled: emptied again, its blank object gone.

@@ -27,6 +27,17 @@ public static partial class Scenes
 		foreach (string name in names) go.GetComponent<Animation>().AddClip(new AnimationClip { name = name, length = seconds }, name);
 	}
 
+	// A cat's ex2D clip of frames of the given seconds: as the clip's art does, each frame sends AnimeEvent with its number.
+	static exSpriteAnimClip EventClip(string name, int frames, float seconds)
+	{
+		exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
+		for (int frame = 0; frame < frames; frame++) {
+			clip.frameInfos.Add(new ex2D.exFrameInfo { length = seconds });
+			clip.eventInfos.Add(new ex2D.exEventInfo { time = frame * seconds, methodName = "AnimeEvent", param = frame });
+		}
+		return clip;
+	}
+
 	// The item prefabs (Resources/<ItemList name>) are blank, but touched as the game's objects are: tagged, with a collider of a tile's size,
 	// and holding the classes of their kind only, as SceneBuilder.Kind keeps them (a field its FieldManager, a bench no ProcessingFacilityManager).
 	static void ItemPrefabs()
