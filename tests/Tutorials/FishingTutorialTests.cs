@@ -1,6 +1,7 @@
 // The fishing tutorial's lines and the Funassyi line as a player goes through them from the start: LetsFishing from the broken point
 // to the first cast, its progress kept across a restart; the lost bait's line, which waits for LetsFishing, to the bait factory's
-// first bait; the Funassyi line, locked below its level, through its speeches to its end; the golden fish line to the golden fish caught.
+// first bait; the Funassyi line, locked below its level, through its speeches to its end; the golden fish line to the golden fish caught;
+// the fish order line from a catch to its customer's order filled.
 using System;
 using System.IO;
 using System.Linq;
@@ -48,6 +49,14 @@ public class FishingTutorialTests
 		});
 	}
 
+	// The fishing point rebuilt, FISHROD1 equipped with five uses left.
+	static void Rebuilt(JsonObject save)
+	{
+		save["fishing"]["brokenInfo"]["hasExtended"] = true;
+		save["fishing"]["useRod"] = "FISHROD1";
+		save["fishing"]["rod"]["FISHROD1"] = new JsonObject { ["isBuy"] = true, ["count"] = 5, ["hasTapped"] = true, ["time"] = "" };
+	}
+
 	static void Expect(string log, params string[] order)
 	{
 		int at = 0;
@@ -93,9 +102,7 @@ public class FishingTutorialTests
 	{
 		using (GameRun run = Level30(save => {
 			Open(save, "FishingLostBait");
-			save["fishing"]["brokenInfo"]["hasExtended"] = true;
-			save["fishing"]["useRod"] = "FISHROD1";
-			save["fishing"]["rod"]["FISHROD1"] = new JsonObject { ["isBuy"] = true, ["count"] = 5, ["hasTapped"] = true, ["time"] = "" };
+			Rebuilt(save);
 			save["user"]["itemcount"][(int)ItemList.FISHBAIT1] = 0;
 			save["user"]["itemcount"][(int)ItemList.WHEAT] = 5;
 		})) {
@@ -134,11 +141,9 @@ public class FishingTutorialTests
 	{
 		using (GameRun run = Level30(save => {
 			Open(save, "FishingGoldenFish");
-			save["fishing"]["brokenInfo"]["hasExtended"] = true;
+			Rebuilt(save);
 			save["fishing"]["level"] = 2;
 			save["fishing"]["exp"] = 15;
-			save["fishing"]["useRod"] = "FISHROD1";
-			save["fishing"]["rod"]["FISHROD1"] = new JsonObject { ["isBuy"] = true, ["count"] = 5, ["hasTapped"] = true, ["time"] = "" };
 			save["user"]["itemcount"][(int)ItemList.FISHBAIT1] = 2;
 		})) {
 			string[] fight = Enumerable.Range(0, 60).SelectMany(i => new[] { "tap 480 320", "wait 0.4" }).ToArray();
@@ -146,6 +151,27 @@ public class FishingTutorialTests
 				.Concat(fight).Concat(new[] { "wait 3", "tap 680 70", "wait 5" }).ToArray());
 			Expect(log, "[start] FISHBAIT1: 2 -> 1", "[start] FISHFISHGOLD1: 0 -> 1");
 			Assert.Equal("[Quit]", (string)Progress(run, "FishingGoldenFish")["name"]);
+		}
+	}
+
+	// With the fish of order 3750 kept, the next catch brings the clerk's speech and the customer; the order window's three fish fill the
+	// order, which ends the line (FishingOrderComplete).
+	[Fact]
+	public void TheFishOrderLineEndsWithTheCustomersOrderFilled()
+	{
+		using (GameRun run = Level30(save => {
+			Open(save, "FishingOrder");
+			Rebuilt(save);
+			save["fishing"]["level"] = 2;
+			foreach (ItemList item in new[] { ItemList.FISHBAIT1, ItemList.FISHFISHHAKOFUGU, ItemList.FISHFISHSABA, ItemList.FISHFISHKATAKUCHIIWASHI })
+				save["user"]["itemcount"][(int)item] = 1;
+		})) {
+			string[] fight = Enumerable.Range(0, 40).SelectMany(i => new[] { "tap 480 320", "wait 0.5" }).ToArray();
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 10", "tap 234 222", "wait 12" }).ToArray(),
+				line => line != "[start] FISHBAIT1: 1 -> 0" ? null : fight.Concat(new[] { "wait 3", "tap 680 70", "wait 8", "tap 480 320", "wait 20",
+				"tap 180 120", "wait 1", "tap 380 120", "wait 1", "tap 580 120", "wait 8" }).ToArray());
+			Expect(log, Says("SPEECH25"), "[start] window in front: DialogShopOrder", "[start] FISHFISHHAKOFUGU: 1 -> 0", "[start] money: 500 -> ");
+			Assert.Equal("[Quit]", (string)Progress(run, "FishingOrder")["name"]);
 		}
 	}
 }
