@@ -28,8 +28,9 @@ public static partial class Scenes
 	const string PartCounts = "Rickhaw:3 HouseWithWindow:5 HouseWithWindow2:3 JapaneseCastle:4 JapaneseCastle2:4 FrenchShop:5 HouseWithRide:4 TallHouse:4"
 		+ " EatOnBench.Dangos:3 Balanco.cords:4 Balanco.cordAnchorOffsets:4 BalancoDouble.cords:4 BalancoDouble.cordAnchorOffsets:4"
 		+ " JungleGym:8 JungleGym.m_Walks:1 JungleGym.m_SitParams:6 JungleGym.m_Sleeps:1"
-		// The ski lift's stops: the cat boards at stop 10 and leaves the lift at 16, 0 to 7 (CharacterState_Decoparts_Ski), the lift's end at 8.
-		+ " Turret2:7 VictoryStand:5 Canvas:3 Ski:17";
+		// The ski lift's stops: the cat boards at stop 10 and leaves the lift at 16, 0 to 7 (CharacterState_Decoparts_Ski), the lift's end at 8;
+		// the ski's wears (changeClothes' Index 0 to 2) and a run's points: where it lands, one skied, where it ends.
+		+ " Turret2:7 VictoryStand:5 Canvas:3 Ski.liftPoints:17 Ski:3";
 	static string s_Part;
 	// The parts made of moving pieces that they find among their children: "Part:path/Piece*count".
 	// "Part:path/Piece*count(child,child)".
@@ -56,10 +57,11 @@ public static partial class Scenes
 		+ " TrainMini:defs.imageName=/,defs.charaAnime=SitSide_WithoutTail CoffeeCup:defs.imageName=/,defs.charaAnime=SitSide_WithoutTail"
 		// A big wheel's gondola is boarded at -100..-90 degrees and left at 260..265 (a lap on): one there, one across.
 		+ " Ferris:FerrisView.gondolaPositionAngle=-95/85 DeptFerris:DeptFerrisView.gondolaPositionAngle=-95/85"
-		// A ski run's points are skied (SkiLeft), the wears' twelve runs alike.
+		// A ski run's points are skied (SkiLeft), the wears' twelve runs alike; its lifts move from stop to stop and stop there a fifth of a
+		// second each, a ride of a few seconds.
 		+ " Ski:spurRoute01_01" + Skied + "spurRoute01_02" + Skied + "spurRoute01_03" + Skied + "spurRoute01_04" + Skied + "spurRoute02_01" + Skied
 		+ "spurRoute02_02" + Skied + "spurRoute02_03" + Skied + "spurRoute02_04" + Skied + "spurRoute03_01" + Skied + "spurRoute03_02" + Skied
-		+ "spurRoute03_03" + Skied + "spurRoute03_04.AnimeKind=SkiLeft";
+		+ "spurRoute03_03" + Skied + "spurRoute03_04" + Skied + "changeClothes.Index=0|1|2,skiLift.moveTime=0.2,skiLift.stopTime=0.2";
 	const string Skied = ".AnimeKind=SkiLeft,";
 	// The clips that a part's own Animation plays by name, "Part:Clip>Event,Clip", with the events that they send to the part.
 	const string PartAnimations = "Fujisan:SunlizeStart>OnAppearSun,SunlizeEnd>OnHidSun,SunlizeToDefault Turret2:TurretMove";
