@@ -10,7 +10,7 @@ public static partial class Scenes
 		"m_SpeechSailorCatNoImg", "m_SpeechFunassyi" };
 	// The tutorial's lines (Resources/Tutorial/<Line>), each a TutorialLine on the controller's object; "Line:friend" runs on a friend's
 	// island too (TutorialLine.IsEnableInFriendIsland).
-	const string TutorialLines = "MainLine AnimalLine BeeLine BananaLine IslandLine FlowerLine ExplorerLine FriendLine:friend OrderLine LetsFishing "
+	const string TutorialLines = "MainLine AnimalLine BeeLine RubyLine BananaLine IslandLine FlowerLine ExplorerLine FriendLine:friend OrderLine LetsFishing "
 		+ "FishingLostBait FishingRepairRod FishingCreateBait FishingEquipRod FishingBuyRod FishingBuyBambooRod FishingOrder FishingGoldenFish Funassyi";
 
 	// The tutorial: its controller's lines of steps (TutorialLines), the cats' speeches, the explaining window with its

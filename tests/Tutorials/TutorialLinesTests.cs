@@ -215,10 +215,16 @@ public class TutorialLinesTests
 
 	// At level 5 the bee line's clerk sends the player to the SHOP: its arrow stands on the APIARY of the animals' shelf, the apiary bought
 	// and placed brings the clerk's bee speech and the arrow on the BEE; the bee bought ends the purchases, and the line waits for honey.
+	// The next launch, the ruby line's cat speaks of rubies and points at the bee; the bee fed and grown ends it, the bee line's arrow
+	// goes to the apiary, and the honey taken there ends the bee line.
 	[Fact]
-	public void TheBeeLineLeadsThroughTheApiaryAndTheBeesPurchase()
+	public void TheBeeLineLeadsThroughTheApiaryAndTheBeesPurchaseToTheHoney()
 	{
-		using (GameRun run = Only("BeeLine", 5, save => save["user"]["money"] = 2000)) {
+		using (GameRun run = Only("BeeLine", 5, save => {
+			save["user"]["money"] = 2000;
+			save["tutorial"]["progress"].AsObject().Remove("RubyLine");
+			save["user"]["itemcount"][(int)ItemList.ASTRAGALUS] = 5;
+		})) {
 			string[] shop = { "tap 880 570", "wait 2", "tap 780 520", "wait 1" };
 			string log = run.Play(Play(new[] { "wait 4", "tap 480 320", "wait 2" }.Concat(shop).Concat(new[] { "tap 120 510", "wait 1", "tap 630 115",
 				"wait 2", "drag 520 280 600 380", "wait 1", "tap 500 270", "wait 5", "tap 480 320", "wait 3" }).Concat(shop)
@@ -230,6 +236,17 @@ public class TutorialLinesTests
 			Assert.Contains("[start] money: 1600 -> 1400", log);
 			Assert.DoesNotContain("Exception", log);
 			Assert.Equal("BeeComplete2/0", Step(run, "BeeLine"));
+
+			log = run.DevelopmentBuild().Play(Play("wait 10", "tap 480 320", "wait 3", "tap 480 220", "wait 2", "drag 370 573 480 230",
+				"wait 2", "press DebugMenu", "press Time/+1h", "wait 3", "press DebugMenu", "press Time/+1h", "wait 5", "tap 480 200", "wait 6"));
+			Assert.Contains(Says("SPEECH19"), log);
+			Assert.Contains("[start] the tutorial points at the island, at 431 340", log);
+			Assert.Contains("[start] ASTRAGALUS: 5 -> 4", log);
+			Assert.Contains("[start] the tutorial points at the island, at 480 320", log);
+			Assert.Contains("[start] HONEY: 0 -> 1", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.StartsWith("[Quit]/", Step(run, "RubyLine"));
+			Assert.StartsWith("[Quit]/", Step(run, "BeeLine"));
 		}
 	}
 }
