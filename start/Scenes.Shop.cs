@@ -399,8 +399,14 @@ public static partial class Scenes
 				infos[i].m_Material[j] = material.GetComponent<ItemIconSprite>();
 			}
 			b.Wire(infos[i], info, 1);
+			// A good chosen opens its information (scaled up from closed), chosen again closes it; the popup closed leaves it closed.
+			Animation goods = infos[i].m_GoodsInfromation.AddComponent<Animation>();
+			goods.AddClip(new AnimationClip { name = "OpenDialog", length = 0.2f, endScale = Vector3.one }, "OpenDialog");
+			goods.AddClip(new AnimationClip { name = "CloseDialog", length = 0.2f, endScale = new Vector3(0f, 0f, 1f) }, "CloseDialog");
 		}
 		facility.GetComponent<ProcessingFacilityUI2>().m_Infos = infos;
+		// The CookButton stands in the first goods' information, where the tutorial's arrow finds it (ActiveArrowOnFacilityPopupCookButton).
+		facility.transform.Find("CookButton").parent = infos[0].m_GoodsInfromation.transform;
 		facility.SetActive(false);
 	}
 }

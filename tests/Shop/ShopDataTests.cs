@@ -1,5 +1,5 @@
 // The jobs that stopped on the rows of src/Resources: the SHOP window at a high level, the order shop's fish and flower bed
-// orders, a facility's CookButton before a good is chosen, and NYANKO on the SHOP window's cat shelf.
+// orders, a facility's CookButton hidden before a good is chosen, and NYANKO on the SHOP window's cat shelf.
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -52,14 +52,15 @@ public class ShopDataTests
 		}
 	}
 
-	// The bait factory's CookButton pressed before a good is chosen reads the materials of the target's row (WHEAT: none).
+	// The bait factory's CookButton stands in its goods' information, closed until a good is chosen: a tap there before a choice
+	// makes nothing (no good of row 0 for nothing).
 	[Fact]
 	public void FacilityCookButtonBeforeAChoice()
 	{
 		using (GameRun run = GameRun.Saved(FishingIsland)) {
 			string log = run.Play(Play("tap 320 240", "wait 3", "tap 480 170", "wait 1"));
 			string cook = log.Substring(log.IndexOf("> tap 480 170"));
-			Assert.Contains("[start] the point is on UI/FacilityPopUp/CookButton", cook);
+			Assert.DoesNotContain("CookButton", cook);
 			Assert.DoesNotContain("Exception", cook);
 		}
 	}

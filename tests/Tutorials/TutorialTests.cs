@@ -167,7 +167,7 @@ public class TutorialTests
 				Says("AKINDOSPEECH10"), "[start] window in front: TutorialPaper (" + GameString.GetString("MOVETUTORIALTITLE1"), Says("SPEECH10"),
 				"[start] the point is on UI/AssistButtons/ButtonsParent/CancelButton", Says("SPEECH12"), "[start] the tutorial points at BAKERY",
 				"[start] window in front: TutorialPaper (" + GameString.GetString("PROCESSTUTORIALTITLE1"), "[start] the tutorial points at Button_0",
-				"[start] WHEAT: 5 -> 2", Says("SPEECH11") };
+				"[start] the tutorial points at CookButton, at 480 280", "[start] WHEAT: 5 -> 2", Says("SPEECH11") };
 			int at = 0;
 			foreach (string line in order) {
 				at = log.IndexOf(line, at, StringComparison.Ordinal);
