@@ -109,6 +109,29 @@ public class TutorialTests
 		}
 	}
 
+	// PurchaseAstragalus alone on the skip note: after the clerk's cat, Seed2 shows its window and points at the first of the clerk's
+	// empty fields (its field ids are the fields that the force disposition placed).
+	[Fact]
+	public void Seed2FollowsTheClerksCatWhenTheAstragalusIsSkipped()
+	{
+		using (GameRun run = GameRun.NewDevice()) {
+			File.WriteAllText(Path.Combine(run.Data, "TutorialSkipNote.json"), "{\"elements\":[{\"tutorialName\":\"PurchaseAstragalus\",\"userIds\":[-99999]}]}");
+			string log = run.Play(GameRun.FirstPlay.Concat(GameRun.TutorialStart).Concat(new[] { "tap 880 570", "wait 2", "tap 780 520", "tap 120 470",
+				"tap 630 115", "wait 3", "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 120", "wait 1", "tap 630 115", "wait 15", "tap 480 320",
+				"wait 5", "tap 480 320", "wait 11", "tap 780 520", "wait 3" }).ToArray());
+			string[] order = { "[start] money: 460 -> 360", Says("SPEECH9"), "[start] window in front: TutorialPaper (" + GameString.GetString("ASTRAGALUSSEEDTUTORIALTITLE1"),
+				"[start] the tutorial points at FIELD, at 480 440" };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.DoesNotContain(Says("AKINDOSPEECH4"), log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("Seed2", Step(run));
+		}
+	}
+
 	// A saved main line at the given step, the order shop open.
 	static GameRun AtStep(string step, Action<JsonObject> change = null)
 	{
