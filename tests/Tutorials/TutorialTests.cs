@@ -109,6 +109,29 @@ public class TutorialTests
 		}
 	}
 
+	// PurchaseAstragalus alone on the skip note: after the clerk's cat, Seed2 shows its window and points at the first of the clerk's
+	// empty fields (its field ids are the fields that the force disposition placed).
+	[Fact]
+	public void Seed2FollowsTheClerksCatWhenTheAstragalusIsSkipped()
+	{
+		using (GameRun run = GameRun.NewDevice()) {
+			File.WriteAllText(Path.Combine(run.Data, "TutorialSkipNote.json"), "{\"elements\":[{\"tutorialName\":\"PurchaseAstragalus\",\"userIds\":[-99999]}]}");
+			string log = run.Play(GameRun.FirstPlay.Concat(GameRun.TutorialStart).Concat(new[] { "tap 880 570", "wait 2", "tap 780 520", "tap 120 470",
+				"tap 630 115", "wait 3", "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 120", "wait 1", "tap 630 115", "wait 15", "tap 480 320",
+				"wait 5", "tap 480 320", "wait 11", "tap 780 520", "wait 3" }).ToArray());
+			string[] order = { "[start] money: 460 -> 360", Says("SPEECH9"), "[start] window in front: TutorialPaper (" + GameString.GetString("ASTRAGALUSSEEDTUTORIALTITLE1"),
+				"[start] the tutorial points at FIELD, at 480 440" };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.DoesNotContain(Says("AKINDOSPEECH4"), log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("Seed2", Step(run));
+		}
+	}
+
 	// A saved main line at the given step, the order shop open.
 	static GameRun AtStep(string step, Action<JsonObject> change = null)
 	{
@@ -167,7 +190,7 @@ public class TutorialTests
 				Says("AKINDOSPEECH10"), "[start] window in front: TutorialPaper (" + GameString.GetString("MOVETUTORIALTITLE1"), Says("SPEECH10"),
 				"[start] the point is on UI/AssistButtons/ButtonsParent/CancelButton", Says("SPEECH12"), "[start] the tutorial points at BAKERY",
 				"[start] window in front: TutorialPaper (" + GameString.GetString("PROCESSTUTORIALTITLE1"), "[start] the tutorial points at Button_0",
-				"[start] WHEAT: 5 -> 2", Says("SPEECH11") };
+				"[start] the tutorial points at CookButton, at 480 280", "[start] WHEAT: 5 -> 2", Says("SPEECH11") };
 			int at = 0;
 			foreach (string line in order) {
 				at = log.IndexOf(line, at, StringComparison.Ordinal);
@@ -195,6 +218,28 @@ public class TutorialTests
 				Assert.True(at >= 0, "not in order: " + line);
 			}
 			Assert.Equal("[Quit]", Step(run));
+		}
+	}
+
+	// The axe, which no visitor brings below level 5, bought as the code offers it: the tree's AX dragged with none opens the caution,
+	// whose ruby button buys one (the debug menu's rubies); the step goes on, its arrow on the tree and its popup's AX, which fells it;
+	// with no pickaxe the step ends there.
+	[Fact]
+	public void TheAxBoughtForRubiesFellsTheTree()
+	{
+		using (GameRun run = AtStep("Ax").DevelopmentBuild()) {
+			// The first touch after the caution only ends the AX's drag left open (TouchController's m_CutTreeFlag): the tree is tapped twice.
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Ruby/1000", "wait 3", "drag 700 200 300 380", "wait 2",
+				"tap 600 300", "wait 2", "drag 460 510 600 300", "wait 3", "tap 480 170", "wait 2", "tap 480 170", "wait 8" }).ToArray(),
+				line => line != "[start] the tutorial points at TREE1, at 480 440" ? null : new[] { "wait 5", "tap 480 320", "wait 3", "tap 480 320", "wait 3", "drag 340 530 480 320", "wait 5" });
+			string[] order = { "[start] window in front: DialogCaution (0 | おのがありません", "[start] window in front: DialogUseRuby (ルビー3個で道具を買いますか？",
+				"[start] AX: 0 -> 1", "[start] the tutorial points at TREE1", "[start] the tutorial points at AX", "[start] AX: 1 -> 0", "[start] EXPLORERTIMBER: 0 -> 1" };
+			int at = 0;
+			foreach (string line in order) {
+				at = log.IndexOf(line, at, StringComparison.Ordinal);
+				Assert.True(at >= 0, "not in order: " + line);
+			}
+			Assert.Equal("OrderForm", Step(run));
 		}
 	}
 
