@@ -29,7 +29,9 @@ public static partial class Scenes
 		+ " EatOnBench.Dangos:3 Balanco.cords:4 Balanco.cordAnchorOffsets:4 BalancoDouble.cords:4 BalancoDouble.cordAnchorOffsets:4"
 		+ " JungleGym:8 JungleGym.m_Walks:1 JungleGym.m_SitParams:6 JungleGym.m_Sleeps:1"
 		// The ski lift's stops: the cat boards at stop 10 and leaves the lift at 16, 0 to 7 (CharacterState_Decoparts_Ski), the lift's end at 8.
-		+ " Turret2:7 VictoryStand:5 Canvas:3 Ski:17";
+		+ " Turret2:7 VictoryStand:5 Canvas:3 Ski:17"
+		// The ice rink's entries, three by each side (IceRink.GotoEntryPos), their exits, and its four walking entries (WalkEntryPos).
+		+ " IceRink.m_EntryPoints:12 IceRink.m_ExitPoints:12 IceRink.m_WalkEntryPoints:4";
 	static string s_Part;
 	// The parts made of moving pieces that they find among their children: "Part:path/Piece*count".
 	// "Part:path/Piece*count(child,child)".
@@ -49,7 +51,12 @@ public static partial class Scenes
 		+ "performances.wipeoutLoopActions.anime=Tumble,performances.wipeoutLastActions.anime=Tumble"
 		+ " DeptSpring:m_FrontAnimation.defaultAnimation=Spring,m_BackAnimation.defaultAnimation=Spring Joyanokane:animations.clip=Bell"
 		+ " EatBesideTable:m_Foods.EatAnimNames=Eat0/Eat1/Eat2/Eat3"
-		+ " Balanco:BalancoView.sitObjectDefs.spriteNames=Sit0/Sit1 BalancoDouble:BalancoViewDouble.sitObjectDefs.spriteNames=Sit0/Sit1"
+		// A swing's cat kicks off from it slower than flyLimitAngularSpeed (200): the swing goes faster, some 60 degrees out; a cat flies
+		// off at a cat's jump speed (CharacterStateBase.DEFAULT_JUMP_SPEED).
+		+ " Balanco:BalancoView.sitObjectDefs.spriteNames=Sit0/Sit1," + Swing + ",flySpeed=7.2"
+		+ " BalancoDouble:BalancoViewDouble.sitObjectDefs.spriteNames=Sit0/Sit1," + Swing
+		// An ice rink's cat skates for two to four seconds a tile and, walking onto it, slips up to three times.
+		+ " IceRink:m_MinActionTime=2,m_MaxActionTime=4,m_MaxWalkIndex=3"
 		// A fountain's cat goes from point to point (each point's moveRatio) until it is on one where it ends (exit).
 		+ " Fountain2:movePoints.exit=false|true"
 		+ " Slide:maxUseCount=1 SnowSlide2:maxUseCount=1 BigMushroom:animeTypes=Sit/Sleeping VictoryStand:types=Toss/Second/Third/Audience/Audience"
@@ -61,6 +68,7 @@ public static partial class Scenes
 		+ "spurRoute02_02" + Skied + "spurRoute02_03" + Skied + "spurRoute02_04" + Skied + "spurRoute03_01" + Skied + "spurRoute03_02" + Skied
 		+ "spurRoute03_03" + Skied + "spurRoute03_04.AnimeKind=SkiLeft";
 	const string Skied = ".AnimeKind=SkiLeft,";
+	const string Swing = "maxAngularSpeed=300,angularForce=600";
 	// The clips that a part's own Animation plays by name, "Part:Clip>Event,Clip", with the events that they send to the part.
 	const string PartAnimations = "Fujisan:SunlizeStart>OnAppearSun,SunlizeEnd>OnHidSun,SunlizeToDefault Turret2:TurretMove";
 	// The parts that keep their queue or their moving view in a component beside them: "Part:Component,Component".
@@ -170,6 +178,8 @@ public static partial class Scenes
 		string values = Array.Find(PartValues.Split(' '), c => c.StartsWith(part.Name + ":"));
 		foreach (string value in values != null ? values.Split(':')[1].Split(',') : new string[0])
 			Value(decoparts, prefab.transform, value.Split('=')[0].Split('.'), 0, value.Split('=')[1]);
+		// The ice rink is a tile of the ground, which TileDecopartsManager keeps by its map id and MapController.SetObjectType lays as a tile.
+		if (part == typeof(IceRink)) prefab.AddComponent<DecoPartTile>();
 		OffScene(prefab);
 		return decoparts;
 	}

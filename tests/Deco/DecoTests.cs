@@ -87,7 +87,7 @@ public class DecoTests
 	}
 
 	// The parts that still can't take a cat (README, ### Deco): the test names every part that fails, and fails for any other.
-	static readonly string[] CantTakeACat = { "Balanco", "BalancoDouble", "Castle", "HalloweenCastle", "IceRink", "MikeStand", "Ski", "SnowCastle2" };
+	static readonly string[] CantTakeACat = { "Castle", "HalloweenCastle", "MikeStand", "Ski", "SnowCastle2" };
 	static readonly StringWriter s_Log = new StringWriter();
 
 	// Every decoration part class, placed in turn on the start's island (its item's blank prefab, or one made as the start makes them):
