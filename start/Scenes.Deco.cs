@@ -51,8 +51,8 @@ public static partial class Scenes
 		+ "performances.wipeoutLoopActions.anime=Tumble,performances.wipeoutLastActions.anime=Tumble"
 		+ " DeptSpring:m_FrontAnimation.defaultAnimation=Spring,m_BackAnimation.defaultAnimation=Spring Joyanokane:animations.clip=Bell"
 		+ " EatBesideTable:m_Foods.EatAnimNames=Eat0/Eat1/Eat2/Eat3"
-		// A swing's cat kicks off from it slower than flyLimitAngularSpeed (200): the swing goes faster, some 60 degrees out; a cat flies
-		// off at a cat's jump speed (CharacterStateBase.DEFAULT_JUMP_SPEED).
+		// A swing goes some 40 degrees out, its force changing its speed in a step by less than the exit's speed (exitAngularSpeed), so
+		// that it comes to rest; a cat flies off it at a cat's jump speed (CharacterStateBase.DEFAULT_JUMP_SPEED).
 		+ " Balanco:BalancoView.sitObjectDefs.spriteNames=Sit0/Sit1," + Swing + ",flySpeed=7.2"
 		+ " BalancoDouble:BalancoViewDouble.sitObjectDefs.spriteNames=Sit0/Sit1," + Swing
 		// An ice rink's cat skates for two to four seconds a tile and, walking onto it, slips up to three times.
@@ -68,7 +68,7 @@ public static partial class Scenes
 		+ "spurRoute02_02" + Skied + "spurRoute02_03" + Skied + "spurRoute02_04" + Skied + "spurRoute03_01" + Skied + "spurRoute03_02" + Skied
 		+ "spurRoute03_03" + Skied + "spurRoute03_04.AnimeKind=SkiLeft";
 	const string Skied = ".AnimeKind=SkiLeft,";
-	const string Swing = "maxAngularSpeed=300,angularForce=600";
+	const string Swing = "maxAngularSpeed=150,angularForce=300";
 	// The clips that a part's own Animation plays by name, "Part:Clip>Event,Clip", with the events that they send to the part.
 	const string PartAnimations = "Fujisan:SunlizeStart>OnAppearSun,SunlizeEnd>OnHidSun,SunlizeToDefault Turret2:TurretMove";
 	// The parts that keep their queue or their moving view in a component beside them: "Part:Component,Component".
