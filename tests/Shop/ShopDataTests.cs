@@ -22,7 +22,7 @@ public class ShopDataTests
 		save["fishing"]["brokenInfo"]["hasExtended"] = true;
 	}
 
-	// Past level 25 the SHOP window's walk to the next building finds ODENSTAND (its price and level on the building shelf) and the
+	// Past level 25 the SHOP window's walk to the next building finds JEWELRYSTUDIO (its price and level on the building shelf) and the
 	// shelves are laid out.
 	[Fact]
 	public void ShopOpensAtLevel30WithTheNextBuilding()
@@ -31,7 +31,7 @@ public class ShopDataTests
 			string log = run.Play(Play("tap 880 570", "wait 2"));
 			string shop = log.Substring(log.IndexOf("> tap 880 570"));
 			Assert.DoesNotContain("Exception", shop);
-			Assert.Contains("| 10000 | 59 |", shop);
+			Assert.Contains("| 5000 | 35 |", shop);
 		}
 	}
 

@@ -172,7 +172,7 @@ public class TutorialLinesTests
 
 	// At level 35 with the bridge the clerk sends the player to the broken cave: its window pays the rebuilding; an hour later the scoop
 	// given, the camera on the cave, the scoop sent exploring and, an hour on (the debug menu's clock), the finds taken bring the
-	// jewelry studio's speech and the arrow on the SHOP, where the line waits for a JEWELRYSTUDIO that no shelf sells.
+	// jewelry studio's speech and the arrow on the SHOP, where the line waits for a JEWELRYSTUDIO bought.
 	[Fact]
 	public void TheExplorerLineRebuildsTheCaveAndSendsTheScoop()
 	{
