@@ -53,6 +53,15 @@ public class TutorialLinesTests
 		return GameRun.NextPlay.Concat(steps).ToArray();
 	}
 
+	// The SHOP opened, scrolled up to the second building shelf (after the flower bed), the building at x bought and placed where the
+	// assist's first place is taken: moved, then its DecideButton.
+	static string[] BuyOnBuildingShelf(int x)
+	{
+		return new[] { "tap 880 570", "wait 3" }.Concat(Enumerable.Repeat(new[] { "tap 120 420", "tap 120 120", "wait 1", "drag 480 450 480 100", "wait 1" }, 11)
+			.SelectMany(scroll => scroll)).Concat(new[] { "tap 780 520", "wait 1", "tap " + x + " 170", "wait 1", "tap 630 115", "wait 2",
+			"drag 520 280 600 380", "wait 1", "tap 500 270", "wait 3" }).ToArray();
+	}
+
 	// Below the bridge's level the island line waits; at level 20 the clerk asks for the broken bridge, the camera goes to it and the
 	// bridge's tap (its extension window) ends the step: the line goes on with the next one.
 	[Fact]
@@ -104,8 +113,8 @@ public class TutorialLinesTests
 	}
 
 	// At level 25 with two flower beds: the clerk's flower speech, ten spring seeds given, the arrow on a bed; the bed's seed popup and
-	// a seed sown show the seeds' window, whose close ends the step. With a red rose and a florist (map 250), the next launch brings the
-	// rose's visitor (order 6004), the florist's speech, whose popup opened goes on to the butterfly's, and the butterfly tapped on its bed
+	// a seed sown show the seeds' window, whose close ends the step. With a red rose, the next launch brings the rose's visitor (order
+	// 6004) and the florist's speech; the florist bought on the SHOP's building shelf, its popup opened goes on to the butterfly's, and the butterfly tapped on its bed
 	// gives seeds and ends the line.
 	[Fact]
 	public void TheFlowerLineGivesSeedsAndEndsWhenTheButterflyIsTapped()
@@ -123,16 +132,20 @@ public class TutorialLinesTests
 			Assert.Equal("FlowerOrder/0", Step(run, "FlowerLine"));
 
 			run.Edit(save => {
-				Place(save, 250, ItemList.FLORIST);
-				save["facility"]["time"].AsArray().Add("23,0,False,0");
+				save["user"]["money"] = 3000;
 				save["user"]["itemcount"][(int)ItemList.FLORISTROSERED] = 1;
 				// The rose's visitor waits for a free place at the counter: the first launch's visitors are gone.
 				save["ordershop"]["visitor_data"] = new JsonArray();
 			});
-			log = run.Play(Play("wait 3", "tap 480 320", "wait 15", "tap 480 320", "wait 2", "tap 600 400", "wait 2", "tap 480 320", "wait 4",
-				"tap 480 320", "wait 8", "tap 780 520", "wait 4", "tap 520 440", "wait 6", "tap 480 320", "wait 2"));
+			log = run.Play(Play(new[] { "wait 3", "tap 480 320", "wait 15", "tap 480 320", "wait 2" }.Concat(BuyOnBuildingShelf(360)).ToArray()));
 			Assert.Contains(Says("SPEECH28"), log);
 			Assert.Contains(Says("AKINDOSPEECH33"), log);
+			Assert.Contains("[start] money: 3000 -> 0", log);
+			Assert.Equal("Florist/1", Step(run, "FlowerLine"));
+
+			// The bought florist (map 221) is built at its first tap; its popup opened goes on to the butterfly's step.
+			log = run.Play(Play("wait 3", "tap 600 350", "wait 8", "tap 470 180", "wait 2", "tap 480 320", "wait 4",
+				"tap 480 320", "wait 8", "tap 780 520", "wait 4", "tap 400 300", "wait 6", "tap 480 320", "wait 2"));
 			Assert.Contains(Says("SPEECH29"), log);
 			Assert.Contains("[start] the point is on Game/AnimalController/ButterflyBox/Butterfly(Clone)", log);
 			Assert.Contains(Says("AKINDOSPEECH31"), log);
@@ -165,7 +178,7 @@ public class TutorialLinesTests
 
 	// At level 35 with the bridge the clerk sends the player to the broken cave: its window pays the rebuilding; an hour later the scoop
 	// given, the camera on the cave, the scoop sent exploring and, an hour on (the debug menu's clock), the finds taken bring the
-	// jewelry studio's speech and the arrow on the SHOP, where the line waits for a JEWELRYSTUDIO bought.
+	// jewelry studio's speech and the arrow on the SHOP, where the line waits for a JEWELRYSTUDIO bought: bought, the step goes on.
 	[Fact]
 	public void TheExplorerLineRebuildsTheCaveAndSendsTheScoop()
 	{
@@ -192,6 +205,11 @@ public class TutorialLinesTests
 			Assert.Contains("[start] the tutorial points at SHOP", log);
 			Assert.DoesNotContain("Exception", log);
 			Assert.Equal("LetsExplorer/11", Step(run, "ExplorerLine"));
+
+			// The next launch's jewelry studio bought on the building shelf moves the step on to its popup's closing.
+			log = run.Play(Play(BuyOnBuildingShelf(600)));
+			Assert.Contains("[start] money: 10000 -> 5000", log);
+			Assert.Equal("LetsExplorer/13", Step(run, "ExplorerLine"));
 		}
 	}
 
