@@ -178,7 +178,8 @@ public class TutorialLinesTests
 
 	// At level 35 with the bridge the clerk sends the player to the broken cave: its window pays the rebuilding; an hour later the scoop
 	// given, the camera on the cave, the scoop sent exploring and, an hour on (the debug menu's clock), the finds taken bring the
-	// jewelry studio's speech and the arrow on the SHOP, where the line waits for a JEWELRYSTUDIO bought: bought, the step goes on.
+	// jewelry studio's speech and the arrow on the SHOP, where the line waits for a JEWELRYSTUDIO bought: bought, built and its popup closed, the
+	// timber given, the scoop factory's first item ends the line.
 	[Fact]
 	public void TheExplorerLineRebuildsTheCaveAndSendsTheScoop()
 	{
@@ -210,6 +211,18 @@ public class TutorialLinesTests
 			log = run.Play(Play(BuyOnBuildingShelf(600)));
 			Assert.Contains("[start] money: 10000 -> 5000", log);
 			Assert.Equal("LetsExplorer/13", Step(run, "ExplorerLine"));
+
+			// Built, its popup closed: the explorer's timber, the arrow on the scoop factory, its popup's first item (the scoop), the
+			// jewelry studio's speech and the line's end.
+			log = run.Play(Play("tap 600 350", "wait 8", "tap 470 180", "wait 2", "key Escape", "wait 3", "tap 480 320", "wait 3", "tap 480 320",
+				"wait 4"));
+			Assert.Contains("[start] EXPLORERTIMBER: 0 -> 2", log);
+			Assert.Contains("[start] the tutorial points at SCOOPFACTORY", log);
+			Assert.Equal("LetsExplorer/17", Step(run, "ExplorerLine"));
+			log = run.Play(Play("wait 3", "tap 480 320", "wait 3", "tap 355 535", "wait 3", "tap 480 320", "wait 3"));
+			Assert.Contains("[start] the tutorial points at Button_0", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.StartsWith("[Quit]/", Step(run, "ExplorerLine"));
 		}
 	}
 
