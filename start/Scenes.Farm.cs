@@ -16,6 +16,15 @@ public static partial class Scenes
 		uic.m_TreePopUp = Popup(b, ui, "TreePopUp", null, "WateringCan");
 		uic.m_AXPopUp = Popup(b, ui, "AXPopUp", null, "AX");
 		uic.m_PickaxPopUp = Popup(b, ui, "PickaxPopUp", null, "PICKAX");
+		// The grow meter a tap on a growing field, bed, animal or tree shows (UIController.GrowMeterActiveOn), beside DialogUseRuby; its
+		// ShortageButton is where Tutorial_Ruby points.
+		GrowMeter meter = b.Obj("GrowMeter", ui.transform, typeof(GrowMeter)).GetComponent<GrowMeter>();
+		meter.m_Meter = b.Obj("Meter", meter.transform, typeof(exSpriteBorder)).GetComponent<exSpriteBorder>();
+		meter.m_CropImages = b.Obj("Crop", meter.transform, typeof(exSprite)).GetComponent<exSprite>();
+		meter.m_Timer = b.Obj("Timer", meter.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
+		b.Obj("ShortageButton", meter.transform, typeof(BoxCollider)).transform.localPosition = new Vector3(0f, -40f, -1f);
+		meter.gameObject.SetActive(false);
+		uic.m_GrowMeter = meter;
 		LevelUp(b, ui.transform.Find("DialogLevelUp").GetComponent<LvUpDialog>());
 		RockStarItem(b, ui.transform.Find("DialogRockStarItem").GetComponent<RockStarItemDialog>());
 	}

@@ -234,7 +234,8 @@ public class TutorialLinesTests
 	// At level 5 the bee line's clerk sends the player to the SHOP: its arrow stands on the APIARY of the animals' shelf, the apiary bought
 	// and placed brings the clerk's bee speech and the arrow on the BEE; the bee bought ends the purchases, and the line waits for honey.
 	// The next launch, the ruby line's cat speaks of rubies and points at the bee; the bee fed and grown ends it, the bee line's arrow
-	// goes to the apiary, and the honey taken there ends the bee line.
+	// goes to the apiary, and the honey taken there ends the bee line. The growing apiary tapped shows its grow meter, and the ruby
+	// line's arrow stands on its ShortageButton.
 	[Fact]
 	public void TheBeeLineLeadsThroughTheApiaryAndTheBeesPurchaseToTheHoney()
 	{
@@ -256,10 +257,11 @@ public class TutorialLinesTests
 			Assert.Equal("BeeComplete2/0", Step(run, "BeeLine"));
 
 			log = run.DevelopmentBuild().Play(Play("wait 10", "tap 480 320", "wait 3", "tap 480 220", "wait 2", "drag 370 573 480 230",
-				"wait 2", "press DebugMenu", "press Time/+1h", "wait 3", "press DebugMenu", "press Time/+1h", "wait 5", "tap 480 200", "wait 6"));
+				"wait 2", "tap 480 220", "wait 3", "tap 480 220", "wait 3", "press DebugMenu", "press Time/+1h", "wait 3", "press DebugMenu", "press Time/+1h", "wait 5", "tap 480 200", "wait 6"));
 			Assert.Contains(Says("SPEECH19"), log);
 			Assert.Contains("[start] the tutorial points at the island, at 431 340", log);
 			Assert.Contains("[start] ASTRAGALUS: 5 -> 4", log);
+			Assert.Contains("[start] the tutorial points at ShortageButton, at 480 334", log);
 			Assert.Contains("[start] the tutorial points at the island, at 480 320", log);
 			Assert.Contains("[start] HONEY: 0 -> 1", log);
 			Assert.DoesNotContain("Exception", log);
