@@ -59,11 +59,7 @@ public class FishingTutorialTests
 
 	static void Expect(string log, params string[] order)
 	{
-		int at = 0;
-		foreach (string line in order) {
-			at = log.IndexOf(line, at, StringComparison.Ordinal);
-			Assert.True(at >= 0, "not in order: " + line);
-		}
+		TutorialTests.InOrder(log, order);
 		Assert.DoesNotContain("Exception: System.NullReferenceException", log);
 	}
 

@@ -27,6 +27,16 @@ public class TutorialTests
 		return "[start] the tutorial says: " + GameString.GetString(key, false, true).Replace("\n", " ");
 	}
 
+	// The lines given, found in the log one after another.
+	internal static void InOrder(string log, params string[] order)
+	{
+		int at = 0;
+		foreach (string line in order) {
+			at = log.IndexOf(line, at, StringComparison.Ordinal);
+			Assert.True(at >= 0, "not in order: " + line);
+		}
+	}
+
 	static string Step(GameRun run)
 	{
 		return (string)run.SaveData()["tutorial"]["progress"]["MainLine"]["name"];
@@ -44,11 +54,7 @@ public class TutorialTests
 				"[start] window in front: TutorialPaper (" + GameString.GetString("SEEDTUTORIALTITLE1") + " | " + GameString.GetString("SEEDTUTORIALCOMMENT1") + ")",
 				"[start] window in front: TutorialPaper (" + GameString.GetString("TWICECROPTUTORIALTITLE1"), Says("AKINDOSPEECH1"),
 				"[start] the tutorial points at SHOP" };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.DoesNotContain("Exception", log);
 			Assert.Equal("PurchaseField", Step(run));
 
@@ -100,11 +106,7 @@ public class TutorialTests
 				"wait 15", "tap 480 320", "wait 5", "tap 480 320", "wait 5" }).ToArray());
 			string[] order = { Says("AKINDOSPEECH3"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO", "[start] money: 500 -> 400",
 				Says("SPEECH9"), Says("AKINDOSPEECH4") };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.Equal("PurchaseAstragalus", Step(run));
 		}
 	}
@@ -121,11 +123,7 @@ public class TutorialTests
 				"wait 5", "tap 480 320", "wait 11", "tap 780 520", "wait 3" }).ToArray());
 			string[] order = { "[start] money: 460 -> 360", Says("SPEECH9"), "[start] window in front: TutorialPaper (" + GameString.GetString("ASTRAGALUSSEEDTUTORIALTITLE1"),
 				"[start] the tutorial points at FIELD, at 480 440" };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.DoesNotContain(Says("AKINDOSPEECH4"), log);
 			Assert.DoesNotContain("Exception", log);
 			Assert.Equal("Seed2", Step(run));
@@ -162,11 +160,7 @@ public class TutorialTests
 			});
 			string[] order = { Says("SPEECH7"), "[start] window in front: DialogShopOrder", Says("SPEECH8"),
 				"[start] window in front: TutorialPaper (" + GameString.GetString("ORDERTUTORIALTITLE1"), "[start] money: 500 -> 530" };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.Equal("Bakery", Step(run));
 		}
 	}
@@ -191,11 +185,7 @@ public class TutorialTests
 				"[start] the point is on UI/AssistButtons/ButtonsParent/CancelButton", Says("SPEECH12"), "[start] the tutorial points at BAKERY",
 				"[start] window in front: TutorialPaper (" + GameString.GetString("PROCESSTUTORIALTITLE1"), "[start] the tutorial points at Button_0",
 				"[start] the tutorial points at CookButton, at 480 280", "[start] WHEAT: 5 -> 2", Says("SPEECH11") };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.Equal("Ax", Step(run));
 		}
 	}
@@ -212,11 +202,7 @@ public class TutorialTests
 			string[] order = { "[start] the tutorial points at TREE1", "[start] the tutorial points at AX", "[start] AX: 999 -> 998", "[start] EXPLORERTIMBER: 0 -> 1",
 				"[start] the tutorial points at ROCK", "[start] the tutorial points at PICKAX", "[start] PICKAX: 999 -> 998", Says("SPEECH14"),
 				"[start] window in front: DialogOrderLine", Says("SPEECH15"), "[start] window in front: TutorialPaper (" + GameString.GetString("PARTINGTUTORIALTITLE1") };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.Equal("[Quit]", Step(run));
 		}
 	}
@@ -236,11 +222,7 @@ public class TutorialTests
 				line => (bought |= line == "[start] AX: 0 -> 1") && line.StartsWith("[start] the tutorial points at TREE1") ? new[] { "wait 5", "tap 480 320", "wait 3", "tap 480 320", "wait 3", "drag 340 530 480 320", "wait 5" } : null);
 			string[] order = { "[start] window in front: DialogCaution (0 | おのがありません", "[start] window in front: DialogUseRuby (ルビー3個で道具を買いますか？",
 				"[start] AX: 0 -> 1", "[start] the tutorial points at TREE1", "[start] the tutorial points at AX", "[start] AX: 1 -> 0", "[start] EXPLORERTIMBER: 0 -> 1" };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.Equal("OrderForm", Step(run));
 		}
 	}
@@ -255,11 +237,7 @@ public class TutorialTests
 				"wait 3", "tap 480 320", "wait 3", "tap 780 520", "wait 3", "tap 780 520", "wait 3" });
 			string[] order = { Says("SPEECH14"), "[start] the tutorial points at OrderLine", "[start] window in front: DialogOrderLine", Says("SPEECH15"),
 				"[start] window in front: TutorialPaper (" + GameString.GetString("PARTINGTUTORIALTITLE1") };
-			int at = 0;
-			foreach (string line in order) {
-				at = log.IndexOf(line, at, StringComparison.Ordinal);
-				Assert.True(at >= 0, "not in order: " + line);
-			}
+			InOrder(log, order);
 			Assert.Equal("[Quit]", Step(run));
 		}
 	}
