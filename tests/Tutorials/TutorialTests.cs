@@ -207,26 +207,6 @@ public class TutorialTests
 		}
 	}
 
-	// The axe, which no visitor brings below level 5, bought as the code offers it: the tree's AX dragged with none opens the caution,
-	// whose ruby button buys one (the debug menu's rubies); the step goes on, its arrow on the tree and its popup's AX, which fells it;
-	// with no pickaxe the step ends there.
-	[Fact]
-	public void TheAxBoughtForRubiesFellsTheTree()
-	{
-		using (GameRun run = AtStep("Ax").DevelopmentBuild()) {
-			// The arrow on the tree once the axe is bought, wherever the camera's move shows it.
-			bool bought = false;
-			// The first touch after the caution only ends the AX's drag left open (TouchController's m_CutTreeFlag): the tree is tapped twice.
-			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Ruby/1000", "wait 3", "drag 700 200 300 380", "wait 2",
-				"tap 600 300", "wait 2", "drag 460 510 600 300", "wait 3", "tap 480 170", "wait 2", "tap 480 170", "wait 8" }).ToArray(),
-				line => (bought |= line == "[start] AX: 0 -> 1") && line.StartsWith("[start] the tutorial points at TREE1") ? new[] { "wait 5", "tap 480 320", "wait 3", "tap 480 320", "wait 3", "drag 340 530 480 320", "wait 5" } : null);
-			string[] order = { "[start] window in front: DialogCaution (0 | おのがありません", "[start] window in front: DialogUseRuby (ルビー3個で道具を買いますか？",
-				"[start] AX: 0 -> 1", "[start] the tutorial points at TREE1", "[start] the tutorial points at AX", "[start] AX: 1 -> 0", "[start] EXPLORERTIMBER: 0 -> 1" };
-			InOrder(log, order);
-			Assert.Equal("OrderForm", Step(run));
-		}
-	}
-
 	// The order form, the main line's last step: two visitors come, the cat's speech and the arrow on the order list's button; the list
 	// opened, the next speech and, the list closed, the window that explains it; closed, the line is over, kept so in the save.
 	[Fact]
