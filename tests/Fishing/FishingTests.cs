@@ -101,7 +101,7 @@ public class FishingTests
 		}
 	}
 
-	// At fishing level 4 a catch reaches the last level; the rod has two uses.
+	// At fishing level 4 a catch reaches level 5; the rod has two uses.
 	[Fact]
 	public void TwoCatchesRaiseTheFishingLevelAndBreakTheRod()
 	{
@@ -126,6 +126,40 @@ public class FishingTests
 			Assert.Equal(2, records.Sum(record => (int)record.Value["count"]));
 			// The result shows the achievements that a catch reached: none is left unseen (1).
 			Assert.DoesNotContain(records, record => new[] { "achieve1_state", "achieve2_state", "achieve3_state" }.Any(a => (int)record.Value[a] == 1));
+		}
+	}
+
+	// At fishing level 6 a catch reaches level 7, which puts the sushi shop on the SHOP's building shelf at the next launch (the
+	// window scrolled to its top); bought and placed, built, its popup makes yellowtail sushi from the fish and rice, and not egg
+	// sushi from one egg.
+	[Fact]
+	public void FishingLevel7BringsTheSushiShopThatMakesSushi()
+	{
+		using (GameRun run = Rebuilt(1, save => {
+			save["fishing"]["level"] = 6;
+			save["fishing"]["exp"] = 319;
+			save["user"]["money"] = 20000;
+			save["user"]["itemcount"][(int)ItemList.RICE] = 5;
+			save["user"]["itemcount"][(int)ItemList.FISHFISHBURI] = 1;
+			save["user"]["itemcount"][(int)ItemList.EGG] = 1;
+		}, ("FISHROD1", 5))) {
+			string log = Play(run, new[] { Bucket, "wait 2" }, Catch(true), new[] { Close, "wait 2" });
+			Assert.Contains("[start] window in front: DialogFishingLevelUp (7 | 伝説の漁師)", log);
+			Assert.Equal(7, (int)Fishing(run)["level"]);
+
+			log = Play(run, new[] { "tap 880 570", "wait 3" }, Enumerable.Repeat(new[] { "drag 480 450 480 100", "wait 3" }, 6).SelectMany(drag => drag),
+				new[] { "tap 600 170", "wait 1", "tap 630 115", "wait 2", "drag 520 280 600 380", "wait 1", "tap 500 270", "wait 3" });
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/BuildingShelf1/SUSHISHOP/ItemIcon", log);
+			Assert.Contains("[start] money: 20000 -> 15000", log);
+
+			run.Edit(save => ShopTests.Facility(save, "19,1,False," + ShopTests.Ago(120)));
+			int buri = (int)run.SaveData()["user"]["itemcount"][(int)ItemList.FISHFISHBURI];
+			log = Play(run, new[] { "tap 600 320", "wait 8", "tap 480 180", "wait 2", "tap 670 535", "wait 1", "tap 480 170", "wait 1", Close, "wait 1",
+				"tap 280 535", "wait 1", "tap 480 170", "wait 1", "pause" });
+			Assert.Contains("[start] window in front: DialogCaution (1 | 材料が足りません", log);
+			Assert.Contains("[start] RICE: 5 -> 3", log);
+			Assert.Contains("[start] FISHFISHBURI: " + buri + " -> " + (buri - 1), log);
+			Assert.Contains("19,0," + (int)ItemList.SUSHIBURI, run.SaveData()["facility"]["item"].AsArray().Select(i => (string)i));
 		}
 	}
 

@@ -22,7 +22,7 @@ public class ShopTests
 		return GameRun.NextPlay.Concat(lines).ToArray();
 	}
 
-	static string Ago(int seconds)
+	internal static string Ago(int seconds)
 	{
 		return DateTime.Now.AddSeconds(-seconds).Ticks.ToString();
 	}
@@ -105,11 +105,11 @@ public class ShopTests
 		}
 	}
 
-	// The bread factory's (facility 17's) times: built or making from then on.
-	static void Facility(JsonObject save, string time)
+	// A facility's times (the bread factory's: 17, the sushi shop's: 19, the first number): built or making from then on.
+	internal static void Facility(JsonObject save, string time)
 	{
 		JsonArray times = save["facility"]["time"].AsArray();
-		int i = times.Select(t => (string)t).ToList().FindIndex(t => t.StartsWith("17,"));
+		int i = times.Select(t => (string)t).ToList().FindIndex(t => t.StartsWith(time.Substring(0, time.IndexOf(',') + 1)));
 		times[i] = time;
 	}
 
