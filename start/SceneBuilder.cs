@@ -44,6 +44,12 @@ public class SceneBuilder
 			go.transform.parent = parent;
 			go.transform.localPosition = Vector3.zero;
 		}
+		return With(go, components);
+	}
+
+	// The components made on an object (one made here, or a prefab's own root).
+	public GameObject With(GameObject go, params Type[] components)
+	{
 		foreach (Type t in components) {
 			Component c = go.AddComponent(t);
 			s_Made.Add(c);
@@ -80,9 +86,16 @@ public class SceneBuilder
 	// A button as the game's are made: a collider at a point of its camera's plane, sending method(button) to target when touched.
 	public ButtonManager Button(string name, Transform parent, GameObject target, Vector3 position, Vector2 size, string tag = "Button")
 	{
-		GameObject go = Obj(name, parent, typeof(BoxCollider), typeof(ButtonManager));
-		go.tag = tag;
+		GameObject go = Obj(name, parent);
 		go.transform.position = position;
+		return Button(go, target, size, tag);
+	}
+
+	// The same parts on an object made already (a prefab's own root).
+	public ButtonManager Button(GameObject go, GameObject target, Vector2 size, string tag = "Button")
+	{
+		With(go, typeof(BoxCollider), typeof(ButtonManager));
+		go.tag = tag;
 		go.GetComponent<BoxCollider>().size = new Vector3(size.x, size.y, 1f);
 		ButtonManager button = go.GetComponent<ButtonManager>();
 		button.CallBackClass = target;

@@ -263,15 +263,16 @@ public static partial class Scenes
 	{
 		ShopItemManager manager = item.AddComponent<ShopItemManager>();
 		// (The icon stays inactive in the prefab, where it could be touched, until a copy's SetUI shows it.)
-		ButtonManager icon = b.Button("ItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
+		ButtonManager icon = b.Button("ShopItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
 		icon.gameObject.SetActive(false);
 		manager.m_ItemIcon = icon.gameObject.AddComponent<exSprite>();
 		manager.m_ItemIcon.atlas = new exAtlas();
 		manager.m_BoxCollider = icon.GetComponent<BoxCollider>();
-		// The extension of the shop shows as its own icon, which copies of this one make.
-		ButtonManager extend = b.Button("ExtendShop", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
-		extend.gameObject.AddComponent<exSprite>().atlas = new exAtlas();
-		manager.m_ExtendShop = extend.gameObject.AddComponent<ExtendShopIconManager>();
+		// The extension of the shop shows as its own icon, a prefab of its own that ShopUISet copies onto the EXTENDSHOP item only.
+		GameObject extend = b.Prefab((GameObject)Resources.Load("start/ExtendShopIcon"));
+		b.Button(extend, shop.gameObject, new Vector2(200f, 200f), "ScrollerButton");
+		extend.AddComponent<exSprite>().atlas = new exAtlas();
+		manager.m_ExtendShop = extend.AddComponent<ExtendShopIconManager>();
 		b.Wire(manager.m_ExtendShop, extend.transform, 1);
 		b.Wire(manager, item.transform, 1);
 		shop.m_ShopItemObj = shop.m_ShopItem = manager;

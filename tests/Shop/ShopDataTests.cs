@@ -1,5 +1,6 @@
 // The jobs that stopped on the rows of src/Resources: the SHOP window at a high level, the order shop's fish and flower bed
-// orders, a facility's CookButton hidden before a good is chosen, and NYANKO on the SHOP window's cat shelf.
+// orders, a facility's CookButton hidden before a good is chosen, and NYANKO on the SHOP window's cat shelf, sold out after the
+// last cat.
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -66,17 +67,21 @@ public class ShopDataTests
 	}
 
 	// NYANKO lies on the SHOP window's cat shelf below the animals, at the price of a fourth cat; at level 1 (three cats and the
-	// level table's one NYANKO row reached) the fourth is the last: the shelf then says it is looking for cats.
+	// level table's one NYANKO row reached) the fourth is the last: the shelf then says it is looking for cats, and sold out, it
+	// sells nothing (a tap there brings no offer, the purchase button no fifth cat).
 	[Fact]
-	public void NyankoIsBoughtFromItsShelf()
+	public void NyankoIsBoughtFromItsShelfUntilSoldOut()
 	{
+		string[] buy = { "tap 880 570", "wait 2", "tap 780 520", "wait 1", "drag 480 100 480 450", "wait 1", "tap 480 120", "wait 1", "tap 630 115", "wait 2" };
 		using (GameRun run = GameRun.Saved()) {
-			string log = run.Play(Play("tap 880 570", "wait 2", "tap 780 520", "wait 1", "drag 480 100 480 450", "wait 1",
-				"tap 480 120", "wait 1", "tap 630 115", "wait 2", "tap 880 570", "wait 2"));
-			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO/ItemIcon", log);
+			string log = run.Play(Play(buy.Concat(buy).ToArray()));
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO/ShopItemIcon", log);
 			Assert.Contains("[start] money: 500 -> 400", log);
 			Assert.DoesNotContain("ネコをさがし中", log.Substring(0, log.IndexOf("> tap 630 115")));
-			Assert.Contains("ネコをさがし中", log.Substring(log.LastIndexOf("> tap 880 570")));
+			string soldOut = log.Substring(log.LastIndexOf("> tap 880 570"));
+			Assert.Contains("ネコをさがし中", soldOut);
+			Assert.DoesNotContain("ネコを島に引っ越しさせる", soldOut);
+			Assert.DoesNotContain("[start] money:", soldOut);
 		}
 	}
 

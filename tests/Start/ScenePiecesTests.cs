@@ -134,7 +134,7 @@ public class ScenePiecesTests
 			string[] scroll = { "tap 120 420", "tap 120 120", "wait 1", "drag 480 450 480 100", "wait 1" };
 			string log = run.Play(Play(new[] { "tap 880 570", "wait 3" }.Concat(scroll).Concat(scroll).Concat(scroll)
 				.Concat(new[] { "drag 480 450 480 100", "wait 1", "tap 360 420", "wait 1", "tap 240 115", "wait 1", "tap 380 120", "wait 2" }).ToArray()));
-			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/FishingShelf/FISHROD2/ItemIcon", log);
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/FishingShelf/FISHROD2/ShopItemIcon", log);
 			Assert.Contains("[start] the point is on UI/DialogSHOP/FishingShopSpeech/Backdrop", log);
 			Assert.Contains("[start] window in front: DialogGetFishingRod", log);
 			Assert.Contains("[start] money: 1000 -> 500", log);

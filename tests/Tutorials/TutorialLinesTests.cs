@@ -164,7 +164,7 @@ public class TutorialLinesTests
 				"drag 480 100 480 450", "wait 2", "tap 120 190", "wait 1", "tap 630 115", "wait 2", "drag 520 280 600 380", "wait 1", "tap 500 270",
 				"wait 14", "tap 780 520", "wait 3"));
 			Assert.Contains(Says("AKINDOSPEECHTREE1"), log);
-			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/TreeShelf/BANANATREE/ItemIcon", log);
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/TreeShelf/BANANATREE/ShopItemIcon", log);
 			Assert.Contains("[start] money: 2000 -> 1900", log);
 			Assert.Contains("[start] window in front: TutorialPaper (" + GameString.GetString("WATERINGTUTORIALTITLE1"), log);
 			Assert.Equal("BananaWatering/2", Step(run, "BananaLine"));
