@@ -53,7 +53,8 @@ public static partial class Scenes
 		button.MethodToEnded = "ButtonReleased";
 		shop.GetComponent<OrderShopPositionManager>().m_Collider = house.GetComponent<MeshCollider>();
 		managers.Find("TutorialController").GetComponent<TutorialController>().m_CatHouse = house;
-		// The line: the visitors wait below the shop, one behind the other; the cats wait at the spawner until they come.
+		// The line: the visitors wait below the shop, one behind the other; the cats wait at the spawner until they come. Places and cats
+		// for the most visitors ShopLineManager.MaxVisitorCount gives: 11 at the shop's last level and 3 fish customers from fishing level 6.
 		ShopLineManager line = managers.Find("ShopLineManager").GetComponent<ShopLineManager>();
 		line.m_SpownerBox = b.Obj("SpownerBox", line.transform).transform;
 		line.m_SpownerBox.localPosition = new Vector3(-34f, -14f, -24f);
@@ -61,13 +62,13 @@ public static partial class Scenes
 		line.m_LineStartBox.localPosition = new Vector3(-29f, -12f, -22f);
 		var places = new List<Vector3>();
 		var before = new List<Vector3>();
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < 14; i++) {
 			places.Add(new Vector3(-23f - i, -9f - 0.5f * i, -19f - 0.5f * i));
 			before.Add(places[i] + new Vector3(-0.5f, -0.5f, -0.5f));
 		}
 		SceneBuilder.Set(line, "m_VisitorPosition", places);
 		SceneBuilder.Set(line, "m_VisitorPrePosition", before);
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < places.Count; i++) {
 			GameObject cat = b.Obj("Cat_" + i, line.transform, typeof(BoxCollider), typeof(exSprite), typeof(exSpriteAnimation), typeof(OrderShopCatManager));
 			cat.tag = "OrderChara";
 			cat.transform.localPosition = line.m_SpownerBox.localPosition;

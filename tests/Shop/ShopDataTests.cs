@@ -1,6 +1,6 @@
 // The jobs that stopped on the rows of src/Resources: the SHOP window at a high level, the order shop's fish and flower bed
-// orders, a facility's CookButton hidden before a good is chosen, and NYANKO on the SHOP window's cat shelf, sold out after the
-// last cat.
+// orders (a fish customer with five visitors waiting), a facility's CookButton hidden before a good is chosen, and NYANKO on the
+// SHOP window's cat shelf, sold out after the last cat.
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -50,6 +50,24 @@ public class ShopDataTests
 			int[] visitors = run.SaveData()["ordershop"]["visitor_data"].AsArray().Select(v => (int)v["OrderId"]).ToArray();
 			Assert.Contains(visitors, id => (int?)orders[id]["m_OrderFishMinLevel"] > 0);
 			Assert.Contains(visitors, id => (int?)orders[id]["m_OrderFlowerBedMinLevel"] > 0);
+		}
+	}
+
+	// A fish customer comes while five visitors wait: at the shop's second level (five visitors, and two fish customers) the order shop
+	// has a place for the sixth visitor, whose order is of fish.
+	[Fact]
+	public void FishCustomerComesWhileFiveVisitorsWait()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			FishingIsland(save);
+			save["ordershop"]["opened"] = true;
+			save["ordershop"]["shop_exp"] = 50;
+			save["ordershop"]["visitor_data"] = new JsonArray(Enumerable.Range(0, 5).Select(i => (JsonNode)ShopTests.Visitor(0)).ToArray());
+		})) {
+			run.Play(Play("wait 3", "pause"));
+			JsonArray orders = JsonNode.Parse(File.ReadAllText(Path.Combine(Resources(), "OrderList.param.json")))["m_Param"].AsArray();
+			int[] visitors = run.SaveData()["ordershop"]["visitor_data"].AsArray().Select(v => (int)v["OrderId"]).ToArray();
+			Assert.Contains(visitors.Skip(5), id => (int?)orders[id]["m_OrderFishMinLevel"] > 0);
 		}
 	}
 

@@ -137,7 +137,7 @@ public class ShopTests
 		}
 	}
 
-	static JsonObject Visitor(int order)
+	internal static JsonObject Visitor(int order)
 	{
 		return new JsonObject { ["OrderId"] = order, ["x"] = -29f, ["y"] = -12f, ["z"] = -22f, ["CatColor"] = new JsonArray(1f, 0.9f, 0f, 1f),
 			["OptionList"] = new JsonArray(), ["FlowerColor"] = new JsonArray(1f, 0.3f, 0.3f, 1f),
