@@ -53,7 +53,8 @@ public static partial class Scenes
 		button.MethodToEnded = "ButtonReleased";
 		shop.GetComponent<OrderShopPositionManager>().m_Collider = house.GetComponent<MeshCollider>();
 		managers.Find("TutorialController").GetComponent<TutorialController>().m_CatHouse = house;
-		// The line: the visitors wait below the shop, one behind the other; the cats wait at the spawner until they come.
+		// The line: the visitors wait below the shop, one behind the other; the cats wait at the spawner until they come. Places and cats
+		// for the most visitors ShopLineManager.MaxVisitorCount gives: 11 at the shop's last level and 3 fish customers from fishing level 6.
 		ShopLineManager line = managers.Find("ShopLineManager").GetComponent<ShopLineManager>();
 		line.m_SpownerBox = b.Obj("SpownerBox", line.transform).transform;
 		line.m_SpownerBox.localPosition = new Vector3(-34f, -14f, -24f);
@@ -61,13 +62,13 @@ public static partial class Scenes
 		line.m_LineStartBox.localPosition = new Vector3(-29f, -12f, -22f);
 		var places = new List<Vector3>();
 		var before = new List<Vector3>();
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < 14; i++) {
 			places.Add(new Vector3(-23f - i, -9f - 0.5f * i, -19f - 0.5f * i));
 			before.Add(places[i] + new Vector3(-0.5f, -0.5f, -0.5f));
 		}
 		SceneBuilder.Set(line, "m_VisitorPosition", places);
 		SceneBuilder.Set(line, "m_VisitorPrePosition", before);
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < places.Count; i++) {
 			GameObject cat = b.Obj("Cat_" + i, line.transform, typeof(BoxCollider), typeof(exSprite), typeof(exSpriteAnimation), typeof(OrderShopCatManager));
 			cat.tag = "OrderChara";
 			cat.transform.localPosition = line.m_SpownerBox.localPosition;
@@ -263,15 +264,16 @@ public static partial class Scenes
 	{
 		ShopItemManager manager = item.AddComponent<ShopItemManager>();
 		// (The icon stays inactive in the prefab, where it could be touched, until a copy's SetUI shows it.)
-		ButtonManager icon = b.Button("ItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
+		ButtonManager icon = b.Button("ShopItemIcon", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
 		icon.gameObject.SetActive(false);
 		manager.m_ItemIcon = icon.gameObject.AddComponent<exSprite>();
 		manager.m_ItemIcon.atlas = new exAtlas();
 		manager.m_BoxCollider = icon.GetComponent<BoxCollider>();
-		// The extension of the shop shows as its own icon, which copies of this one make.
-		ButtonManager extend = b.Button("ExtendShop", item.transform, shop.gameObject, Vector3.zero, new Vector2(200f, 200f), "ScrollerButton");
-		extend.gameObject.AddComponent<exSprite>().atlas = new exAtlas();
-		manager.m_ExtendShop = extend.gameObject.AddComponent<ExtendShopIconManager>();
+		// The extension of the shop shows as its own icon, a prefab of its own that ShopUISet copies onto the EXTENDSHOP item only.
+		GameObject extend = b.Prefab((GameObject)Resources.Load("start/ExtendShopIcon"));
+		b.Button(extend, shop.gameObject, new Vector2(200f, 200f), "ScrollerButton");
+		extend.AddComponent<exSprite>().atlas = new exAtlas();
+		manager.m_ExtendShop = extend.AddComponent<ExtendShopIconManager>();
 		b.Wire(manager.m_ExtendShop, extend.transform, 1);
 		b.Wire(manager, item.transform, 1);
 		shop.m_ShopItemObj = shop.m_ShopItem = manager;
