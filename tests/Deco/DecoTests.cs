@@ -74,6 +74,24 @@ public class DecoTests
 		}
 	}
 
+	// A decoration the player has in the box (a bamboo fence): the SHOP's clerk offers to place it in words (GameString), not keys;
+	// its place button puts it on the island with the move-assist buttons and the box is empty.
+	[Fact]
+	public void ClerkOffersTheBoxsDecorationInWordsAndPlacesIt()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 10;
+			save["akindoshop"]["box_item_list3"] = new JsonObject { ["BAMBOOFENCE"] = 1 };
+		})) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 880 570", "wait 3", "tap 260 610", "wait 2", "tap 120 470", "wait 1",
+				"tap 630 115", "wait 2", "drag 520 280 600 380", "wait 1", "tap 500 270", "wait 3" }).ToArray());
+			Assert.Contains(" | 持っているのを島に置く？ | 20 | 竹の柵 | 置く | やめる | ", From(log, "> tap 120 470"));
+			JsonObject save = run.SaveData();
+			Assert.Empty(save["akindoshop"]["box_item_list3"].AsObject());
+			Assert.Contains((int)ItemList.BAMBOOFENCE, save["map"]["grid2"]["type"].AsArray().Select(n => (int)n));
+		}
+	}
+
 	// Cats go to the island's parts by themselves (its pink flowers, rafflesias, and its slope), play there and leave.
 	[Fact]
 	public void CatsGoToPartsByThemselves()
