@@ -40,8 +40,9 @@ namespace UnityEngine
 		internal bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, Vector3 reach)
 		{
 			hitInfo = new RaycastHit();
-			Vector3 min, max;
-			if (!enabled || !WorldBox(out min, out max)) return false;
+			Vector3 min, max, scale = transform.lossyScale;
+			// A shape scaled to nothing is none (PhysX makes no box of no size): a closed window's buttons take no tap.
+			if (!enabled || scale.x == 0f || scale.y == 0f || scale.z == 0f || !WorldBox(out min, out max)) return false;
 			min -= reach;
 			max += reach;
 			float near = 0f, far = maxDistance;
