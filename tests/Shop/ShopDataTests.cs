@@ -1,5 +1,6 @@
 // The jobs that stopped on the rows of src/Resources: the SHOP window at a high level, the order shop's fish and flower bed
-// orders, a facility's CookButton hidden before a good is chosen, and NYANKO on the SHOP window's cat shelf.
+// orders, a facility's CookButton hidden before a good is chosen, the goods of the florist, the jewelry studio and the scoop
+// factory, and NYANKO on the SHOP window's cat shelf.
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -52,16 +53,45 @@ public class ShopDataTests
 		}
 	}
 
-	// The bait factory's CookButton stands in its goods' information, closed until a good is chosen: a tap there before a choice
-	// makes nothing (no good of row 0 for nothing).
+	// The bait factory's CookButton stands in its goods' information, closed until a good is chosen: a tap where the closed
+	// information lies, before a choice, makes nothing (no good of row 0 for nothing).
 	[Fact]
 	public void FacilityCookButtonBeforeAChoice()
 	{
 		using (GameRun run = GameRun.Saved(FishingIsland)) {
-			string log = run.Play(Play("tap 320 240", "wait 3", "tap 480 170", "wait 1"));
-			string cook = log.Substring(log.IndexOf("> tap 480 170"));
+			string log = run.Play(Play("tap 320 240", "wait 3", "tap 480 320", "wait 1"));
+			string cook = log.Substring(log.IndexOf("> tap 480 320"));
 			Assert.DoesNotContain("CookButton", cook);
 			Assert.DoesNotContain("Exception", cook);
+			Assert.Empty(run.SaveData()["facility"]["item"].AsArray());
+		}
+	}
+
+	// The florist (map 221), the jewelry studio (map 311) and the scoop factory each make their good through the CookButton of
+	// their own goods' information (m_Infos[1], [2], [3]): a bouquet of two tulips and two sweet peas, a silver ring, a scoop.
+	[Fact]
+	public void FloristJewelryStudioAndScoopFactoryMakeGoodsThroughTheirOwnInformation()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 35;
+			TutorialLinesTests.Place(save, 221, ItemList.FLORIST);
+			TutorialLinesTests.Place(save, 311, ItemList.JEWELRYSTUDIO);
+			save["facility"]["time"].AsArray().Add("23,0,False,0");
+			save["facility"]["time"].AsArray().Add("25,0,False,0");
+			foreach (ItemList item in new[] { ItemList.FLORISTTULIPRED, ItemList.FLORISTSWEETPEARED, ItemList.EXPLORERSILVER, ItemList.EXPLORERTIMBER })
+				save["user"]["itemcount"][(int)item] = 2;
+			save["map"]["extend_area"] = new JsonArray(20);
+			save["explorer"]["brokenInfo"]["hasExtended"] = true;
+		})) {
+			string log = run.Play(Play("tap 600 350", "wait 3", "tap 280 535", "wait 1", "tap 480 170", "wait 2", "tap 780 520", "wait 1",
+				"tap 840 470", "wait 3", "tap 670 535", "wait 1", "tap 480 170", "wait 2", "tap 780 520", "wait 1",
+				"drag 700 500 100 100", "drag 700 500 100 100", "drag 700 300 100 300", "wait 3", "tap 620 320", "wait 2", "tap 355 535", "wait 1",
+				"tap 480 170", "wait 2"));
+			for (int i = 1; i <= 3; i++) Assert.Contains("[start] the point is on UI/FacilityPopUp/Info" + i + "/GoodsInfromation/CookButton", log);
+			Assert.Contains("[start] FLORISTTULIPRED: 2 -> 0", log);
+			Assert.Contains("[start] EXPLORERSILVER: 2 -> 0", log);
+			Assert.Contains("[start] EXPLORERTIMBER: 2 -> 0", log);
+			Assert.Equal(new[] { "23,0,177", "25,0,216", "24,0,212" }, run.SaveData()["facility"]["item"].AsArray().Select(i => (string)i));
 		}
 	}
 

@@ -32,7 +32,7 @@ public class TutorialLinesTests
 	}
 
 	// An item placed on the island at a map id, in the save's placed items (kept in the order of their map ids).
-	static void Place(JsonObject save, int map, ItemList item)
+	internal static void Place(JsonObject save, int map, ItemList item)
 	{
 		JsonObject grid = save["map"]["grid2"].AsObject();
 		JsonArray ids = grid["mapIdAndExtended"].AsArray();
