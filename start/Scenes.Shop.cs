@@ -182,9 +182,9 @@ public static partial class Scenes
 		b.Button("OKButton", gate, gate.gameObject, UI(0f, -170f), new Vector2(200f, 80f));
 	}
 
-	// The facility popup: the goods of its menu (chosen on press), and below, the reserve: the frames of the goods waiting to be
-	// made, the timer of the first, the ruby buttons that make it now or add a frame (the buttons that make the chosen good come
-	// with the goods' informations, ShopWired).
+	// The facility popup: the goods of its menu (chosen on press), the buttons that make the chosen good (one for each goods'
+	// information, ShopWired), and below, the reserve: the frames of the goods waiting to be made, the timer of the first, the ruby
+	// buttons that make it now or add a frame.
 	static void FacilityPopUp(SceneBuilder b, ProcessingFacilityUI2 popup)
 	{
 		Transform at = popup.transform;
@@ -200,6 +200,12 @@ public static partial class Scenes
 			menu.gameObject.AddComponent<FacilityButton>();
 			Paths(b, menu.transform, "Item", "Key/Star/Level", "Key/Fish/Level", "ItemCount", "Bg");
 			popup.m_MenuItemButton[i] = menu.gameObject;
+		}
+		for (int i = 0; i < 4; i++) {
+			ButtonManager cook = b.Button("CookButton", at, popup.gameObject, UI(0f, -150f), new Vector2(200f, 80f));
+			cook.MethodToInvoke = "ButtonPressed";
+			cook.MethodToMoved = "ButtonMoved";
+			cook.gameObject.AddComponent<CookButtonAnimationManager>().m_ButtonSprite = cook.gameObject.AddComponent<exSprite>();
 		}
 		GameObject reserve = b.Obj("ReserveAnimation", at, typeof(FacilityReserveAnimation));
 		reserve.transform.localPosition = new Vector3(0f, -240f, 0f);
@@ -400,12 +406,9 @@ public static partial class Scenes
 			Animation goods = infos[i].m_GoodsInfromation.AddComponent<Animation>();
 			goods.AddClip(new AnimationClip { name = "OpenDialog", length = 0.2f, endScale = Vector3.one }, "OpenDialog");
 			goods.AddClip(new AnimationClip { name = "CloseDialog", length = 0.2f, endScale = new Vector3(0f, 0f, 1f) }, "CloseDialog");
-			// Each information holds the button that makes the chosen good (the tutorial's arrow finds the first one's,
-			// ActiveArrowOnFacilityPopupCookButton); the information stands closed until the code opens it.
-			ButtonManager cook = b.Button("CookButton", infos[i].m_GoodsInfromation.transform, facility, UI(0f, -150f), new Vector2(200f, 80f));
-			cook.MethodToInvoke = "ButtonPressed";
-			cook.MethodToMoved = "ButtonMoved";
-			cook.gameObject.AddComponent<CookButtonAnimationManager>().m_ButtonSprite = cook.gameObject.AddComponent<exSprite>();
+			// Each information holds its CookButton (the tutorial's arrow finds the first one's, ActiveArrowOnFacilityPopupCookButton)
+			// and stands closed until the code opens it.
+			facility.transform.Find("CookButton").parent = infos[i].m_GoodsInfromation.transform;
 			infos[i].m_GoodsInfromation.transform.localScale = new Vector3(0f, 0f, 1f);
 		}
 		facility.GetComponent<ProcessingFacilityUI2>().m_Infos = infos;
