@@ -90,7 +90,7 @@ public class ShopDataTests
 	[Fact]
 	public void NyankoIsBoughtFromItsShelfUntilSoldOut()
 	{
-		string[] buy = { "tap 880 570", "wait 2", "tap 780 520", "wait 1", "drag 480 100 480 450", "wait 1", "tap 480 120", "wait 1", "tap 630 115", "wait 2" };
+		string[] buy = { "tap 880 570", "wait 2", "tap 780 520", "wait 1", "drag 480 100 480 450", "wait 1", "tap 480 470", "wait 1", "tap 630 115", "wait 2" };
 		using (GameRun run = GameRun.Saved()) {
 			string log = run.Play(Play(buy.Concat(buy).ToArray()));
 			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO/ShopItemIcon", log);

@@ -102,7 +102,7 @@ public class TutorialTests
 	public void TheCatBoughtInTheTutorialComesUnderItsBalloon()
 	{
 		using (GameRun run = AtStep("AddCat")) {
-			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 120", "wait 1", "tap 630 115",
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 470", "wait 1", "tap 630 115",
 				"wait 15", "tap 480 320", "wait 5", "tap 480 320", "wait 5" }).ToArray());
 			string[] order = { Says("AKINDOSPEECH3"), "[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/NyankoShelf/NYANKO", "[start] money: 500 -> 400",
 				Says("SPEECH9"), Says("AKINDOSPEECH4") };
@@ -119,7 +119,7 @@ public class TutorialTests
 		using (GameRun run = GameRun.NewDevice()) {
 			File.WriteAllText(Path.Combine(run.Data, "TutorialSkipNote.json"), "{\"elements\":[{\"tutorialName\":\"PurchaseAstragalus\",\"userIds\":[-99999]}]}");
 			string log = run.Play(GameRun.FirstPlay.Concat(GameRun.TutorialStart).Concat(new[] { "tap 880 570", "wait 2", "tap 780 520", "tap 120 470",
-				"tap 630 115", "wait 3", "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 120", "wait 1", "tap 630 115", "wait 15", "tap 480 320",
+				"tap 630 115", "wait 3", "tap 480 320", "wait 3", "tap 880 570", "wait 3", "tap 480 470", "wait 1", "tap 630 115", "wait 15", "tap 480 320",
 				"wait 5", "tap 480 320", "wait 11", "tap 780 520", "wait 3" }).ToArray());
 			string[] order = { "[start] money: 460 -> 360", Says("SPEECH9"), "[start] window in front: TutorialPaper (" + GameString.GetString("ASTRAGALUSSEEDTUTORIALTITLE1"),
 				"[start] the tutorial points at FIELD, at 480 440" };
