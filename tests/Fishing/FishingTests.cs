@@ -149,7 +149,7 @@ public class FishingTests
 
 			log = Play(run, new[] { "tap 880 570", "wait 3" }, Enumerable.Repeat(new[] { "drag 480 450 480 100", "wait 3" }, 6).SelectMany(drag => drag),
 				new[] { "tap 600 170", "wait 1", "tap 630 115", "wait 2", "drag 520 280 600 380", "wait 1", "tap 500 270", "wait 3" });
-			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/BuildingShelf1/SUSHISHOP/ItemIcon", log);
+			Assert.Contains("[start] the point is on UI/DialogSHOP/Shelves/ScrollObj/BuildingShelf1/SUSHISHOP/ShopItemIcon", log);
 			Assert.Contains("[start] money: 20000 -> 15000", log);
 
 			run.Edit(save => ShopTests.Facility(save, "19,1,False," + ShopTests.Ago(120)));
