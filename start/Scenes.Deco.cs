@@ -60,6 +60,10 @@ public static partial class Scenes
 		+ " IceRink:m_MinActionTime=2,m_MaxActionTime=4,m_MaxWalkIndex=3"
 		// A fountain's cat goes from point to point (each point's moveRatio) until it is on one where it ends (exit).
 		+ " Fountain2:movePoints.exit=false|true"
+		// A castle's cat takes one of its routes from the relay point (relayRouteMask: both), walking from point to point of it.
+		+ " Castle:" + Routes + " HalloweenCastle:" + Routes + " SnowCastle2:" + Routes
+		// A ball toss game waits for its cats (NONE, which its Update turns into NOT_ENTRY) until the first comes.
+		+ " BallTossGame:m_State=NONE"
 		+ " Slide:maxUseCount=1 SnowSlide2:maxUseCount=1 BigMushroom:animeTypes=Sit/Sleeping VictoryStand:types=Toss/Second/Third/Audience/Audience"
 		+ " TrainMini:defs.imageName=/,defs.charaAnime=SitSide_WithoutTail CoffeeCup:defs.imageName=/,defs.charaAnime=SitSide_WithoutTail"
 		// A big wheel's gondola is boarded at -100..-90 degrees and left at 260..265 (a lap on): one there, one across.
@@ -71,6 +75,7 @@ public static partial class Scenes
 		+ "spurRoute03_03" + Skied + "spurRoute03_04" + Skied + "changeClothes.Index=0|1|2,skiLift.moveTime=0.2,skiLift.stopTime=0.2";
 	const string Skied = ".AnimeKind=SkiLeft,";
 	const string Swing = "maxAngularSpeed=150,angularForce=300";
+	const string Routes = "relayRouteMask=3,routes.actions.type=Walk";
 	// The clips that a part's own Animation plays by name, "Part:Clip>Event,Clip", with the events that they send to the part.
 	const string PartAnimations = "Fujisan:SunlizeStart>OnAppearSun,SunlizeEnd>OnHidSun,SunlizeToDefault Turret2:TurretMove";
 	// The parts that keep their queue or their moving view in a component beside them: "Part:Component,Component".
@@ -94,6 +99,9 @@ public static partial class Scenes
 		b.Button("ButtonByeBye", preview.transform, preview, UI(120f, -200f), new Vector2(200f, 80f));
 		// The ball toss games' referee, beside the GameController (BallTossGameManager: a Singleton of the scene).
 		b.Obj("BallTossGameManager", null, typeof(BallTossGameManager));
+		// The cat prefab's manager (CharacterAnimeManager, with its Character) before its clip (exSpriteAnimation), which the farm's
+		// pickaxe clip asks first: a looped clip ends in the clip's Update, and a state sees it stopped before the manager replays it.
+		((GameObject)Resources.Load("start/characterPrefab")).GetComponent<Character>();
 		// The SHOP window's decoration tab (Header/TabDecopart) scrolls it to the decorations' shelves, sold from level 10 (SeasenDecoAdd).
 		Transform header = b.Obj("Header", ui.transform.Find("DialogSHOP")).transform;
 		ButtonManager tab = b.Button("TabDecopart", header, null, UI(-380f, 290f) + Vector3.back * 50f, new Vector2(120f, 50f));

@@ -86,8 +86,6 @@ public class DecoTests
 		}
 	}
 
-	// The parts that still can't take a cat (README, ### Deco): the test names every part that fails, and fails for any other.
-	static readonly string[] CantTakeACat = { "Castle", "HalloweenCastle", "MikeStand", "SnowCastle2" };
 	static readonly StringWriter s_Log = new StringWriter();
 
 	// Every decoration part class, placed in turn on the start's island (its item's blank prefab, or one made as the start makes them):
@@ -116,7 +114,7 @@ public class DecoTests
 					if (fault != null) failed.Add(part.Name + ": " + fault);
 				}
 			});
-		Assert.True(failed.All(f => CantTakeACat.Contains(f.Split(':')[0])), failed.Count + " parts fail:\n" + string.Join("\n", failed));
+		Assert.True(failed.Count == 0, failed.Count + " parts fail:\n" + string.Join("\n", failed));
 	}
 
 	// The parts that leave a game running on the island when they are put away: tried last.
