@@ -86,6 +86,24 @@ public class DecoTests
 		}
 	}
 
+	// A ball toss game (BALLTOSSGAMEWHITE at map 251, under (680, 380)) on an island with no cat: the scene runs past its referee's first,
+	// empty countdown; then a cat comes (the debug menu's Cat Add), a tap on the game calls it, and it plays the game to its end and leaves.
+	[Fact]
+	public void BallTossGameEndsWithACatThatComesAfterTheSceneHasRun()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["all_cat"] = 0;
+			JsonArray ids = save["map"]["grid2"]["mapIdAndExtended"].AsArray();
+			int at = ids.TakeWhile(id => Math.Abs((int)id) < 251).Count();
+			ids.Insert(at, 251);
+			save["map"]["grid2"]["type"].AsArray().Insert(at, (int)ItemList.BALLTOSSGAMEWHITE);
+		}).DevelopmentBuild()) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Cat Add/+1", "wait 2", "tap 680 380", "wait 90" }).ToArray());
+			Assert.Contains("the point is on GameController/ConnectDecoPart/BALLTOSSGAMEWHITE", log);
+			Assert.Contains(": leaves the part, Walk", From(log, ": Decoparts_BallTossGame"));
+		}
+	}
+
 	static readonly StringWriter s_Log = new StringWriter();
 
 	// Every decoration part class, placed in turn on the start's island (its item's blank prefab, or one made as the start makes them):
