@@ -104,8 +104,28 @@ public class DecoTests
 		}
 	}
 
-	// The parts that still can't take a cat (README, ### Deco): the test names every part that fails, and fails for any other.
-	static readonly string[] CantTakeACat = { "Castle", "HalloweenCastle", "MikeStand", "SnowCastle2" };
+	// A ball toss game (BALLTOSSGAMEWHITE at map 251, under (680, 380)) on an island with no cat: the scene runs past its referee's first,
+	// empty countdown; the debug menu sends the free cats away and adds one, taps on the game call it (once it is free), and it plays the
+	// game to its end and leaves.
+	[Fact]
+	public void BallTossGameEndsWithACatThatComesAfterTheSceneHasRun()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["all_cat"] = 0;
+			JsonArray ids = save["map"]["grid2"]["mapIdAndExtended"].AsArray();
+			int at = ids.TakeWhile(id => Math.Abs((int)id) < 251).Count();
+			ids.Insert(at, 251);
+			save["map"]["grid2"]["type"].AsArray().Insert(at, (int)ItemList.BALLTOSSGAMEWHITE);
+		}).DevelopmentBuild()) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Cat Add/Neet Cat Leave", "press DebugMenu",
+				"press Cat Add/+1", "tap 680 380", "wait 3", "tap 680 380", "wait 3", "tap 680 380", "wait 90" }).ToArray());
+			Assert.Contains("the point is on GameController/ConnectDecoPart/BALLTOSSGAMEWHITE", log);
+			// The first cat that enters a part or leaves one after it is the player leaving the game.
+			Assert.Contains(": leaves the part, Walk", From(log, ": Decoparts_BallTossGame").Split('\n').Skip(1)
+				.FirstOrDefault(l => l.Contains(": Decoparts_") || l.Contains(": leaves the part")) ?? "");
+		}
+	}
+
 	static readonly StringWriter s_Log = new StringWriter();
 
 	// Every decoration part class, placed in turn on the start's island (its item's blank prefab, or one made as the start makes them):
@@ -134,7 +154,7 @@ public class DecoTests
 					if (fault != null) failed.Add(part.Name + ": " + fault);
 				}
 			});
-		Assert.True(failed.All(f => CantTakeACat.Contains(f.Split(':')[0])), failed.Count + " parts fail:\n" + string.Join("\n", failed));
+		Assert.True(failed.Count == 0, failed.Count + " parts fail:\n" + string.Join("\n", failed));
 	}
 
 	// The parts that leave a game running on the island when they are put away: tried last.
