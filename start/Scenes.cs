@@ -69,6 +69,8 @@ public static partial class Scenes
 		case "ROCK": case "ROCKSTAR": return new[] { typeof(RockManager) };
 		case "TREE1": case "TREE2": case "TREE3": return new[] { typeof(ObstacleTreeManager) };
 		case "FISHROD1": case "FISHROD2": return new[] { typeof(FishingRod), typeof(RodAnimeSprite) };
+		// The goddess statues stand in the island itself (Game/GODDESSSTATUES), where their tutorial step and their tap find them.
+		case "GODDESSSTATUES": return new[] { typeof(RockStarGenerator) };
 		}
 		if (Array.IndexOf(Facilities.Split(' '), name) >= 0) return new[] { typeof(ProcessingFacilityManager) };
 		if (name.Contains("TILE") && !name.Contains("FENCE")) return new[] { typeof(DecoPartTile) };
