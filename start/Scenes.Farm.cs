@@ -256,11 +256,14 @@ public static partial class Scenes
 	}
 
 	// The signboards where the island is extended (MapController.m_KanbanList, by signboard id; the bridge's is 4), the broken bridge and
-	// staircase, and the bushes of each extension (BushList<id>/BushCollider) that the signboards clear.
+	// staircase in the island's BackGround (the staircase's builders face its BrokenStaircaseSprite), and the bushes of each extension
+	// (BushList<id>/BushCollider) that the signboards clear.
 	static void Signboards(SceneBuilder b, GameObject island, MapController map)
 	{
-		map.m_BrokenBridge = Signboard(b, island, "BrokenBridgeBase", 4, new Vector2Int(14, 13));
-		map.m_BrokenStaircase = Signboard(b, island, "BrokenStaircaseBase", 4, new Vector2Int(14, 29));
+		GameObject background = b.Obj("BackGround", island.transform);
+		map.m_BrokenBridge = Signboard(b, background, "BrokenBridgeBase", 4, new Vector2Int(14, 13));
+		map.m_BrokenStaircase = Signboard(b, background, "BrokenStaircaseBase", 4, new Vector2Int(14, 29));
+		b.Obj("BrokenStaircaseSprite", map.m_BrokenStaircase.transform);
 		Vector2Int[] at = { new Vector2Int(9, 6), new Vector2Int(21, 6), new Vector2Int(9, 20), new Vector2Int(21, 20), new Vector2Int(14, 13),
 			new Vector2Int(9, 35), new Vector2Int(21, 35) };
 		map.m_KanbanList = new ExtendFieldManager[at.Length];

@@ -162,10 +162,11 @@ public static partial class Scenes
 		GameObject island = b.Obj("Game", null);
 		GameObject ui = b.Obj("UI", null, typeof(UIController));
 		ui.transform.position = UIOrigin;
-		// The interface's parts by the names the code finds them, with their managers.
+		// The interface's parts by the names the code finds them, with their managers (the windows' dark back, found by its sInstance, by
+		// its class's name: "BackGround" is the island's, Farm's).
 		Parts(b, ui.transform, "Ruby", "Money:MoneyCounterManager", "EventCurrency:EventCurrencyCounterManager", "Experience", "CatCount",
 			"PresentBox", "OrderLine", "ShutterParent:ShutterParentManager", "ShutterNormal:ShutterNormalManager",
-			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGround:BackGroundAnimation",
+			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGroundAnimation:BackGroundAnimation",
 			"ProcessedGoodsPopup:ProcessedGoodsPopup", "OrderAddMoney:OrderAddMoney",
 			"FishingPopUp:FishingPopup", "FishingCollider:ButtonManager", "UIFishingFight:FishingFightUI", "UIFishingResult:FishingResultUI");
 		Parts(b, island.transform, "AnimalController:AnimalController", "CatController:CatController", "ExplorerController:ExplorerController",
