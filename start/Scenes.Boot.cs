@@ -78,6 +78,10 @@ public static partial class Scenes
 	{
 		// The menu's Config button, on the shutter at the bottom left corner.
 		Transform shutter = ui.transform.Find("ShutterParent");
+		// The shutter stands closed, with its parts (its ClipCollider), 600 to the left of where ShutterParentManager.Start opens it;
+		// UIController's m_ShutterParent is this one.
+		shutter.localPosition = new Vector3(-600f, 0f, 0f);
+		ui.GetComponent<UIController>().m_ShutterParent = shutter.gameObject;
 		b.Button("Config", shutter, shutter.gameObject, UI(-430f, -290f), new Vector2(80f, 60f));
 		var windows = new List<GameObject>();
 		foreach (Transform window in ui.transform) windows.Add(window.gameObject);
