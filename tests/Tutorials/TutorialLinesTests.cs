@@ -82,6 +82,25 @@ public class TutorialLinesTests
 		}
 	}
 
+	// At level 40 the goddess step waits for the staircase, whose builders work at it from the launch; restored (the debug menu's days),
+	// the cat speaks of the statues, their window, then the camera and the arrow on them: a tap beside them leaves the step, theirs ends it.
+	[Fact]
+	public void TheGoddessStepEndsWhenTheStatuesAreTappedOnceTheStaircaseIsRestored()
+	{
+		using (GameRun run = Only("IslandLine", 40, save => {
+			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 20);
+			save["map"]["extend_staircase_time"] = DateTime.Now.Ticks.ToString();
+			save["tutorial"]["progress"]["IslandLine"] = new JsonObject { ["name"] = "HowToGoddess", ["subState"] = 0 };
+		}).DevelopmentBuild()) {
+			string log = run.Play(Play("wait 3", "press DebugMenu", "press Time/+2d", "wait 10"), line => line != Says("SPEECH26") ? null
+				: new[] { "tap 480 320", "wait 3", "wait 8", "tap 780 520", "wait 5", "tap 300 180", "wait 2", "tap 480 180", "wait 3" });
+			TutorialTests.InOrder(log, Says("SPEECH26"), "[start] window in front: TutorialPaper (" + GameString.GetString("STARDROPTUTORIALTITLE1"),
+				"[start] the tutorial points at the island, at 480 420", "> tap 480 180", "[start] the point is on Game/GODDESSSTATUES", Says("SPEECH27"));
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("FallOfMeteorite/1", Step(run, "IslandLine"));
+		}
+	}
+
 	// At level 5 the ship comes into port and the captain asks the island's name: an empty name is refused, the window closed
 	// without a name comes back at the ship's tap after a restart, and a name given goes to the server; the captain then points at
 	// the ship, whose tap opens the islands' map, where the friends' line asks for the recommended islands.
