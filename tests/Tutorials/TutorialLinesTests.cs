@@ -83,7 +83,8 @@ public class TutorialLinesTests
 	}
 
 	// At level 40 the goddess step waits for the staircase, whose builders work at it from the launch; restored (the debug menu's days),
-	// the cat speaks of the statues, their window, then the camera and the arrow on them: a tap beside them leaves the step, theirs ends it.
+	// the cat speaks of the statues, their window, then the camera and the arrow on them: a tap beside them leaves the step, theirs (below
+	// the screen's middle, where the closed shutter leaves the island to the tap) ends it.
 	[Fact]
 	public void TheGoddessStepEndsWhenTheStatuesAreTappedOnceTheStaircaseIsRestored()
 	{
