@@ -69,6 +69,8 @@ public static partial class Scenes
 		case "ROCK": case "ROCKSTAR": return new[] { typeof(RockManager) };
 		case "TREE1": case "TREE2": case "TREE3": return new[] { typeof(ObstacleTreeManager) };
 		case "FISHROD1": case "FISHROD2": return new[] { typeof(FishingRod), typeof(RodAnimeSprite) };
+		// The goddess statues stand in the island itself (Game/GODDESSSTATUES), where their tutorial step and their tap find them.
+		case "GODDESSSTATUES": return new[] { typeof(RockStarGenerator) };
 		}
 		if (Array.IndexOf(Facilities.Split(' '), name) >= 0) return new[] { typeof(ProcessingFacilityManager) };
 		if (name.Contains("TILE") && !name.Contains("FENCE")) return new[] { typeof(DecoPartTile) };
@@ -160,10 +162,11 @@ public static partial class Scenes
 		GameObject island = b.Obj("Game", null);
 		GameObject ui = b.Obj("UI", null, typeof(UIController));
 		ui.transform.position = UIOrigin;
-		// The interface's parts by the names the code finds them, with their managers.
+		// The interface's parts by the names the code finds them, with their managers (the windows' dark back, found by its sInstance, by
+		// its class's name: "BackGround" is the island's, Farm's).
 		Parts(b, ui.transform, "Ruby", "Money:MoneyCounterManager", "EventCurrency:EventCurrencyCounterManager", "Experience", "CatCount",
 			"PresentBox", "OrderLine", "ShutterParent:ShutterParentManager", "ShutterNormal:ShutterNormalManager",
-			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGround:BackGroundAnimation",
+			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGroundAnimation:BackGroundAnimation",
 			"ProcessedGoodsPopup:ProcessedGoodsPopup", "OrderAddMoney:OrderAddMoney",
 			"FishingPopUp:FishingPopup", "FishingCollider:ButtonManager", "UIFishingFight:FishingFightUI", "UIFishingResult:FishingResultUI");
 		Parts(b, island.transform, "AnimalController:AnimalController", "CatController:CatController", "ExplorerController:ExplorerController",
