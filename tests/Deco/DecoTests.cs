@@ -105,8 +105,8 @@ public class DecoTests
 	}
 
 	// A ball toss game (BALLTOSSGAMEWHITE at map 251, under (680, 380)) on an island with no cat: the scene runs past its referee's first,
-	// empty countdown; the debug menu sends the free cats away and adds one, taps on the game call it (once it is free), and it plays the
-	// game to its end and leaves.
+	// empty countdown; the debug menu sends the free cats away and adds one, taps on the game call it (once it is free: eight taps, 3 s
+	// apart), and it plays the game to its end and leaves.
 	[Fact]
 	public void BallTossGameEndsWithACatThatComesAfterTheSceneHasRun()
 	{
@@ -118,7 +118,7 @@ public class DecoTests
 			save["map"]["grid2"]["type"].AsArray().Insert(at, (int)ItemList.BALLTOSSGAMEWHITE);
 		}).DevelopmentBuild()) {
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Cat Add/Neet Cat Leave", "press DebugMenu",
-				"press Cat Add/+1", "tap 680 380", "wait 3", "tap 680 380", "wait 3", "tap 680 380", "wait 90" }).ToArray());
+				"press Cat Add/+1" }).Concat(Enumerable.Repeat(new[] { "tap 680 380", "wait 3" }, 8).SelectMany(c => c)).Append("wait 90").ToArray());
 			Assert.Contains("the point is on GameController/ConnectDecoPart/BALLTOSSGAMEWHITE", log);
 			// The first cat that enters a part or leaves one after it is the player leaving the game.
 			Assert.Contains(": leaves the part, Walk", From(log, ": Decoparts_BallTossGame").Split('\n').Skip(1)

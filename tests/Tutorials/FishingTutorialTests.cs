@@ -166,7 +166,8 @@ public class FishingTutorialTests
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 10", "tap 234 222", "wait 12" }).ToArray(),
 				line => line != "[start] FISHBAIT1: 1 -> 0" ? null : fight.Concat(new[] { "wait 3", "tap 680 70", "wait 8", "tap 480 320", "wait 20",
 				"tap 180 120", "wait 1", "tap 380 120", "wait 1", "tap 580 120", "wait 30" }).ToArray());
-			Expect(log, Says("SPEECH25"), "[start] window in front: DialogShopOrder", "[start] FISHFISHHAKOFUGU: 1 -> 0", "[start] money: 500 -> ");
+			// (The catch may be one of the order's fish: the order takes one of them, from whatever count.)
+			Expect(log, Says("SPEECH25"), "[start] window in front: DialogShopOrder", "[start] FISHFISHHAKOFUGU: ", "[start] money: 500 -> ");
 			Assert.Equal("[Quit]", (string)Progress(run, "FishingOrder")["name"]);
 		}
 	}
