@@ -151,7 +151,8 @@ public class FishingTutorialTests
 	}
 
 	// With the fish of order 3750 kept, the next catch brings the clerk's speech and the customer; the order window's three fish fill the
-	// order, which ends the line (FishingOrderComplete).
+	// order, which ends the line (FishingOrderComplete). The cat sent to the point may come from the far side of the island: the sea is
+	// touched once it can be there (a touch before it stands at the point is lost).
 	[Fact]
 	public void TheFishOrderLineEndsWithTheCustomersOrderFilled()
 	{
@@ -163,7 +164,7 @@ public class FishingTutorialTests
 				save["user"]["itemcount"][(int)item] = 1;
 		})) {
 			string[] fight = Enumerable.Range(0, 40).SelectMany(i => new[] { "tap 480 320", "wait 0.5" }).ToArray();
-			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 10", "tap 234 222", "wait 12" }).ToArray(),
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 20", "tap 234 222", "wait 12" }).ToArray(),
 				line => line != "[start] FISHBAIT1: 1 -> 0" ? null : fight.Concat(new[] { "wait 3", "tap 680 70", "wait 8", "tap 480 320", "wait 20",
 				"tap 180 120", "wait 1", "tap 380 120", "wait 1", "tap 580 120", "wait 30" }).ToArray());
 			// (The catch may be one of the order's fish: the order takes one of them, from whatever count.)
