@@ -264,6 +264,29 @@ public class TutorialLinesTests
 		}
 	}
 
+	// The feed's step, with the first play's hen laying and two hungry: the cat's speech, the feed's window, the arrow on the coop, then
+	// on its popup's wheat, then on a hungry hen; the wheat dragged to the hens feeds them one by one, the last ends the step: the egg's
+	// window, then the cat's egg speech and the line goes on.
+	[Fact]
+	public void TheFeedStepEndsWhenTheHungryHensAreFedOneByOne()
+	{
+		using (GameRun run = Only("AnimalLine", 2, save => {
+			save["tutorial"]["progress"]["AnimalLine"] = new JsonObject { ["name"] = "Feedstuff", ["subState"] = 0 };
+			save["animal"]["time"][0] = "0,0,0,1," + DateTime.Now.Ticks;
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 2;
+		})) {
+			string log = run.Play(Play("wait 3"), line => line != Says("SPEECH3") ? null : new[] { "tap 480 320", "wait 8", "tap 780 520",
+				"wait 8", "tap 480 200", "wait 2", "drag 370 550 480 200", "wait 2", "drag 370 550 480 200", "wait 2", "tap 800 300", "wait 8",
+				"tap 780 520", "wait 4", "tap 480 320", "wait 2" });
+			TutorialTests.InOrder(log, "[start] window in front: TutorialPaper (" + GameString.GetString("FEEDTUTORIALTITLE1"),
+				"[start] the tutorial points at CHICKENCOOP", "[start] the tutorial points at UI", "[start] the tutorial points at the island",
+				"[start] WHEAT: 2 -> 1", "[start] WHEAT: 1 -> 0", "[start] window in front: TutorialPaper (" + GameString.GetString("EGGTUTORIALTITLE1"),
+				Says("SPEECH4"));
+			Assert.DoesNotContain("Exception", log);
+			Assert.Equal("EggComplete/0", Step(run, "AnimalLine"));
+		}
+	}
+
 	// At level 5 the bee line's clerk sends the player to the SHOP: its arrow stands on the APIARY of the animals' shelf, the apiary bought
 	// and placed brings the clerk's bee speech and the arrow on the BEE; the bee bought ends the purchases, and the line waits for honey.
 	// The next launch, the ruby line's cat speaks of rubies and points at the bee; the bee fed and grown ends it, the bee line's arrow

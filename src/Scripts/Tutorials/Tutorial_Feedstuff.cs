@@ -137,7 +137,7 @@ public class Tutorial_Feedstuff : TutorialBase2<Tutorial_Feedstuff>
 		int count = 0;
 		foreach( AnimalManager m in managers )
 		{
-			if( m.m_State == AnimalManager.AnimalState.NONE || m.m_State == AnimalManager.AnimalState.FINISH ) count ++;
+			if( m.m_State == AnimalManager.AnimalState.GROWING || m.m_State == AnimalManager.AnimalState.FINISH ) count ++;
 		}
 		return count;
 	}
