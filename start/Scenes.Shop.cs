@@ -356,6 +356,16 @@ public static partial class Scenes
 		GameObject worker = b.Obj("FacilityChara", prefab.transform);
 		facility.m_FacilityChara = worker.AddComponent<FacilityCharaManager>();
 		facility.m_FacilityChara.m_ThisAnimation = worker.AddComponent<exSpriteAnimation>();
+		// The worker that jumps between its points (facilities 11, 15 and 19, ProcessingFacilityManager.PlayWalkAnimation and
+		// FinishWorkingCat) holds its jumps' clips, each played once: out, jumpfront1 and 2; home, jumpback1, 2 and 3 (its points lie
+		// level); the code times the flight by the second one's length.
+		if (facility.m_ProcessingFacilityId == 11 || facility.m_ProcessingFacilityId == 15 || facility.m_ProcessingFacilityId == 19) {
+			foreach (string jump in new[] { "jumpfront1", "jumpfront2", "jumpback1", "jumpback2", "jumpback3" }) {
+				exSpriteAnimClip clip = new exSpriteAnimClip { name = jump };
+				clip.frameInfos.Add(new ex2D.exFrameInfo { length = 0.2f });
+				facility.m_FacilityChara.m_ThisAnimation.animations.Add(clip);
+			}
+		}
 		SceneBuilder.Set(facility.m_FacilityChara, "m_ParentFalicity", facility);
 		b.Wire(facility, prefab.transform, 1);
 	}

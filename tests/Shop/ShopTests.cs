@@ -105,6 +105,27 @@ public class ShopTests
 		}
 	}
 
+	// The sushi shop (map 221), whose worker jumps to its work and home again: egg sushi cooked, and collected on a launch after its
+	// ten minutes, with no exception.
+	[Fact]
+	public void SushiShopWhoseWorkerJumpsMakesEggSushi()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 30;
+			TutorialLinesTests.Place(save, 221, ItemList.SUSHISHOP);
+			save["facility"]["time"].AsArray().Add("19,0,False,0");
+			save["user"]["itemcount"][(int)ItemList.RICE] = 2;
+			save["user"]["itemcount"][(int)ItemList.EGG] = 2;
+		})) {
+			string log = run.Play(Play("tap 600 350", "wait 3", "tap 670 535", "wait 1", "tap 480 170", "wait 10"));
+			Assert.Contains("[start] EGG: 2 -> 0", log);
+			run.Edit(save => Facility(save, "19,0,False," + Ago(700)));
+			log += run.Play(Play("tap 600 350", "wait 1"));
+			Assert.Contains("[start] SUSHITAMAGO: 0 -> 1", log);
+			Assert.DoesNotContain("Exception", log);
+		}
+	}
+
 	// A facility's times (the bread factory's: 17, the sushi shop's: 19, the first number): built or making from then on.
 	internal static void Facility(JsonObject save, string time)
 	{
