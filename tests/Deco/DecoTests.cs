@@ -92,6 +92,23 @@ public class DecoTests
 		}
 	}
 
+	// A key the code keeps in a field before it looks it up (UseRubyDialog's m_DescriptionKeyString): a bread factory (map 221) with its
+	// three reservations filled by the CookButton, its add-slot button asks for the rubies in words.
+	[Fact]
+	public void FullFacilitysAddSlotAsksInWords()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			TutorialLinesTests.Place(save, 221, ItemList.BREADFACTORY);
+			save["facility"]["time"].AsArray().Add("17,0,False,0");
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 9;
+		})) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 600 350", "wait 3", "tap 355 535", "wait 1", "tap 355 535", "wait 1",
+				"tap 480 170", "tap 480 170", "tap 480 170", "wait 1", "tap 400 355", "wait 1" }).ToArray());
+			Assert.Contains("[start] WHEAT: 3 -> 0", log);
+			Assert.Contains("[start] window in front: DialogUseRuby (ルビー5個で予約枠を増やしますか？ | 5 |", From(log, "> tap 400 355"));
+		}
+	}
+
 	// Cats go to the island's parts by themselves (its pink flowers, rafflesias, and its slope), play there and leave.
 	[Fact]
 	public void CatsGoToPartsByThemselves()
