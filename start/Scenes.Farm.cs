@@ -287,6 +287,8 @@ public static partial class Scenes
 		board.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
 		ExtendFieldManager extend = board.GetComponent<ExtendFieldManager>();
 		extend.m_SignboardId = id;
+		// Its builders are the game's cat, CatController's characterPrefab (its nail, which the bridge's Hammer shows: DecoWired).
+		extend.m_ExtendCharacter = (GameObject)Resources.Load("start/characterPrefab");
 		b.Wire(extend, board.transform, 1);
 		return extend;
 	}

@@ -1,6 +1,6 @@
 // The farm part, played from the start's scene: seeds planted on the fields from the harvest popup, grown and harvested, the
 // experience of a harvest leveling up into DialogLevelUp, flower beds sown and picked, a fruit tree watered and picked, a tree cut
-// with the AX, rocks and star rocks broken with the PICKAX and the island extended at a signboard.
+// with the AX, rocks and star rocks broken with the PICKAX, the island extended at a signboard and the broken bridge restored.
 using System;
 using System.IO;
 using System.Linq;
@@ -257,6 +257,24 @@ public class FarmTests
 			Edit(run, s => s["map"]["extend_time"][0] = "1");
 			run.Play(Play("wait 3"));
 			Assert.Equal(0, (int)run.SaveData()["map"]["extend_area"][0]);
+		}
+	}
+
+	// The broken bridge (level 20) restored for its price: its builders, the game's cats, hammer at it with no exception, and once the
+	// work's time is over (the debug menu's days) the area past the river is extended (20).
+	[Fact]
+	public void BridgeIsRestoredByItsBuilders()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 20;
+			save["user"]["money"] = 509999;
+		}).DevelopmentBuild()) {
+			string log = run.Play(Play("drag 860 400 100 220", "wait 2", "tap 480 330", "wait 2", "tap 360 170", "wait 15", "press DebugMenu",
+				"press Time/+2d", "wait 5"));
+			Assert.Contains("[start] the point is on Game/BackGround/BrokenBridgeBase", log);
+			Assert.Contains("[start] money: 509999 -> 9999", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.Contains(20, run.SaveData()["map"]["extend_area"].AsArray().Select(a => (int)a));
 		}
 	}
 }
