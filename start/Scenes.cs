@@ -46,13 +46,19 @@ public static partial class Scenes
 			GameObject prefab = Resources.Load(name) as GameObject;
 			if (prefab == null || prefab.tag == "GameObject") continue;
 			prefab.tag = "GameObject";
-			prefab.GetComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
+			// The objects whose MeshCollider the game turns off while their place is not extended are touched through it alone (a tile's
+			// box), where their touch mask (DecoPrefab) is opaque.
+			if (Array.IndexOf(MeshTouched.Split(' '), name) >= 0) prefab.GetComponent<MeshCollider>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(3f, 1.5f, 1f)) };
+			else prefab.GetComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
 			foreach (Type kind in ItemKind(name)) prefab.GetComponent(kind);
 			DecoPrefab(name, prefab);
 			prefab.GetComponent<ObjectManager>();
 		}
 		FarmPrefabs();
 	}
+
+	// The rocks, the star rocks, the trees, the pink flower and the goddess statues (GameController.CreateItemObject, FirstObjectSet; MapController.OpenAreaCheck).
+	const string MeshTouched = "ROCK ROCKSTAR TREE1 TREE2 TREE3 FLOWERPINK GODDESSSTATUES";
 
 	// The facilities, by the names SaveDataManager restores them under.
 	const string Facilities = "BAKERY DAIRY FRYER SMOKING GRILL BLENDER POT ICECREAMMAKER KITCHEN CAKEOVEN TOFUFACTORY STEAMER HAMBURGERSHOP "

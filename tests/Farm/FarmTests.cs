@@ -99,6 +99,29 @@ public class FarmTests
 		}
 	}
 
+	// A rock of an area still to extend (map 247, signboard 0's second extension) takes no tap: the PICKAX dragged from where its popup
+	// would stand leaves it standing. Once the area is extended, in the same launch (the debug menu's hour ends the work), its tap
+	// opens the popup and the PICKAX breaks it.
+	[Fact]
+	public void RockOfAClosedAreaIsBrokenOnlyOnceItsAreaIsExtended()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["map"]["extend_area"] = new JsonArray(0);
+			save["user"]["lv"] = 10;
+			save["user"]["money"] = 10000;
+			save["user"]["itemcount"][(int)ItemList.PICKAX] = 3;
+		}).DevelopmentBuild()) {
+			string log = run.Play(Play("tap 360 520", "wait 1", "drag 219 538 360 520", "wait 1", "tap 200 520", "wait 2", "tap 360 170", "wait 3",
+				"press DebugMenu", "press Time/+1h", "wait 3", "tap 360 520", "wait 1", "drag 219 538 360 520", "wait 15"));
+			string closed = log.Substring(0, log.IndexOf("> press DebugMenu"));
+			Assert.DoesNotContain("[start] PICKAX", closed);
+			Assert.Contains("[start] money: 10000 -> 0", closed);
+			Assert.Contains("[start] PICKAX: 3 -> 2", log.Substring(closed.Length));
+			Assert.Contains("[start] experience: 0 -> 10", log);
+			Assert.Null(Placed(run.SaveData(), 247));
+		}
+	}
+
 	// An obstacle reached by its commands opens the popup of its tool: a tap on the tool with none of it opens the caution that offers it;
 	// with two, the tool dragged onto the obstacle sends a cat. What the second launch printed.
 	static string Strike(GameRun run, string[] reach, string tool, string at, string obstacle)

@@ -361,7 +361,7 @@ public class MapController : MonoBehaviour
         if (objectType == -1000) {
             m_MapGrid[mapId].m_ObjectType = -1;
             m_MapGrid[mapId].m_TileType = -1;
-        } else if (objectType == 38) { // 岩
+        } else if (objectType == (int)ItemList.ROCK) { // 岩
             foreach (Transform child in GameController.sInstance.m_RockBox.transform) {
                 ObjectManager obj_man = child.GetComponent<ObjectManager>();
                 if (obj_man != null && obj_man.m_MapId == mapId) {
@@ -369,7 +369,7 @@ public class MapController : MonoBehaviour
                     break;
                 }
             }
-        } else if (objectType == 40 || objectType == 41 || objectType == 42) { // 木
+        } else if (objectType == (int)ItemList.TREE1 || objectType == (int)ItemList.TREE2 || objectType == (int)ItemList.TREE3) { // 木
             foreach (Transform child in GameController.sInstance.m_TreeBox.transform) {
                 ObjectManager obj_man = child.GetComponent<ObjectManager>();
                 if (obj_man != null && obj_man.m_MapId == mapId) {
@@ -377,7 +377,7 @@ public class MapController : MonoBehaviour
                     break;
                 }
             }
-        } else if (objectType == 223) { // ピンクのお花
+        } else if (objectType == (int)ItemList.FLOWERPINK) { // ピンクのお花
             foreach (Transform child in GameController.sInstance.m_Game.transform) {
                 ObjectManager obj_man = child.GetComponent<ObjectManager>();
                 if (obj_man != null && obj_man.m_MapId == mapId) {
@@ -386,7 +386,7 @@ public class MapController : MonoBehaviour
                     break;
                 }
             }
-        } else if (objectType == 43) { // 星の岩
+        } else if (objectType == (int)ItemList.ROCKSTAR) { // 星の岩
             foreach (Transform child in GameController.sInstance.m_StarRockBox.transform) {
                 ObjectManager obj_man = child.GetComponent<ObjectManager>();
                 if (obj_man != null && obj_man.m_MapId == mapId) {
@@ -394,7 +394,7 @@ public class MapController : MonoBehaviour
                     break;
                 }
             }
-        } else if (objectType == 377) { // 女神
+        } else if (objectType == (int)ItemList.GODDESSSTATUES) { // 女神
             Transform child = GameObject.Find("Game").transform.Find("GODDESSSTATUES");
             if (child != null) {
                 ObjectManager obj_man = child.GetComponent<ObjectManager>();
