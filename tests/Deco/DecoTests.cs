@@ -217,7 +217,11 @@ public class DecoTests
 				fault = "no cat entered (" + string.Join(", ", Cats().Select(c => c.State)) + ")";
 			} else {
 				string state = cat.State.ToString();
-				for (int frame = 0; frame < 2400 && Playing(cat, decoparts) && (frame % 30 > 0 || !Failed(from)); frame++) Engine.RunFrames(1);
+				// Some parts count their waits on the device's clock (MerryGoround's seven seconds for more riders, GameController.GetAfterTime):
+				// the frames run for at least 20 s of it.
+				var clock = System.Diagnostics.Stopwatch.StartNew();
+				for (int frame = 0; (frame < 2400 || clock.Elapsed.TotalSeconds < 20) && Playing(cat, decoparts) && (frame % 30 > 0 || !Failed(from)); frame++)
+					Engine.RunFrames(1);
 				if (Playing(cat, decoparts)) fault = "the cat stays in " + cat.State + " (entered " + state + ")";
 			}
 		}
