@@ -43,6 +43,8 @@ public class ShopDataTests
 		using (GameRun run = GameRun.Saved(save => {
 			FishingIsland(save);
 			save["ordershop"]["opened"] = true;
+			// Five visitors due, their times (on the device's clock) past: one comes each second of the game.
+			save["ordershop"]["wait_time_list"] = new JsonArray("0", "0", "0", "0", "0");
 		})) {
 			string log = run.Play(Play("wait 3", "pause"));
 			Assert.DoesNotContain("Exception", log);
