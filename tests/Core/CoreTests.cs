@@ -156,7 +156,8 @@ public class CoreTests : IDisposable
 				"press Cat Jump To Center/xAllFreeCat", "wait 4" }).ToArray(), line => {
 					System.Text.RegularExpressions.Match down = System.Text.RegularExpressions.Regex.Match(line, "^\\[start\\] cat .*: comes down, at (-?\\d+) (-?\\d+)$");
 					if (cat == null && down.Success) cat = (int.Parse(down.Groups[1].Value) + 20) + " " + (int.Parse(down.Groups[2].Value) + 20);
-					return line == "> wait 0" && cat != null ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "wait 1", "press DebugMenu",
+					// A cat that tumbles as it lands takes no tap until it stands: the taps go on for three seconds.
+					return line == "> wait 0" && cat != null ? new[] { "tap " + cat, "wait 0.5", "tap " + cat, "wait 1", "tap " + cat, "wait 1", "tap " + cat, "wait 1", "press DebugMenu",
 						"press Level/+3", "wait 1" } : null;
 				});
 			Assert.Contains("[start] no control Money/10000 on the screen", log);
