@@ -80,6 +80,74 @@ public static partial class Scenes
 			b.Obj("MABUTA", visitor.m_OptionList, typeof(exSprite), typeof(CatOptionManager)).GetComponent<CatOptionManager>().m_OptionType = CatOptionManager.PartType.SPECIAL;
 		}
 		ShopOrderWindow(b, ui.transform.Find("DialogShopOrder").GetComponent<ShopOrderDialog>());
+		OrderList(b, ui.transform.Find("DialogOrderLine").GetComponent<OrderLineDialog>(), places.Count);
+	}
+
+	// The order list: a row for each visitor and waiting visitor the shop can have (as many as its places) and the Funassyi's row,
+	// side by side in "StartPoint/ScrollObj" (SetOrderLineDialog lays them 380 apart, three in view), which scrolls sideways.
+	static void OrderList(SceneBuilder b, OrderLineDialog list, int rows)
+	{
+		Transform start = b.Obj("StartPoint", list.transform).transform;
+		start.localPosition = new Vector3(-380f, 0f, 5f);
+		list.m_ScrollObj = b.Obj("ScrollObj", start);
+		list.m_ScrollState = ScrollState.WIDTH;
+		b.Button("Scroller", list.transform, list.gameObject, UI(0f, 0f), new Vector2(960f, 640f), "Scroller").transform.localPosition = new Vector3(0f, 0f, 10f);
+		list.m_NormalOrder = new List<OrderLineMenuCat>();
+		for (int i = 0; i < rows; i++) list.m_NormalOrder.Add(OrderRow<OrderLineMenuCat>(b, list.m_ScrollObj.transform, OrderLineSettings.NORMAL_LINE_NAME, "waitflont", "MABUTA"));
+		list.m_FunaOrder = OrderRow<OrderLineMenuFunassyi>(b, list.m_ScrollObj.transform, OrderLineSettings.FUNASSYI_LINE_NAME, "FunassyiWaitFrontTurn");
+		// The marks of the Funassyi's wait that the pear decorations cut (FunassyiSettings.MAX_SKIP_COUT).
+		for (int i = 0; i < FunassyiSettings.MAX_SKIP_COUT; i++) list.m_FunaOrder.m_CutTimeObjects.Add(b.Obj("CutTime" + i, list.m_FunaOrder.transform.Find("Timer")));
+	}
+
+	// A row of the order list, a memo touched as a button (a visitor's opens its order, a waiting one's the ruby dialog): the order's goods
+	// with their counts and checks, its experience, coins and presents, the visitor's picture with its looks, the OK and bye-bye buttons;
+	// for a waiting visitor, the timer with its meter and the ShortageButton that calls it now for rubies.
+	static T OrderRow<T>(SceneBuilder b, Transform scroll, string name, string clip, params string[] options) where T : OrderLineMenu
+	{
+		GameObject row = b.Obj(name, scroll, typeof(exSpriteBorder), typeof(T));
+		T menu = row.GetComponent<T>();
+		b.Button(row, row, new Vector2(340f, 440f), "ScrollerButton");
+		Transform at = row.transform;
+		b.Obj("Title", at, typeof(TextMesh), typeof(TextMeshHelper)).transform.localPosition = new Vector3(0f, 190f, -1f);
+		Paths(b, at, "MemoTitle", "Lines");
+		for (int i = 0; i < 4; i++) {
+			GameObject item = b.Obj("Item_" + i, at, typeof(exSprite), typeof(ItemIconSprite));
+			item.transform.localPosition = new Vector3(-120f + 80f * i, 100f, -1f);
+			b.Obj("Count", item.transform, typeof(TextMesh), typeof(TextMeshHelper));
+			b.Obj("Check", item.transform);
+		}
+		foreach (string label in new[] { "Exp", "Money" }) b.Obj("Text", b.Obj(label, at).transform, typeof(TextMesh), typeof(TextMeshHelper));
+		Transform presents = b.Obj("SpecialItems", at).transform;
+		for (int i = 0; i < 2; i++) {
+			GameObject present = b.Obj("Item_" + i, presents, typeof(exSprite));
+			b.Obj("Item", present.transform, typeof(exSprite), typeof(ItemIconSprite));
+			b.Obj("Item_Coin", present.transform);
+		}
+		menu.m_CatAnimation = b.Obj("CatAnimation", b.Obj("CatParent", at).transform, typeof(exSprite), typeof(exSpriteAnimation)).GetComponent<exSpriteAnimation>();
+		OrderRowClip(menu.m_CatAnimation, clip);
+		menu.m_CatOptionList = b.Obj("Option", menu.m_CatAnimation.transform).transform;
+		foreach (string option in options) {
+			GameObject part = b.Obj(option, menu.m_CatOptionList, typeof(exSprite), typeof(exSpriteAnimation), typeof(CatOptionAnimationManager));
+			part.GetComponent<CatOptionAnimationManager>().m_SpriteAnimation = part.GetComponent<exSpriteAnimation>();
+			OrderRowClip(part.GetComponent<exSpriteAnimation>(), option + "_waitflont_Animation");
+		}
+		b.Button("ButtonOK", at, row, UI(0f, 0f), new Vector2(140f, 70f), "ScrollerButton").transform.localPosition = new Vector3(80f, -170f, -1f);
+		b.Button("ButtonByeBye", at, row, UI(0f, 0f), new Vector2(140f, 70f), "ScrollerButton").transform.localPosition = new Vector3(-80f, -170f, -1f);
+		Transform timer = b.Obj("Timer", at).transform;
+		SceneBuilder.Set(menu, "m_TimerTextMesh", b.Obj("Text", timer, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>());
+		SceneBuilder.Set(menu, "m_TimerMeter", b.Obj("Meter", timer, typeof(exSpriteBorder)).GetComponent<exSpriteBorder>());
+		GameObject shortage = b.Button("ShortageButton", timer, row, UI(0f, 0f), new Vector2(200f, 70f), "ScrollerButton").gameObject;
+		shortage.transform.localPosition = new Vector3(0f, -170f, -1f);
+		SceneBuilder.Set(menu, "m_ShortageButton", shortage);
+		return menu;
+	}
+
+	// The clip that a row's picture plays while it is shown (art that is not here: a frame of a second).
+	static void OrderRowClip(exSpriteAnimation anime, string name)
+	{
+		exSpriteAnimClip clip = new exSpriteAnimClip { name = name };
+		clip.frameInfos.Add(new ex2D.exFrameInfo { length = 1f });
+		anime.animations.Add(clip);
 	}
 
 	// The order window: the goods the visitor orders (with their counts), and below, the player's goods that fill it, one at a touch (or

@@ -165,6 +165,31 @@ public class ShopTests
 			["SpecialItems"] = new JsonArray(new JsonObject { ["ItemId"] = -1, ["ItemCount"] = 0, ["HideIcon"] = false }) };
 	}
 
+	// The order list shows the visitor's order and the waiting visitors' times; a waiting visitor's ShortageButton calls it now for
+	// rubies, which the server stand-in keeps.
+	[Fact]
+	public void WaitingVisitorCalledWithRubiesFromTheOrderList()
+	{
+		// The visitor that the save restores takes the first time; four wait behind it (the shop's five places at level 5).
+		string[] times = Enumerable.Range(0, 5).Select(i => DateTime.Now.AddSeconds(150 + 50 * i).Ticks.ToString()).ToArray();
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 5;
+			save["ordershop"]["opened"] = true;
+			save["ordershop"]["visitor_data"] = new JsonArray(Visitor(0));
+			save["ordershop"]["wait_time_list"] = new JsonArray(times.Select(t => (JsonNode)t).ToArray());
+		})) {
+			Server(run, user => user["Gold"] = 5);
+			string log = run.Play(Play("wait 3", "tap 880 100", "wait 2", "tap 480 150", "wait 2", "tap 330 170", "wait 3", "pause"));
+			Assert.Matches(new Regex(@"\[start\] window in front: DialogOrderLine \(注文メモ \| 3 \| 2 \| 5 \| 30 \| 0\d:\d\d \| 0\d:\d\d \| 0\d:\d\d \| 0\d:\d\d\)"), log);
+			Assert.Contains("[start] window in front: DialogUseRuby (ルビー1個ですぐにお客さんが来ます", log);
+			Assert.Contains("[start] ruby: 5 -> 4", log);
+			Assert.Equal(4, (int)run.Server()[0]["Gold"]);
+			// The first waiting visitor's time is now: it comes (or is on its way), the others wait on.
+			Assert.Equal(times.Skip(2), run.SaveData()["ordershop"]["wait_time_list"].AsArray().Select(t => (string)t).TakeLast(3));
+			Assert.DoesNotContain(times[1], run.SaveData()["ordershop"]["wait_time_list"].ToJsonString());
+		}
+	}
+
 	// The order window's hurt button shows the shop's level with the experience it lacks; extending the shop in the SHOP window
 	// raises it.
 	[Fact]
