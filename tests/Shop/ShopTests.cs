@@ -105,6 +105,30 @@ public class ShopTests
 		}
 	}
 
+	// Bread lacking two wheat: the caution's ruby button offers them at a ruby each (ItemListParam's m_Ruby), its OK pays the server
+	// and the bread is made, collected once its time has passed.
+	[Fact]
+	public void BreadMadeAfterItsMissingWheatIsBoughtWithRubies()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 1;
+			TutorialLinesTests.Place(save, 221, ItemList.BREADFACTORY);
+			save["facility"]["time"].AsArray().Add("17,0,False,0");
+		})) {
+			Server(run, user => user["Gold"] = 5);
+			string log = run.Play(Play("tap 600 350", "wait 3", "tap 355 535", "wait 1", "tap 355 535", "wait 1", "tap 480 170", "wait 1",
+				"tap 480 170", "wait 1", "tap 480 170", "wait 2"));
+			Assert.Contains("[start] window in front: DialogCaution (2 | 材料が足りません | 畑で小麦を育てよう | 2)", log);
+			Assert.Contains("[start] window in front: DialogUseRuby (ルビー2個で足りない材料を買いますか？", log);
+			Assert.Contains("[start] ruby: 5 -> 3", log);
+			Assert.Contains("[start] WHEAT: 1 -> 0", log);
+			run.Edit(save => Facility(save, "17,0,False," + Ago(400)));
+			log = run.Play(Play("tap 600 350", "wait 1"));
+			Assert.Contains("[start] BREAD: 0 -> 1", log);
+			Assert.Equal(3, (int)run.Server()[0]["Gold"]);
+		}
+	}
+
 	// The sushi shop (map 221), whose worker jumps to its work and home again: egg sushi cooked, and collected on a launch after its
 	// ten minutes, with no exception.
 	[Fact]
