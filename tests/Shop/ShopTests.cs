@@ -126,6 +126,18 @@ public class ShopTests
 		}
 	}
 
+	// The pancake shop's first opening: the cat's speech SPEECH23 names the shop and its good by the item names the code builds.
+	[Fact]
+	public void PancakeShopsFirstOpeningNamesTheShopAndItsGood()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			TutorialLinesTests.Place(save, 221, ItemList.PANCAKESHOP);
+			save["facility"]["time"].AsArray().Add("14,0,False,0");
+		})) {
+			Assert.Contains("[start] the tutorial says: パンケーキ屋ができたよ！ パンケーキをつくってみよう。", run.Play(Play("tap 600 350", "wait 3")));
+		}
+	}
+
 	// A facility's times (the bread factory's: 17, the sushi shop's: 19, the first number): built or making from then on.
 	internal static void Facility(JsonObject save, string time)
 	{
