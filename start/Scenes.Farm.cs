@@ -17,12 +17,12 @@ public static partial class Scenes
 		uic.m_AXPopUp = Popup(b, ui, "AXPopUp", null, "AX");
 		uic.m_PickaxPopUp = Popup(b, ui, "PickaxPopUp", null, "PICKAX");
 		// The grow meter a tap on a growing field, bed, animal or tree shows (UIController.GrowMeterActiveOn), beside DialogUseRuby; its
-		// ShortageButton is where Tutorial_Ruby points.
+		// ShortageButton, where Tutorial_Ruby points, offers to finish the object shown for rubies (GrowMeter.ButtonReleased: DialogUseRuby).
 		GrowMeter meter = b.Obj("GrowMeter", ui.transform, typeof(GrowMeter)).GetComponent<GrowMeter>();
 		meter.m_Meter = b.Obj("Meter", meter.transform, typeof(exSpriteBorder)).GetComponent<exSpriteBorder>();
 		meter.m_CropImages = b.Obj("Crop", meter.transform, typeof(exSprite)).GetComponent<exSprite>();
 		meter.m_Timer = b.Obj("Timer", meter.transform, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
-		b.Obj("ShortageButton", meter.transform, typeof(BoxCollider)).transform.localPosition = new Vector3(0f, -40f, -1f);
+		b.Button("ShortageButton", meter.transform, meter.gameObject, Vector3.zero, new Vector2(80f, 40f)).transform.localPosition = new Vector3(0f, -40f, -1f);
 		meter.gameObject.SetActive(false);
 		uic.m_GrowMeter = meter;
 		LevelUp(b, ui.transform.Find("DialogLevelUp").GetComponent<LvUpDialog>());

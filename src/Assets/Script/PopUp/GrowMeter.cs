@@ -58,33 +58,8 @@ public class GrowMeter : MonoBehaviour
 		if (!CountFlag) {
 			return;
 		}
-		float total = 0f;
-		float elapsed = 0f;
-		if (Farm != null) {
-			total = Farm.m_GrowTime;
-			elapsed = Farm.m_FixedTime;
-		} else if (m_FlowerBed != null) {
-			total = m_FlowerBed.m_GrowTime;
-			elapsed = m_FlowerBed.m_ElapsedTime;
-		} else if (m_Explorer != null) {
-			total = m_Explorer.m_ExplorerTime;
-			elapsed = m_Explorer.m_ElapsedTime;
-		} else if (Animal != null) {
-			total = Animal.GrowTime;
-			elapsed = Animal.m_FixedTime;
-		} else if (Tree != null) {
-			total = Tree.m_GrowTime;
-			elapsed = Tree.m_FixedTime;
-		} else if (Facility != null) {
-			total = Facility.m_BuildingTime;
-			elapsed = Facility.m_BuildingFixedTime;
-		} else if (Extend != null) {
-			total = Extend.GetExtendTime();
-			elapsed = total - Extend.GetDiffTime();
-		} else if (ExtendBuilding != null) {
-			total = ExtendBuilding.GetExtendTime();
-			elapsed = total - ExtendBuilding.GetDiffTime();
-		} else {
+		float total, elapsed;
+		if (Target(out total, out elapsed) == null) {
 			return;
 		}
 		int time = (int)(total - elapsed);
@@ -95,5 +70,56 @@ public class GrowMeter : MonoBehaviour
 		}
 		m_Timer.SetText(GameController.sInstance.ConvertTimer(time));
 		m_Meter.scale = new Vector2(elapsed / total, 1f);
+	}
+
+	// ShortageButton: 表示中の対象を、残り時間のルビーで終わらせるか聞く
+	public void ButtonReleased(ButtonManager iButton)
+	{
+		float total, elapsed;
+		MonoBehaviour target = Target(out total, out elapsed);
+		if (iButton.name == "ShortageButton" && target != null) {
+			UIController.OpenUseRubyDialog(GameController.getShortageRubyCount((long)(total - elapsed)), target.gameObject, "skiptime");
+		}
+	}
+
+	// 表示中の対象と、その全体の時間・経った時間
+	MonoBehaviour Target(out float total, out float elapsed)
+	{
+		total = 0f;
+		elapsed = 0f;
+		if (Farm != null) {
+			total = Farm.m_GrowTime;
+			elapsed = Farm.m_FixedTime;
+			return Farm;
+		} else if (m_FlowerBed != null) {
+			total = m_FlowerBed.m_GrowTime;
+			elapsed = m_FlowerBed.m_ElapsedTime;
+			return m_FlowerBed;
+		} else if (m_Explorer != null) {
+			total = m_Explorer.m_ExplorerTime;
+			elapsed = m_Explorer.m_ElapsedTime;
+			return m_Explorer;
+		} else if (Animal != null) {
+			total = Animal.GrowTime;
+			elapsed = Animal.m_FixedTime;
+			return Animal;
+		} else if (Tree != null) {
+			total = Tree.m_GrowTime;
+			elapsed = Tree.m_FixedTime;
+			return Tree;
+		} else if (Facility != null) {
+			total = Facility.m_BuildingTime;
+			elapsed = Facility.m_BuildingFixedTime;
+			return Facility;
+		} else if (Extend != null) {
+			total = Extend.GetExtendTime();
+			elapsed = total - Extend.GetDiffTime();
+			return Extend;
+		} else if (ExtendBuilding != null) {
+			total = ExtendBuilding.GetExtendTime();
+			elapsed = total - ExtendBuilding.GetDiffTime();
+			return ExtendBuilding;
+		}
+		return null;
 	}
 }
