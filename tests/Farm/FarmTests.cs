@@ -1,6 +1,7 @@
 // The farm part, played from the start's scene: seeds planted on the fields from the harvest popup, grown and harvested, the
 // experience of a harvest leveling up into DialogLevelUp, flower beds sown and picked, a fruit tree watered and picked, a tree cut
-// with the AX, rocks and star rocks broken with the PICKAX, the island extended at a signboard and the broken bridge restored.
+// with the AX, rocks and star rocks broken with the PICKAX, the island extended at a signboard and the broken bridge restored, a growing
+// field finished with rubies from its grow meter.
 using System;
 using System.IO;
 using System.Linq;
@@ -298,6 +299,23 @@ public class FarmTests
 			Assert.Contains("[start] money: 509999 -> 9999", log);
 			Assert.DoesNotContain("Exception", log);
 			Assert.Contains(20, run.SaveData()["map"]["extend_area"].AsArray().Select(a => (int)a));
+		}
+	}
+
+	// A growing field's grow meter: its ShortageButton offers to finish the wheat for the rubies of its time left (DialogUseRuby), whose
+	// ButtonOK pays them to the server stand-in and ripens it, and the field is harvested.
+	[Fact]
+	public void GrowingFieldIsFinishedWithRubiesFromItsGrowMeter()
+	{
+		using (GameRun run = GameRun.Saved(save => save["field"]["time"][Field102] = DateTime.Now.Ticks.ToString())) {
+			JsonArray users = run.Server();
+			users[0]["Gold"] = 10;
+			File.WriteAllText(Path.Combine(run.Data, "GameServer.json"), users.ToJsonString());
+			string log = run.Play(Play("tap 360 120", "wait 1", "tap 360 195", "wait 1", "tap 330 170", "wait 3", "tap 360 120", "wait 2"));
+			Assert.Contains("[start] window in front: DialogUseRuby (ルビー1個ですぐにできあがります", log);
+			Assert.Contains("[start] ruby: 10 -> 9", log);
+			Assert.Contains("[start] WHEAT: 0 -> 2", log);
+			Assert.Equal(9, (int)run.Server()[0]["Gold"]);
 		}
 	}
 }
