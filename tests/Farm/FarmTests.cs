@@ -1,6 +1,7 @@
 // The farm part, played from the start's scene: seeds planted on the fields from the harvest popup, grown and harvested, the
 // experience of a harvest leveling up into DialogLevelUp, flower beds sown and picked, a fruit tree watered and picked, a tree cut
-// with the AX, rocks and star rocks broken with the PICKAX, the island extended at a signboard and the broken bridge restored.
+// with the AX, rocks and star rocks broken with the PICKAX, the island extended at a signboard, the broken bridge and the staircase
+// restored.
 using System;
 using System.IO;
 using System.Linq;
@@ -298,6 +299,30 @@ public class FarmTests
 			Assert.Contains("[start] money: 509999 -> 9999", log);
 			Assert.DoesNotContain("Exception", log);
 			Assert.Contains(20, run.SaveData()["map"]["extend_area"].AsArray().Select(a => (int)a));
+		}
+	}
+
+	// The staircase restored (level 40, its work under way; the debug menu's days end it): its place on the cliff (map 915) keeps the
+	// SLOPE, and on the next launch the slope stands there, no ROSE: its tap (a cat in front of it: once more) sends a cat that climbs it.
+	[Fact]
+	public void SlopeIsClimbedOnceTheStaircaseIsRestored()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 40;
+			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 20);
+			save["map"]["extend_staircase_time"] = DateTime.Now.Ticks.ToString();
+		}).DevelopmentBuild()) {
+			run.Play(Play("press DebugMenu", "press Time/+2d", "wait 5"));
+			string tap = "> tap 280 200", last = null;
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "drag 900 500 100 100", "wait 2", "drag 900 500 100 100", "wait 2",
+				"drag 900 300 200 300", "wait 2", tap.Substring(2) }).ToArray(), line => {
+					bool tapped = last == tap;
+					last = line;
+					return !tapped ? null : line.EndsWith("/SLOPE") ? new[] { "wait 20", "pause" } : new[] { "wait 3", tap.Substring(2), "wait 20", "pause" };
+				});
+			Assert.Contains(": Decoparts_Slope", log.Substring(log.IndexOf(tap)));
+			Assert.DoesNotContain("/ROSE", log);
+			Assert.Equal((int)ItemList.SLOPE, Placed(run.SaveData(), 915));
 		}
 	}
 }

@@ -45,7 +45,7 @@ public static class MAP_ID
   /// <param name="objectType">Object type.</param>
   public static bool IsSystemGrid( int objectType )
   {
-    return (IsKeepOut(objectType) || objectType == 411);
+    return (IsKeepOut(objectType) || objectType == (int)ItemList.SLOPE);
   }
 
 }

@@ -404,7 +404,7 @@ public class MapController : MonoBehaviour
                     m_MapGrid[mapId].m_TileType = -1;
                 }
             }
-        } else if (objectType == 411) {
+        } else if (objectType == (int)ItemList.SLOPE) {
             Transform child = GameObject.Find("Game").transform.Find("SLOPE");
             if (child != null) {
                 child.GetComponent<Slope>().enabled = true;
@@ -541,7 +541,7 @@ public class MapController : MonoBehaviour
             List<int> mapIdList = new List<int>();
             switch (g.transform.name) {
                 case "ROCK":
-                num = 38;
+                num = (int)ItemList.ROCK;
                 mapIdList.AddRange(new int[]{963, 969, 991, 994, 1025, 1088, 1116, 1171, 1179, 1266, 1299, 1353, 1380, 1384, 1387, 1471, 1503, 1506, 1530, 1534, 1562, 1599, 1625, 1651, 1658,
                 1009, 1032, 1124, 1187, 1190, 1211, 1271, 1309, 1362, 1395, 1399, 1451, 1458, 1513, 1575, 1632, 1637,
                 980, 986, 1014, 1048, 1102, 1135, 1138, 1164, 1227, 1281, 1314, 1348, 1376, 1402, 1434, 1438, 1496, 1522, 1527, 1554, 1585, 1588, 1641, 1644, 1677
@@ -549,24 +549,24 @@ public class MapController : MonoBehaviour
                 break;
 
                 case "TREE1":
-                num = 40;
+                num = (int)ItemList.TREE1;
                 mapIdList.AddRange(new int[]{984, 999, 1011, 1018, 1038, 1055, 1104, 1108, 1165, 1204, 1206, 
                     1389, 1391, 1397, 1436, 1459, 1462, 1528, 1551, 1569, 1572, 1610, 1634, 1636, 1650, 1661, 1671, 1676});
                 break;
 
                 case "TREE2":
-                num = 41;
+                num = (int)ItemList.TREE2;
                 mapIdList.AddRange(new int[]{961, 972, 993, 995, 1016, 1027, 1061, 1110, 1143, 1156, 1160, 1192, 1197, 1249, 1310, 
                     1378, 1382, 1385, 1404, 1424, 1507, 1524, 1535, 1548, 1556, 1617, 1652});
                 break;
 
                 case "TREE3":
-                num = 42;
+                num = (int)ItemList.TREE3;
                 mapIdList.AddRange(new int[]{1072, 1082, 1094, 1117, 1149, 1209, 1231, 1245, 1254, 1258, 1272, 1335, 1350, 1357, 1372, 1470, 1473, 1482, 1509, 1515, 1561, 1595, 1614, 1657});
                 break;
 
                 case "FLOWERPINK":
-                num = 223;
+                num = (int)ItemList.FLOWERPINK;
                 mapIdList.AddRange(new int[]{1004, 1033, 1035, 1064});
                 break;
             }
@@ -585,7 +585,7 @@ public class MapController : MonoBehaviour
         GameObject g = GameController.sInstance.GetItemPrefab("GODDESSSTATUES");
         if (g.transform.name == "GODDESSSTATUES") {
             MapGridController grid = m_MapGrid[GameController.GODDESSSTATUES_MAP_ID];
-            grid.m_ObjectType = 377;
+            grid.m_ObjectType = (int)ItemList.GODDESSSTATUES;
             grid.m_TileType = -1100;
             grid.m_IsExtended = false;
         }
@@ -596,7 +596,7 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void SetSlope() {
         int mapId = GetMapId(30, 15);
-        m_MapGrid[mapId].m_ObjectType = 411;
+        m_MapGrid[mapId].m_ObjectType = (int)ItemList.SLOPE;
         m_MapGrid[mapId].m_TileType = -1100;
         m_MapGrid[mapId].m_IsExtended = false;
     }
@@ -613,7 +613,7 @@ public class MapController : MonoBehaviour
         }
 
         int mapId = GetMapId(30, 15);
-        m_MapGrid[mapId].m_ObjectType = 411;
+        m_MapGrid[mapId].m_ObjectType = (int)ItemList.SLOPE;
         if (m_MapGrid[mapId].m_TileType == -1100) {
             m_MapGrid[mapId].m_TileType = -1100;
         }
@@ -1021,7 +1021,7 @@ public class MapController : MonoBehaviour
         if (grid.m_IsExtended == false) {
             return false;
         }
-        if (grid.m_ObjectType == 411) {
+        if (grid.m_ObjectType == (int)ItemList.SLOPE) {
             return false;
         }
         return IsThroughObjectType(grid.m_ObjectType);
@@ -1090,7 +1090,7 @@ public class MapController : MonoBehaviour
                 jump = false;
                 highcost = false;
                 return false;
-            } else if (ta == 411 || tb == 411) {//スロープ
+            } else if (ta == (int)ItemList.SLOPE || tb == (int)ItemList.SLOPE) {//スロープ
                 jump = false;
                 highcost = false;
                 return false;

@@ -336,6 +336,6 @@ public static class MapDefaultTypes
 		};
 
     public static Dictionary<int, int> m_ThirdGround = new Dictionary<int, int>(){
-			{915, 411},
+			{915, (int)ItemList.SLOPE},
 		};
 }

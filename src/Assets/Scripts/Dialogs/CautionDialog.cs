@@ -499,7 +499,7 @@ public class CautionDialog : DialogBase
             case CautionType.SHORTAGE_MONEY:
                 if (data != null)
                 {
-                    ItemList target = itemParam.Param[34].ObjectName;
+                    ItemList target = itemParam.Param[(int)ItemList.COIN].ObjectName;
                     SetTargetItem(true, target, data["LostMoney"]);
                     SetFormatText(m_CautionText, GameString.GetString("CAUTION5"), new string[] { data["LostMoney"].ToString() });
                     m_HintText.SetTextByKeyString("HINT3");
@@ -520,7 +520,7 @@ public class CautionDialog : DialogBase
                     m_HintIcon.gameObject.SetActive(false);
                     m_AddRubyButton.SetActive(true);
                     m_AddRubyButton.transform.FindChild("RubyText").GetComponent<TextMeshHelper>().SetTextByKeyString("RUBYSHOP");
-                    ItemList target = itemParam.Param[33].ObjectName;
+                    ItemList target = itemParam.Param[(int)ItemList.RUBY].ObjectName;
                     SetTargetItem(true, target, data["LostRuby"]);
                     SetFormatText(m_CautionText, GameString.GetString("CAUTION6"), new string[] { data["LostRuby"].ToString() });
                     m_HintText.SetTextByKeyString("HINT9");
