@@ -87,6 +87,9 @@ public static class StartProgram
 			Command(w, line.Trim());
 			DialogBase after = Singleton<DialogManager>.I.ForefrontPanel;
 			if (after != before || after != null && Words(after.gameObject) != wordsBefore) Console.WriteLine("[start] window in front: " + (after != null ? after.name + Words(after.gameObject) : "none"));
+			// The item that a caution opened shows as the one missing.
+			CautionDialog caution = after != before ? after as CautionDialog : null;
+			if (caution != null && caution.m_TargetItemSprite.gameObject.activeSelf) Console.WriteLine("[start] the caution shows the item " + SceneBuilder.Get<ItemList>(caution.m_TargetItemSprite, "Type"));
 			foreach (FieldText t in Says())
 				if (!said.Contains(t)) Console.WriteLine("[start] the island says: " + SceneBuilder.Get<TextMeshHelper>(t, "m_Text")?.GetComponent<TextMesh>()?.text);
 			foreach (UICautionText t in Cautions())
