@@ -276,7 +276,10 @@ public static partial class Scenes
 		ButtonManager star = At(b, "Star", window.transform, window, -300f, 150f, 80f, 80f);
 		bonus.m_Star = star.gameObject;
 		star.gameObject.AddComponent<exSpriteAnimation>();
-		b.Wire(star.gameObject.AddComponent<Star>(), star.transform, 1);
+		// Its taps are seen by the camera that draws the interface.
+		Star tapped = star.gameObject.AddComponent<Star>();
+		SceneBuilder.Set(tapped, "mainCamera", b.Root("UICamera").GetComponent<Camera>());
+		b.Wire(tapped, star.transform, 1);
 		Transform popup = Group(b, "ItemDetailPopup", window.transform);
 		bonus.m_ItemDetailPopup = popup.gameObject;
 		Transform detail = Own("Item", popup, typeof(exSprite), typeof(ItemIconSprite)).transform;

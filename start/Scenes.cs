@@ -77,6 +77,9 @@ public static partial class Scenes
 		case "FISHROD1": case "FISHROD2": return new[] { typeof(FishingRod), typeof(RodAnimeSprite) };
 		// The goddess statues stand in the island itself (Game/GODDESSSTATUES), where their tutorial step and their tap find them.
 		case "GODDESSSTATUES": return new[] { typeof(RockStarGenerator) };
+		// So do the pink flowers (Game/FLOWERPINK) and the slope (Game/SLOPE): their parts, no DecoPartConnect, which would move them.
+		case "FLOWERPINK": return new[] { typeof(Rafflesia) };
+		case "SLOPE": return new[] { typeof(Slope) };
 		}
 		if (Array.IndexOf(Facilities.Split(' '), name) >= 0) return new[] { typeof(ProcessingFacilityManager) };
 		if (name.Contains("TILE") && !name.Contains("FENCE")) return new[] { typeof(DecoPartTile) };
@@ -168,6 +171,8 @@ public static partial class Scenes
 		GameObject island = b.Obj("Game", null);
 		GameObject ui = b.Obj("UI", null, typeof(UIController));
 		ui.transform.position = UIOrigin;
+		// The popups are placed through the camera that draws the interface.
+		ui.GetComponent<UIController>().m_UICamera = uiCamera;
 		// The interface's parts by the names the code finds them, with their managers (the windows' dark back, found by its sInstance, by
 		// its class's name: "BackGround" is the island's, Farm's).
 		Parts(b, ui.transform, "Ruby", "Money:MoneyCounterManager", "EventCurrency:EventCurrencyCounterManager", "Experience", "CatCount",
@@ -214,6 +219,9 @@ public static partial class Scenes
 		tc.m_GameCamera = game;
 		tc.m_UICamera = uiCamera;
 		tc.m_TouchAssistCamera = assist;
+		// The icon of a used item (a seed, a tool, feed, bait) is a prefab holding its UseItemAnimation, copied at each use.
+		tc.m_UseItemSprite = (GameObject)Resources.Load("start/UseItemSprite");
+		tc.m_UseItemSprite.GetComponent<UseItemAnimation>();
 		Butterfly(b, island);
 		b.WireAll();
 		// What the wiring made, each part completes.

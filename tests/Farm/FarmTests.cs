@@ -66,6 +66,27 @@ public class FarmTests
 		}
 	}
 
+	// Each sowing shows the seed's icon, a copy of TouchController's used item (it plays the sowing's sound as it comes up): two
+	// sowings in one launch, one with wheat and one with corn, bring one icon each.
+	[Fact]
+	public void TwoSowingsInALaunchShowAnIconEach()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			Empty(save, Field102);
+			Empty(save, Field72);
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 1;
+			save["user"]["itemcount"][(int)ItemList.CORN] = 1;
+		})) {
+			string log = run.Play(Play("tap 360 120", "wait 1", "drag 260 360 360 120", "wait 3", "tap 300 100", "wait 1", "drag 75 240 300 100", "wait 3"));
+			string first = log.Substring(log.IndexOf("> drag 260"), log.IndexOf("> tap 300 100") - log.IndexOf("> drag 260"));
+			string second = log.Substring(log.IndexOf("> drag 75"));
+			Assert.Contains("[start] WHEAT: 1 -> 0", first);
+			Assert.Contains("[start] CORN: 1 -> 0", second);
+			Assert.Equal(1, second.Split("plays SE018_DL").Length - 1);
+			Assert.Equal(1, first.Split("plays SE018_DL").Length - 1);
+		}
+	}
+
 	// The harvest's experience reaches the next level: the star flies to the gauge and DialogLevelUp shows the level's items.
 	[Fact]
 	public void HarvestExperienceLevelsUpIntoItsDialog()
@@ -119,6 +140,28 @@ public class FarmTests
 			Assert.Contains("[start] PICKAX: 3 -> 2", log.Substring(closed.Length));
 			Assert.Contains("[start] experience: 0 -> 10", log);
 			Assert.Null(Placed(run.SaveData(), 247));
+		}
+	}
+
+	// The pink flowers on the cliff top stand in the island (Game/FLOWERPINK), where the staircase's end opens them: while the staircase
+	// is being restored a flower takes no tap; once its work is over in the same launch (the debug menu's days), a tap calls a cat to it.
+	[Fact]
+	public void PinkFlowerOnTheCliffTopTakesATapOnceTheStaircaseIsRestored()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 40;
+			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 20);
+			save["map"]["extend_staircase_time"] = DateTime.Now.Ticks.ToString();
+		}).DevelopmentBuild()) {
+			string log = run.Play(Play("drag 900 500 100 100", "wait 2", "drag 900 500 100 100", "wait 2", "drag 900 300 200 300", "wait 2",
+				"tap 550 360", "wait 2", "press DebugMenu", "press Time/+2d", "wait 5", "tap 550 360", "wait 2"));
+			string closed = log.Substring(0, log.IndexOf("> press DebugMenu"));
+			string tapped = log.Substring(log.LastIndexOf("> tap 550 360"));
+			tapped = tapped.Substring(0, tapped.IndexOf("> wait"));
+			Assert.DoesNotContain("the point is on Game/FLOWERPINK", closed);
+			Assert.Contains("[start] the point is on Game/FLOWERPINK", tapped);
+			Assert.Contains(": GotoDecoparts", tapped);
+			Assert.Contains(21, run.SaveData()["map"]["extend_area"].AsArray().Select(a => (int)a));
 		}
 	}
 

@@ -75,6 +75,25 @@ public class FriendsTests
 		}
 	}
 
+	// Back home from a friend's island (the game scene built again), an empty field's popup stands above it, placed through the
+	// interface's camera: the wheat dragged from it sows the field.
+	[Fact]
+	public void AFieldIsSownAfterAVisitToAFriendsIsland()
+	{
+		using (GameRun player = GameRun.Saved(save => {
+			save["field"]["item"][2] = -1;
+			save["field"]["time"][2] = "0";
+			save["user"]["itemcount"][(int)ItemList.WHEAT] = 2;
+		}))
+		using (GameRun friend = GameRun.NewDevice().OnServerOf(player)) {
+			friend.Play(Then(GameRun.FirstPlay, "pause"));
+			string log = player.Play(Then(GameRun.NextPlay, Map, "wait 4", First, "wait 3", Island, "wait 10", Home, "wait 10", Close, "wait 2",
+				"tap 360 120", "wait 1", "drag 260 360 360 120", "wait 2", "pause"));
+			Assert.Equal(2, Count(log, "loading scene SwitchFriendIsland"));
+			Assert.Contains("[start] WHEAT: 2 -> 1", log.Substring(log.IndexOf("> drag 260 360 360 120")));
+		}
+	}
+
 	// A new player's box holds a ruby present and a product present (CORN, 1000 + its ObjectId): one taken alone, the rest all at once,
 	// and the box is empty.
 	[Fact]
