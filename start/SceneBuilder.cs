@@ -60,6 +60,12 @@ public class SceneBuilder
 		return go;
 	}
 
+	// An object that holds what it was made with only: what the code asks of it and it lacks, it has not.
+	public static void Whole(GameObject go)
+	{
+		s_Placeholder.SetValue(go, false);
+	}
+
 	// A root object made so far, by its name.
 	public GameObject Root(string name)
 	{

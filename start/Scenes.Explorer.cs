@@ -78,6 +78,13 @@ public static partial class Scenes
 		// The moles that come up on the island's empty ground: touched, they drop a flower seed.
 		animals.m_Mole = MolePrefab<MoleAnimationManager>(b, "Mole", false);
 		animals.m_BigMole = MolePrefab<MoleAnimationManager>(b, "BigMole", true);
+		// The crabs that come up out of the sea along the beach: touched, they turn over (DESTROY_CRAB) and may drop a flower seed. A crab
+		// comes up (-2 (f + 2), f) from the beach, f 20 to 40, and walks 5 to the right: the shore of the island's first row, its column
+		// 25 to 5 (the map's (2c - 60, -c)), two cells out at sea, is (28, -46) from it; the seaside's view looks at its middle.
+		animals.m_BeachBg = b.Obj("BeachBg", island.transform).transform;
+		animals.m_BeachBg.position = new Vector3(28f, -46f, 0f);
+		animals.m_Crab = CrabPrefab(b, "Crab", false);
+		animals.m_BigCrab = CrabPrefab(b, "BigCrab", true);
 
 		// The ship anchors at the seaside (GameCamera.POSITION_SEASIDE looks at it), its hull to the right of where it stands: touching it sets sail.
 		GameObject ship = island.transform.Find("Ship").gameObject;
@@ -203,6 +210,24 @@ public static partial class Scenes
 		mole.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
 		SceneBuilder.Set(mole.GetComponent<T>(), "m_IsBigAnimal", big);
 		return mole.GetComponent<T>();
+	}
+
+	// A crab holds its sprite (turned over when touched, standing back at its height after) and its shadow, both faded in and out, and the
+	// counter of its touches with its clip (the big one's); it drops the moles' flower seed (the wiring's m_FlowerSeedPrefab).
+	static CrabAnimationManager CrabPrefab(SceneBuilder b, string name, bool big)
+	{
+		GameObject go = b.Prefab((GameObject)Resources.Load("start/" + name));
+		go.tag = "FieldAnimal";
+		b.With(go, typeof(BoxCollider), typeof(CrabAnimationManager), typeof(CrabPlace));
+		go.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+		CrabAnimationManager crab = go.GetComponent<CrabAnimationManager>();
+		crab.m_IsBigAnimal = big;
+		crab.m_CrabSprite = b.Add<exSprite>("Sprite", go.transform);
+		crab.m_CrabSprite.transform.localPosition = new Vector3(0f, big ? 1.1f : 0.27f, 0f);
+		crab.m_CrabShadow = b.Add<exSprite>("Shadow", go.transform);
+		crab.m_Counter = b.Obj("Counter", go.transform, typeof(TextMesh), typeof(TextMeshHelper), typeof(Animation)).GetComponent<TextMeshHelper>();
+		Clips(crab.m_Counter.gameObject, 0.5f, "Counter");
+		return crab;
 	}
 
 	// The cat food that appears on a friend's island: touched (its tag), it gives what the server draws (DialogNekocan).

@@ -86,6 +86,9 @@ public static partial class Scenes
 		inputDialog.m_FailureText = b.Obj("FailureText", input, typeof(TextMesh), typeof(TextMeshHelper)).GetComponent<TextMeshHelper>();
 		inputDialog.m_FailureText.gameObject.SetActive(false);
 		Buttons(b, invite.transform.Find("DialogCopy"), -200f, "OkButton");
+		// The copy window holds its own class only: no DialogTimeoutRetry (OpenInviteDialog asks for one), whose default button would queue
+		// the island's window.
+		SceneBuilder.Whole(invite.transform.Find("DialogCopy").gameObject);
 		Buttons(b, invite.transform.Find("DialogErrorMessage"), -200f, "OkButton");
 	}
 

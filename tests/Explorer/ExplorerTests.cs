@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -148,6 +149,35 @@ public class ExplorerTests
 			string log = run.Play(Play("drag 700 100 845 464", "wait 2", "tap 140 200", "wait 4"));
 			Assert.Contains("[start] the point is on Game/Ship", log);
 			Assert.Contains("[start] window in front: DialogMoveFriendIsland", log);
+		}
+	}
+
+	// A crab comes up on the beach once the launch has run 180 s, which the debug menu's time scale brings ten times sooner; the seaside
+	// zoomed out shows the beach, and the crab, tapped where it stops (at the clock's pace again), turns over and counts (DESTROY_CRAB).
+	[Fact]
+	public void ACrabComesUpOnTheBeachAndATapTurnsItOver()
+	{
+		using (GameRun run = GameRun.Saved(save => save["user"]["lv"] = 5).DevelopmentBuild()) {
+			bool sooner = true;
+			string stop = null;
+			int waits = 0;
+			string log = run.Play(Play("drag 700 100 845 464", "wait 2", "pinch 480 320 400 20", "press DebugMenu", "press TimeScale/x10"), line => {
+				Match at = Regex.Match(line, @"^\[start\] Crab\(Clone\) stops at (\d+) (\d+)$");
+				// Away from the interface's icons.
+				if (at.Success && (sooner || Math.Abs(int.Parse(at.Groups[1].Value) - 480) < 280 && Math.Abs(int.Parse(at.Groups[2].Value) - 300) < 200))
+					stop = "tap " + at.Groups[1].Value + " " + at.Groups[2].Value;
+				if (line != "> wait 0") return null;
+				if (stop != null && sooner) {
+					sooner = false;
+					stop = null;
+					return new[] { "press DebugMenu", "press TimeScale/x1", "wait 0" };
+				}
+				if (stop != null) return new[] { stop, "wait 5", "pause" };
+				return ++waits < 600 ? new[] { "wait 0.2", "wait 0" } : new[] { "pause" };
+			});
+			Assert.Contains("[start] the point is on Game/AnimalController/CrabBox/Crab(Clone)", log);
+			Assert.Equal(1, (int)run.SaveData()["achievement"]["records"]["DESTROY_CRAB"]["c"]);
+			Assert.DoesNotContain("Exception", log);
 		}
 	}
 

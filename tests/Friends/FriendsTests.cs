@@ -52,6 +52,20 @@ public class FriendsTests
 		}
 	}
 
+	// The copy window's OK closes it alone: back on the code, then on the invite's mode, the code's input closes with no other window.
+	[Fact]
+	public void TheCopiedCodesWindowClosesAloneAndTheInputAfterIt()
+	{
+		using (GameRun player = GameRun.Saved()) {
+			string log = player.Play(Then(GameRun.NextPlay, Friend, "wait 2", First, "wait 2", First, "wait 1", First, "wait 1", Second, "wait 1",
+				Second, "wait 1", Close, "wait 3"));
+			Assert.Contains("window in front: DialogCopy (招待コードをコピーしました)", log);
+			Assert.Contains("window in front: DialogInput", log);
+			Assert.Contains("[start] window in front: none", log.Substring(log.LastIndexOf("> " + Close)));
+			Assert.DoesNotContain("DialogLineMatchingMenu", log);
+		}
+	}
+
 	// From the map's recommended islands to a friend's island: liked (a second like is refused), made a favourite, and left for home,
 	// where the map opens again and the player's own island opens its menu; the player's own island is kept through the visit.
 	[Fact]
