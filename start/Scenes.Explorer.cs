@@ -78,9 +78,10 @@ public static partial class Scenes
 		// The moles that come up on the island's empty ground: touched, they drop a flower seed.
 		animals.m_Mole = MolePrefab<MoleAnimationManager>(b, "Mole", false);
 		animals.m_BigMole = MolePrefab<MoleAnimationManager>(b, "BigMole", true);
-		// The crabs that come up out of the sea along the beach: touched, they turn over (DESTROY_CRAB) and may drop a flower seed. A crab
-		// comes up (-2 (f + 2), f) from the beach, f 20 to 40, and walks 5 to the right: the shore of the island's first row, its column
-		// 25 to 5 (the map's (2c - 60, -c)), two cells out at sea, is (28, -46) from it; the seaside's view looks at its middle.
+		// The crabs that come up out of the sea onto the beach: touched, they turn over (DESTROY_CRAB) and may drop a flower seed. A crab
+		// comes up at (-2 (f + 2), f) from the beach's background, f from 20 to 40, and walks 5 to the right: with the background at
+		// (28, -46), that is along the shore of the map's first row (its cells at (2c - 60, -c)), columns 25 to 5, from two cells out at
+		// sea onto the sand; the seaside (GameCamera.POSITION_SEASIDE) looks at its middle.
 		animals.m_BeachBg = b.Obj("BeachBg", island.transform).transform;
 		animals.m_BeachBg.position = new Vector3(28f, -46f, 0f);
 		animals.m_Crab = CrabPrefab(b, "Crab", false);
