@@ -218,6 +218,7 @@ public static partial class Scenes
 	static CrabAnimationManager CrabPrefab(SceneBuilder b, string name, bool big)
 	{
 		GameObject go = b.Prefab((GameObject)Resources.Load("start/" + name));
+		if (SceneBuilder.Built(go)) return go.GetComponent<CrabAnimationManager>();
 		go.tag = "FieldAnimal";
 		b.With(go, typeof(BoxCollider), typeof(CrabAnimationManager), typeof(CrabPlace));
 		go.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);

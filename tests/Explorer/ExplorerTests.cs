@@ -158,13 +158,14 @@ public class ExplorerTests
 	public void ACrabComesUpOnTheBeachAndATapTurnsItOver()
 	{
 		using (GameRun run = GameRun.Saved(save => save["user"]["lv"] = 5).DevelopmentBuild()) {
-			bool sooner = true;
+			bool sooner = true, paced = false;
 			string stop = null;
 			int waits = 0;
 			string log = run.Play(Play("drag 700 100 845 464", "wait 2", "pinch 480 320 400 20", "press DebugMenu", "press TimeScale/x10"), line => {
 				Match at = Regex.Match(line, @"^\[start\] Crab\(Clone\) stops at (\d+) (\d+)$");
-				// Away from the interface's icons.
-				if (at.Success && (sooner || Math.Abs(int.Parse(at.Groups[1].Value) - 480) < 280 && Math.Abs(int.Parse(at.Groups[2].Value) - 300) < 200))
+				paced |= line == "[start] pressed TimeScale/x1";
+				// Once the clock's pace is back, one away from the interface's icons.
+				if (at.Success && (sooner || paced && Math.Abs(int.Parse(at.Groups[1].Value) - 480) < 360 && Math.Abs(int.Parse(at.Groups[2].Value) - 320) < 250))
 					stop = "tap " + at.Groups[1].Value + " " + at.Groups[2].Value;
 				if (line != "> wait 0") return null;
 				if (stop != null && sooner) {
@@ -173,7 +174,7 @@ public class ExplorerTests
 					return new[] { "press DebugMenu", "press TimeScale/x1", "wait 0" };
 				}
 				if (stop != null) return new[] { stop, "wait 5", "pause" };
-				return ++waits < 600 ? new[] { "wait 0.2", "wait 0" } : new[] { "pause" };
+				return ++waits < 1000 ? new[] { "wait 0.2", "wait 0" } : new[] { "pause" };
 			});
 			Assert.Contains("[start] the point is on Game/AnimalController/CrabBox/Crab(Clone)", log);
 			Assert.Equal(1, (int)run.SaveData()["achievement"]["records"]["DESTROY_CRAB"]["c"]);
