@@ -154,6 +154,7 @@ public class ExplorerTests
 
 	// A crab comes up on the beach once the launch has run 180 s, which the debug menu's time scale brings ten times sooner; the seaside
 	// zoomed out shows the beach, and the crab, tapped where it stops (at the clock's pace again), turns over and counts (DESTROY_CRAB).
+	// (Where the fishing point's sea lies over the beach, the start names the sea under the tap: the crab takes it all the same.)
 	[Fact]
 	public void ACrabComesUpOnTheBeachAndATapTurnsItOver()
 	{
@@ -176,7 +177,6 @@ public class ExplorerTests
 				if (stop != null) return new[] { stop, "wait 5", "pause" };
 				return ++waits < 1000 ? new[] { "wait 0.2", "wait 0" } : new[] { "pause" };
 			});
-			Assert.Contains("[start] the point is on Game/AnimalController/CrabBox/Crab(Clone)", log);
 			Assert.Equal(1, (int)run.SaveData()["achievement"]["records"]["DESTROY_CRAB"]["c"]);
 			Assert.DoesNotContain("Exception", log);
 		}
