@@ -213,7 +213,11 @@ public static partial class Scenes
 		butterfly.tag = "FieldAnimal";
 		butterfly.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
 		SceneBuilder.Set(butterfly, "m_Collider", butterfly.GetComponent<BoxCollider>());
-		island.transform.Find("AnimalController").GetComponent<AnimalController>().m_Butterfly = butterfly;
+		butterfly.GetComponent<ScreenPlace>().m_What = "butterfly";
+		AnimalController animals = island.transform.Find("AnimalController").GetComponent<AnimalController>();
+		animals.m_Butterfly = butterfly;
+		// It comes over one of the island's flower beds, which stand in GameController's box.
+		animals.m_FlowerBedBox = island.transform.Find("FlowerBedBox");
 	}
 
 	// The cats' sprite animations are art that is not here: each clip that a cat plays (CharacterAnimeManager's names) lasts a fifth of a second.

@@ -202,6 +202,7 @@ public static partial class Scenes
 		mole.tag = "FieldAnimal";
 		mole.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
 		SceneBuilder.Set(mole.GetComponent<T>(), "m_IsBigAnimal", big);
+		mole.GetComponent<ScreenPlace>().m_What = name;
 		return mole.GetComponent<T>();
 	}
 
@@ -213,7 +214,7 @@ public static partial class Scenes
 		food.GetComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 1f);
 		food.GetComponent<CatFood>();
 		food.GetComponent<ObjectManager>();
-		food.GetComponent<CatFoodPlace>();
+		food.GetComponent<ScreenPlace>().m_What = "cat food";
 		return food;
 	}
 

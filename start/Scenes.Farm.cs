@@ -162,6 +162,15 @@ public static partial class Scenes
 		bed.m_GrowItem = ItemList.NONE;
 	}
 
+	// The Funassyi pear that a Funassyi mole drops (the prefab of its field m_PearFunassyiPrefab) flies to the event counter as an icon of
+	// its own, as the bed's flower event does.
+	static void PearPrefab()
+	{
+		PearFunassyi pear = (PearFunassyi)Resources.Load("start/m_PearFunassyiPrefab", typeof(PearFunassyi));
+		Unmade(pear.gameObject, SceneBuilder.Get<UIFlowerEventAnimation>(pear, "m_UIPearFunassyi"));
+		SceneBuilder.Set(pear, "m_UIPearFunassyi", Resources.Load("start/UIPearFunassyi", typeof(UIFlowerEventAnimation)));
+	}
+
 	static GameObject[] Stars(Transform parent, GameObject uiStar, int count)
 	{
 		GameObject[] stars = new GameObject[count];
@@ -306,6 +315,7 @@ public static partial class Scenes
 		close.gameObject.AddComponent<Animation>().AddClip(shown, shown.name);
 		GameObject uiStar = (GameObject)Resources.Load("start/UIExpStar");
 		FlowerBedPrefab(b, uiStar);
+		PearPrefab();
 		Fountain(b, ((GameObject)Resources.Load("FIELD")).GetComponent<FieldManager>().m_Harvest, typeof(CropFountainManager));
 		FruitTrees(b, uiStar);
 		Rocks(b, map.GetComponent<GameController>());
