@@ -105,7 +105,8 @@ public sealed class GameRun : IDisposable
 
 	// A launch where the player answers what the game shows: after the commands, answer sees each printed line until it returns the
 	// commands that answer it (a window's question, say); they are typed, then quit. The commands end with "wait 0", whose echo
-	// answer sees last: unanswered then, the launch quits.
+	// answer sees last: unanswered then, the launch quits. Commands that end with "wait 0" themselves are typed without the quit, and
+	// answer goes on seeing the lines (a player who waits for what comes at a time of its own).
 	public string Play(string[] lines, Func<string, string[]> answer)
 	{
 		string start = Path.Combine(Repo(), "start", "bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name, "net10.0", "Start.dll");
@@ -130,7 +131,9 @@ public sealed class GameRun : IDisposable
 					log.AppendLine(line);
 					string[] reply = answer == null ? null : answer(line) ?? (line == "> wait 0" ? new string[0] : null);
 					if (reply == null) continue;
-					process.StandardInput.Write(string.Join("\n", reply.Append("quit")) + "\n");
+					bool more = reply.LastOrDefault() == "wait 0";
+					process.StandardInput.Write(string.Join("\n", more ? reply : reply.Append("quit")) + "\n");
+					if (more) continue;
 					process.StandardInput.Close();
 					answer = null;
 				}

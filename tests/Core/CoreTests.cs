@@ -175,6 +175,28 @@ public class CoreTests : IDisposable
 		}
 	}
 
+	// Once the SearchSeed line is done, a butterfly comes over a flower bed placed on the island (at 10 seeds or fewer, each second from
+	// 10 s into a launch); tapped where the start says it is, it gives a point of experience and flower seeds.
+	[Fact]
+	public void AButterflyComesOverAPlacedFlowerBedAndGivesSeedsWhenTapped()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 25;
+			TutorialLinesTests.Place(save, 220, ItemList.FLOWERBED);
+		}))
+		{
+			int waits = 0;
+			string log = run.Play(GameRun.NextPlay, line => {
+				System.Text.RegularExpressions.Match at = System.Text.RegularExpressions.Regex.Match(line, @"^\[start\] the butterfly is at (\d+) (\d+)$");
+				if (at.Success) return new[] { "tap " + at.Groups[1].Value + " " + at.Groups[2].Value, "wait 3" };
+				return line != "> wait 0" ? null : ++waits < 20 ? new[] { "wait 2", "wait 0" } : new string[0];
+			});
+			Assert.Contains("[start] the point is on Game/AnimalController/ButterflyBox/Butterfly(Clone)", log);
+			Assert.Contains("[start] experience: 0 -> 1", log);
+			Assert.Matches(@"\[start\] FLORISTSEED\w+: 0 -> [1-9]", log);
+		}
+	}
+
 	// Two fingers apart zoom in, together zoom out; the camera goes back within its bounds (sizes 5 to 14) once the fingers are lifted.
 	[Fact]
 	public void PinchZoomsWithinTheCamerasBounds()

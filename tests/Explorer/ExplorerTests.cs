@@ -151,6 +151,30 @@ public class ExplorerTests
 		}
 	}
 
+	// While the pear event runs (the server's settings), Funassyi moles come up from level 5, 180 s into a launch, at random empty places:
+	// brought to the middle of the screen from where the start says it is, one tapped drops a pear, whose icon flies to the event counter.
+	[Fact]
+	public void FunassyiMoleTappedDropsAPearThatFliesToTheEventCounter()
+	{
+		using (GameRun run = GameRun.Saved(save => save["user"]["lv"] = 5)) {
+			int waits = 0;
+			string log = run.Play(Play("wait 150"), line => {
+				System.Text.RegularExpressions.Match at = System.Text.RegularExpressions.Regex.Match(line, @"^\[start\] the FunassyiMole is at (-?\d+) (-?\d+)$");
+				if (at.Success) {
+					int x = int.Parse(at.Groups[1].Value), y = int.Parse(at.Groups[2].Value);
+					if (Math.Abs(x - 480) < 300 && Math.Abs(y - 320) < 200) return new[] { $"tap {x} {y}", "wait 8" };
+					// A drag moves the island by seven eighths of its length; the mole is told again where the camera comes to rest.
+					int dx = Math.Clamp((int)((480 - x) / 0.88f), -700, 700), dy = Math.Clamp((int)((320 - y) / 0.88f), -400, 400);
+					return new[] { $"drag {480 - dx / 2} {320 - dy / 2} {480 + dx / 2} {320 + dy / 2}", "wait 0" };
+				}
+				return line != "> wait 0" ? null : ++waits < 100 ? new[] { "wait 2", "wait 0" } : new string[0];
+			});
+			Assert.Contains("[start] the point is on Game/AnimalController/FunassyiMoleBox/FunassyiMole(Clone)", log);
+			Assert.Contains("[start] PEARFUNASSYI: 0 -> 1", log);
+			Assert.DoesNotContain("at PearFunassyi.", log);
+		}
+	}
+
 	// The cat food touched asks the server what it holds (on a friend's island whose id is not a tenth one: 100 coins), and the
 	// island can't be touched until DialogNekocan shows it.
 	[Fact]
