@@ -231,6 +231,8 @@ public static partial class Scenes
 		}
 		gc.m_RockStar = (GameObject)Resources.Load("ROCKSTAR");
 		gc.m_RockStar.GetComponent<RockManager>().m_RockType = RockManager.RockType.STAR;
+		// The star rocks that the goddess statues call come on a random empty place: the start tells where.
+		gc.m_RockStar.GetComponent<ScreenPlace>().m_What = "star rock";
 	}
 
 	// Removes the blank parts that the wiring gave a prefab where the start makes parts of its own.

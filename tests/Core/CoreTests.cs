@@ -185,11 +185,16 @@ public class CoreTests : IDisposable
 			TutorialLinesTests.Place(save, 220, ItemList.FLOWERBED);
 		}))
 		{
+			// The launch's title, then two seconds at a time until the butterfly comes; it is tapped until it gives its experience (the island
+			// takes no tap in the launch's first seconds, and the butterfly may come before).
+			string at = null;
 			int waits = 0;
-			string log = run.Play(GameRun.NextPlay, line => {
-				System.Text.RegularExpressions.Match at = System.Text.RegularExpressions.Regex.Match(line, @"^\[start\] the butterfly is at (\d+) (\d+)$");
-				if (at.Success) return new[] { "tap " + at.Groups[1].Value + " " + at.Groups[2].Value, "wait 3" };
-				return line != "> wait 0" ? null : ++waits < 20 ? new[] { "wait 2", "wait 0" } : new string[0];
+			string log = run.Play(new[] { "wait 4", "tap 480 120", "wait 2" }, line => {
+				System.Text.RegularExpressions.Match told = System.Text.RegularExpressions.Regex.Match(line, @"^\[start\] the butterfly is at (\d+ \d+)$");
+				if (told.Success) at = told.Groups[1].Value;
+				if (line.StartsWith("[start] experience: ")) return new[] { "wait 3" };
+				if (line != "> wait 0") return null;
+				return ++waits > 20 ? new string[0] : at == null ? new[] { "wait 2", "wait 0" } : new[] { "tap " + at, "wait 1", "wait 0" };
 			});
 			Assert.Contains("[start] the point is on Game/AnimalController/ButterflyBox/Butterfly(Clone)", log);
 			Assert.Contains("[start] experience: 0 -> 1", log);
