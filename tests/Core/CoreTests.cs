@@ -175,6 +175,33 @@ public class CoreTests : IDisposable
 		}
 	}
 
+	// Once the SearchSeed line is done, a butterfly comes over a flower bed placed on the island (at 10 seeds or fewer, each second from
+	// 10 s into a launch); tapped where the start says it is, it gives a point of experience and flower seeds.
+	[Fact]
+	public void AButterflyComesOverAPlacedFlowerBedAndGivesSeedsWhenTapped()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 25;
+			TutorialLinesTests.Place(save, 220, ItemList.FLOWERBED);
+		}))
+		{
+			// The launch's title, then two seconds at a time until the butterfly comes; it is tapped until it gives its experience (the island
+			// takes no tap in the launch's first seconds, and the butterfly may come before).
+			string at = null;
+			int waits = 0;
+			string log = run.Play(new[] { "wait 4", "tap 480 120", "wait 2" }, line => {
+				System.Text.RegularExpressions.Match told = System.Text.RegularExpressions.Regex.Match(line, @"^\[start\] the butterfly is at (\d+ \d+)$");
+				if (told.Success) at = told.Groups[1].Value;
+				if (line.StartsWith("[start] experience: ")) return new[] { "wait 3" };
+				if (line != "> wait 0") return null;
+				return ++waits > 20 ? new string[0] : at == null ? new[] { "wait 2", "wait 0" } : new[] { "tap " + at, "wait 1", "wait 0" };
+			});
+			Assert.Contains("[start] the point is on Game/AnimalController/ButterflyBox/Butterfly(Clone)", log);
+			Assert.Contains("[start] experience: 0 -> 1", log);
+			Assert.Matches(@"\[start\] FLORISTSEED\w+: 0 -> [1-9]", log);
+		}
+	}
+
 	// Two fingers apart zoom in, together zoom out; the camera goes back within its bounds (sizes 5 to 14) once the fingers are lifted.
 	[Fact]
 	public void PinchZoomsWithinTheCamerasBounds()
