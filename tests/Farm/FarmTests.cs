@@ -144,16 +144,20 @@ public class FarmTests
 		}
 	}
 
+	// Level 40, the bridge built and the staircase's work under way (its time now).
+	static void StaircaseUnderWay(JsonObject save)
+	{
+		save["user"]["lv"] = 40;
+		save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 20);
+		save["map"]["extend_staircase_time"] = DateTime.Now.Ticks.ToString();
+	}
+
 	// The pink flowers on the cliff top stand in the island (Game/FLOWERPINK), where the staircase's end opens them: while the staircase
 	// is being restored a flower takes no tap; once its work is over in the same launch (the debug menu's days), a tap calls a cat to it.
 	[Fact]
 	public void PinkFlowerOnTheCliffTopTakesATapOnceTheStaircaseIsRestored()
 	{
-		using (GameRun run = GameRun.Saved(save => {
-			save["user"]["lv"] = 40;
-			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 20);
-			save["map"]["extend_staircase_time"] = DateTime.Now.Ticks.ToString();
-		}).DevelopmentBuild()) {
+		using (GameRun run = GameRun.Saved(StaircaseUnderWay).DevelopmentBuild()) {
 			string log = run.Play(Play("drag 900 500 100 100", "wait 2", "drag 900 500 100 100", "wait 2", "drag 900 300 200 300", "wait 2",
 				"tap 550 360", "wait 2", "press DebugMenu", "press Time/+2d", "wait 5", "tap 550 360", "wait 2"));
 			string closed = log.Substring(0, log.IndexOf("> press DebugMenu"));
@@ -351,9 +355,7 @@ public class FarmTests
 	public void GrowingFieldIsFinishedWithRubiesFromItsGrowMeter()
 	{
 		using (GameRun run = GameRun.Saved(save => save["field"]["time"][Field102] = DateTime.Now.Ticks.ToString())) {
-			JsonArray users = run.Server();
-			users[0]["Gold"] = 10;
-			File.WriteAllText(Path.Combine(run.Data, "GameServer.json"), users.ToJsonString());
+			ShopTests.Server(run, user => user["Gold"] = 10);
 			string log = run.Play(Play("tap 360 120", "wait 1", "tap 360 195", "wait 1", "tap 330 170", "wait 3", "tap 360 120", "wait 2"));
 			Assert.Contains("[start] window in front: DialogUseRuby (ルビー1個ですぐにできあがります", log);
 			Assert.Contains("[start] ruby: 10 -> 9", log);
@@ -367,11 +369,7 @@ public class FarmTests
 	[Fact]
 	public void SlopeIsClimbedOnceTheStaircaseIsRestored()
 	{
-		using (GameRun run = GameRun.Saved(save => {
-			save["user"]["lv"] = 40;
-			save["map"]["extend_area"] = new JsonArray(0, 1, 2, 3, 20);
-			save["map"]["extend_staircase_time"] = DateTime.Now.Ticks.ToString();
-		}).DevelopmentBuild()) {
+		using (GameRun run = GameRun.Saved(StaircaseUnderWay).DevelopmentBuild()) {
 			run.Play(Play("press DebugMenu", "press Time/+2d", "wait 5"));
 			string tap = "> tap 280 200", last = null;
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "drag 900 500 100 100", "wait 2", "drag 900 500 100 100", "wait 2",

@@ -33,7 +33,7 @@ public class ShopTests
 		return log.Substring(log.IndexOf(line, StringComparison.Ordinal));
 	}
 
-	static void Server(GameRun run, Action<JsonObject> change)
+	internal static void Server(GameRun run, Action<JsonObject> change)
 	{
 		JsonArray users = run.Server();
 		change(users[0].AsObject());
