@@ -97,6 +97,9 @@ public static partial class Scenes
 		list.m_FunaOrder = OrderRow<OrderLineMenuFunassyi>(b, list.m_ScrollObj.transform, OrderLineSettings.FUNASSYI_LINE_NAME, "FunassyiWaitFrontTurn");
 		// The marks of the Funassyi's wait that the pear decorations cut (FunassyiSettings.MAX_SKIP_COUT).
 		for (int i = 0; i < FunassyiSettings.MAX_SKIP_COUT; i++) list.m_FunaOrder.m_CutTimeObjects.Add(b.Obj("CutTime" + i, list.m_FunaOrder.transform.Find("Timer")));
+		// A memo's tap shrinks the list to nothing before its order opens (OrderLineMenuCat, OrderLineMenuFunassyi): opened again, it
+		// scales up to its full size.
+		list.GetComponent<Animation>().AddClip(new AnimationClip { name = "OpenDialog", length = 0.2f, endScale = Vector3.one }, "OpenDialog");
 	}
 
 	// A row of the order list, a memo touched as a button (a visitor's opens its order, a waiting one's the ruby dialog): the order's goods
@@ -360,6 +363,8 @@ public static partial class Scenes
 		if (SceneBuilder.Built(house)) return;
 		DomesticAnimalManager manager = house.AddComponent<DomesticAnimalManager>();
 		manager.m_AnimalType = type;
+		// The house's kind, which the save keeps with its place: 0 the coop, 1 the apiary, 2 the cow pasture, 3 the pig pen.
+		manager.m_DomesticAnimalId = (int)type;
 		manager.m_GrowItem = (ItemListProperty)good;
 		manager.m_AnimalsObject = b.Obj("GameObject", house.transform);
 		manager.m_GetItem = GetItemEffect(b);

@@ -65,6 +65,32 @@ public class ShopTests
 		}
 	}
 
+	// Two cow pastures, the first bought (its own id 0) at map 221 and the second at map 19, below it: a cow bought goes into the first,
+	// where it is after a relaunch, and there only: the first pasture's popup takes its corn, and the save has the one cow in it.
+	[Fact]
+	public void CowBoughtIntoOneOfTwoPasturesIsInItAfterARelaunch()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 3;
+			save["user"]["itemcount"][(int)ItemList.CORN] = 3;
+			TutorialLinesTests.Place(save, 19, ItemList.COWPASTURE);
+			TutorialLinesTests.Place(save, 221, ItemList.COWPASTURE);
+			// The pastures as the game saves them, with their kind (2) and own ids.
+			JsonNode shed = save["animalShed"];
+			foreach (int[] house in new[] { new[] { 221, 0 }, new[] { 19, 1 } }) {
+				shed["map_id"].AsArray().Add(house[0]);
+				shed["id"].AsArray().Add(2);
+				shed["proper_id"].AsArray().Add(house[1]);
+			}
+		})) {
+			Assert.Contains("[start] money: 500 -> 350", run.Play(Play("tap 880 570", "wait 2", "tap 780 520", "wait 1", "tap 840 120", "wait 1", "tap 630 115", "wait 5")));
+			Assert.Contains("[start] CORN: 3 -> 2", run.Play(Play("drag 480 400 480 230", "wait 2", "tap 600 130", "wait 1", "drag 490 563 600 140", "wait 2")));
+			JsonNode shed = run.SaveData()["animalShed"];
+			string cow = run.SaveData()["animal"]["time"].AsArray().Select(t => (string)t).Single(t => t.StartsWith("2,") && t.Split(',')[3] == "1");
+			Assert.Equal((int)shed["proper_id"][shed["map_id"].AsArray().Select(m => (int)m).ToList().IndexOf(221)], int.Parse(cow.Split(',')[1]));
+		}
+	}
+
 	// A building chosen in the SHOP window is placed with the move-assist buttons and paid then; with too few coins the next purchase
 	// shows the caution with the coins missing on its counter.
 	[Fact]
@@ -206,15 +232,8 @@ public class ShopTests
 	[Fact]
 	public void WaitingVisitorCalledWithRubiesFromTheOrderList()
 	{
-		// The visitor that the save restores takes the first time; four wait behind it (the shop's five places at level 5).
-		string[] times = Enumerable.Range(0, 5).Select(i => DateTime.Now.AddSeconds(150 + 50 * i).Ticks.ToString()).ToArray();
-		using (GameRun run = GameRun.Saved(save => {
-			save["user"]["lv"] = 5;
-			save["ordershop"]["opened"] = true;
-			save["ordershop"]["visitor_data"] = new JsonArray(Visitor(0));
-			save["ordershop"]["wait_time_list"] = new JsonArray(times.Select(t => (JsonNode)t).ToArray());
-		})) {
-			Server(run, user => user["Gold"] = 5);
+		string[] times;
+		using (GameRun run = WaitingVisitors(out times)) {
 			string log = run.Play(Play("wait 3", "tap 880 100", "wait 2", "tap 480 150", "wait 2", "tap 330 170", "wait 3", "pause"));
 			Assert.Matches(new Regex(@"\[start\] window in front: DialogOrderLine \(注文メモ \| 3 \| 2 \| 5 \| 30 \| 0\d:\d\d \| 0\d:\d\d \| 0\d:\d\d \| 0\d:\d\d\)"), log);
 			Assert.Contains("[start] window in front: DialogUseRuby (ルビー1個ですぐにお客さんが来ます", log);
@@ -223,6 +242,36 @@ public class ShopTests
 			// The first waiting visitor's time is now: it comes (or is on its way), the others wait on.
 			Assert.Equal(times.Skip(2), run.SaveData()["ordershop"]["wait_time_list"].AsArray().Select(t => (string)t).TakeLast(3));
 			Assert.DoesNotContain(times[1], run.SaveData()["ordershop"]["wait_time_list"].ToJsonString());
+		}
+	}
+
+	// A save at level 5 with a visitor and the times of the waiting ones; 5 rubies on the server stand-in.
+	static GameRun WaitingVisitors(out string[] times)
+	{
+		// The visitor that the save restores takes the first time; four wait behind it (the shop's five places at level 5).
+		string[] waits = times = Enumerable.Range(0, 5).Select(i => DateTime.Now.AddSeconds(150 + 50 * i).Ticks.ToString()).ToArray();
+		GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 5;
+			save["ordershop"]["opened"] = true;
+			save["ordershop"]["visitor_data"] = new JsonArray(Visitor(0));
+			save["ordershop"]["wait_time_list"] = new JsonArray(waits.Select(t => (JsonNode)t).ToArray());
+		});
+		Server(run, user => user["Gold"] = 5);
+		return run;
+	}
+
+	// The visitor's memo opens its order, which shrinks the order list to nothing; the list opened again once the order is closed takes
+	// its taps: a waiting visitor's ShortageButton opens DialogUseRuby.
+	[Fact]
+	public void OrderListOpenedAgainAfterAMemoTakesATap()
+	{
+		using (GameRun run = WaitingVisitors(out _)) {
+			string log = run.Play(Play("wait 3", "tap 880 100", "wait 2", "tap 100 300", "wait 2", "tap 780 520", "wait 2", "tap 880 100", "wait 2",
+				"tap 480 150", "wait 2"));
+			Assert.Contains("[start] window in front: DialogShopOrder (3 | 0 | 2 | 0 | 30", log);
+			string again = From(log, "> tap 780 520");
+			Assert.Contains("[start] the point is on UI/DialogOrderLine/StartPoint/ScrollObj/LineMenu/Timer/ShortageButton", again);
+			Assert.Contains("[start] window in front: DialogUseRuby (ルビー1個ですぐにお客さんが来ます", again);
 		}
 	}
 
