@@ -1,6 +1,7 @@
 // The shop's part of the game scene: the SHOP window, animals, the order shop, the facilities, coins and rubies.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -69,18 +70,33 @@ public static partial class Scenes
 		SceneBuilder.Set(line, "m_VisitorPosition", places);
 		SceneBuilder.Set(line, "m_VisitorPrePosition", before);
 		for (int i = 0; i < places.Count; i++) {
-			GameObject cat = b.Obj("Cat_" + i, line.transform, typeof(BoxCollider), typeof(exSprite), typeof(exSpriteAnimation), typeof(OrderShopCatManager));
-			cat.tag = "OrderChara";
-			cat.transform.localPosition = line.m_SpownerBox.localPosition;
-			cat.GetComponent<BoxCollider>().size = new Vector3(1.2f, 1.5f, 1f);
-			OrderShopCatManager visitor = cat.GetComponent<OrderShopCatManager>();
-			visitor.m_CharaState = OrderShopCharaManager.State.WAITDEFAULT;
-			visitor.m_OrderId = 0;
-			visitor.m_OptionList = b.Obj("Options", cat.transform).transform;
-			b.Obj("MABUTA", visitor.m_OptionList, typeof(exSprite), typeof(CatOptionManager)).GetComponent<CatOptionManager>().m_OptionType = CatOptionManager.PartType.SPECIAL;
+			OrderShopCharaManager cat = Visitor(b, line, "Cat_" + i, typeof(OrderShopCatManager));
+			b.Obj("MABUTA", cat.m_OptionList, typeof(exSprite), typeof(CatOptionManager)).GetComponent<CatOptionManager>().m_OptionType = CatOptionManager.PartType.SPECIAL;
 		}
+		// The Funassyi, the order event's visitor (FunassyiSettings.MAX_VISITOR_COUNT: one, ShopLineManager lets no second come), waits
+		// there too until its time, then walks to its own place beside the cats' first; it wears none of the cats' parts, and its waiting
+		// asks whether it is seen (its renderer).
+		Vector3 place = new Vector3(-21f, -10f, -19f);
+		SceneBuilder.Set(line, "m_FunaVisitorPosition", new List<Vector3> { place });
+		SceneBuilder.Set(line, "m_FunaVisitorPrePosition", new List<Vector3> { place + new Vector3(-0.5f, -0.5f, -0.5f) });
+		Visitor(b, line, "Event_0", typeof(OrderShopFunassyiManager), typeof(MeshRenderer), typeof(FunassyiPlace));
 		ShopOrderWindow(b, ui.transform.Find("DialogShopOrder").GetComponent<ShopOrderDialog>());
 		OrderList(b, ui.transform.Find("DialogOrderLine").GetComponent<OrderLineDialog>(), places.Count);
+	}
+
+	// A visitor of the order shop (its manager the first of parts), waiting at the spawner, touched as the shop's visitors are, with its
+	// holder of the looks' parts.
+	static OrderShopCharaManager Visitor(SceneBuilder b, ShopLineManager line, string name, params Type[] parts)
+	{
+		GameObject chara = b.Obj(name, line.transform, new[] { typeof(BoxCollider), typeof(exSprite), typeof(exSpriteAnimation) }.Concat(parts).ToArray());
+		chara.tag = "OrderChara";
+		chara.transform.localPosition = line.m_SpownerBox.localPosition;
+		chara.GetComponent<BoxCollider>().size = new Vector3(1.2f, 1.5f, 1f);
+		OrderShopCharaManager visitor = chara.GetComponent<OrderShopCharaManager>();
+		visitor.m_CharaState = OrderShopCharaManager.State.WAITDEFAULT;
+		visitor.m_OrderId = 0;
+		visitor.m_OptionList = b.Obj("Options", chara.transform).transform;
+		return visitor;
 	}
 
 	// The order list: a row for each visitor and waiting visitor the shop can have (as many as its places) and the Funassyi's row,

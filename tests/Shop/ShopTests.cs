@@ -226,6 +226,47 @@ public class ShopTests
 		}
 	}
 
+	// While the Funassyi order event runs (level 27 and over), the Funassyi whose wait is over comes to its place before the shop; a touch
+	// opens its order (one of the event's, OrderList rows 9-11), which filled pays and sends it away, and the order list shows its next wait.
+	[Fact]
+	public void FunassyiComesDuringItsEventAndItsOrderIsFilled()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 30;
+			save["ordershop"]["opened"] = true;
+			save["ordershop"]["wft"] = new JsonArray("0");
+			save["ordershop"]["wfm"] = new JsonArray("3600");
+			foreach (ItemList item in new[] { ItemList.TOMATO, ItemList.CABBAGE, ItemList.EGG }) save["user"]["itemcount"][(int)item] = 3;
+			foreach (ItemList item in new[] { ItemList.POTATO, ItemList.STRAWBERRY, ItemList.MILK }) save["user"]["itemcount"][(int)item] = 2;
+		})) {
+			// Touched where it stands, its order is filled with the goods of the first two places; once the order window has closed, the
+			// order list is opened. (The launch's own last wait, seen after the Funassyi came, waits on for the window.)
+			bool came = false, paid = false;
+			string log = run.Play(Play(), line => {
+				Match at = Regex.Match(line, @"^\[start\] the Funassyi stands at (\d+) (\d+)$");
+				if (at.Success) {
+					came = true;
+					return new[] { "tap " + at.Groups[1] + " " + at.Groups[2], "wait 2", "tap 180 120", "tap 180 120", "tap 180 120",
+						"tap 380 120", "tap 380 120", "wait 20", "wait 0" };
+				}
+				if (line == "> wait 0" && came) {
+					came = false;
+					return new[] { "wait 0" };
+				}
+				paid |= line.StartsWith("[start] money: 500 -> ");
+				return paid && line == "[start] window in front: none" ? new[] { "tap 880 100", "wait 2", "pause" } : null;
+			});
+			Assert.Contains("[start] the point is on Managers/ShopLineManager/Event_0", log);
+			Assert.Contains("[start] window in front: DialogShopOrder (3 | 3 | 2 | 2 | 60 | 8 |", log);
+			Assert.Matches(new Regex(@"\[start\] money: 500 -> 5[7-9]\d"), log);
+			Assert.Contains("[start] experience: 0 -> 8", log);
+			Assert.Matches(new Regex(@"\[start\] window in front: DialogOrderLine \(.* \| 59:\d\d\)"), From(log, "> tap 880 100"));
+			JsonNode shop = run.SaveData()["ordershop"];
+			Assert.Empty(shop["funa"].AsArray());
+			Assert.InRange(new DateTime(long.Parse((string)shop["wft"][0])), DateTime.Now.AddMinutes(55), DateTime.Now.AddMinutes(61));
+		}
+	}
+
 	// The order window's hurt button shows the shop's level with the experience it lacks; extending the shop in the SHOP window
 	// raises it.
 	[Fact]
