@@ -101,16 +101,30 @@ public class FishingTests
 		}
 	}
 
-	// At fishing level 4 a catch reaches level 5; the rod has two uses.
+	// At fishing level 4 a catch reaches level 5; the rod has two uses. Each cast awaits what the start prints: the cat come to the point
+	// (the fishing music), the bite (the bait used: the fight, tapped) and the catch.
 	[Fact]
 	public void TwoCatchesRaiseTheFishingLevelAndBreakTheRod()
 	{
 		using (GameRun run = Rebuilt(2, save => { save["fishing"]["level"] = 4; save["fishing"]["exp"] = 79; }, ("FISHROD1", 2))) {
-			string log = Play(run, new[] { Bucket, "wait 2" }, Catch(true),
-				// The level-up window gives the level's bait; closed, the popup is back for the next bait.
-				new[] { Close, "wait 5" }, Catch(false),
-				// The rod's last use: the broken rod's window, then its caution at the next bait.
-				new[] { Close, "wait 5", Bait, "wait 2", Close, "wait 2" });
+			int bites = 0, catches = 0, answered = 0, waits = 0;
+			bool came = false, cast = false;
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { Bucket, "wait 2", Bait }).ToArray(), line => {
+				came |= line.EndsWith(" plays BGM_Fishing_DL");
+				bites += line == "[start] FISHBAIT1: 2 -> 1" || line == "[start] FISHBAIT1: 21 -> 20" ? 1 : 0;
+				catches += line.StartsWith("[start] FISHFISH") ? 1 : 0;
+				if (line != "> wait 0" || ++waits > 300) return null;
+				if (came && !cast) {
+					cast = true;
+					return new[] { "wait 3", Sea, "wait 0" };
+				}
+				// The level-up window gives the level's bait; closed, the popup is back for the next bait. The rod's last use: the broken
+				// rod's window, then its caution at the next bait.
+				if (catches > answered)
+					return ++answered == 1 ? new[] { "wait 3", ResultClose, "wait 5", Close, "wait 5", Bait, "wait 3", Sea, "wait 0" }
+						: new[] { "wait 3", ResultClose, "wait 5", Close, "wait 5", Bait, "wait 2", Close, "wait 2" };
+				return bites > catches ? new[] { "tap 480 320", "wait 0.7", "wait 0" } : new[] { "wait 0.5", "wait 0" };
+			});
 			Assert.Contains("[start] FISHBAIT1: 2 -> 1", log);
 			Assert.Contains("[start] window in front: DialogFishingLevelUp", log);
 			Assert.Contains("[start] FISHBAIT1: 1 -> 21", log);
