@@ -92,6 +92,23 @@ public class DecoTests
 		}
 	}
 
+	// A Funassyi part (level 30: the window opens on the Funassyi shelves) bought with one pear of its 30: the event currency's caution
+	// shows the pears missing, and nothing is spent or placed.
+	[Fact]
+	public void FunassyiPartBoughtWithTooFewPearsCautions()
+	{
+		using (GameRun run = GameRun.Saved(save => { save["user"]["lv"] = 30; save["user"]["itemcount"][(int)ItemList.PEARFUNASSYI] = 1; })) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 880 570", "wait 3", "tap 100 420", "wait 1", "tap 630 115", "wait 1" }).ToArray());
+			string caution = From(log, "> tap 630 115");
+			Assert.Contains("[start] window in front: DialogCaution (29 | あと29個足りません | 梨を集めよう)", caution);
+			Assert.Contains("[start] the caution shows the item PEARFUNASSYI", caution);
+			Assert.DoesNotContain("Exception", caution);
+			JsonObject save = run.SaveData();
+			Assert.Equal(1, (int)save["user"]["itemcount"][(int)ItemList.PEARFUNASSYI]);
+			Assert.DoesNotContain((int)ItemList.FUNASSYICOOL, save["map"]["grid2"]["type"].AsArray().Select(n => (int)n));
+		}
+	}
+
 	// A key the code keeps in a field before it looks it up (UseRubyDialog's m_DescriptionKeyString): a bread factory (map 221) with its
 	// three reservations filled by the CookButton, its add-slot button asks for the rubies in words.
 	[Fact]

@@ -813,7 +813,7 @@ public class CautionDialog : DialogBase
             case CautionType.SHORTAGE_EVENT_CURRENCY:
                 if (data != null)
                 {
-                    ItemList target = itemParam.Param[1314].ObjectName;
+                    ItemList target = itemParam.Param[(int)ItemList.PEARFUNASSYI].ObjectName;
                     SetTargetItem(true, target, data["LostMoney"]);
                     SetFormatText(m_CautionText, GameString.GetString("CAUTION15"), new string[] { data["LostMoney"].ToString() });
                     SetFormatText(m_HintText, GameString.GetString("HINT21"), new string[] { target.ToString() });

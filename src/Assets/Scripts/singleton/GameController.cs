@@ -1209,11 +1209,11 @@ public class GameController : MonoBehaviour
         dPartList.Add(15);
         dPartList.Add(16);
         dPartList.Add(17);
-        dPartList.Add(38);
-        dPartList.Add(40);
-        dPartList.Add(41);
-        dPartList.Add(42);
-        dPartList.Add(411);
+        dPartList.Add((int)ItemList.ROCK);
+        dPartList.Add((int)ItemList.TREE1);
+        dPartList.Add((int)ItemList.TREE2);
+        dPartList.Add((int)ItemList.TREE3);
+        dPartList.Add((int)ItemList.SLOPE);
 
         for (int index = 0; index < MapController.m_MapGrid.Length; index++)
         {
