@@ -199,10 +199,12 @@ public class TutorialTests
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Item/PICK&AX 999", "wait 5", "tap 480 320", "wait 5",
 				"drag 340 530 480 320", "wait 5", "tap 480 320", "wait 3", "drag 340 490 480 320", "wait 20" }).ToArray(), line => line != Says("SPEECH14") ? null
 				: new[] { "tap 480 320", "wait 2", "tap 880 100", "wait 3", "tap 480 320", "wait 3", "tap 780 520", "wait 3", "tap 780 520", "wait 3" });
-			string[] order = { "[start] the tutorial points at TREE1", "[start] the tutorial points at AX", "[start] AX: 999 -> 998", "[start] EXPLORERTIMBER: 0 -> 1",
+			string[] order = { "[start] the tutorial points at TREE1", "[start] the tutorial points at AX", "[start] AX: 999 -> 998",
 				"[start] the tutorial points at ROCK", "[start] the tutorial points at PICKAX", "[start] PICKAX: 999 -> 998", Says("SPEECH14"),
 				"[start] window in front: DialogOrderLine", Says("SPEECH15"), "[start] window in front: TutorialPaper (" + GameString.GetString("PARTINGTUTORIALTITLE1") };
 			InOrder(log, order);
+			// The felled tree's timber is counted about when the arrow moves on to the rock: before it or, on a busy machine, after it.
+			Assert.Contains("[start] EXPLORERTIMBER: 0 -> 1", log);
 			Assert.Equal("[Quit]", Step(run));
 		}
 	}
