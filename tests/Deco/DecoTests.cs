@@ -139,8 +139,8 @@ public class DecoTests
 	}
 
 	// A ball toss game (BALLTOSSGAMEWHITE at map 251, under (680, 380)) on an island with no cat: the scene runs past its referee's first,
-	// empty countdown; the debug menu sends the free cats away and adds one, taps on the game call it (once it is free: eight taps, 3 s
-	// apart), and it plays the game to its end and leaves.
+	// empty countdown; the debug menu sends the free cats away and adds one, taps on the game call it (once it is free: a tap each 3 s
+	// until it enters the game, which a tap would call it back to), and it plays the game to its end and leaves.
 	[Fact]
 	public void BallTossGameEndsWithACatThatComesAfterTheSceneHasRun()
 	{
@@ -151,12 +151,19 @@ public class DecoTests
 			ids.Insert(at, 251);
 			save["map"]["grid2"]["type"].AsArray().Insert(at, (int)ItemList.BALLTOSSGAMEWHITE);
 		}).DevelopmentBuild()) {
+			bool entered = false;
+			int waits = 0;
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "press DebugMenu", "press Cat Add/Neet Cat Leave", "press DebugMenu",
-				"press Cat Add/+1" }).Concat(Enumerable.Repeat(new[] { "tap 680 380", "wait 3" }, 8).SelectMany(c => c)).Append("wait 90").ToArray());
+				"press Cat Add/+1" }).ToArray(), line => {
+				entered |= line.EndsWith(": Decoparts_BallTossGame");
+				if ((line.EndsWith(": leaves the part, Walk") || line.EndsWith(": GotoDecoparts")) && entered) return new string[0];
+				return line != "> wait 0" || ++waits > 120 ? null : entered ? new[] { "wait 1", "wait 0" } : new[] { "tap 680 380", "wait 3", "wait 0" };
+			});
 			Assert.Contains("the point is on GameController/ConnectDecoPart/BALLTOSSGAMEWHITE", log);
-			// The first cat that enters a part or leaves one after it is the player leaving the game.
-			Assert.Contains(": leaves the part, Walk", From(log, ": Decoparts_BallTossGame").Split('\n').Skip(1)
-				.FirstOrDefault(l => l.Contains(": Decoparts_") || l.Contains(": leaves the part")) ?? "");
+			// The first cat that enters a part or leaves one after it is the player leaving the game: for a walk, or straight on to
+			// another part (GotoDecoparts).
+			Assert.Matches(": (leaves the part, Walk|GotoDecoparts)", From(log, ": Decoparts_BallTossGame").Split('\n').Skip(1)
+				.FirstOrDefault(l => l.Contains("Decoparts") || l.Contains(": leaves the part")) ?? "");
 		}
 	}
 
