@@ -174,12 +174,14 @@ public static partial class Scenes
 		// The popups are placed through the camera that draws the interface.
 		ui.GetComponent<UIController>().m_UICamera = uiCamera;
 		// The interface's parts by the names the code finds them, with their managers (the windows' dark back, found by its sInstance, by
-		// its class's name: "BackGround" is the island's, Farm's).
+		// its class's name, its sprite on its own object: "BackGround" is the island's, Farm's).
 		Parts(b, ui.transform, "Ruby", "Money:MoneyCounterManager", "EventCurrency:EventCurrencyCounterManager", "Experience", "CatCount",
 			"PresentBox", "OrderLine", "ShutterParent:ShutterParentManager", "ShutterNormal:ShutterNormalManager",
 			"ShutterSpecial:ShutterSpecialManager", "AssistButtons:AssistButtons", "BackGroundAnimation:BackGroundAnimation",
 			"ProcessedGoodsPopup:ProcessedGoodsPopup", "OrderAddMoney:OrderAddMoney",
 			"FishingPopUp:FishingPopup", "FishingCollider:ButtonManager", "UIFishingFight:FishingFightUI", "UIFishingResult:FishingResultUI");
+		GameObject back = ui.transform.Find("BackGroundAnimation").gameObject;
+		SceneBuilder.Set(back.GetComponent<BackGroundAnimation>(), "m_BackGround", back.AddComponent<exSpriteBorder>());
 		Parts(b, island.transform, "AnimalController:AnimalController", "CatController:CatController", "ExplorerController:ExplorerController",
 			"OrderShop:OrderShopPositionManager", "Ship:ShipController");
 		GameObject managers = b.Obj("Managers", null);

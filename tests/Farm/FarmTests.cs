@@ -152,6 +152,17 @@ public class FarmTests
 		save["map"]["extend_staircase_time"] = DateTime.Now.Ticks.ToString();
 	}
 
+	// The staircase's builders go on working while a window is open: the SHOP's dark back is not the island's BackGround that they look at.
+	[Fact]
+	public void StaircaseBuildersWorkOnWhileTheShopIsOpen()
+	{
+		using (GameRun run = GameRun.Saved(StaircaseUnderWay)) {
+			string log = run.Play(Play("tap 880 570", "wait 20"));
+			Assert.Contains("[start] window in front: DialogSHOP", log);
+			Assert.DoesNotContain("Exception", log);
+		}
+	}
+
 	// The pink flowers on the cliff top stand in the island (Game/FLOWERPINK), where the staircase's end opens them: while the staircase
 	// is being restored a flower takes no tap; once its work is over in the same launch (the debug menu's days), a tap calls a cat to it.
 	[Fact]
