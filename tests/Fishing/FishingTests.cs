@@ -42,18 +42,32 @@ public class FishingTests
 		});
 	}
 
-	// A cast: the bait from the popup (the cat comes to the point when none is there), the sea touched, the fish biting within seconds;
-	// then taps on the fight until it is won, and the result closed.
+	// A cast: the bait from the popup (the cat comes to the point when none is there), the sea touched, the fish biting within seconds.
 	static IEnumerable<string> Cast(bool catComes)
 	{
 		return new[] { Bait, catComes ? "wait 10" : "wait 3", Sea, "wait 5" };
 	}
 
-	static IEnumerable<string> Catch(bool catComes)
+	// A launch's answer for a player who fishes, the bait chosen: the cat come to the point (the fishing music), the sea touched; the bite
+	// (the bait used) starts the fight, a tap every 0.7 s until the catch (the fish's line), whose result is closed; then caught answers
+	// with the catches so far (none: waits on). At most 300 waits.
+	public static Func<string, string[]> Fight(Func<int, string[]> caught)
 	{
-		var lines = new List<string>(Cast(catComes));
-		for (int i = 0; i < 25; i++) lines.AddRange(new[] { "tap 480 320", "wait 0.7" });
-		return lines.Concat(new[] { "wait 3", ResultClose, "wait 5" });
+		int bites = 0, catches = 0, answered = 0, waits = 0;
+		bool came = false, cast = false;
+		return line => {
+			string[] bait = line.StartsWith("[start] FISHBAIT1: ") ? line.Substring(19).Split(" -> ") : null;
+			came |= line.EndsWith(" plays BGM_Fishing_DL");
+			bites += bait != null && int.Parse(bait[1]) < int.Parse(bait[0]) ? 1 : 0;
+			catches += line.StartsWith("[start] FISHFISH") && bites > catches ? 1 : 0;
+			if (line != "> wait 0" || ++waits > 300) return null;
+			if (came && !cast) {
+				cast = true;
+				return new[] { "wait 3", Sea, "wait 0" };
+			}
+			if (catches > answered) return new[] { "wait 3", ResultClose }.Concat(caught(++answered)).ToArray();
+			return bites > catches ? new[] { "tap 480 320", "wait 0.7", "wait 0" } : new[] { "wait 0.5", "wait 0" };
+		};
 	}
 
 	static string Play(GameRun run, params IEnumerable<string>[] parts)
@@ -107,24 +121,10 @@ public class FishingTests
 	public void TwoCatchesRaiseTheFishingLevelAndBreakTheRod()
 	{
 		using (GameRun run = Rebuilt(2, save => { save["fishing"]["level"] = 4; save["fishing"]["exp"] = 79; }, ("FISHROD1", 2))) {
-			int bites = 0, catches = 0, answered = 0, waits = 0;
-			bool came = false, cast = false;
-			string log = run.Play(GameRun.NextPlay.Concat(new[] { Bucket, "wait 2", Bait }).ToArray(), line => {
-				came |= line.EndsWith(" plays BGM_Fishing_DL");
-				bites += line == "[start] FISHBAIT1: 2 -> 1" || line == "[start] FISHBAIT1: 21 -> 20" ? 1 : 0;
-				catches += line.StartsWith("[start] FISHFISH") ? 1 : 0;
-				if (line != "> wait 0" || ++waits > 300) return null;
-				if (came && !cast) {
-					cast = true;
-					return new[] { "wait 3", Sea, "wait 0" };
-				}
-				// The level-up window gives the level's bait; closed, the popup is back for the next bait. The rod's last use: the broken
-				// rod's window, then its caution at the next bait.
-				if (catches > answered)
-					return ++answered == 1 ? new[] { "wait 3", ResultClose, "wait 5", Close, "wait 5", Bait, "wait 3", Sea, "wait 0" }
-						: new[] { "wait 3", ResultClose, "wait 5", Close, "wait 5", Bait, "wait 2", Close, "wait 2" };
-				return bites > catches ? new[] { "tap 480 320", "wait 0.7", "wait 0" } : new[] { "wait 0.5", "wait 0" };
-			});
+			// The level-up window gives the level's bait; closed, the popup is back for the next bait. The rod's last use: the broken rod's
+			// window, then its caution at the next bait.
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { Bucket, "wait 2", Bait }).ToArray(), Fight(caught => caught == 1
+				? new[] { "wait 5", Close, "wait 5", Bait, "wait 3", Sea, "wait 0" } : new[] { "wait 5", Close, "wait 5", Bait, "wait 2", Close, "wait 2" }));
 			Assert.Contains("[start] FISHBAIT1: 2 -> 1", log);
 			Assert.Contains("[start] window in front: DialogFishingLevelUp", log);
 			Assert.Contains("[start] FISHBAIT1: 1 -> 21", log);
@@ -157,7 +157,7 @@ public class FishingTests
 			save["user"]["itemcount"][(int)ItemList.FISHFISHBURI] = 1;
 			save["user"]["itemcount"][(int)ItemList.EGG] = 1;
 		}, ("FISHROD1", 5))) {
-			string log = Play(run, new[] { Bucket, "wait 2" }, Catch(true), new[] { Close, "wait 2" });
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { Bucket, "wait 2", Bait }).ToArray(), Fight(caught => new[] { "wait 5", Close, "wait 2" }));
 			Assert.Contains("[start] window in front: DialogFishingLevelUp (7 | 伝説の漁師)", log);
 			Assert.Equal(7, (int)Fishing(run)["level"]);
 

@@ -142,9 +142,8 @@ public class FishingTutorialTests
 			save["fishing"]["exp"] = 15;
 			save["user"]["itemcount"][(int)ItemList.FISHBAIT1] = 2;
 		})) {
-			string[] fight = Enumerable.Range(0, 60).SelectMany(i => new[] { "tap 480 320", "wait 0.4" }).ToArray();
-			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 10", "tap 234 222", "wait 5" })
-				.Concat(fight).Concat(new[] { "wait 3", "tap 680 70", "wait 5" }).ToArray());
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380" }).ToArray(),
+				FishingTests.Fight(caught => new[] { "wait 5" }));
 			Expect(log, "[start] FISHBAIT1: 2 -> 1", "[start] FISHFISHGOLD1: 0 -> 1");
 			Assert.Equal("[Quit]", (string)Progress(run, "FishingGoldenFish")["name"]);
 		}
@@ -152,7 +151,7 @@ public class FishingTutorialTests
 
 	// With the fish of order 3750 kept, the next catch brings the clerk's speech and the customer; the order window's three fish fill the
 	// order, which ends the line (FishingOrderComplete). The cat sent to the point may come from the far side of the island: the sea is
-	// touched once it can be there (a touch before it stands at the point is lost).
+	// touched once it stands there (a touch before is lost).
 	[Fact]
 	public void TheFishOrderLineEndsWithTheCustomersOrderFilled()
 	{
@@ -163,10 +162,8 @@ public class FishingTutorialTests
 			foreach (ItemList item in new[] { ItemList.FISHBAIT1, ItemList.FISHFISHHAKOFUGU, ItemList.FISHFISHSABA, ItemList.FISHFISHKATAKUCHIIWASHI })
 				save["user"]["itemcount"][(int)item] = 1;
 		})) {
-			string[] fight = Enumerable.Range(0, 40).SelectMany(i => new[] { "tap 480 320", "wait 0.5" }).ToArray();
-			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380", "wait 20", "tap 234 222", "wait 12" }).ToArray(),
-				line => line != "[start] FISHBAIT1: 1 -> 0" ? null : fight.Concat(new[] { "wait 3", "tap 680 70", "wait 8", "tap 480 320", "wait 20",
-				"tap 180 120", "wait 1", "tap 380 120", "wait 1", "tap 580 120", "wait 30" }).ToArray());
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "wait 3", "tap 160 160", "wait 2", "tap 480 380" }).ToArray(),
+				FishingTests.Fight(caught => new[] { "wait 8", "tap 480 320", "wait 20", "tap 180 120", "wait 1", "tap 380 120", "wait 1", "tap 580 120", "wait 30" }));
 			// (The catch may be one of the order's fish: the order takes one of them, from whatever count.)
 			Expect(log, Says("SPEECH25"), "[start] window in front: DialogShopOrder", "[start] FISHFISHHAKOFUGU: ", "[start] money: 500 -> ");
 			Assert.Equal("[Quit]", (string)Progress(run, "FishingOrder")["name"]);
