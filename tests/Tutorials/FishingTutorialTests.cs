@@ -159,6 +159,8 @@ public class FishingTutorialTests
 			Open(save, "FishingOrder");
 			Rebuilt(save);
 			save["fishing"]["level"] = 2;
+			// (A golden fish, caught just now, does not come again today: its 20 experience would bring the level-up window first.)
+			save["fishing"]["rareFishLastTime"] = DateTime.Now.Ticks;
 			foreach (ItemList item in new[] { ItemList.FISHBAIT1, ItemList.FISHFISHHAKOFUGU, ItemList.FISHFISHSABA, ItemList.FISHFISHKATAKUCHIIWASHI })
 				save["user"]["itemcount"][(int)item] = 1;
 		})) {
