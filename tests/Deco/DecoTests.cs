@@ -244,9 +244,12 @@ public class DecoTests
 				// Some parts count their waits on the device's clock (MerryGoround's seven seconds for more riders, GameController.GetAfterTime):
 				// the frames run for at least 20 s of it.
 				var clock = System.Diagnostics.Stopwatch.StartNew();
+				// The cradle's swing comes to rest only in a frame's small steps (at a tenth of a second it may swing on for ever).
+				Engine.FrameTime = part == typeof(BabyCradle) ? 1f / 30f : 0.1f;
 				for (int frame = 0; (frame < 2400 || clock.Elapsed.TotalSeconds < 20) && Playing(cat, decoparts) && (frame % 30 > 0 || !Failed(from)); frame++)
 					Engine.RunFrames(1);
 				if (Playing(cat, decoparts)) fault = "the cat stays in " + cat.State + " (entered " + state + ")";
+				Engine.FrameTime = 0.1f;
 			}
 		}
 		om.ObjectPutAway();
