@@ -48,7 +48,7 @@ public class TutorialSaveManager
 		string key = "ShopOpenData" + Property.SaveVersion();
 		if (PlayerPrefs.HasKey(key))
 		{
-			saveData.orderShopOpened = (PlayerPrefs.GetInt(key, 0) != 1);
+			saveData.orderShopOpened = (PlayerPrefs.GetInt(key, 0) != 0);
 			PlayerPrefs.DeleteKey(key);
 		}
 		return saveData.orderShopOpened;
