@@ -38,6 +38,9 @@ public class FlowerBedConnectFence : MonoBehaviour
 			// セットが無い塊（単発）はそのままのモデルにする
 			case DIRECTION.NONE:
 				AllEnable();
+				m_SoilLD.gameObject.SetActive( false );
+				m_SoilRD.gameObject.SetActive( false );
+				m_SoilCenter.gameObject.SetActive( false );
 				break;
 			// 上方向に塊がある
 			case DIRECTION.LEFT_UP:
@@ -226,6 +229,9 @@ public class FlowerBedConnectFence : MonoBehaviour
 		else
 		{
 			AllEnable();
+			m_SoilLD.gameObject.SetActive( false );
+			m_SoilRD.gameObject.SetActive( false );
+			m_SoilCenter.gameObject.SetActive( false );
 			m_CachedDirection = DIRECTION.NONE;
 		}
 	}
