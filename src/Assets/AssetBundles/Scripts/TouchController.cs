@@ -398,6 +398,7 @@ public partial class TouchController : MonoBehaviour
 							if (!Property.release) {
 								Debug.Log ("Free cat is not enough!!");
 							}
+							return;
 						}
 					}
 				}
@@ -485,6 +486,7 @@ public partial class TouchController : MonoBehaviour
 						if (!Property.release) {
 							Debug.Log ("Free cat is not enough!!");
 						}
+						return;
 					}
 				}
 
