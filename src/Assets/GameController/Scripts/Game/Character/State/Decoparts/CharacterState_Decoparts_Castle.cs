@@ -219,6 +219,14 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 		if( index == -1 ) {
 			index = _GetRandomRouteIndex( mask );
 		}
+		if( index == -1 ) {
+			for( int i = 0, j = 1; i < routes.Length; i++, j += j ) {
+				if( (j & mask) != 0 ) {
+					index = i;
+					break;
+				}
+			}
+		}
 
 
 		Debug.Log( "Index:" + index );
