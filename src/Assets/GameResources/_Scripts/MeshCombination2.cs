@@ -40,7 +40,7 @@ public class MeshCombination2 : MonoBehaviour {
 		// RectのリストとTexture名のDictionaryブロックを作成
 		Dictionary<string, Rect> rectsDict = new Dictionary<string, Rect>();
 		for (int i=0; i<meshRenders.Length; i++){
-			rectsDict.Add(meshRenders[i].material.mainTexture.name, rects[i]);
+			rectsDict[meshRenders[i].material.mainTexture.name] = rects[i];
 		}
 		// 取得したメッシュの情報にまとめたマテリアルを適応していく
 		foreach (MeshRenderer rd in meshRenders){
