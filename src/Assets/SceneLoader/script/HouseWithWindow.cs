@@ -362,6 +362,7 @@ public class HouseWithWindow : DecopartsManager
             }
             
             m_UseMask |= routineParam.useMask;
+            m_EnteringCount++;
 
             return CreateParam(CharacterState.Decoparts_HouseWithWindow, routineParam);
         }
