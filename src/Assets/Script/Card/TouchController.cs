@@ -330,7 +330,7 @@ public partial class TouchController : MonoBehaviour {
 							}
 						}
 						// ジョウロのとき
-						else if(m_HitUI.transform.name == "WateringCan") {
+						else if(m_HitUI.transform.name == "WateringCan" && tManager != null) {
 							if((PlayerController.GetFreeCatCount() > 0) || CatController.IsAlreadyWorking((ItemList)tManager.m_GrowItem)) {
 								if(tManager.m_State == TreeManager.TreeState.WAIT || tManager.m_State == TreeManager.TreeState.NONE) {
 									tManager.SetGrowStart();
