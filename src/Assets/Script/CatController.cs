@@ -162,6 +162,10 @@ public class CatController : MonoBehaviour
         if (param is GameObject) {
             position = ((GameObject)param).transform.position;
         }
+        Character existing;
+        if (checkAlreadyWorking && _IsAlreadyWorking(param, out existing)) {
+            return existing;
+        }
         Character chara = _CreateNewCat( position );
         chara.transform.position = position;
 
