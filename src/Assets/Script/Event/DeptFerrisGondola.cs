@@ -70,7 +70,6 @@ public class DeptFerrisGondola : MonoBehaviour {
 		
 		useSeat |= (1 << (index & 0x1f));
 
-		index = 0;
 		return new Seat{
 			offset = deptFerris.RevisionTurn(seats[index]),
 			index = index,
