@@ -155,7 +155,7 @@ public class Table : DecopartsManager
         if (m_TeapotAnimationL.IsPlaying("L_Teapot_Begin") == false ||
             m_TeapotAnimationL.IsPlaying("L_Teapot_Begin___turn") == false)
         {
-            if (objManager.TurnFlag == false)
+            if (objManager.TurnFlag == true)
             {
                 m_TeapotAnimationL.Play("L_Teapot_Begin___turn");
             }
