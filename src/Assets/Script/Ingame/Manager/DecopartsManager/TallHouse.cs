@@ -107,7 +107,8 @@ public class TallHouse : DecopartsManager
     {
         //抜けた所を埋める
         m_UseMask &= ~useMask;
-        m_EnteringCount--;
+        if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0)
+            m_EnteringCount--;
         SetLight(false);
         SetSmog(false);
     }
