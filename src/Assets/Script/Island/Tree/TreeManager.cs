@@ -758,6 +758,10 @@ public class TreeManager : MonoBehaviour {
 		foreach (Transform tr in GameController.sInstance.m_ValuableTreeBox.transform)
 		{
 			TreeManager treeManager = tr.GetComponent<TreeManager>();
+			if (null == treeManager)
+			{
+				continue;
+			}
 
 			ItemListParam itemList = GameController.sInstance.m_ItemList;
 			if (GameController.GetDiffTime(treeManager.m_PlantTime) < itemList.Param[treeManager.m_GrowItem].WaitTime)
