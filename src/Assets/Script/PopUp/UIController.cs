@@ -1800,7 +1800,11 @@ public class UIController : MonoBehaviour
 
     public static void FishingBaitPopUpClose()
     {
-        sInstance.m_AXPopUp.SetActive(false);
+        GameObject popup = _GetDialog("FishingBaitPopUp");
+        if (popup != null)
+        {
+            popup.SetActive(false);
+        }
     }
 
     public static void GrowMeterActiveOn(FieldManager farm, Vector3 position)
