@@ -105,8 +105,10 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase {
 
 				this.animeManager.Play(CharaAnime.GladMute, null, false);
 				exSpriteAnimation anime = animeManager.exSpriteAnime;
+				bool rippleSpawned = false;
 				while (this.animeManager.IsPlaying()) {
-					if (anime.GetCurFrameIndex() == 6 && routineParam.ripple != null) {
+					if (!rippleSpawned && anime.GetCurFrameIndex() == 6 && routineParam.ripple != null) {
+						rippleSpawned = true;
 						this.InstantiateRippleBesideNyanko(routineParam.ripple, this.character.transform.position);
 					}
 					yield return null;
