@@ -26,6 +26,7 @@ public class MoleAnimationManager : MonoBehaviour {
 	float m_BigMoleLimit = 5;
 	public TextMeshHelper m_Counter;
 	int m_TouchCount = 0;
+	int m_SeedRoutines = 0;
 	
 	void Start()
 	{
@@ -225,20 +226,25 @@ public class MoleAnimationManager : MonoBehaviour {
 				}
 			}
 		} while(count != 0);
+		while(m_SeedRoutines > 0)
+			yield return null;
 		Destroy(gameObject);
 	}
 	
 	IEnumerator _AnySeeds(List<Pair<ItemList, int>> seeds)
 	{
+		m_SeedRoutines++;
 		foreach(var seed in seeds)
 		{
 			StartCoroutine(_AutoGetSeedAnimation(seed));
 			yield return new WaitForSeconds(0.3f);
 		}
+		m_SeedRoutines--;
 	}
 	
 	IEnumerator _AutoGetSeedAnimation(Pair<ItemList, int> seed)
 	{
+		m_SeedRoutines++;
 		for(var i = 0; i < seed.Value; i++)
 		{
 			FlowerSeed p = (FlowerSeed)Instantiate(m_FlowerSeedPrefab);
@@ -251,5 +257,6 @@ public class MoleAnimationManager : MonoBehaviour {
 			
 			yield return new WaitForSeconds(0.2f);
 		}
+		m_SeedRoutines--;
 	}
 }
