@@ -22,6 +22,11 @@ public class CharacterState_Explorer : CharacterStateBase
 	public override IEnumerator Routine( object param, bool resumed )
 	{
 		explorer = param as ExplorerManager;
+		if( resumed && explorer == null )
+		{
+			SetPosition( GetPositionByMapId( 194 ) );
+			yield break;
+		}
 		truck = explorer.transform.FindChild( "TruckParent" ).GetComponent<ExplorerTruck>();
 		
 		Vector3 pos = GetPosition();
@@ -157,8 +162,8 @@ public class CharacterState_Explorer : CharacterStateBase
 		while( t < time )
 		{
 			t += Time.deltaTime;
-			truck.transform.localPosition = Vector3.Lerp( truck.middlePoint, truck.targetPoint, t / time );
-			SetPosition( Vector3.Lerp( pos, diff + pos, ( t / time ) * truck.charaRotateCoefficient ) );
+			truck.transform.localPosition = Vector3.Lerp( truck.middlePoint, truck.targetPoint, ( t - time / 2 ) / ( time / 2 ) );
+			SetPosition( Vector3.Lerp( pos, diff + pos, ( ( t - time / 2 ) / ( time / 2 ) ) * truck.charaRotateCoefficient ) );
 			yield return null;
 		}
 
@@ -198,8 +203,8 @@ public class CharacterState_Explorer : CharacterStateBase
 		while( t < speed )
 		{
 			t += Time.deltaTime;
-			truck.transform.localPosition = Vector3.Lerp( truck.middlePoint, truck.startPoint, t / speed );
-			SetPosition( Vector3.Lerp( pos, diff + pos, ( t / speed ) * truck.charaRotateCoefficient ) );
+			truck.transform.localPosition = Vector3.Lerp( truck.middlePoint, truck.startPoint, ( t - speed / 2 ) / ( speed / 2 ) );
+			SetPosition( Vector3.Lerp( pos, diff + pos, ( ( t - speed / 2 ) / ( speed / 2 ) ) * truck.charaRotateCoefficient ) );
 			yield return null;
 		}
 		SetRotate( 0 );
