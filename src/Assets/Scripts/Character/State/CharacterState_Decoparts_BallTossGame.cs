@@ -71,6 +71,7 @@ public class CharacterState_Decoparts_BallTossGame
         m_EntryPos = m_BasePos + m_Param.entryPoint;
 
         // 投げ始位置
+        m_ThrowsPos.Clear();
         if (m_Param.characterIndex == 0)
         {
             foreach (Vector3 p in m_Param.throwPointsL)
