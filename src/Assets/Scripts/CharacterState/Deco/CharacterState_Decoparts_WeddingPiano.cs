@@ -39,6 +39,7 @@ public class CharacterState_Decoparts_WeddingPiano : CharacterState_DecopartsBas
 		WeddingPiano piano		= (WeddingPiano)decoparts;
 		
 		Vector3 fromPosition	= basePosition + routineParam.entryPoint;
+		defaultPosition			= fromPosition;
 		Vector3 toPosition		= basePosition + routineParam.playPoint;
 		playing = true;
 		
