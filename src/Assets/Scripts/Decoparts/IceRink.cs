@@ -42,7 +42,7 @@ public class IceRink : DecopartsManager
 		 */
 		public static bool IsEntryEnableRightTop(int mapId)
 		{
-			if(1710 - mapId < 30){
+			if(1710 - mapId <= 30){
 				return true;
 			}
 			//右上に入場不可のマスがあったら入場可能
@@ -101,7 +101,7 @@ public class IceRink : DecopartsManager
 			int startY = startMapId/30;
 			int index = startMapId-1;
 			int y = index/30;
-			while(startY == y && MapController.m_MapGrid[index].m_ObjectType == -1
+			while(index >= 0 && startY == y && MapController.m_MapGrid[index].m_ObjectType == -1
 				&& MapController.m_MapGrid[index].m_TileType == 910){
 				startMapId = index;
 				startY = startMapId/30;
