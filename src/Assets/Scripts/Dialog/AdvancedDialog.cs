@@ -217,7 +217,7 @@ public class AdvancedDialog : DialogBase {
 			break;
 
 			case "ChangeSecretQuestionButton":
-			AdvancedCheck();
+			ChangeSecretQuestionUISet();
 			break;
 
 
