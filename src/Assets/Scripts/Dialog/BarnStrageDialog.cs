@@ -93,7 +93,7 @@ public class BarnStrageDialog : DialogBase {
 			case "ItemList":
 
 			m_isOverScroll = true;
-			m_ScrollerEnd = m_ItemList.GetComponent<BoxCollider>().size.y - m_Clipping.height;
+			m_ScrollerEnd = Mathf.Max(0f, m_ItemList.GetComponent<BoxCollider>().size.y - m_Clipping.height);
 			OverScrollCheck();
 
 			break;
