@@ -494,7 +494,7 @@ public class ShopOrderDialog : DialogBase
                             levelText.SetText(nextLevel.ToString());
                             break;
                         case "Item_0":
-
+                            if (i != 0) break;
                             child.localPosition = m_SpecialItemList.Count == 1 ? new Vector3(60, 0, -1) : new Vector3(-30, 0, -1);
                             child.gameObject.SetActive(true);
                             Debug.LogError("Item_0:" + presentItem);
@@ -503,7 +503,7 @@ public class ShopOrderDialog : DialogBase
 
                             break;
                         case "Item_1":
-                            if (m_SpecialItemList.Count >= 2)
+                            if (i == 1)
                             {
                                 child.localPosition = new Vector3(140, 0, -1);
                                 child.gameObject.SetActive(true);
