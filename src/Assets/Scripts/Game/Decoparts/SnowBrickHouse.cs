@@ -49,8 +49,10 @@ public class SnowBrickHouse : DecoHouse
 	/// </summary>
 	public bool SemaphoreForSlide(bool enable)
 	{
-		if (!enable || m_Sliding)
+		if (!enable)
 			return m_Sliding = false;
+		if (m_Sliding)
+			return false;
 		return m_Sliding = true;
 	}
 
