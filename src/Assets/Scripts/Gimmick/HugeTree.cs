@@ -100,7 +100,7 @@ public class HugeTree : DecopartsManager {
 			
 			Vector3 entryPoint = GetEntryPoints()[cnt];
 			List<Vector3> actionPoint = actionRoute[cnt].actionPoint;
-			Vector3 exitPoint = actionRoute[cnt].exitPoint;
+			Vector3 exitPoint = RevisionTurn(actionRoute[cnt].exitPoint);
 
 			if ((entryPoint - playerToMe).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
