@@ -765,7 +765,7 @@ public class MapController : MonoBehaviour
     ///  下の段も同じタイプのobjecttypeかどうかを調べる
     /// </summary>
     public static bool IsSameObjectTypeUnder(int mapId, int objectType) {
-        if ((mapId % m_MaxMapColumn <= m_MaxMapColumn) && m_MapGrid[mapId - m_MaxMapColumn + 1].m_ObjectType == objectType) {
+        if ((mapId % m_MaxMapColumn <= m_MaxMapColumn) && (0 <= mapId - m_MaxMapColumn + 1) && m_MapGrid[mapId - m_MaxMapColumn + 1].m_ObjectType == objectType) {
             return true;
         }
         return false;
