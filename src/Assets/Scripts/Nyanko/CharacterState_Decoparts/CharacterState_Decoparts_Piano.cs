@@ -32,6 +32,7 @@ public class CharacterState_Decoparts_Piano : CharacterState_DecopartsBase
         
         Vector3 fromPosition = basePosition + routineParam.entryPoint;
         Vector3 toPosition   = basePosition + routineParam.playPoint;
+        this.defaultPosition = fromPosition;
         playing = true;
         
         var objectManager = routineParam.objectManager;
