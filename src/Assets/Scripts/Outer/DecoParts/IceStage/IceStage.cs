@@ -286,7 +286,7 @@ public class IceStage : DecopartsManager
 			return null;
 		}
 		GameObject target = micstands[index];
-		if (nowPerformance.micstandEnable.Length <= index) {
+		if (nowPerformance != null && nowPerformance.micstandEnable.Length <= index) {
 			return null;
 		}
 		bool isEnable = nowPerformance != null ? nowPerformance.micstandEnable[index] : false;
