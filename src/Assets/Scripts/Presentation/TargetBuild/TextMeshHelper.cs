@@ -398,7 +398,7 @@ public class TextMeshHelper : MonoBehaviour {
 		
 		text = text.Replace(COLOR_TAG_ALPHA_TAIL, string.Empty);
 		while(text.IndexOf(COLOR_TAG_HEAD) != -1) {
-			text = text.Remove(text.IndexOf(COLOR_TAG_HEAD), text.IndexOf(COLOR_TAG_TAIL) - text.IndexOf(COLOR_TAG_HEAD) + 1);
+			text = text.Remove(text.IndexOf(COLOR_TAG_HEAD), text.IndexOf(COLOR_TAG_TAIL, text.IndexOf(COLOR_TAG_HEAD)) - text.IndexOf(COLOR_TAG_HEAD) + 1);
 		}
 		return text;
 	}
