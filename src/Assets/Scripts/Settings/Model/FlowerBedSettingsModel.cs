@@ -80,8 +80,8 @@ public class FlowerBedSettingsModel
             NORMAL_MOLE_PARAM = _SetDropPerItemList(param.NORMAL_MOLE_PARAM);
 
             // 大もぐら
-            BIG_MOLE_SEED_RATIO = param.BIG_CRAB_SEED_RATIO;
-            BIG_MOLE_MAX_COUNT = param.BIG_CRAB_MAX_COUNT;
+            BIG_MOLE_SEED_RATIO = param.BIG_MOLE_SEED_RATIO;
+            BIG_MOLE_MAX_COUNT = param.BIG_MOLE_MAX_COUNT;
             BIG_MOLE_PARAM = _SetDropPerItemList(param.BIG_MOLE_PARAM);
 
             // カニ
