@@ -74,7 +74,7 @@ public class TutorialLinesTests
 			Assert.DoesNotContain("[start] the tutorial says", run.Play(Play("wait 3")));
 			Assert.Equal("RestoreBridge/0", Step(run, "IslandLine"));
 			run.Edit(save => save["user"]["lv"] = 20);
-			string log = run.Play(Play("wait 3", "tap 480 320", "wait 4", "tap 440 370", "wait 2"));
+			string log = run.Play(Play("wait 3", "tap 480 320", "wait 4", "tap 480 400", "wait 2"));
 			Assert.Contains(Says("AKINDOSPEECH14"), log);
 			Assert.Contains("[start] window in front: DialogExtendField", log);
 			Assert.DoesNotContain("Exception", log);

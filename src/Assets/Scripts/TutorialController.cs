@@ -231,6 +231,7 @@ public class TutorialController : MonoBehaviour
 		position.z=m_GameCameraNowPosition.z;
 		//現在の orthographicSize を保持する
 		m_GameCameraFromSize = m_GameCameraToSize = gameCam.orthographicSize;
+		if( cameraSize > 0 ) { m_GameCameraToSize = cameraSize; }
 		//移動先の位置
 		m_GameCameraToPosition=position;
 		
