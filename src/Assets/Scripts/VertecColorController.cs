@@ -17,6 +17,6 @@ public class VertecColorController : MonoBehaviour
 
     void Update()
     {
-        this.m_Mesh.colors = Enumerable.Repeat(m_Color, this.m_Mesh.colors.Length).ToArray();
+        this.m_Mesh.colors = Enumerable.Repeat(m_Color, this.m_Mesh.vertexCount).ToArray();
     }
 }
