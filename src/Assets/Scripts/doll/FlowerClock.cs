@@ -44,7 +44,7 @@ public class FlowerClock : DecopartsManager
  
     void _UpdateClockScale(int hour, int minute, Clock clock)
     {
-        int allMinute = hour * 60 + minute;
+        int allMinute = (hour % 12) * 60 + minute;
 
         //長針（短針）
         if (allMinute == 0)
