@@ -252,6 +252,7 @@ public class FrenchShop : DecopartsManager
             }
 
             m_UseMask |= result.useMask;
+            m_EnteringCount++;
             return CreateParam(CharacterState.Decoparts_FrenchShop, result);
         }
 
