@@ -140,10 +140,11 @@ public class CharacterState_Decoparts_FunassyiFountain : CharacterState_Decopart
 
       var now = 0.0f;
       var limit = Random.Range(routineParam.minPlayTime, routineParam.maxPlayTime);
+      var startTime = Time.time;
 
       while (now < limit && !RequestingAbort())
       {
-        now += Time.deltaTime;
+        now = Time.time - startTime;
 
         bool isPose = Random.value < routineParam.poseProbability;
         if (isPose)
