@@ -69,7 +69,7 @@ public class TutorialAnimeBase : MonoBehaviour {
       TutorialController.ActiveCloseButton();
     }
     ResetAnimation();
-    animation.Play();
+    animation.Play(animeState.name);
   }
 
   protected virtual void ResetAnimation()
@@ -120,7 +120,7 @@ public class TutorialAnimeBase : MonoBehaviour {
     animation.GetClip(animeName).AddEvent(evt);
 
     ResetAnimation();
-    animation.Play();
+    animation.Play(animeName);
   }
 
   protected void AddAnimalJumpTarget(GameObject obj) {
