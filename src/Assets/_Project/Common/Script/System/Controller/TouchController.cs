@@ -153,7 +153,7 @@ public partial class TouchController : MonoBehaviour
 				m_Deltatime = 0.0f;
 			}
         }
-        else if (phase == TouchPhase.Ended || m_MoveGameObjectBeganFlag == true)
+        else if (phase == TouchPhase.Ended || (m_MoveGameObjectBeganFlag == true && Input.touchCount == 0))
         {
 			m_MoveGameObjectBeganFlag = false;
 			if (m_ObjTouchFlag && !m_MovingModeFlag && m_HitObj != null)
@@ -406,7 +406,7 @@ public partial class TouchController : MonoBehaviour
 				}
 			}
 		}
-        else if (phase == TouchPhase.Ended || m_MoveGameObjectBeganFlag == true)
+        else if (phase == TouchPhase.Ended || (m_MoveGameObjectBeganFlag == true && Input.touchCount == 0))
         {
 			m_MoveGameObjectBeganFlag = false;
 			bool changeColorFlag = true;
