@@ -119,13 +119,13 @@ public class SpiralSlide : DecopartsManager
 		RoutineParam newParam = (RoutineParam)param.Clone();
 
 		_NormalizePositions( newParam.goLandingPoints );
-		_NormalizePositions( newParam.landingPoint );
+		newParam.landingPoint = TransformPoint( newParam.landingPoint );
 		_NormalizePositions( newParam.goTop3Points );
-		_NormalizePositions( newParam.top3Point );
+		newParam.top3Point = TransformPoint( newParam.top3Point );
 		_NormalizePositions( newParam.goTop2Points );
-		_NormalizePositions( newParam.top2Point );
+		newParam.top2Point = TransformPoint( newParam.top2Point );
 		_NormalizePositions( newParam.goTop1Points );
-		_NormalizePositions( newParam.top1Point );
+		newParam.top1Point = TransformPoint( newParam.top1Point );
 
 		_NormalizeRoutes( newParam.slidingPoints.ToArray() );
 		newParam.exitPoint	= TransformPoint( m_ExitPoint );
