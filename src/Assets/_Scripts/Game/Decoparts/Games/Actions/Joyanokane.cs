@@ -130,7 +130,7 @@ public class Joyanokane : DecopartsManager
         int useFlag = 1 << select;
         used |= useFlag;
 
-        ret.entryPoint = RevisionTurn(middlePoints[select]);
+        ret.entryPoint = RevisionTurn(entryPoints[select]);
         ret.middlePoint = RevisionTurn(middlePoints[select]);
         ret.actionPoint = RevisionTurn(actionPoints[select]);
         ret.useFlag = useFlag;
