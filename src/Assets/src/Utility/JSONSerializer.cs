@@ -222,7 +222,7 @@ public static class JSONSerializer
 		int len = a.Length;
 		if (len > 0)
 		{
-			Type firstType = a.GetValue(0).GetType();
+			Type firstType = a.GetValue(0) != null ? a.GetValue(0).GetType() : a.GetType().GetElementType();
 			for (int i = 0; i < len; ++i)
 			{
 				if (i > 0) sb.Append(',');
@@ -279,7 +279,13 @@ public static class JSONSerializer
 						// ジェネリック(Listな)
 						Type[] genericArgs = type.GetGenericArguments();
 						
-						if (genericArgs.Length == 1)
+						if (genericArgs.Length == 1 && Nullable.GetUnderlyingType(type) != null)
+						{
+							_Serialize(genericArgs[0], obj, sb);
+							return;
+						}
+						
+						if (genericArgs.Length == 1 && type.GetGenericTypeDefinition() == typeof(List<>))
 						{
 							Type genericType = genericArgs[0];
 							Type listType = typeof(List<>).MakeGenericType(new Type[] {genericType});
@@ -555,6 +561,13 @@ public static class JSONSerializer
 			return fixedDeserilizer(reader);
 		}
 
+		// Nullable
+		Type underlyingType = Nullable.GetUnderlyingType(type);
+		if (underlyingType != null)
+		{
+			return _Deserialize(underlyingType, reader);
+		}
+
 		// 列挙型
 		if (type.IsEnum)
 		{
@@ -580,7 +593,7 @@ public static class JSONSerializer
 					MethodInfo add = genericListType.GetMethod("Add");
 				
 					object list = Activator.CreateInstance(genericListType);
-					while (reader.Peek() != ']')
+					while (reader.Peek() != ']' && reader.Peek() != -1)
 					{
 						object o = _Deserialize(genericType, reader);
 						add.Invoke(list, new object[] {o});
