@@ -209,7 +209,7 @@ public class ScreenShotDialog : DialogBase
 			AndroidJavaObject objectUri = jcUri.CallStatic<AndroidJavaObject>("parse",new object[] {filePath});
 			AndroidJavaObject intent   = new AndroidJavaObject("android.content.Intent");
 			intent.Call<AndroidJavaObject>("setAction","android.intent.action.SEND");
-			intent.Call<AndroidJavaObject>("setType", "text/plain");
+			intent.Call<AndroidJavaObject>("setType", "image/jpeg");
 			intent.Call<AndroidJavaObject>("putExtra","android.intent.extra.TEXT", tweetTextDaily);
 			intent.Call<AndroidJavaObject>("putExtra","android.intent.extra.STREAM",objectUri);
 			currentActivity.Call("startActivity", intent);
