@@ -648,6 +648,10 @@ public class Character : MonoBehaviour
 	/// </summary>
 	public void TapReaction()
 	{
+		if (contextStack.Count <= 0)
+		{
+			return;
+		}
 		var c = contextStack.Peek();
 		if (c == null)
 		{
