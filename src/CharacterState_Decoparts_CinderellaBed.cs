@@ -27,7 +27,10 @@ public class CharacterState_Decoparts_CinderellaBed : CharacterState_DecopartsBa
 			((CinderellaBed)this.decoparts).Finish();
 		}
 		this.RestoreShadow();
-		((CinderellaBed)this.decoparts).CloseDoor();
+		if (this.decoparts != null)
+		{
+			((CinderellaBed)this.decoparts).CloseDoor();
+		}
 		yield return null;
 	}
 
