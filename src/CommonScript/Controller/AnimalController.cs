@@ -107,7 +107,7 @@ public class AnimalController : MonoBehaviour {
         List<int> EmptyMapIdList = MapController.GetEmptyMapId();
         List<int> moleEmptyMapIdList = EmptyMapIdList.Except(m_FunassyiMoleMapIds).ToList();
         List<int> funassyiMoleEmptyMapIdList = EmptyMapIdList.Except(m_MoleMapIds).ToList();
-        funassyiMoleEmptyMapIdList.AddRange(moleEmptyMapIdList);
+        funassyiMoleEmptyMapIdList.RemoveAll(id => !moleEmptyMapIdList.Contains(id));
         
         if(funassyiMoleEmptyMapIdList.Count > 0) {
             MoleAnimationManager instance = Instantiate(isBigMole ? m_BigMole : m_Mole) as MoleAnimationManager;
@@ -154,7 +154,7 @@ public class AnimalController : MonoBehaviour {
         List<int> EmptyMapIdList = MapController.GetEmptyMapId();
         List<int> moleEmptyMapIdList = EmptyMapIdList.Except(m_MoleMapIds).ToList();
         List<int> funassyiMoleEmptyMapIdList = EmptyMapIdList.Except(m_FunassyiMoleMapIds).ToList();
-        funassyiMoleEmptyMapIdList.AddRange(moleEmptyMapIdList);
+        funassyiMoleEmptyMapIdList.RemoveAll(id => !moleEmptyMapIdList.Contains(id));
         
         if(funassyiMoleEmptyMapIdList.Count > 0) {
             FunassyiMoleAnimationManager instance = Instantiate(isBigFunassyiMole ? m_BigFunassyiMole : m_FunassyiMole) as FunassyiMoleAnimationManager;
