@@ -259,8 +259,10 @@ public class Balanco : DecopartsManager
 			this.angularSpeed = 0;
             this.deceleate = false;
 
-            if(this.onStop != null) {
-                this.onStop();
+            var stopped = this.onStop;
+            this.onStop = null;
+            if(stopped != null) {
+                stopped();
             }
 		}
     }
