@@ -257,7 +257,7 @@ public class BalancoDouble : DecopartsManager
 
             // 距離に基づく入場可能チェック
             if((entryPoint - toChara).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) {
-                return null;
+                continue;
             }
 
             bool isSleepingMode = false;
@@ -361,8 +361,10 @@ public class BalancoDouble : DecopartsManager
             this.angularSpeed = 0;
             this.deceleate = false;
 
-            if(this.onStop != null) {
-                this.onStop();
+            var handler = this.onStop;
+            this.onStop = null;
+            if(handler != null) {
+                handler();
             }
         }
     }
