@@ -26,7 +26,7 @@ public class EnumPropertyAttribute
 	/// <param name="enumTypeName">Enum type name(Ex:MapData/SetObjectType)</param>
 	public EnumPropertyAttribute( string enumTypeName )
 	{
-		this.enumType = System.Type.GetType(enumTypeName);
+		this.enumType = System.Type.GetType(enumTypeName.Replace('/', '+'));
 		this.name2index = new Dictionary<string, int>();
 		var index2nameList = new List<string>();
 
