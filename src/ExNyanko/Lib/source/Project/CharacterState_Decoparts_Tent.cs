@@ -26,7 +26,10 @@ public class CharacterState_Decoparts_Tent : CharacterState_DecopartsBase
             (this.decoparts as Tent).Finish();
         }
         animeManager.SetActiveShadow(true);
-        (this.decoparts as Tent).ResetDoor();
+        if (this.decoparts != null)
+        {
+            (this.decoparts as Tent).ResetDoor();
+        }
 
         yield return null;
     }
