@@ -49,6 +49,7 @@ public class FacilityDialog : DialogBase
 	{
 		m_ItemList = new List<ItemList>();
 		m_MaterialList = new List<ItemList>();
+		m_ClearMaterial = new bool[6];
 	}
 
 	public void ButtonPressed(ButtonManager iButton)
@@ -89,6 +90,8 @@ public class FacilityDialog : DialogBase
 	public void SelectFacilityItem(ItemList parentItem)
 	{
 		ItemListParam.InnerClass iparam = GameController.sInstance.m_ItemList.Param[(int)parentItem];
+		m_MaterialList.Clear();
+		System.Array.Clear(m_ClearMaterial, 0, m_ClearMaterial.Length);
 
 		int count = 0;
 		if (iparam.AnyThingShopType == ShopType.NONE) {
