@@ -117,7 +117,9 @@ public class HouseWithRide : DecopartsManager
 
 	public void Finish(int useMask) {
 		m_UseMask &= ~useMask;
-		m_EnteringCount--;
+		if((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0) {
+			m_EnteringCount--;
+		}
 		SetLight(false);
 		SetSmog(false);
 	}
