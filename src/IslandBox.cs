@@ -116,6 +116,8 @@ public class IslandBox : MonoBehaviour {
 			if (islandArray[i] == null)
 				emptyIndex.Add (i);
 		}
+		if (emptyIndex.Count == 0)
+			return -1;
 		var index = emptyIndex[UnityEngine.Random.Range (0, emptyIndex.Count)];
 		_SetIsland (info, index, false, delay);
 		return index;
