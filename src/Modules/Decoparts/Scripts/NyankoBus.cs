@@ -119,7 +119,7 @@ public class NyankoBus : DecopartsManager
 	
 	public bool _Full()
 	{
-		return used > m_MaxEnteringCount;
+		return used == (1 << m_MaxEnteringCount) - 1;
 	}
 
     public bool Play { get; private set; }
@@ -142,7 +142,8 @@ public class NyankoBus : DecopartsManager
     {
         RoutineParam param = new RoutineParam();
 
-        int i = m_EnteringCount;
+        int i = 0;
+        while ((used & (1 << i)) != 0) i++;
 
         //使用ビット
         int b = 1 << i;
