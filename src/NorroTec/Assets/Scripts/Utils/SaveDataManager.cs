@@ -146,6 +146,11 @@ public class SaveDataManager
         }
         string hash = string.Empty;
         WebRequest.sInstance.SaveBackup(jsonData, hash, 1);
+
+        if (onFinished != null)
+        {
+            onFinished(true);
+        }
     }
 
     /// <summary>
