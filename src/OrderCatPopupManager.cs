@@ -52,6 +52,9 @@ public class OrderCatPopupManager : MonoBehaviour {
 		m_Items	= items;
 
 		if(m_OpenParam){
+			if(m_PopupState == PopupState.NONE){
+				m_PopupState = PopupState.OPEN;
+			}
 			gameObject.SetActive(true);
 		}else{
 			gameObject.SetActive(false);
