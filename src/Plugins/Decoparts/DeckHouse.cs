@@ -124,6 +124,7 @@ public class DeckHouse : DecopartsManager
 			if (!((vector - lhs).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				isEntry[i] = true;
+				enteringCount++;
 				RoutineParam routineParam = new RoutineParam();
 				routineParam.entryIndex = i;
 				routineParam.entryPoint = vector;
