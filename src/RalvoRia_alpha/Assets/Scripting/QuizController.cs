@@ -102,7 +102,7 @@ public class QuizController : MonoBehaviour {
 
         // ロードしたデータに無い難易度を追加
         foreach (var spec in difficulty2param) {
-            if (difficulitySet.Contains(spec.Key))
+            if (difficulitySet.Contains(spec.Key) || questioningDefs.ContainsKey(spec.Key))
                 continue;
 
             var def = new QuizModel.QuestionDefine();
