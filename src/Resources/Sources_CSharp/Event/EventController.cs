@@ -383,7 +383,7 @@ public class EventController : EL_Singleton<EventController> {
 	}
 
 	public void ShopDecoPartsUpdateForOffline() {
-		List<string> shoppingModels =  new List<string>( PrefsAccessor.GetShopDecoPartsList().Split(new char [0]) );
+		List<string> shoppingModels =  new List<string>( System.Text.RegularExpressions.Regex.Split(PrefsAccessor.GetShopDecoPartsList(), "(?<=}),") );
 		List<ShopDecoPartsModel> shop = new List<ShopDecoPartsModel>();;
 		if (shoppingModels != null && shoppingModels.Count > 0) {
 			foreach (string str in shoppingModels) {
