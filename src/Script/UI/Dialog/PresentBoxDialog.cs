@@ -258,6 +258,11 @@ public class PresentBoxDialog : DialogBase {
 		{
 			var acceptedItems = PlayerController.GetPresentIds();
 			infoList = infoList.Where(c => acceptedItems.Contains(c.id) == false).ToList();
+			this.m_MaxPageNum = Mathf.Max(0, Mathf.FloorToInt((float)(infoList.Count - 1) / (float)this.m_ButtonList.Length));
+			if(this.m_NowPageNum > this.m_MaxPageNum)
+			{
+				this.m_NowPageNum = this.m_MaxPageNum;
+			}
 
 			for(int i = 0; i < this.m_ButtonList.Length; ++i)
 			{
@@ -362,7 +367,6 @@ public class PresentBoxDialog : DialogBase {
 			m_EmptyText.gameObject.SetActive(infoList.Count <= 0);
 			UIController.SetPresentIconVisibility(infoList.Count > 0);
 
-			this.m_MaxPageNum = Mathf.Max(0, Mathf.FloorToInt((float)(infoList.Count - 1) / (float)this.m_ButtonList.Length));
 			this.m_PageText.SetText(GameString.GetString("PAGE") + " " + (m_NowPageNum + 1).ToString());
 		}
 		else
