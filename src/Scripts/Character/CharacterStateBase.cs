@@ -736,7 +736,7 @@ public class CharacterStateBase
 
             basePosition = getBasePosition();
             var charaPosition = basePosition + path.GetPointAtTime(currentParam);
-            shadowTransform.localPosition = Vector3.Lerp(beginShadow, endShadow, currentParam) - charaPosition;
+            shadowTransform.localPosition = Vector3.Lerp(beginShadow, endShadow, currentParam) - (charaPosition - basePosition);
             SetPosition(charaPosition);
 
             t += Time.deltaTime;
