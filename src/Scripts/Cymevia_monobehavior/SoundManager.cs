@@ -25,6 +25,7 @@ public class SoundManager : EL_Singleton<SoundManager>
     float currentBGMVolume = 1.0f;
 
     int m_MuteRequestCount = 0;
+    IEnumerator fadeOutRoutine = null;
 
 	// bgm index memory
 	int mLastBgmIndex = -1;
@@ -32,6 +33,7 @@ public class SoundManager : EL_Singleton<SoundManager>
 	string currentJingleFile = string.Empty;
 	GameObject currentJingle = null;
     bool isBGMVolumeResume = false;
+    float jingleResumeBGMVolume = 1.0f;
 
     System.Action callBackJingle;
 
@@ -390,6 +392,7 @@ public class SoundManager : EL_Singleton<SoundManager>
         else
         {
             isBGMVolumeResume = false;
+            jingleResumeBGMVolume = this.currentBGMVolume;
         }
 
         currentJingleFile = index.ToString();
@@ -400,11 +403,12 @@ public class SoundManager : EL_Singleton<SoundManager>
         OneShotSE oneshotSE = currentJingle.GetComponent<OneShotSE>();
         oneshotSE.SE = sound;
 
-        float oldBgmVolume = this.currentBGMVolume;
+        float oldBgmVolume = this.jingleResumeBGMVolume;
 
         SetBGMVolume(oldBgmVolume * 0.25f);
 
-		oneshotSE.SetCompleteDelegate(() => { OnCompleteJingle(oldBgmVolume); });
+		GameObject jingleObj = currentJingle;
+		oneshotSE.SetCompleteDelegate(() => { if (currentJingle == jingleObj) { isBGMVolumeResume = false; OnCompleteJingle(oldBgmVolume); } });
 
         SE_Config_Controll(currentJingle);
 
@@ -1163,7 +1167,7 @@ public class SoundManager : EL_Singleton<SoundManager>
     public void FadeoutBGM(float time,System.Action onComplete = null)
     {
         m_MuteRequestCount = 0;
-        StartCoroutine(FadeBGMVolume(time, DefaultBGMVolume, 0.0f, () =>
+        StartCoroutine(fadeOutRoutine = FadeBGMVolume(time, DefaultBGMVolume, 0.0f, () =>
             {
                 SoundManager sm = EL_Singleton<SoundManager>.GetInstance();
                 sm.StopBGM();
@@ -1177,6 +1181,11 @@ public class SoundManager : EL_Singleton<SoundManager>
     public void FadeinBGM(float time, BGMClips bgm, System.Action onComplete = null)
     {
         m_MuteRequestCount = 0;
+        if (fadeOutRoutine != null)
+        {
+            StopCoroutine(fadeOutRoutine);
+            fadeOutRoutine = null;
+        }
         EL_Singleton<SoundManager>.GetInstance().PlayBGM(bgm);
         StartCoroutine(FadeBGMVolume(time, 0.0f, DefaultBGMVolume, onComplete));
     }
