@@ -306,6 +306,7 @@ public class TeaRoom : DecopartsManager {
 			}
 			// 使用ビットを設定
 			m_UseMask |= param.useMask;
+			++m_EnteringCount;
 			// パラメータボディに変更するパラメータをセット
 			return CreateParam(CharacterState.Decoparts_TeaRoom, param);
 		}
@@ -339,9 +340,9 @@ public class TeaRoom : DecopartsManager {
 		if (objManager.TurnFlag == true) {
 			doorAnimationName += DOOR_TURN;
 		}
+		++m_OpenDoorRequestCount;
 		if (m_DoorAnimation.isPlaying == false) {
 			m_DoorAnimation.Play(doorAnimationName);
-			++m_OpenDoorRequestCount;
 			yield return null;
 		}
 		while (m_DoorAnimation.IsPlaying(doorAnimationName) == true) {
