@@ -76,8 +76,11 @@ public class FishingBaitShopDialog : DialogBase
 		}
 
 		m_IsButtonEnable = true;
+		m_PageIndex = 0;
+		m_PageText.text = GameString.GetString("PAGE") + " " + (m_PageIndex + 1).ToString();
 
 		AllButtonDisable();
+		SetUpItems(m_PageIndex);
 		SetUpPageButton(0);
 
 		m_TitleText.SetTextByKeyString("FISHING_BAIT_SHOP_TITLE");
