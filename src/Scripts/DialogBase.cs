@@ -35,7 +35,7 @@ public abstract class DialogBase : MonoBehaviour {
     }
 
     public bool IsShowing() {
-	return DialogManager.I.IsForefront(DialogBase.sInstance);
+	return DialogManager.I.IsForefront(this);
     }
 
     public abstract bool IsMoneyEnable();
@@ -773,7 +773,7 @@ public abstract class DialogBase : MonoBehaviour {
 		) );
 	    }
 	    else if ( this.m_ScrollState == ScrollState.WIDTH ) {
-		iTween.MoveTo( this.m_ScrollObj, iTween.Hash(
+		iTween.MoveBy( this.m_ScrollObj, iTween.Hash(
 		    "x", -( targetPos.x - this.m_UICamera.transform.position.x - offset ),
 		    "time", 1.0f,
 		    "easetype", "easeOutCubic",
@@ -787,6 +787,9 @@ public abstract class DialogBase : MonoBehaviour {
 
     public void OnCompleteAutoScroll( Action callback ) {
 	this.m_IsAutoScrolling = false;
+	if ( callback != null ) {
+	    callback();
+	}
     }
 
     /// <summary>
