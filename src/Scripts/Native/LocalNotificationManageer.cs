@@ -247,7 +247,7 @@ public class LocalNotificationManageer : MonoBehaviour {
 			}
 		}
 
-		int id = 7;
+		int id = 8;
 		string title = GameString.GetString(GAME_TITLE);
 		string msg = GameString.GetString (ALLCOMPLETE);
 		if (MinTime > 0) {
