@@ -292,7 +292,7 @@ public static class Native {
 		UserFromAttributeData ret = new UserFromAttributeData();
         string referrer = ajc.CallStatic<string>("GetInstallReferrerAtInstall");
 		Debug.Log( "Selected Referrer:" + referrer );
-		if( referrer.Contains("&")){
+		if( referrer.Contains("=")){
 			string[] frs = referrer.Split(new char[]{'&'});
 			foreach( string fr in frs ){
 				if( fr.Contains("=") ){
