@@ -179,9 +179,11 @@ public class ResourceManager : Singleton<ResourceManager>
     //========================================
     public YieldInstruction Load(List<LoadCommand> commands, System.Action<Dictionary<string, ResourceHolder>> oncomplete, System.Action<int> load_progress = null, System.Action<float> file_progress = null)
     {
-        foreach (LoadCommand command in commands)
+        for (int i = 0; i < commands.Count; i++)
         {
-            this.download_queue.Add(command.Path, command);
+            LoadCommand queued;
+            if (this.download_queue.TryGetValue(commands[i].Path, out queued)) commands[i] = queued;
+            else this.download_queue.Add(commands[i].Path, commands[i]);
         }
         return StartCoroutine(CheckLoadStatus(commands, oncomplete, load_progress, file_progress));
     }
@@ -210,6 +212,7 @@ public class ResourceManager : Singleton<ResourceManager>
                 yield break;
             }
             yield return null;
+            timer += Time.deltaTime;
         }
         oncomplete(null);
     }
