@@ -45,7 +45,7 @@ public class RockingReindeerManager : MonoBehaviour
 	void Update()
 	{
 		// 乗っていなければ揺れがおさまるまで揺らす
-		if (riders != 0 || Mathf.Sin(phase * Mathf.Deg2Rad) * maxAngle > 0.5f)
+		if (riders != 0 || Mathf.Abs(Mathf.Sin(phase * Mathf.Deg2Rad) * maxAngle) > 0.5f)
 			phase = (phase + rockSpeed * Time.deltaTime) % 360f;
 		else
 			phase = 0f;
