@@ -2089,7 +2089,7 @@ public class ShopDialog : DialogBase
             if (m_TreeShelfList.Count < 4)
             {
                 tree.transform.parent = m_TreeShelf.transform;
-                tree.transform.localPosition = m_ShelfPosition3[m_TreeShelfList.Count];
+                tree.transform.localPosition = m_ShelfPosition4[m_TreeShelfList.Count];
                 m_TreeShelfList.Add(tree);
             }
             tree.transform.localScale = Vector3.one;
@@ -2561,7 +2561,7 @@ public class ShopDialog : DialogBase
                     flag = false;
                 }
             }
-            else if (levelController.Param[level + j].LevelUnLockItem_1 != ItemList.NONE)
+            if (flag && levelController.Param[level + j].LevelUnLockItem_1 != ItemList.NONE)
             {
                 if (itemParam.Param[(int)levelController.Param[level + j].LevelUnLockItem_1].ShopType == ShopType.ANIMAL)
                 {
@@ -2569,7 +2569,7 @@ public class ShopDialog : DialogBase
                     flag = false;
                 }
             }
-            else if (levelController.Param[level + j].LevelUnLockItem_2 != ItemList.NONE)
+            if (flag && levelController.Param[level + j].LevelUnLockItem_2 != ItemList.NONE)
             {
                 if (itemParam.Param[(int)levelController.Param[level + j].LevelUnLockItem_2].ShopType == ShopType.ANIMAL)
                 {
@@ -2577,7 +2577,7 @@ public class ShopDialog : DialogBase
                     flag = false;
                 }
             }
-            else if (levelController.Param[level + j].LevelUnLockItem_3 != ItemList.NONE)
+            if (flag && levelController.Param[level + j].LevelUnLockItem_3 != ItemList.NONE)
             {
                 if (itemParam.Param[(int)levelController.Param[level + j].LevelUnLockItem_3].ShopType == ShopType.ANIMAL)
                 {
@@ -2585,7 +2585,7 @@ public class ShopDialog : DialogBase
                     flag = false;
                 }
             }
-            else if (levelController.Param[level + j].LevelUnLockItem_4 != ItemList.NONE)
+            if (flag && levelController.Param[level + j].LevelUnLockItem_4 != ItemList.NONE)
             {
                 if (itemParam.Param[(int)levelController.Param[level + j].LevelUnLockItem_4].ShopType == ShopType.ANIMAL)
                 {
@@ -2593,7 +2593,7 @@ public class ShopDialog : DialogBase
                     flag = false;
                 }
             }
-            else if (levelController.Param[level + j].LevelUnLockItem_5 != ItemList.NONE)
+            if (flag && levelController.Param[level + j].LevelUnLockItem_5 != ItemList.NONE)
             {
                 if (itemParam.Param[(int)levelController.Param[level + j].LevelUnLockItem_5].ShopType == ShopType.ANIMAL)
                 {
