@@ -47,7 +47,8 @@ public class Tutorial_Ruby : TutorialBase2<Tutorial_Ruby>
 	{
 		SaveProgress();
 
-		bee = TutorialUtility.GetBee()[0];
+		var bees = TutorialUtility.GetBee();
+		bee = bees.Length > 0 ? bees[0] : null;
 	}
 
 	private void _ShowArrowToApiary()
