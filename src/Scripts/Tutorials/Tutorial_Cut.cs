@@ -56,7 +56,7 @@ public class Tutorial_Cut : TutorialBase2<Tutorial_Cut>
 			if( field.m_State != FieldManager.FieldState.FINISH ) continue;
 			
 			ActiveArrowOnField( field.transform );
-			ActiveGhostHand( fields[0].transform.position, "GhostHandCut" );
+			ActiveGhostHand( field.transform.position, "GhostHandCut" );
 			return;
 		}
 		DeactiveGhostHand();
