@@ -27,7 +27,10 @@ public class Tutorial_FishingBuyBambooRod : TutorialBase2<Tutorial_FishingBuyBam
 		SaveProgress();
 	}
 
-	public void WAIT_FINISH_FISHING() { }
+	public void WAIT_FINISH_FISHING()
+	{
+		m_HasFishingFinish = false;
+	}
 	public void SPEECH()
 	{
 		SaveProgress();
