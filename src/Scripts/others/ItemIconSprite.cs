@@ -145,7 +145,7 @@ public class ItemIconSprite : MonoBehaviour {
         _SetupSprite();
 
         Type = type;
-        if (Type != ItemList.NONE) _SetSpriteImage(type);
+        if (Type != ItemList.NONE) _SetSpriteImage2(type);
         _SetSpriteScale(iconScale);
         if (option != null) SetOption(type);
     }
