@@ -78,6 +78,8 @@ public class IslandDecoShopDialog : DialogBase {
 
         FetchLatestIslandInfo();
 
+		m_PageIndex = 0;
+		m_PageText.text = GameString.GetString ("PAGE") + " " + ( m_PageIndex + 1 ) +"";
 		SetUpPageButton( 0 );
 
 		m_TitleText.SetTextByKeyString("FRIEND_ISLAND_DECOSHOP", true);
@@ -134,7 +136,7 @@ public class IslandDecoShopDialog : DialogBase {
 				}
 				break;
 			default:
-				int num = int.Parse(iButton.name.Replace("Button", string.Empty));
+				int num = int.Parse(iButton.name.Replace("Button", string.Empty)) + m_PageIndex * MAX_BUTTON_COUNT;
                 if (GetMyDecoratingId() != num) {
 					UIController.OpenPreviewIslandDecoDialog(num, m_IslandDecoShopList.Param[num], OnSuccessPurchaseDeco, OnFailedPurchaseDeco);
 				}
