@@ -35,7 +35,7 @@ public class ServerDateModel {
 	}
 
 	public int ElapsedSeconds(int basisUnixTime) {
-		return basisUnixTime - CurrentUnixTime();
+		return CurrentUnixTime() - basisUnixTime;
 	}
 
 	private DateTime GetCurrentDeviceTime() {
