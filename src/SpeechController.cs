@@ -71,6 +71,10 @@ public class SpeechManager : MonoBehaviour
 		{
 			this.m_SpeechText = string.Format(GameString.GetString(TextId, false, true), GameString.GetString(key0, false, true), GameString.GetString(key1, false, true));
 		}
+		else
+		{
+			this.m_SpeechText = string.Format(GameString.GetString(TextId, false, true), GameString.GetString(key0, false, true));
+		}
 		Vector3 localPosition = this.m_SpeechTextMesh.transform.localPosition;
 		switch (this.CountChar(this.m_SpeechText, "\n"))
 		{
