@@ -244,6 +244,11 @@ public class ButterflyAnimationManager : MonoBehaviour
 		{
 			TouchController.m_TouchableFlag = false;
 			WebRequest.sInstance.GetFlowerSeedItem(result => {
+				if (this == null)
+				{
+					TouchController.m_TouchableFlag = true;
+					return;
+				}
 				m_ExitStartPoint = m_BaseTransform.localPosition;
 				// コライダーをオフ
 				m_Collider.enabled = false;
