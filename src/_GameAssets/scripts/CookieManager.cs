@@ -41,6 +41,7 @@ public class CookieManager : Singleton<CookieManager>
 		private set
 		{
 			m_Cookie = value;
+			cookieDictionary.Clear();
 		}
 	}
 	
