@@ -67,6 +67,7 @@ public class HTTPRequest
             // 通信ステータスを通信開始としておきます
             Status = RequestStatus.CONNECTING;
             progress = 0f;
+            time = 0f;
             Hashtable requestHeaders = new Hashtable();
             requestHeaders.Add("Cookie", CookieManager.GetCookie());
             if (URL.Contains(".unity3d"))
