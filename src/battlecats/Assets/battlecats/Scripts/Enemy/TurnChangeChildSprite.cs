@@ -15,6 +15,7 @@ public class TurnChangeChildSprite : MonoBehaviour
 	
 	exSprite m_Sprite;
     exAtlas m_Atlas;
+	bool? m_LastTurnFlag = null;
 	
 	
     static Dictionary<string, int>    m_CacheSpriteIndex = new Dictionary<string, int>();
@@ -29,7 +30,11 @@ public class TurnChangeChildSprite : MonoBehaviour
 	{
 		m_Sprite.scale = textureScale;
 		
-		if( objManager.TurnFlag ) SetSpriteFromName( turnedTextureName );
+		bool turnFlag = objManager.TurnFlag;
+		if( m_LastTurnFlag == turnFlag ) return;
+		m_LastTurnFlag = turnFlag;
+		
+		if( turnFlag ) SetSpriteFromName( turnedTextureName );
 		else SetSpriteFromName( defaultTextureName );
 	}
 	
