@@ -136,7 +136,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 				
 				/// すでにキャッシュファイルにあるかどうかを判定。もうすいたので弾く
 				string cachePath = CreateCachePath(m_DownLoadTasks[i].command.Path);
-				if (System.IO.File.Exists(cachePath))
+				if (System.IO.File.Exists(cachePath) && PlayerPrefs.GetInt(m_DownLoadTasks[i].command.Path, 0) >= m_DownLoadTasks[i].command.Version)
 				{
 					AddCompleteList(m_DownLoadTasks[i].command);
 					donloadCounter--;
@@ -208,7 +208,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 		if( !m_HasDownloadErrorOccured )
 		{
 			//ダウンロードキューが全部失くなるまで待機
-			while( !IsDone() )
+			while( !IsDone() && !m_HasDownloadErrorOccured )
 			{
 				yield return null;
 			}
