@@ -658,9 +658,9 @@ public class MoveFriendIslandDialog : DialogBase
 			{
 				UIController.OpenOkDialogStartCoroutine(null, GameString.GetString("FRIEND_ISLAND_DATAFAILED1"), delegate
 				{
-					if (onSuccess != null)
+					if (onFailed != null)
 					{
-						onSuccess();
+						onFailed();
 					}
 					isRequestFinished = true;
 				});
