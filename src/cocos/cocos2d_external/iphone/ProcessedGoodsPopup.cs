@@ -139,6 +139,10 @@ public class ProcessedGoodsPopup : MonoBehaviour
 				SetItemCount(m_Materials[idx], pair.Key, pair.Value);
 				++idx;
 			}
+			for (; idx < m_Materials.Length; ++idx)
+			{
+				m_Materials[idx].gameObject.SetActive(false);
+			}
 		}
 	}
 	
