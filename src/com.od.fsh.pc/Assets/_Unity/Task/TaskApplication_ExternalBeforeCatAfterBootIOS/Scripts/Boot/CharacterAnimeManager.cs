@@ -510,7 +510,7 @@ public class CharacterAnimeManager : MonoBehaviour
 
         _RegisterToolAnime(CharaAnime.ReflectionWaitFront, "Reflection", "waitflont");
         _RegisterToolAnime(CharaAnime.ReflectionWaitBack, "Reflection", "waitback");
-        _RegisterToolAnime(CharaAnime.ReflectionWalkFront, "Reflectoin", "walk");
+        _RegisterToolAnime(CharaAnime.ReflectionWalkFront, "Reflection", "walk");
         _RegisterToolAnime(CharaAnime.ReflectionWalkBack, "Reflection", "backwalk");
         _RegisterToolAnime(CharaAnime.ReflectionGlad, "Reflection", "glad_reflection");
         _RegisterToolAnime(CharaAnime.ReflectionCrouch, "Reflection", "crouch");
