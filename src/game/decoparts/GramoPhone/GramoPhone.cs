@@ -158,6 +158,7 @@ public class GramoPhone : DecopartsManager
 		while( length > 0.0f )
 		{
 			length -= Time.deltaTime;
+			f += Time.deltaTime;
 			float delta = 0.05f * Mathf.Sin(2 * Mathf.PI * f / frequency);
 			speaker.scale = offset + new Vector2(delta, delta);
 			yield return null;
