@@ -76,7 +76,7 @@ public class ExtendedPicnicseat : DecopartsManager {
 		int index = 0;
 		for (int i = 0; i < this.entryPointArray.Length; ++i) {
 			for (int j = 0; j < this.entryPointArray [i].entryPoints.Length; ++j) {
-				this.allEntries [index++] = RevisionTurn (this.entryPointArray [i].entryPoints [j]);
+				this.allEntries [index++] = this.entryPointArray [i].entryPoints [j];
 			}
 		}
 	}
