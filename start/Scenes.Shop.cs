@@ -498,7 +498,7 @@ public static partial class Scenes
 			Transform info = b.Obj("Info" + i, facility.transform).transform;
 			infos[i].m_Material = new ItemIconSprite[4];
 			for (int j = 0; j < 4; j++) {
-				Transform material = b.Obj("Material" + j, info).transform;
+				Transform material = b.Obj("Material" + j, info, typeof(exSprite), typeof(ItemIconSprite)).transform;
 				Paths(b, material, "Number");
 				infos[i].m_Material[j] = material.GetComponent<ItemIconSprite>();
 			}
