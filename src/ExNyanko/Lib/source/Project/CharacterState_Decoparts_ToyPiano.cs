@@ -46,6 +46,7 @@ public class CharacterState_Decoparts_ToyPiano : CharacterState_DecopartsBase
         var fromPosition = basePosition + routineParam.entryPoint;
         var middlePosition = basePosition + routineParam.middlePoint;
         var toPosition = basePosition + routineParam.playPoint;
+        this.defaultPosition = fromPosition;
 
         this.playing = true;
 
