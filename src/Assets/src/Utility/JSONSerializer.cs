@@ -626,7 +626,7 @@ public static class JSONSerializer
 				MethodInfo toArray = genericListType.GetMethod("ToArray");
 			
 				object list = Activator.CreateInstance(genericListType);
-				while (reader.Peek() != ']')
+				while (reader.Peek() != ']' && reader.Peek() != -1)
 				{
 					object o = _Deserialize(gentype, reader);
 					add.Invoke(list, new object[] {o});
