@@ -93,6 +93,21 @@ public class BootTests
 		}
 	}
 
+	// Opened again on a registered account, the change secret question button turns the page and registers nothing again.
+	[Fact]
+	public void TheChangeSecretQuestionButtonOfARegisteredAccountRegistersNothing()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { GameConfig, "wait 1", "tap 660 370", "wait 1", "tap 380 360",
+				"tap 420 450", "type neko@example.com", "tap 420 390", "type secret1", "tap 420 330", "type secret1", "tap 420 270", "tap 660 390",
+				"tap 420 210", "type tama", "tap 660 210", "wait 1", "tap 780 520", "wait 1", "tap 780 520", "wait 1",
+				"tap 660 370", "wait 1", "tap 580 320", "wait 1" }).ToArray());
+			string change = log.Substring(log.IndexOf("> tap 580 320"));
+			Assert.Contains("the point is on UI/DialogAdvanced/NyankoRegistered/ChangeSecretQuestionButton", change);
+			Assert.DoesNotContain("DialogOk", change);
+		}
+	}
+
 	// The day after the last bonus, the game opens the bonus window and its coins are given when it closes; the same day again, none.
 	[Fact]
 	public void TheLoginBonusIsGivenOnceADay()
