@@ -85,7 +85,7 @@ public class SiloStrageDialog : DialogBase
 			break;
 		case "ItemList":
 			m_isOverScroll = true;
-			m_ScrollerEnd = m_ItemList.GetComponent<BoxCollider>().size.y - m_Clipping.height;
+			m_ScrollerEnd = Mathf.Max(0f, m_ItemList.GetComponent<BoxCollider>().size.y - m_Clipping.height);
 			OverScrollCheck();
 			break;
 		}
