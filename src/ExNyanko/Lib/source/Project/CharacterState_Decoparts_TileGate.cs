@@ -25,8 +25,8 @@ public class CharacterState_Decoparts_TileGate : CharacterState_DecopartsBase
         {
             m_Decoparts.transform.localScale = Vector3.one;
             m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            m_Decoparts.ResetDoor();
         }
-        m_Decoparts.ResetDoor();
         RunAsyncAndBlockedResume(base.OnDecopartsMoving(), null, null);
         yield return null;
     }
