@@ -41,10 +41,10 @@ public class CharacterState_Decoparts_Shrine : CharacterState_DecopartsBase
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler( Vector3.zero );
-		}
 		
-		// 扉閉じる
-		m_Decoparts.ResetDoor();
+			// 扉閉じる
+			m_Decoparts.ResetDoor();
+		}
 
 		RunAsyncAndBlockedResume( base.OnDecopartsMoving() );
 
