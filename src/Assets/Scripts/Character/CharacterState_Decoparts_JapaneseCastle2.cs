@@ -48,10 +48,10 @@ public class CharacterState_Decoparts_JapaneseCastle2 : CharacterState_Decoparts
 		if( m_Decoparts != null ) {
 			m_Decoparts.transform.localScale = Vector3.one;
 			m_Decoparts.transform.localRotation = Quaternion.Euler( Vector3.zero );
-		}
 
-		// ドアを閉じる
-		m_Decoparts.ResetDoor();
+			// ドアを閉じる
+			m_Decoparts.ResetDoor();
+		}
 
 		// 先に退場させる
 		this.RunAsyncAndBlockedResume( base.OnDecopartsMoving() );
