@@ -102,7 +102,8 @@ public class JapaneseCastle : DecopartsManager
 	public void Finish(int useMask)
 	{
 		m_UseMask	&= ~useMask;
-		m_EnteringCount--;
+		if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0)
+			m_EnteringCount--;
 		SetLight(false);
 		SetSmog(false);
 	}
