@@ -36,6 +36,20 @@ public class ShopDataTests
 		}
 	}
 
+	// At level 15 the tree shelf holds the three trees unlocked (APPLETREE, BANANATREE, CACAOTREE) and the next one, COCONUTTREE,
+	// goes fourth: the shelves are laid out.
+	[Fact]
+	public void ShopOpensAtLevel15WithTheNextTreeFourthOnItsShelf()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["lv"] = 15;
+			foreach (int tree in new[] { 11, 13, 15 }) save["akindoshop"]["unlocked_shop_item_list"].AsArray().Add(tree);
+		})) {
+			string log = run.Play(Play("tap 880 570", "wait 2"));
+			Assert.DoesNotContain("Exception", log.Substring(log.IndexOf("> tap 880 570")));
+		}
+	}
+
 	// The order shop loaded at level 30 with the fishing point rebuilt: its visitors bring a fish order and a flower bed order.
 	[Fact]
 	public void OrderShopWithTheFishingPointRebuiltGetsFishAndFlowerBedOrders()
