@@ -125,6 +125,23 @@ public class FriendsTests
 		}
 	}
 
+	// Five presents: the one on the second page taken, the box goes back to the first page, which holds the four left.
+	[Fact]
+	public void TakingTheLastPageEmptyShowsThePageBefore()
+	{
+		using (GameRun run = GameRun.Saved()) {
+			JsonArray users = run.Server();
+			for (int id = 3; id <= 5; id++)
+				users[0]["Presents"].AsArray().Add(new JsonObject { ["id"] = id, ["text"] = "event" + id, ["type"] = "gold", ["nm"] = "Ruby", ["count"] = "10" });
+			users[0]["LastPresentId"] = 5;
+			System.IO.File.WriteAllText(System.IO.Path.Combine(run.Data, "GameServer.json"), users.ToJsonString());
+			string log = run.Play(Then(GameRun.NextPlay, Presents, "wait 3", "tap 560 120", "wait 1", "tap 240 370", "wait 3", Close, "wait 2"));
+			Assert.Contains("window in front: DialogPresentGet (ルビー x10", log);
+			Assert.Contains("window in front: DialogPresentBox (Ruby x10 | welcome | トウモロコシ x5 | welcome | Ruby x10 | event3 | Ruby x10 | event4 | プレゼントボックス | すべて受け取る | ページ 1)",
+				log.Substring(log.IndexOf("window in front: DialogPresentGet")));
+		}
+	}
+
 	// Past level 1, the news that the server names opens at the start, and the save keeps it as seen.
 	[Fact]
 	public void TheNewsOpensOnceSeen()
