@@ -32,8 +32,8 @@ public class CharacterState_Decoparts_TallHouse : CharacterState_DecopartsBase
         {
             m_Decoparts.transform.localScale = Vector3.one;
             m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            m_Decoparts.ResetDoor();
         }
-        m_Decoparts.ResetDoor();
         RunAsyncAndBlockedResume(base.OnDecopartsMoving(), null, null);
         yield return null;
     }

@@ -27,9 +27,9 @@ public class CharacterState_Decoparts_TeaRoom : CharacterState_DecopartsBase
         {
             m_Decoparts.transform.localScale = Vector3.one;
             m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            m_Decoparts.ResetDoor();
+            m_Decoparts.CloseWindow();
         }
-        m_Decoparts.ResetDoor();
-        m_Decoparts.CloseWindow();
         RunAsyncAndBlockedResume(base.OnDecopartsMoving(), null, null);
 
         yield return null;

@@ -56,9 +56,9 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 		{
 			m_Decoparts.transform.localScale = Vector3.one;
 			m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
+			m_Decoparts.ResetDoor();
 		}
 
-		m_Decoparts.ResetDoor();
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 
 		yield return null;

@@ -28,9 +28,9 @@ public class CharacterState_Decoparts_FrenchShop : CharacterState_DecopartsBase 
 		if( m_Decoparts != null ){
 			m_Decoparts.transform.localScale = UnityEngine.Vector3.one;
 			m_Decoparts.transform.localRotation = UnityEngine.Quaternion.Euler(UnityEngine.Vector3.zero);
+			m_Decoparts.ResetDoor();
+			m_Decoparts.CloseWindow();
 		}
-		m_Decoparts.ResetDoor();
-		m_Decoparts.CloseWindow();
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		yield return null;
 	}
