@@ -115,11 +115,13 @@ public class CharacterState_Decoparts_FunassyiFountain : CharacterState_Decopart
 
         var anime = animeManager.exSpriteAnime;
         
+        bool rippleSpawned = false;
         while (animeManager.IsPlaying())
         {
           // 再生中にレインボーエフェクト発射
-          if (anime.GetCurFrameIndex() == 6 && routineParam.ripple != null)
+          if (!rippleSpawned && anime.GetCurFrameIndex() == 6 && routineParam.ripple != null)
           {
+            rippleSpawned = true;
             InstantiateRippleBesideNyanko(routineParam.ripple, character.transform.position);
           }
           yield return null;
