@@ -247,6 +247,19 @@ public class CharacterState_Decoparts_SnowCastle2 : CharacterState_DecopartsBase
 		{
 			routeIndex = _GetRandomRouteIndex(mask);
 		}
+		if (routeIndex == -1)
+		{
+			int i = 0;
+			int bit = 1;
+			for (; i < routes.Length; i++, bit += bit)
+			{
+				if ((bit & mask) != 0)
+				{
+					routeIndex = i;
+					break;
+				}
+			}
+		}
 		if (!routes[routeIndex].disableHistory)
 		{
 			routeHistory.Add(routeIndex);
