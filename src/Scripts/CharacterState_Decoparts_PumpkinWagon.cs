@@ -26,8 +26,8 @@ public class CharacterState_Decoparts_PumpkinWagon : CharacterState_DecopartsBas
 		if (decoparts != null) {
 			decoparts.transform.localScale = UnityEngine.Vector3.one;
 			decoparts.transform.localRotation = UnityEngine.Quaternion.Euler(new UnityEngine.Vector3(0, 0, 0));
+			((PumpkinWagon)decoparts).ResetDoor();
 		}
-		((PumpkinWagon)decoparts).ResetDoor();
 		
 		// 影を戻した後の行動規定を実行する場合は継続する
 		// abortFromTransitionによる制御を受ける
