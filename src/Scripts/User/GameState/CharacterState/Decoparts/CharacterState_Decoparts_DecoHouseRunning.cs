@@ -51,7 +51,7 @@ public class CharacterState_Decoparts_DecoHouseRunning : CharacterState_Decopart
 				DecoHouseWithChimney.RoutineParam a = ((DecoHouseWithChimney.RoutineParam)m_Param);
 				SetPosition(basePosition + a.entryPoint);
 			}
-		} else {
+		} else if (decoparts != null) {
 			((DecoHouse)decoparts).ResetDoor();
 		}
 
