@@ -23,9 +23,8 @@ public class CharacterState_Decoparts_SakuraAndPond : CharacterState_DecopartsBa
 
 	protected override IEnumerator OnDecopartsMoving ()
 	{
-		SetPosition (this.decoparts.transform.localPosition + this.routineParam.entryPoint);
-
 		if (this.decoparts != null) {
+			SetPosition (this.decoparts.transform.localPosition + this.routineParam.entryPoint);
 			this.decoparts.transform.localScale = Vector3.one;
 			this.decoparts.transform.localRotation = Quaternion.Euler (Vector3.zero);
 			((SakuraAndPond)this.decoparts).Finish (this.routineParam.entryIndex);
