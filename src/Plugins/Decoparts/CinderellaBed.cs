@@ -237,7 +237,7 @@ public class CinderellaBed : DecopartsManager
 			Vector3 vector = RevisionTurn(m_EntryPoint[i]);
 			if ((vector - lhs).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
-				return null;
+				continue;
 			}
 			bool flag = true;
 			if (m_EnteringCount == 0)
