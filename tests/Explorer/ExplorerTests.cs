@@ -141,6 +141,22 @@ public class ExplorerTests
 		}
 	}
 
+	// A level reached while the window holds a question queues no second one: once answered, the next question is half an hour away.
+	[Fact]
+	public void QuizAskedAcrossALevelUpComesOnce()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["exp"] = 39;
+			save["field"]["item"][0] = 1;
+			save["field"]["time"][0] = "1";
+		})) {
+			string log = run.Play(Play("wait 60", "tap 300 100", "wait 5", "tap 910 620", "wait 2", "tap 600 480", "wait 1", "tap 330 370", "wait 1",
+				"tap 480 320", "wait 2", "tap 600 480", "wait 60", "tap 600 480", "wait 1"));
+			Assert.Contains("[start] level: 1 -> 2", log);
+			Assert.Single(log.Split('\n'), l => l.StartsWith("[start] window in front: QuizPanel"));
+		}
+	}
+
 	// The ship anchors at the seaside: touched, it sets sail and the island map opens.
 	[Fact]
 	public void ShipTouchedSetsSailToTheIslandMap()
