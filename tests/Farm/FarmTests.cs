@@ -121,6 +121,21 @@ public class FarmTests
 		}
 	}
 
+	// With no cat free, the PICKAX dragged onto the rock opens the caution that no cat is free and the rock stays.
+	[Fact]
+	public void PickaxWithNoFreeCatOpensItsCaution()
+	{
+		using (GameRun run = GameRun.Saved(save => {
+			save["user"]["all_cat"] = 0;
+			save["user"]["itemcount"][(int)ItemList.PICKAX] = 2;
+		})) {
+			string log = run.Play(Play("drag 800 100 300 300", "wait 2", "tap 740 240", "wait 1", "drag 550 390 690 220", "wait 3"));
+			Assert.Contains("[start] window in front: DialogCaution (手の空いているネコがいません", log);
+			Assert.DoesNotContain("Exception", log);
+			Assert.DoesNotContain("[start] PICKAX", log);
+		}
+	}
+
 	// A rock of an area still to extend (map 247, signboard 0's second extension) takes no tap: the PICKAX dragged from where its popup
 	// would stand leaves it standing. Once the area is extended, in the same launch (the debug menu's hour ends the work), its tap
 	// opens the popup and the PICKAX breaks it.
