@@ -309,10 +309,10 @@ public class JapaneseCastle : DecopartsManager
 			doorAnimationName += DOOR_TURN;
 		}
 
+		m_OpenDoorRequestCount++;
 		if (m_OpenDoorAnimation.isPlaying == false)
 		{
 			m_OpenDoorAnimation.Play(doorAnimationName);
-			m_OpenDoorRequestCount++;
 			yield return null;
 		}
 		while (m_OpenDoorAnimation.IsPlaying(doorAnimationName))
