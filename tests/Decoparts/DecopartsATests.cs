@@ -1,4 +1,4 @@
-// Tests of issue 6 (part decoparts-1): the rules a decopart's job rests on (its jobs are played from the start in tests/Deco).
+// Tests of the rules a decopart's job rests on (its jobs are played from the start in tests/Deco).
 using System;
 using System.IO;
 using System.Reflection;
