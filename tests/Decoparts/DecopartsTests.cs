@@ -112,7 +112,7 @@ public abstract class DecopartsIsland : IDisposable
 }
 
 [Collection("Engine")]
-public class DecopartsATests : DecopartsIsland
+public class DecopartsTests : DecopartsIsland
 {
 	// A bench with one seat (its points at the cats' depth, z as y), the cat always sitting (never diving) for one second.
 	static Bench PlaceBench()
