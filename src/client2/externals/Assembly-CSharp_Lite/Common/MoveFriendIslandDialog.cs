@@ -147,17 +147,17 @@ public class MoveFriendIslandDialog : DialogBase
 	private void _SetModeView(MODE mode)
 	{
 		currentMode = mode;
-		int num = (int)mode;
+		int modeIndex = (int)mode;
 		for (int i = 0; i < modeTitles.Length; i++)
 		{
-			modeTitles[i].SetActive(i == num);
-			if (i != num)
+			modeTitles[i].SetActive(i == modeIndex);
+			if (i != modeIndex)
 			{
 				modeTitles[i].transform.localScale = Vector3.zero;
 			}
-			iTween.ScaleTo(modeSelectButtons[i].gameObject, iTween.Hash("scale", (num != i) ? setModeInactiveButtonScale : setModeActiveButtonScale, "time", setModeButtonTime, "easetype", setModeButtonEaseType));
+			iTween.ScaleTo(modeSelectButtons[i].gameObject, iTween.Hash("scale", (modeIndex != i) ? setModeInactiveButtonScale : setModeActiveButtonScale, "time", setModeButtonTime, "easetype", setModeButtonEaseType));
 		}
-		iTween.ScaleTo(modeTitles[num].gameObject, iTween.Hash("scale", Vector3.one, "time", setModeTime, "easetype", setModeEaseType));
+		iTween.ScaleTo(modeTitles[modeIndex].gameObject, iTween.Hash("scale", Vector3.one, "time", setModeTime, "easetype", setModeEaseType));
 	}
 
 	private void _SetMode(MODE mode, bool getData = true)
@@ -358,13 +358,13 @@ public class MoveFriendIslandDialog : DialogBase
 	private void _MovePage(SideButtonTypes button)
 	{
 		int modeIndex = _GetModeIndex(currentMode);
-		int num = ((button == SideButtonTypes.Left) ? (-6) : 6);
-		int num2 = islandOffset[modeIndex];
+		int step = ((button == SideButtonTypes.Left) ? (-6) : 6);
+		int offset = islandOffset[modeIndex];
 		int totalIslands = _GetTotalIslands(currentMode);
-		int num3 = (totalIslands + 6 - 1) / 6 * 6;
-		num2 = (num2 + num + num3) % num3;
-		num2 = num2 / 6 * 6;
-		_SetOffset(currentMode, num2);
+		int pagedTotal = (totalIslands + 6 - 1) / 6 * 6;
+		offset = (offset + step + pagedTotal) % pagedTotal;
+		offset = offset / 6 * 6;
+		_SetOffset(currentMode, offset);
 	}
 
 	private void _SetIslandOffset(MODE mode, int offset)
@@ -374,32 +374,32 @@ public class MoveFriendIslandDialog : DialogBase
 
 	private void _SetPageInfo(MODE mode, int total)
 	{
-		int num = (int)mode;
-		islandTotalCount[num] = total;
+		int modeIndex = (int)mode;
+		islandTotalCount[modeIndex] = total;
 		int totalPage = _GetTotalPage(mode);
-		int num2 = islandOffset[num] / 6;
-		islandOffset[num] = Mathf.Clamp(num2, 0, totalPage - 1) * 6;
+		int page = islandOffset[modeIndex] / 6;
+		islandOffset[modeIndex] = Mathf.Clamp(page, 0, totalPage - 1) * 6;
 		_ShowSideButton(totalPage > 1);
 	}
 
 	private void _UpdatePageIndex()
 	{
-		int num = _GetTotalPage(currentMode);
-		if (num > 0)
+		int totalPage = _GetTotalPage(currentMode);
+		if (totalPage > 0)
 		{
-			int num2 = _GetTotalIslands(currentMode);
+			int totalIslands = _GetTotalIslands(currentMode);
 			if (currentMode == MODE.FAVORITE)
 			{
-				num2--;
+				totalIslands--;
 			}
 			string text = string.Empty;
 			if (Property.LanguageIndex != 0)
 			{
-				text = num2 + " " + GameString.GetString("MEN") + "(" + _GetCurPage(currentMode) + "/" + num + GameString.GetString("PAGE") + ")";
+				text = totalIslands + " " + GameString.GetString("MEN") + "(" + _GetCurPage(currentMode) + "/" + totalPage + GameString.GetString("PAGE") + ")";
 			}
 			else
 			{
-				text = num2 + GameString.GetString("MEN") + "(" + _GetCurPage(currentMode) + "/" + num + GameString.GetString("PAGE") + ")";
+				text = totalIslands + GameString.GetString("MEN") + "(" + _GetCurPage(currentMode) + "/" + totalPage + GameString.GetString("PAGE") + ")";
 			}
 			pageText.gameObject.SetActive(true);
 			pageText.SetText(text);
@@ -432,35 +432,35 @@ public class MoveFriendIslandDialog : DialogBase
 
 	protected void _SetIslands(MODE mode)
 	{
-		FriendListInfoModel[] array = null;
+		FriendListInfoModel[] islands = null;
 		int myIslandIndex = -1;
-		array = new FriendListInfoModel[6];
+		islands = new FriendListInfoModel[6];
 		int modeIndex = _GetModeIndex(mode);
-		int num = islandOffset[modeIndex];
+		int offset = islandOffset[modeIndex];
 		switch (mode)
 		{
 		case MODE.FAN:
-			array = fanList.friends.ToArray();
+			islands = fanList.friends.ToArray();
 			break;
 		case MODE.FAVORITE:
 		{
-			int num2 = Mathf.Min(array.Length, favoriteList.Count - num);
-			favoriteList.CopyTo(num, array, 0, num2);
-			myIslandIndex = ((num == 0) ? 0 : (-1));
+			int count = Mathf.Min(islands.Length, favoriteList.Count - offset);
+			favoriteList.CopyTo(offset, islands, 0, count);
+			myIslandIndex = ((offset == 0) ? 0 : (-1));
 			break;
 		}
 		case MODE.RECOMMEND:
 		{
-			int num2 = Mathf.Min(_GetTotalIslands(mode) - islandOffset[modeIndex], 6);
-			array = new FriendListInfoModel[num2];
-			if (num2 > 0)
+			int count = Mathf.Min(_GetTotalIslands(mode) - islandOffset[modeIndex], 6);
+			islands = new FriendListInfoModel[count];
+			if (count > 0)
 			{
-				recommendFriendList.CopyTo(num, array, 0, num2);
+				recommendFriendList.CopyTo(offset, islands, 0, count);
 			}
 			break;
 		}
 		}
-		islandBox.SetIslands(array, myIslandIndex);
+		islandBox.SetIslands(islands, myIslandIndex);
 	}
 
 	private void _ShowSideButton(bool show, SideButtonTypes type = SideButtonTypes.Both)
