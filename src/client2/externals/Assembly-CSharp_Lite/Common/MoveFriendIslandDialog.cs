@@ -358,12 +358,12 @@ public class MoveFriendIslandDialog : DialogBase
 	private void _MovePage(SideButtonTypes button)
 	{
 		int modeIndex = _GetModeIndex(currentMode);
-		int step = ((button == SideButtonTypes.Left) ? (-6) : 6);
+		int step = ((button == SideButtonTypes.Left) ? (-islandPerPage) : islandPerPage);
 		int offset = islandOffset[modeIndex];
 		int totalIslands = _GetTotalIslands(currentMode);
-		int pagedTotal = (totalIslands + 6 - 1) / 6 * 6;
+		int pagedTotal = (totalIslands + islandPerPage - 1) / islandPerPage * islandPerPage;
 		offset = (offset + step + pagedTotal) % pagedTotal;
-		offset = offset / 6 * 6;
+		offset = offset / islandPerPage * islandPerPage;
 		_SetOffset(currentMode, offset);
 	}
 
@@ -377,8 +377,8 @@ public class MoveFriendIslandDialog : DialogBase
 		int modeIndex = (int)mode;
 		islandTotalCount[modeIndex] = total;
 		int totalPage = _GetTotalPage(mode);
-		int page = islandOffset[modeIndex] / 6;
-		islandOffset[modeIndex] = Mathf.Clamp(page, 0, totalPage - 1) * 6;
+		int page = islandOffset[modeIndex] / islandPerPage;
+		islandOffset[modeIndex] = Mathf.Clamp(page, 0, totalPage - 1) * islandPerPage;
 		_ShowSideButton(totalPage > 1);
 	}
 
@@ -422,19 +422,19 @@ public class MoveFriendIslandDialog : DialogBase
 
 	private static int _GetCurPage(MODE mode)
 	{
-		return islandOffset[_GetModeIndex(mode)] / 6 + 1;
+		return islandOffset[_GetModeIndex(mode)] / islandPerPage + 1;
 	}
 
 	private static int _GetTotalPage(MODE mode)
 	{
-		return Mathf.Max((islandTotalCount[_GetModeIndex(mode)] + 6 - 1) / 6, 1);
+		return Mathf.Max((islandTotalCount[_GetModeIndex(mode)] + islandPerPage - 1) / islandPerPage, 1);
 	}
 
 	protected void _SetIslands(MODE mode)
 	{
 		FriendListInfoModel[] islands = null;
 		int myIslandIndex = -1;
-		islands = new FriendListInfoModel[6];
+		islands = new FriendListInfoModel[islandPerPage];
 		int modeIndex = _GetModeIndex(mode);
 		int offset = islandOffset[modeIndex];
 		switch (mode)
@@ -451,7 +451,7 @@ public class MoveFriendIslandDialog : DialogBase
 		}
 		case MODE.RECOMMEND:
 		{
-			int count = Mathf.Min(_GetTotalIslands(mode) - islandOffset[modeIndex], 6);
+			int count = Mathf.Min(_GetTotalIslands(mode) - islandOffset[modeIndex], islandPerPage);
 			islands = new FriendListInfoModel[count];
 			if (count > 0)
 			{
@@ -561,7 +561,7 @@ public class MoveFriendIslandDialog : DialogBase
 			switch (requestMode)
 			{
 			case MODE.FAN:
-				_StartGetFanList(onSuccess, onFailed, offset, 6);
+				_StartGetFanList(onSuccess, onFailed, offset, islandPerPage);
 				break;
 			case MODE.FAVORITE:
 				_StartGetFavoriteList(offset, onSuccess, onFailed);
