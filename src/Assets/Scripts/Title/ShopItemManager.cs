@@ -81,7 +81,7 @@ public class ShopItemManager : ShopIconHelper
         GameController.ColorVariationDeco(m_ItemList, m_ItemIcon);
 
         float len = 0;
-        float num = 0;
+        float iconScale = 0;
         if ((m_ItemIcon.width - m_ItemIcon.height) < 0)
         {
             len = m_ItemIcon.height;
@@ -96,8 +96,8 @@ public class ShopItemManager : ShopIconHelper
             len = 1;
         }
         
-        num = 160 / len;
-        m_ItemIcon.scale = new Vector2(num, num);
+        iconScale = 160 / len;
+        m_ItemIcon.scale = new Vector2(iconScale, iconScale);
         
         switch (m_ItemList)
         {
@@ -653,40 +653,40 @@ public class ShopItemManager : ShopIconHelper
             textMesh.fontSize = 35;
         }
 
-        int num = m_Price.ToString().Length;
-        switch (num)
+        int digits = m_Price.ToString().Length;
+        switch (digits)
         {
             case 1:
                 m_MoneyButton.width = 200;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 2:
                 m_MoneyButton.width = 200;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 3:
                 m_MoneyButton.width = 200;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 4:
                 m_MoneyButton.width = 200;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 5:
                 m_MoneyButton.width = 200;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 6:
                 m_MoneyButton.width = 220;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 7:
                 m_MoneyButton.width = 240;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 8:
                 m_MoneyButton.width = 240;
-				m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+				m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 if (textMesh != null)
                 {
                     textMesh.fontSize = 30;
@@ -806,8 +806,8 @@ public class ShopItemManager : ShopIconHelper
         if (m_BoxCollider != null) m_BoxCollider.enabled = true;
         m_MoneyButton.color = m_HoldTagColor;
 
-        int num = count.ToString().Length;
-        switch (num)
+        int digits = count.ToString().Length;
+        switch (digits)
         {
             
             case 1:
@@ -817,12 +817,12 @@ public class ShopItemManager : ShopIconHelper
             case 4:
             case 5:
                 m_MoneyButton.width = 200;
-                m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
             case 6:
             case 7:
                 m_MoneyButton.width = 240;
-                m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                 break;
         }
 
@@ -890,36 +890,36 @@ public class ShopItemManager : ShopIconHelper
             m_MoneyIcon.scale = m_HoldScale;
             m_MoneyButton.color = m_HoldTagColor;
 
-            int num = count.ToString().Length;
-            switch (num)
+            int digits = count.ToString().Length;
+            switch (digits)
             {
                 case 1:
                     m_MoneyButton.width = 200;
-                    m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                    m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                     break;
                 case 2:
                     m_MoneyButton.width = 200;
-                    m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                    m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                     break;
                 case 3:
                     m_MoneyButton.width = 200;
-                    m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                    m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                     break;
                 case 4:
                     m_MoneyButton.width = 200;
-                    m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                    m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                     break;
                 case 5:
                     m_MoneyButton.width = 200;
-                    m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                    m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                     break;
                 case 6:
                     m_MoneyButton.width = 220;
-                    m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                    m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                     break;
                 case 7:
                     m_MoneyButton.width = 240;
-                    m_MoneyIcon.transform.localPosition = m_PricePosition[num - 1];
+                    m_MoneyIcon.transform.localPosition = m_PricePosition[digits - 1];
                     break;
             }
         }
@@ -940,7 +940,7 @@ public class ShopItemManager : ShopIconHelper
         m_UnlockTexture.LoadDynamicSprite(ResourceLoader.PRIORITY.LOW);
 
         float len = 0;
-        float num2 = 0;
+        float iconScale = 0;
         if ((m_UnlockTexture.width - m_UnlockTexture.height) < 0)
         {
             len = m_UnlockTexture.height;
@@ -953,8 +953,8 @@ public class ShopItemManager : ShopIconHelper
         {
             len = 1;
         }
-        num2 = 120 / len;
-        m_UnlockTexture.scale = new Vector2(num2, num2);
+        iconScale = 120 / len;
+        m_UnlockTexture.scale = new Vector2(iconScale, iconScale);
 
         if (unlockLevel == 0)
         {
