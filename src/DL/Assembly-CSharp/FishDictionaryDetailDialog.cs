@@ -204,22 +204,22 @@ public class FishDictionaryDetailDialog : DialogBase
 			this.m_FishObject.GetComponent<exSprite>().CancelLoad();
 			SpriteUtility.SetItemSprite(this.m_FishObject.GetComponent<exSprite>(), fish, ItemMaterialType.Default);
 			this.m_FishObject.GetComponent<exSprite>().LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.TIMING_ACTIVE);
-			float num = 0f;
-			float num2 = 0f;
+			float len = 0f;
+			float fishScale = 0f;
 			if (this.m_FishObject.GetComponent<exSprite>().width - this.m_FishObject.GetComponent<exSprite>().height < 0f)
 			{
-				num = this.m_FishObject.GetComponent<exSprite>().height;
+				len = this.m_FishObject.GetComponent<exSprite>().height;
 			}
 			else
 			{
-				num = this.m_FishObject.GetComponent<exSprite>().width;
+				len = this.m_FishObject.GetComponent<exSprite>().width;
 			}
-			if (num == 0f)
+			if (len == 0f)
 			{
-				num = 1f;
+				len = 1f;
 			}
-			num2 = 200f / num;
-			this.m_FishObject.GetComponent<exSprite>().scale = new Vector2(num2, num2);
+			fishScale = 200f / len;
+			this.m_FishObject.GetComponent<exSprite>().scale = new Vector2(fishScale, fishScale);
 			this.m_FishObject.localPosition = new Vector3(0f, -this.m_FishObject.GetComponent<exSprite>().height / 2f, -10f);
 			this.m_FishShadowSprite.CancelLoad();
 			SpriteUtility.SetItemSprite(this.m_FishShadowSprite, fish, ItemMaterialType.SimpleColor);
@@ -237,13 +237,13 @@ public class FishDictionaryDetailDialog : DialogBase
 		this.m_Achieve1Text.SetText((fishRecord != null) ? FishingAchievement.GetAchievementText(fish, 1) : GameString.GetString("SECRETTEXT3", false, true));
 		this.m_Achieve2Text.SetText((fishRecord != null) ? FishingAchievement.GetAchievementText(fish, 2) : GameString.GetString("SECRETTEXT3", false, true));
 		this.m_Achieve3Text.SetText((fishRecord != null) ? FishingAchievement.GetAchievementText(fish, 3) : GameString.GetString("SECRETTEXT3", false, true));
-		int num3 = 0;
+		int achieved = 0;
 		if (fishRecord != null)
 		{
 			if (fishRecord.achieve1_state > 0)
 			{
 				this.SetAchieve(this.m_Achieve1Sprite, true);
-				num3++;
+				achieved++;
 			}
 			else
 			{
@@ -252,7 +252,7 @@ public class FishDictionaryDetailDialog : DialogBase
 			if (fishRecord.achieve2_state > 0)
 			{
 				this.SetAchieve(this.m_Achieve2Sprite, true);
-				num3++;
+				achieved++;
 			}
 			else
 			{
@@ -261,7 +261,7 @@ public class FishDictionaryDetailDialog : DialogBase
 			if (fishRecord.achieve3_state > 0)
 			{
 				this.SetAchieve(this.m_Achieve3Sprite, true);
-				num3++;
+				achieved++;
 			}
 			else
 			{
@@ -275,8 +275,8 @@ public class FishDictionaryDetailDialog : DialogBase
 			this.SetAchieve(this.m_Achieve3Sprite, false);
 		}
 		this.SetStamp(0, false);
-		this.m_DialogBg.color = ((num3 != 3) ? Color.white : this.BG_COLOR_CLEAR);
-		base.StartCoroutine(this.AfterOpenDialog(fishParam.Name, fishRecord, num3));
+		this.m_DialogBg.color = ((achieved != 3) ? Color.white : this.BG_COLOR_CLEAR);
+		base.StartCoroutine(this.AfterOpenDialog(fishParam.Name, fishRecord, achieved));
 	}
 
 	private void SetAchieve(exSprite targetSprite, bool unlocked)
@@ -316,13 +316,13 @@ public class FishDictionaryDetailDialog : DialogBase
 
 	private void SetStarView(FishListParam.InnerClass fishInfo)
 	{
-		int num = this.m_Stars.childCount - (int)fishInfo.Rare;
+		int litStars = this.m_Stars.childCount - (int)fishInfo.Rare;
 		string name = "rare_star_1";
-		if (num < 3)
+		if (litStars < 3)
 		{
 			name = "rare_star_1";
 		}
-		else if (num < 4)
+		else if (litStars < 4)
 		{
 			name = "rare_star_2";
 		}
@@ -332,32 +332,32 @@ public class FishDictionaryDetailDialog : DialogBase
 		}
 		foreach (Transform transform in this.m_Stars)
 		{
-			int num2 = int.Parse(transform.name.Replace("star_", string.Empty));
+			int starIndex = int.Parse(transform.name.Replace("star_", string.Empty));
 			exSprite component = transform.GetComponent<exSprite>();
 			component.SetSprite(component.atlas, component.atlas.GetIndexByName(name), false);
-			component.color = ((num2 >= num) ? new Color(0.26f, 0.26f, 0.26f, 1f) : Color.white);
+			component.color = ((starIndex >= litStars) ? new Color(0.26f, 0.26f, 0.26f, 1f) : Color.white);
 		}
 	}
 
 	private void SetLureView(FishListParam.InnerClass fishInfo)
 	{
-		int num = 0;
-		int num2 = 0;
+		int baitIndex = 0;
+		int shownBaits = 0;
 		foreach (KeyValuePair<string, exSprite> keyValuePair in this.m_LureList)
 		{
-			if (num < fishInfo.Bait.Length)
+			if (baitIndex < fishInfo.Bait.Length)
 			{
 				keyValuePair.Value.CancelLoad();
-				SpriteUtility.SetItemSprite(keyValuePair.Value, GameController.GetItemNameByName(fishInfo.Bait[num].ToString()), ItemMaterialType.Default);
+				SpriteUtility.SetItemSprite(keyValuePair.Value, GameController.GetItemNameByName(fishInfo.Bait[baitIndex].ToString()), ItemMaterialType.Default);
 				keyValuePair.Value.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.TIMING_ACTIVE);
 				keyValuePair.Value.gameObject.SetActive(true);
-				num2++;
+				shownBaits++;
 			}
 			else
 			{
 				keyValuePair.Value.gameObject.SetActive(false);
 			}
-			num++;
+			baitIndex++;
 		}
 		this.m_LureText.localPosition = new Vector3(-180f, -90f, -9f);
 		if (this.m_LuresObject == null)
@@ -365,7 +365,7 @@ public class FishDictionaryDetailDialog : DialogBase
 			this.m_LuresObject = base.transform.FindChild("DetailBg/Lures");
 			this.m_LuresObject.localPosition = new Vector3(0f, -85f, 0f);
 		}
-		if (num2 > 3)
+		if (shownBaits > 3)
 		{
 			this.m_LuresObject.localScale = new Vector3(0.7f, 0.7f, 1f);
 		}
