@@ -52,38 +52,38 @@ public class ExplorerPopUpHelper : MonoBehaviour
 		num = GetEnableCount();
 		for (i = 0; i < m_Icons.Length; i++)
 		{
-			((UnityEngine.Component)m_Icons[i]).gameObject.SetActive(false);
+			m_Icons[i].gameObject.SetActive(false);
 		}
-		((UnityEngine.Component)m_Bg).gameObject.SetActive(true);
+		m_Bg.gameObject.SetActive(true);
 		if (m_IconPositionList2.Length < num)
 		{
-			((exSpriteBase)m_Bg).scale = m_BgScaleList[2];
+			m_Bg.scale = m_BgScaleList[2];
 			for (j = 0; j < num; j++)
 			{
-				((UnityEngine.Component)m_Icons[j]).gameObject.SetActive(true);
-				((UnityEngine.Component)m_Icons[j]).transform.localScale = new Vector3(1f, 1f, 1f);
-				((exSpriteBase)m_Icons[j]).scale = new Vector2(1f, 1f);
-				((UnityEngine.Component)m_Icons[j]).transform.localPosition = m_IconPositionList3[j];
+				m_Icons[j].gameObject.SetActive(true);
+				m_Icons[j].transform.localScale = new Vector3(1f, 1f, 1f);
+				m_Icons[j].scale = new Vector2(1f, 1f);
+				m_Icons[j].transform.localPosition = m_IconPositionList3[j];
 			}
 		}
 		else if (m_IconPositionList1.Length < num)
 		{
-			((exSpriteBase)m_Bg).scale = m_BgScaleList[1];
+			m_Bg.scale = m_BgScaleList[1];
 			for (k = 0; k < num; k++)
 			{
-				((UnityEngine.Component)m_Icons[k]).gameObject.SetActive(true);
-				((UnityEngine.Component)m_Icons[k]).transform.localScale = new Vector3(1f, 1f, 1f);
-				((UnityEngine.Component)m_Icons[k]).transform.localPosition = m_IconPositionList2[k];
+				m_Icons[k].gameObject.SetActive(true);
+				m_Icons[k].transform.localScale = new Vector3(1f, 1f, 1f);
+				m_Icons[k].transform.localPosition = m_IconPositionList2[k];
 			}
 		}
 		else
 		{
-			((exSpriteBase)m_Bg).scale = m_BgScaleList[0];
+			m_Bg.scale = m_BgScaleList[0];
 			for (num2 = 0; num2 < num; num2++)
 			{
-				((UnityEngine.Component)m_Icons[num2]).gameObject.SetActive(true);
-				((UnityEngine.Component)m_Icons[num2]).transform.localScale = new Vector3(1f, 1f, 1f);
-				((UnityEngine.Component)m_Icons[num2]).transform.localPosition = m_IconPositionList1[num2];
+				m_Icons[num2].gameObject.SetActive(true);
+				m_Icons[num2].transform.localScale = new Vector3(1f, 1f, 1f);
+				m_Icons[num2].transform.localPosition = m_IconPositionList1[num2];
 			}
 		}
 		if (!TutorialController.IsTutorialEnd("LetsExplorer"))
