@@ -44,21 +44,21 @@ public class ExplorerPopUpHelper : MonoBehaviour
 
 	public void SetUI()
 	{
-		int num;
+		int enableCount;
 		int i;
 		int j;
 		int k;
-		int num2;
-		num = GetEnableCount();
+		int n;
+		enableCount = GetEnableCount();
 		for (i = 0; i < m_Icons.Length; i++)
 		{
 			m_Icons[i].gameObject.SetActive(false);
 		}
 		m_Bg.gameObject.SetActive(true);
-		if (m_IconPositionList2.Length < num)
+		if (m_IconPositionList2.Length < enableCount)
 		{
 			m_Bg.scale = m_BgScaleList[2];
-			for (j = 0; j < num; j++)
+			for (j = 0; j < enableCount; j++)
 			{
 				m_Icons[j].gameObject.SetActive(true);
 				m_Icons[j].transform.localScale = new Vector3(1f, 1f, 1f);
@@ -66,10 +66,10 @@ public class ExplorerPopUpHelper : MonoBehaviour
 				m_Icons[j].transform.localPosition = m_IconPositionList3[j];
 			}
 		}
-		else if (m_IconPositionList1.Length < num)
+		else if (m_IconPositionList1.Length < enableCount)
 		{
 			m_Bg.scale = m_BgScaleList[1];
-			for (k = 0; k < num; k++)
+			for (k = 0; k < enableCount; k++)
 			{
 				m_Icons[k].gameObject.SetActive(true);
 				m_Icons[k].transform.localScale = new Vector3(1f, 1f, 1f);
@@ -79,11 +79,11 @@ public class ExplorerPopUpHelper : MonoBehaviour
 		else
 		{
 			m_Bg.scale = m_BgScaleList[0];
-			for (num2 = 0; num2 < num; num2++)
+			for (n = 0; n < enableCount; n++)
 			{
-				m_Icons[num2].gameObject.SetActive(true);
-				m_Icons[num2].transform.localScale = new Vector3(1f, 1f, 1f);
-				m_Icons[num2].transform.localPosition = m_IconPositionList1[num2];
+				m_Icons[n].gameObject.SetActive(true);
+				m_Icons[n].transform.localScale = new Vector3(1f, 1f, 1f);
+				m_Icons[n].transform.localPosition = m_IconPositionList1[n];
 			}
 		}
 		if (!TutorialController.IsTutorialEnd("LetsExplorer"))
@@ -100,7 +100,7 @@ public class ExplorerPopUpHelper : MonoBehaviour
 		}
 		ItemListParam itemList = GameController.sInstance.m_ItemList;
 		List<int> list = new List<int>();
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < itemList.Param.Length; i++)
 		{
 			if (itemList.Param[i].ShopType == ShopType.EXPLORERTOOL)
@@ -112,9 +112,9 @@ public class ExplorerPopUpHelper : MonoBehaviour
 		{
 			if (list[j] <= PlayerController.GetLevel())
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 }
