@@ -177,7 +177,7 @@ public class OrderLineMenuCat : OrderLineMenu
 	private void SetOrderLineMenu(OrderShopCatManager order)
 	{
 		OrderList sOrderList = GameController.sInstance.m_OrderList;
-		bool flag = IsFishOrder(sOrderList.Param[m_OrderId].Order_0)
+		bool isFish = IsFishOrder(sOrderList.Param[m_OrderId].Order_0)
 				 || IsFishOrder(sOrderList.Param[m_OrderId].Order_1)
 				 || IsFishOrder(sOrderList.Param[m_OrderId].Order_2)
 				 || IsFishOrder(sOrderList.Param[m_OrderId].Order_3);
@@ -195,10 +195,10 @@ public class OrderLineMenuCat : OrderLineMenu
 			case "Exp":
 			{
 				transform.gameObject.SetActive(true);
-				TextMeshHelper component = transform.FindChild("Text").GetComponent<TextMeshHelper>();
-				component.Color = NORMAL_TEXT_COLOR;
-				component.OutlineColor = NORMAL_OUTLINE_COLOR;
-				component.SetText(sOrderList.Param[m_OrderId].ExperiencePoint.ToString());
+				TextMeshHelper expText = transform.FindChild("Text").GetComponent<TextMeshHelper>();
+				expText.Color = NORMAL_TEXT_COLOR;
+				expText.OutlineColor = NORMAL_OUTLINE_COLOR;
+				expText.SetText(sOrderList.Param[m_OrderId].ExperiencePoint.ToString());
 				break;
 			}
 
@@ -244,36 +244,36 @@ public class OrderLineMenuCat : OrderLineMenu
 				transform.gameObject.SetActive(true);
 				int orderMoney      = ShopOrderManager.sInstance.GetOrderMoney(m_OrderId);
 				string text         = orderMoney.ToString();
-				TextMeshHelper text2 = transform.FindChild("Text").GetComponent<TextMeshHelper>();
-				text2.GetComponent<TextMesh>().characterSize = (text.Length < 6)? 9: 8;
+				TextMeshHelper moneyText = transform.FindChild("Text").GetComponent<TextMeshHelper>();
+				moneyText.GetComponent<TextMesh>().characterSize = (text.Length < 6)? 9: 8;
 
 				if (EventController.IS_COIN_INCREASE_CAMPAIGN)
 				{
-					text2.Color = INCREASE_TEXT_COLOR;
+					moneyText.Color = INCREASE_TEXT_COLOR;
 				}
 				else if (EventController.IS_ORDER_REWARD_BONUS_EVENT
 						 && EventController.IsOrderRewardBonusEvent(m_OrderId))
 				{
-					text2.Color = INCREASE_TEXT_COLOR;
+					moneyText.Color = INCREASE_TEXT_COLOR;
 				}
 				else
 				{
-					text2.Color = NORMAL_TEXT_COLOR;
+					moneyText.Color = NORMAL_TEXT_COLOR;
 				}
 
-				text2.OutlineColor = NORMAL_OUTLINE_COLOR;
-				text2.SetText(text);
+				moneyText.OutlineColor = NORMAL_OUTLINE_COLOR;
+				moneyText.SetText(text);
 				break;
 			}
 
 			case "SpecialItems":
 			{
 				transform.gameObject.SetActive(true);
-				int num2 = 0;
+				int itemIndex = 0;
 				ItemListParam sItemList = GameController.sInstance.m_ItemList;
 				foreach (Transform transform2 in transform)
 				{
-					if (m_Manager.m_SpecialItemList.Count <= 0 + num2 || m_Manager.m_SpecialItemList[num2].ItemId == -1)
+					if (m_Manager.m_SpecialItemList.Count <= 0 + itemIndex || m_Manager.m_SpecialItemList[itemIndex].ItemId == -1)
 					{
 						transform2.gameObject.SetActive(false);
 					}
@@ -281,7 +281,7 @@ public class OrderLineMenuCat : OrderLineMenu
 					{
 						transform2.gameObject.SetActive(true);
 
-						OrderShopModel.SpecialPresent specialPresentData = m_Manager.m_SpecialItemList[num2];
+						OrderShopModel.SpecialPresent specialPresentData = m_Manager.m_SpecialItemList[itemIndex];
 						var iconType                   = sItemList.Param[specialPresentData.ItemId].ObjectName;
 						var iconTypeObject             = transform2.FindChild("Item");
 						ItemIconSprite itemIconSprite  = iconTypeObject.GetComponent<ItemIconSprite>();
@@ -333,7 +333,7 @@ public class OrderLineMenuCat : OrderLineMenu
 
 						transform2.FindChild("Item_Coin").gameObject.SetActive(false);
 					}
-					num2++;
+					itemIndex++;
 				}
 				break;
 			}
@@ -344,47 +344,47 @@ public class OrderLineMenuCat : OrderLineMenu
 
 			case "Title":
 				transform.gameObject.SetActive(true);
-				TextMeshHelper component3 = transform.GetComponent<TextMeshHelper>();
-				if (flag)
+				TextMeshHelper titleText = transform.GetComponent<TextMeshHelper>();
+				if (isFish)
 				{
-					component3.Color = FISH_TITLE_COLOR;
+					titleText.Color = FISH_TITLE_COLOR;
 				}
 				else
 				{
-					component3.Color = NORMAL_TITLE_COLOR;
+					titleText.Color = NORMAL_TITLE_COLOR;
 				}
-				component3.SetTextByKeyString("NORMAL_MEMO_TITLE", true, string.Empty);
+				titleText.SetTextByKeyString("NORMAL_MEMO_TITLE", true, string.Empty);
 				break;
 			}
-			exSpriteBorder component2 = GetComponent<exSpriteBorder>();
-			if (flag)
+			exSpriteBorder memo = GetComponent<exSpriteBorder>();
+			if (isFish)
 			{
-				component2.color = FISH_PAPER_COLOR;
+				memo.color = FISH_PAPER_COLOR;
 			}
 			else
 			{
-				component2.color = NORMAL_PAPER_COLOR;
+				memo.color = NORMAL_PAPER_COLOR;
 			}
-			component2.SetBorder(m_NormalMemoBorder, component2.atlas);
+			memo.SetBorder(m_NormalMemoBorder, memo.atlas);
 			m_CatAnimation.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
-			Transform transform3 = m_CatAnimation.transform.FindChild("Option");
-			foreach (Transform transform4 in transform3)
+			Transform optionRoot = m_CatAnimation.transform.FindChild("Option");
+			foreach (Transform option in optionRoot)
 			{
-				if (order.m_CatLooks.m_OptionList.Contains(transform4.name))
+				if (order.m_CatLooks.m_OptionList.Contains(option.name))
 				{
-					transform4.gameObject.SetActive(true);
-					if (transform4.name == "MABUTA")
+					option.gameObject.SetActive(true);
+					if (option.name == "MABUTA")
 					{
-						transform4.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
+						option.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
 					}
-					else if (transform4.name == "FLOWER_BASE")
+					else if (option.name == "FLOWER_BASE")
 					{
-						transform4.GetComponent<exSprite>().color = order.m_CatLooks.m_FlowerColor;
+						option.GetComponent<exSprite>().color = order.m_CatLooks.m_FlowerColor;
 					}
 				}
 				else
 				{
-					transform4.gameObject.SetActive(false);
+					option.gameObject.SetActive(false);
 				}
 			}
 		}
