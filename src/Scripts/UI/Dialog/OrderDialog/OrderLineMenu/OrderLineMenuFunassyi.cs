@@ -207,9 +207,9 @@ public class OrderLineMenuFunassyi : OrderLineMenu
 	{
 		OrderList sOrderList = GameController.sInstance.m_OrderList;
 		ItemListParam sItemList = GameController.sInstance.m_ItemList;
-		exSpriteBorder component = GetComponent<exSpriteBorder>();
-		component.color = FUNASSYI_PAPER_COLOR;
-		component.SetBorder(m_NormalMemoBorder, component.atlas);
+		exSpriteBorder memo = GetComponent<exSpriteBorder>();
+		memo.color = FUNASSYI_PAPER_COLOR;
+		memo.SetBorder(m_NormalMemoBorder, memo.atlas);
 
 		foreach (Transform transform in base.transform)
 		{
@@ -225,10 +225,10 @@ public class OrderLineMenuFunassyi : OrderLineMenu
 			case "Exp":
 			{
 				transform.gameObject.SetActive(true);
-				TextMeshHelper component2 = transform.FindChild("Text").GetComponent<TextMeshHelper>();
-				component2.Color = NORMAL_TEXT_COLOR;
-				component2.OutlineColor = NORMAL_OUTLINE_COLOR;
-				component2.SetText(sOrderList.Param[m_OrderId].ExperiencePoint.ToString());
+				TextMeshHelper expText = transform.FindChild("Text").GetComponent<TextMeshHelper>();
+				expText.Color = NORMAL_TEXT_COLOR;
+				expText.OutlineColor = NORMAL_OUTLINE_COLOR;
+				expText.SetText(sOrderList.Param[m_OrderId].ExperiencePoint.ToString());
 				continue;
 			}
 
@@ -274,39 +274,39 @@ public class OrderLineMenuFunassyi : OrderLineMenu
 				transform.gameObject.SetActive(true);
 				int orderMoney = ShopOrderManager.sInstance.GetOrderMoney(m_OrderId);
 				string text = orderMoney.ToString();
-				TextMeshHelper component3 = transform.FindChild("Text").GetComponent<TextMeshHelper>();
-				component3.GetComponent<TextMesh>().characterSize = ((text.Length < 6) ? 9f : 8f);
-				component3.Color = INCREASE_TEXT_COLOR;
-				component3.OutlineColor = NORMAL_OUTLINE_COLOR;
-				component3.SetText(text);
+				TextMeshHelper moneyText = transform.FindChild("Text").GetComponent<TextMeshHelper>();
+				moneyText.GetComponent<TextMesh>().characterSize = ((text.Length < 6) ? 9f : 8f);
+				moneyText.Color = INCREASE_TEXT_COLOR;
+				moneyText.OutlineColor = NORMAL_OUTLINE_COLOR;
+				moneyText.SetText(text);
 				continue;
 			}
 
 			case "SpecialItems":
 			{
 				transform.gameObject.SetActive(true);
-				int num2 = 0;
+				int itemIndex = 0;
 				foreach (Transform transform2 in transform)
 				{
-					if (m_Manager.m_SpecialItemList.Count <= num2 || m_Manager.m_SpecialItemList[num2].ItemId == -1)
+					if (m_Manager.m_SpecialItemList.Count <= itemIndex || m_Manager.m_SpecialItemList[itemIndex].ItemId == -1)
 					{
 						transform2.gameObject.SetActive(false);
 					}
 					else
 					{
 						transform2.gameObject.SetActive(true);
-						OrderShopModel.SpecialPresent specialPresent = m_Manager.m_SpecialItemList[num2];
+						OrderShopModel.SpecialPresent specialPresent = m_Manager.m_SpecialItemList[itemIndex];
 						var                 itemList     = sItemList.Param[specialPresent.ItemId].ObjectName;
 						var                 itemObject   = transform2.FindChild("Item");
-						ItemIconSprite      component4   = itemObject.GetComponent<ItemIconSprite>();
+						ItemIconSprite      itemIconSprite   = itemObject.GetComponent<ItemIconSprite>();
 
 						if ( !specialPresent.HideIcon )
 						{
-							component4.SetSprite( itemList, new Vector2(60f, 60f) );   
+							itemIconSprite.SetSprite( itemList, new Vector2(60f, 60f) );   
 						}
 						else
 						{
-							component4.SetImage("PresentBoxRed", new Vector2(50f, 50f));
+							itemIconSprite.SetImage("PresentBoxRed", new Vector2(50f, 50f));
 						}
 
 						int eventId = GameController.sInstance.m_ItemList.Param[(int)itemList].EventId;
@@ -322,7 +322,7 @@ public class OrderLineMenuFunassyi : OrderLineMenu
 						                                          : DEFAULT_SHOP_LABEL_COLOR_RED;
 						transform2.FindChild("Item_Coin").gameObject.SetActive(false);
 					}
-					num2++;
+					itemIndex++;
 				}
 				continue;
 			}
@@ -333,9 +333,9 @@ public class OrderLineMenuFunassyi : OrderLineMenu
 
 			case "Title":
 				transform.gameObject.SetActive(true);
-				TextMeshHelper component5 = transform.GetComponent<TextMeshHelper>();
-				component5.Color = FUNASSYI_TITLE_COLOR;
-				component5.SetTextByKeyString("NORMAL_MEMO_TITLE", true, string.Empty);
+				TextMeshHelper titleText = transform.GetComponent<TextMeshHelper>();
+				titleText.Color = FUNASSYI_TITLE_COLOR;
+				titleText.SetTextByKeyString("NORMAL_MEMO_TITLE", true, string.Empty);
 				continue;
 
 			default:
