@@ -1441,10 +1441,10 @@ public class WebRequest : MonoBehaviour
                 case ErrorCode.NON_ERROR:
                     if (result.message != null)
                     {
-                        InviteDialogManager component = GameObject.Find("DialogInvite").GetComponent<InviteDialogManager>();
-                        if (component != null)
+                        InviteDialogManager inviteDialog = GameObject.Find("DialogInvite").GetComponent<InviteDialogManager>();
+                        if (inviteDialog != null)
                         {
-                            component.SetFriendUserid(result.FriendUserId);
+                            inviteDialog.SetFriendUserid(result.FriendUserId);
                         }
                         UIController.OpenInviteDialogStartCoroutine("DialogErrorMessage", result.message, failureAct, null, true);
                     }
@@ -1453,10 +1453,10 @@ public class WebRequest : MonoBehaviour
                 case ErrorCode.ERR_FRIEND_ALREADY_FOLLOW:
                     {
                         Debug.Log("Invite is Ok, but Already followed");
-                        InviteDialogManager component3 = GameObject.Find("DialogInvite").GetComponent<InviteDialogManager>();
-                        if (component3 != null)
+                        InviteDialogManager inviteDialog = GameObject.Find("DialogInvite").GetComponent<InviteDialogManager>();
+                        if (inviteDialog != null)
                         {
-                            component3.SetFriendUserid(result.FriendUserId);
+                            inviteDialog.SetFriendUserid(result.FriendUserId);
                         }
                         UIController.OpenInviteDialogStartCoroutine("DialogErrorMessage", result.message, failureAct, null, true);
                         successAct();
@@ -1465,10 +1465,10 @@ public class WebRequest : MonoBehaviour
                 case ErrorCode.ERR_FRIEND_CAN_NOT_APPLY_OVER_MY_FOLLOW_MAX_COUNT:
                     {
                         Debug.Log("Invite is Ok, but too much favarite islands");
-                        InviteDialogManager component2 = GameObject.Find("DialogInvite").GetComponent<InviteDialogManager>();
-                        if (component2 != null)
+                        InviteDialogManager inviteDialog = GameObject.Find("DialogInvite").GetComponent<InviteDialogManager>();
+                        if (inviteDialog != null)
                         {
-                            component2.SetFriendUserid(result.FriendUserId);
+                            inviteDialog.SetFriendUserid(result.FriendUserId);
                         }
                         UIController.OpenInviteDialogStartCoroutine("DialogErrorMessage", result.message, failureAct, null, true);
                         successAct();
