@@ -138,36 +138,36 @@ public class CinderellaClockTower : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 lhs = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < entryPoint.Length; i++)
 		{
-			Vector3 vector = GetEntryPoints()[i];
-			Vector3 vector2 = RevisionTurn(actionPoint[i]);
-			Vector3 vector3 = RevisionTurn(landingPoint[i]);
-			Vector3 vector4 = RevisionTurn(exitPoint[i]);
-			int num = 1 << i;
-			if ((num & used) != 0)
+			Vector3 entryPos = GetEntryPoints()[i];
+			Vector3 actionPos = RevisionTurn(actionPoint[i]);
+			Vector3 landingPos = RevisionTurn(landingPoint[i]);
+			Vector3 exitPos = RevisionTurn(exitPoint[i]);
+			int useBit = 1 << i;
+			if ((useBit & used) != 0)
 			{
 				continue;
 			}
-			if ((vector - lhs).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+			if ((entryPos - charaOffset).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
 				continue;
 			}
-			used |= num;
+			used |= useBit;
 			RoutineParam routineParam = new RoutineParam();
-			routineParam.entryPoint = vector;
+			routineParam.entryPoint = entryPos;
 			routineParam.routes = new Vector3[routePoints[i].route.Length];
 			for (int j = 0; j < routePoints[i].route.Length; j++)
 			{
 				routineParam.routes[j] = RevisionTurn(routePoints[i].route[j]);
 			}
-			routineParam.actionPoint = vector2;
-			routineParam.landingPoint = vector3;
-			routineParam.exitPoint = vector4;
+			routineParam.actionPoint = actionPos;
+			routineParam.landingPoint = landingPos;
+			routineParam.exitPoint = exitPos;
 			routineParam.minActionTime = minActionTime;
 			routineParam.maxActionTime = maxActionTime;
-			routineParam.useFlag = num;
+			routineParam.useFlag = useBit;
 			routineParam.isTop = (i == 0);
 			routineParam.doorClose = door_close;
 			routineParam.doorOpen = door_open;
