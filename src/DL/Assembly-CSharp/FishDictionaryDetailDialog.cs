@@ -141,18 +141,18 @@ public class FishDictionaryDetailDialog : DialogBase
 
 	protected override void FinishOpen()
 	{
-		List<GameObject> list = new List<GameObject>();
+		List<GameObject> bubbles = new List<GameObject>();
 		foreach (Transform transform in this.m_BubbleParent)
 		{
-			list.Add(transform.gameObject);
+			bubbles.Add(transform.gameObject);
 		}
-		foreach (GameObject gameObject in list)
+		foreach (GameObject bubble in bubbles)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject) as GameObject;
-			gameObject2.SetParent(this.m_BubbleParent);
-			gameObject2.SetlocalPosition(gameObject.transform.localPosition);
-			gameObject2.SetlocalOneScale();
-			gameObject2.SetActive(true);
+			GameObject copy = UnityEngine.Object.Instantiate(bubble) as GameObject;
+			copy.SetParent(this.m_BubbleParent);
+			copy.SetlocalPosition(bubble.transform.localPosition);
+			copy.SetlocalOneScale();
+			copy.SetActive(true);
 		}
 	}
 
