@@ -272,13 +272,13 @@ public class MapController : MonoBehaviour
     {
         for (int i = 0; i < MapController.m_MaxMapRow; i++)
         {
-            m_MapGrid[((i + 1) * MapController.m_MaxMapColumn) - 1].m_ObjectType = -1005;
-            m_MapGrid[((i + 1) * MapController.m_MaxMapColumn) - 1].m_TileType = -1100;
+            m_MapGrid[((i + 1) * MapController.m_MaxMapColumn) - 1].m_ObjectType = MAP_ID.NOT_GRID;
+            m_MapGrid[((i + 1) * MapController.m_MaxMapColumn) - 1].m_TileType = MAP_ID.NOT_TILE_GRID;
         }
         for (int i = 0; i < MapController.m_MaxMapColumn; i++)
         {
-            m_MapGrid[((30-1)-i) + MapController.m_MaxMapColumn * (57-1)].m_ObjectType = -1005;
-            m_MapGrid[((30-1)-i) + MapController.m_MaxMapColumn * (57-1)].m_TileType = -1100;
+            m_MapGrid[((30-1)-i) + MapController.m_MaxMapColumn * (57-1)].m_ObjectType = MAP_ID.NOT_GRID;
+            m_MapGrid[((30-1)-i) + MapController.m_MaxMapColumn * (57-1)].m_TileType = MAP_ID.NOT_TILE_GRID;
 
         }
     }
@@ -300,50 +300,50 @@ public class MapController : MonoBehaviour
             for (int x = 0; x < m_MaxMapColumn; x++) {
                 int mapID = GetMapId(y, x);
                 if (x == CATWALK_LEFT || x == CATWALK_RIGHT) {
-                    m_MapGrid[mapID].m_ObjectType = -1002;
-                    m_MapGrid[mapID].m_TileType = -1100;
+                    m_MapGrid[mapID].m_ObjectType = MAP_ID.CATWALK;
+                    m_MapGrid[mapID].m_TileType = MAP_ID.NOT_TILE_GRID;
                 }
                 if (x > EXTEND_BORDER_LEFT && x < EXTEND_BORDER_RIGHT) {
                     m_MapGrid[mapID].m_IsExtended = true;
                 } else {
-                    m_MapGrid[mapID].m_ObjectType = -1000;
-                    m_MapGrid[mapID].m_TileType = -1100;
+                    m_MapGrid[mapID].m_ObjectType = MAP_ID.UNDEVELOPED;
+                    m_MapGrid[mapID].m_TileType = MAP_ID.NOT_TILE_GRID;
                 }
             }
         }
         //川と海の境界内を作る
         for (int y = HEIGHT_TO_RIVER; y < m_MaxMapRow; y++) {
             for (int x = 0; x < m_MaxMapColumn; x++) {
-                m_MapGrid[GetMapId(y, x)].m_ObjectType = -1000;
-                m_MapGrid[GetMapId(y, x)].m_TileType = -1100;
+                m_MapGrid[GetMapId(y, x)].m_ObjectType = MAP_ID.UNDEVELOPED;
+                m_MapGrid[GetMapId(y, x)].m_TileType = MAP_ID.NOT_TILE_GRID;
             }
         }
 
         //ロープ
-        m_MapGrid[130].m_ObjectType = -1001;
-        m_MapGrid[131].m_ObjectType = -1001;
-        m_MapGrid[132].m_ObjectType = -1001;
-        m_MapGrid[133].m_ObjectType = -1001;
-        m_MapGrid[160].m_ObjectType = -1001;
-        m_MapGrid[161].m_ObjectType = -1001;
-        m_MapGrid[162].m_ObjectType = -1001;
-        m_MapGrid[163].m_ObjectType = -1001;
-        m_MapGrid[190].m_ObjectType = -1001;
-        m_MapGrid[191].m_ObjectType = -1001;
-        m_MapGrid[192].m_ObjectType = -1001;
-        m_MapGrid[193].m_ObjectType = -1001;
-        m_MapGrid[130].m_TileType = -1100;
-        m_MapGrid[131].m_TileType = -1100;
-        m_MapGrid[132].m_TileType = -1100;
-        m_MapGrid[133].m_TileType = -1100;
-        m_MapGrid[160].m_TileType = -1100;
-        m_MapGrid[161].m_TileType = -1100;
-        m_MapGrid[162].m_TileType = -1100;
-        m_MapGrid[163].m_TileType = -1100;
-        m_MapGrid[190].m_TileType = -1100;
-        m_MapGrid[191].m_TileType = -1100;
-        m_MapGrid[192].m_TileType = -1100;
-        m_MapGrid[193].m_TileType = -1100;
+        m_MapGrid[130].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[131].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[132].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[133].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[160].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[161].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[162].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[163].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[190].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[191].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[192].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[193].m_ObjectType = MAP_ID.CATHOUSE;
+        m_MapGrid[130].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[131].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[132].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[133].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[160].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[161].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[162].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[163].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[190].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[191].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[192].m_TileType = MAP_ID.NOT_TILE_GRID;
+        m_MapGrid[193].m_TileType = MAP_ID.NOT_TILE_GRID;
 
         //四辺に何も設置できない壁を作る
         SetNotGrid();
@@ -358,7 +358,7 @@ public class MapController : MonoBehaviour
         int objectType = m_MapGrid[mapId].m_ObjectType;
         m_MapGrid[mapId].m_IsExtended = true;
 
-        if (objectType == -1000) {
+        if (objectType == MAP_ID.UNDEVELOPED) {
             m_MapGrid[mapId].m_ObjectType = -1;
             m_MapGrid[mapId].m_TileType = -1;
         } else if (objectType == (int)ItemList.ROCK) { // 岩
@@ -411,7 +411,7 @@ public class MapController : MonoBehaviour
             }
 
             if (m_MapGrid[mapId].m_TileType == -1) {
-                m_MapGrid[mapId].m_TileType = -1100;
+                m_MapGrid[mapId].m_TileType = MAP_ID.NOT_TILE_GRID;
             }
         }
     }
@@ -478,30 +478,30 @@ public class MapController : MonoBehaviour
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
-        m_MapGrid[374].m_ObjectType = -1003;
-        m_MapGrid[374].m_TileType = -1100;
+        m_MapGrid[374].m_ObjectType = MAP_ID.BRIDGE;
+        m_MapGrid[374].m_TileType = MAP_ID.NOT_TILE_GRID;
         m_MapGrid[374].m_ObjectId = 0;
         m_MapGrid[374].m_IsExtended = true;
-        m_MapGrid[375].m_ObjectType = -1003;
-        m_MapGrid[375].m_TileType = -1100;
+        m_MapGrid[375].m_ObjectType = MAP_ID.BRIDGE;
+        m_MapGrid[375].m_TileType = MAP_ID.NOT_TILE_GRID;
         m_MapGrid[375].m_ObjectId = 1;
         m_MapGrid[375].m_IsExtended = true;
 
-        m_MapGrid[404].m_ObjectType = -1003;
-        m_MapGrid[404].m_TileType = -1100;
+        m_MapGrid[404].m_ObjectType = MAP_ID.BRIDGE;
+        m_MapGrid[404].m_TileType = MAP_ID.NOT_TILE_GRID;
         m_MapGrid[404].m_ObjectId = 0;
         m_MapGrid[404].m_IsExtended = true;
-        m_MapGrid[405].m_ObjectType = -1003;
-        m_MapGrid[405].m_TileType = -1100;
+        m_MapGrid[405].m_ObjectType = MAP_ID.BRIDGE;
+        m_MapGrid[405].m_TileType = MAP_ID.NOT_TILE_GRID;
         m_MapGrid[405].m_ObjectId = 1;
         m_MapGrid[405].m_IsExtended = true;
 
-        m_MapGrid[434].m_ObjectType = -1003;
-        m_MapGrid[434].m_TileType = -1100;
+        m_MapGrid[434].m_ObjectType = MAP_ID.BRIDGE;
+        m_MapGrid[434].m_TileType = MAP_ID.NOT_TILE_GRID;
         m_MapGrid[434].m_ObjectId = 0;
         m_MapGrid[434].m_IsExtended = true;
-        m_MapGrid[435].m_ObjectType = -1003;
-        m_MapGrid[435].m_TileType = -1100;
+        m_MapGrid[435].m_ObjectType = MAP_ID.BRIDGE;
+        m_MapGrid[435].m_TileType = MAP_ID.NOT_TILE_GRID;
         m_MapGrid[435].m_ObjectId = 1;
         m_MapGrid[435].m_IsExtended = true;
 
@@ -510,8 +510,8 @@ public class MapController : MonoBehaviour
             for (int x = CATWALK_LEFT; x < CATWALK_RIGHT+1; x++) {
                 int mapID = GetMapId(y, x);
                 if (mapID != ROCKSTAR_POSITION) {
-                    m_MapGrid[mapID].m_ObjectType = -1002;
-                    m_MapGrid[mapID].m_TileType = -1100;
+                    m_MapGrid[mapID].m_ObjectType = MAP_ID.CATWALK;
+                    m_MapGrid[mapID].m_TileType = MAP_ID.NOT_TILE_GRID;
                 }
             }
         }
@@ -524,8 +524,8 @@ public class MapController : MonoBehaviour
         for (int y = HEIGHT_TO_PRECIPICE; y < m_MaxMapRow - 1; y++) {
             for (int x = 0; x < m_MaxMapColumn; x++) {
                 int mapID = GetMapId(y, x);
-                m_MapGrid[mapID].m_ObjectType = -1000;
-                m_MapGrid[mapID].m_TileType = -1100;
+                m_MapGrid[mapID].m_ObjectType = MAP_ID.UNDEVELOPED;
+                m_MapGrid[mapID].m_TileType = MAP_ID.NOT_TILE_GRID;
                 m_MapGrid[mapID].m_IsExtended = false;
             }
         }
@@ -586,7 +586,7 @@ public class MapController : MonoBehaviour
         if (g.transform.name == "GODDESSSTATUES") {
             MapGridController grid = m_MapGrid[GameController.GODDESSSTATUES_MAP_ID];
             grid.m_ObjectType = (int)ItemList.GODDESSSTATUES;
-            grid.m_TileType = -1100;
+            grid.m_TileType = MAP_ID.NOT_TILE_GRID;
             grid.m_IsExtended = false;
         }
     }
@@ -597,7 +597,7 @@ public class MapController : MonoBehaviour
     public static void SetSlope() {
         int mapId = GetMapId(30, 15);
         m_MapGrid[mapId].m_ObjectType = (int)ItemList.SLOPE;
-        m_MapGrid[mapId].m_TileType = -1100;
+        m_MapGrid[mapId].m_TileType = MAP_ID.NOT_TILE_GRID;
         m_MapGrid[mapId].m_IsExtended = false;
     }
 
@@ -614,8 +614,8 @@ public class MapController : MonoBehaviour
 
         int mapId = GetMapId(30, 15);
         m_MapGrid[mapId].m_ObjectType = (int)ItemList.SLOPE;
-        if (m_MapGrid[mapId].m_TileType == -1100) {
-            m_MapGrid[mapId].m_TileType = -1100;
+        if (m_MapGrid[mapId].m_TileType == MAP_ID.NOT_TILE_GRID) {
+            m_MapGrid[mapId].m_TileType = MAP_ID.NOT_TILE_GRID;
         }
         m_MapGrid[mapId].m_IsExtended = true;
         sInstance.OpenAreaCheck(mapId);
@@ -864,14 +864,14 @@ public class MapController : MonoBehaviour
                     }
                     if (grid[index].m_TileType == -1) {
                         if (MAP_ID.IsSystemGrid(grid[index].m_ObjectType)) {
-                            grid[index].m_TileType = -1100;
+                            grid[index].m_TileType = MAP_ID.NOT_TILE_GRID;
                         }
                     }
 
                 } else { 
                     grid[index].m_TileType = -1;
                     if (MAP_ID.IsSystemGrid(grid[index].m_ObjectType)) {
-                        grid[index].m_TileType = -1100;
+                        grid[index].m_TileType = MAP_ID.NOT_TILE_GRID;
                     }
                 }
                 if (isRock || isTree) {
@@ -901,7 +901,7 @@ public class MapController : MonoBehaviour
                 case "APIARY":
                 case "COWPASTURE":
                 case "PIGPEN":
-                    grid[gridId].m_TileType = -1100;
+                    grid[gridId].m_TileType = MAP_ID.NOT_TILE_GRID;
                     break;
                 default:
 
@@ -914,7 +914,7 @@ public class MapController : MonoBehaviour
                     case "TREE1":
                     case "TREE2":
                     case "TREE3":
-                        grid[gridId].m_TileType = -1100;
+                        grid[gridId].m_TileType = MAP_ID.NOT_TILE_GRID;
                         break;
                     default:
 
@@ -934,7 +934,7 @@ public class MapController : MonoBehaviour
                     case "COWPASTURE":
                     case "PIGPEN":
                     case "FLOWERBED":
-                        grid[index].m_TileType = -1100;
+                        grid[index].m_TileType = MAP_ID.NOT_TILE_GRID;
                         break;
                     default:
 
@@ -1073,16 +1073,16 @@ public class MapController : MonoBehaviour
             int ta = a.m_ObjectType;
             int tb = b.m_ObjectType;
 
-            if (ta == -1003 && tb == -1003) {
+            if (ta == MAP_ID.BRIDGE && tb == MAP_ID.BRIDGE) {
                 jump = false;
                 highcost = false;
                 return a.m_ObjectId != b.m_ObjectId;
 
-            } else if (ta == -1003 && tb == -1002 || tb == -1003 && ta == -1002) {
+            } else if (ta == MAP_ID.BRIDGE && tb == MAP_ID.CATWALK || tb == MAP_ID.BRIDGE && ta == MAP_ID.CATWALK) {
                 jump = false;
                 highcost = false;
                 return true;
-            } else if (ta == -1003 && tb == -1000 || ta == -1000 && tb == -1003) { //柵と海の境界
+            } else if (ta == MAP_ID.BRIDGE && tb == MAP_ID.UNDEVELOPED || ta == MAP_ID.UNDEVELOPED && tb == MAP_ID.BRIDGE) { //柵と海の境界
                 jump = false;
                 highcost = false;
                 return false;
@@ -1113,7 +1113,7 @@ public class MapController : MonoBehaviour
             var target = a != null ? a : b;
             jump = false;
             highcost = false;
-            if (target.m_ObjectType == -1000 || target.m_IsExtended == false) {
+            if (target.m_ObjectType == MAP_ID.UNDEVELOPED || target.m_IsExtended == false) {
                 return false;
             }
         }
@@ -1392,7 +1392,7 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static bool IsNecessaryExtension()
     {
-        return (m_MapGrid[870].m_ObjectType == -1005 && m_MapGrid[899].m_ObjectType == -1005);
+        return (m_MapGrid[870].m_ObjectType == MAP_ID.NOT_GRID && m_MapGrid[899].m_ObjectType == MAP_ID.NOT_GRID);
     }
     /// <summary>
     /// 引数に指定したアイテムがmapControlerに配置済みか

@@ -2610,7 +2610,7 @@ public class CharacterStateBase
 
             MapGridController grid = MapController.m_MapGrid[id];
             {
-                if (grid.m_ObjectType == -1002 || grid.m_ObjectType == -1003) {
+                if (grid.m_ObjectType == MAP_ID.CATWALK || grid.m_ObjectType == MAP_ID.BRIDGE) {
                     return false;
                 }
                 if (!MapController.IsThroughObject(grid)) { return false;}

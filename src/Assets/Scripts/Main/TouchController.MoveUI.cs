@@ -674,14 +674,14 @@ public partial class TouchController : MonoBehaviour {
 			float nearLength = float.MaxValue;
 			for (int i = 0; i < MapController.m_MapGrid.Length; i++) {
 				int id = -1;
-				if(MapController.GetGrid(MapController.GetCoordinateByMapId(i)).m_ObjectType == -1005){
+				if(MapController.GetGrid(MapController.GetCoordinateByMapId(i)).m_ObjectType == MAP_ID.NOT_GRID){
 					continue;
 				}
 				if(GetMovingObject() != null){
 					ObjectManager objM  = GetMovingObject().GetComponent<ObjectManager>();
 					int edgeLength = objM.EdgeLength() - 1;
 					Vector2Int moveObjBottomCoord = MapController.GetCoordinateByMapId(i) + new Vector2Int(-edgeLength,edgeLength);
-					if(!MapController.Inside(moveObjBottomCoord) || MapController.GetGrid(moveObjBottomCoord).m_ObjectType == -1005){
+					if(!MapController.Inside(moveObjBottomCoord) || MapController.GetGrid(moveObjBottomCoord).m_ObjectType == MAP_ID.NOT_GRID){
 						continue;
 					}
 					id = MapController.GetMapId(MapController.GetCoordinateByMapId(i));

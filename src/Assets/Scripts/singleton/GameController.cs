@@ -1219,7 +1219,7 @@ public class GameController : MonoBehaviour
         {
             if (index == 764 && MapController.m_MapGrid[index].m_TileType == -1)
             {
-                MapController.m_MapGrid[index].m_TileType = -1100;
+                MapController.m_MapGrid[index].m_TileType = MAP_ID.NOT_TILE_GRID;
             }
 
             if (MapController.sInstance.m_BrokenStaircase.HasOpenedStaircase())
@@ -1231,7 +1231,7 @@ public class GameController : MonoBehaviour
                     case 1035:
                     case 1004:
                     case 1064:
-                        if (MapController.m_MapGrid[index].m_TileType == -1100)
+                        if (MapController.m_MapGrid[index].m_TileType == MAP_ID.NOT_TILE_GRID)
                         {
                             MapController.m_MapGrid[index].m_TileType = -1;
                         }
@@ -1249,7 +1249,7 @@ public class GameController : MonoBehaviour
                     case 1064:
                         if (MapController.m_MapGrid[index].m_TileType == -1)
                         {
-                            MapController.m_MapGrid[index].m_TileType = -1100;
+                            MapController.m_MapGrid[index].m_TileType = MAP_ID.NOT_TILE_GRID;
                         }
                         break;
                 }
@@ -1257,16 +1257,16 @@ public class GameController : MonoBehaviour
 
             if (MapController.m_MapGrid[index].m_TileType == -1)
             {
-                if (MapController.m_MapGrid[index].m_ObjectType == -1000 ||
-                        MapController.m_MapGrid[index].m_ObjectType == -1001 ||
-                        MapController.m_MapGrid[index].m_ObjectType == -1002 ||
-                        MapController.m_MapGrid[index].m_ObjectType == -1003 ||
-                        MapController.m_MapGrid[index].m_ObjectType == -1004 ||
-                        MapController.m_MapGrid[index].m_ObjectType == -1005 ||
+                if (MapController.m_MapGrid[index].m_ObjectType == MAP_ID.UNDEVELOPED ||
+                        MapController.m_MapGrid[index].m_ObjectType == MAP_ID.CATHOUSE ||
+                        MapController.m_MapGrid[index].m_ObjectType == MAP_ID.CATWALK ||
+                        MapController.m_MapGrid[index].m_ObjectType == MAP_ID.BRIDGE ||
+                        MapController.m_MapGrid[index].m_ObjectType == MAP_ID.RESERVE_REMOVED ||
+                        MapController.m_MapGrid[index].m_ObjectType == MAP_ID.NOT_GRID ||
                         MapController.m_MapGrid[index].m_ObjectType == (int)ItemList.SLOPE)
                 {
                     tileTypes.Add(-1100);
-                    MapController.m_MapGrid[index].m_TileType = -1100;
+                    MapController.m_MapGrid[index].m_TileType = MAP_ID.NOT_TILE_GRID;
                     continue;   //InitialTileの型を検索後無視
                 }
             }
@@ -1274,13 +1274,13 @@ public class GameController : MonoBehaviour
             tileTypes.Add(MapController.m_MapGrid[index].m_TileType);
 
             if (!dPartList.Contains(Math.Abs(MapController.m_MapGrid[index].m_ObjectType)) &&
-                MapController.m_MapGrid[index].m_TileType == -1100 &&
-                MapController.m_MapGrid[index].m_ObjectType != -1000 &&
-                MapController.m_MapGrid[index].m_ObjectType != -1001 &&
-                MapController.m_MapGrid[index].m_ObjectType != -1002 &&
-                MapController.m_MapGrid[index].m_ObjectType != -1003 &&
-                MapController.m_MapGrid[index].m_ObjectType != -1004 &&
-                MapController.m_MapGrid[index].m_ObjectType != -1005 &&
+                MapController.m_MapGrid[index].m_TileType == MAP_ID.NOT_TILE_GRID &&
+                MapController.m_MapGrid[index].m_ObjectType != MAP_ID.UNDEVELOPED &&
+                MapController.m_MapGrid[index].m_ObjectType != MAP_ID.CATHOUSE &&
+                MapController.m_MapGrid[index].m_ObjectType != MAP_ID.CATWALK &&
+                MapController.m_MapGrid[index].m_ObjectType != MAP_ID.BRIDGE &&
+                MapController.m_MapGrid[index].m_ObjectType != MAP_ID.RESERVE_REMOVED &&
+                MapController.m_MapGrid[index].m_ObjectType != MAP_ID.NOT_GRID &&
                 index != 764 &&
                 index != 1004 &&
                 index != 1033 &&
@@ -1317,7 +1317,7 @@ public class GameController : MonoBehaviour
         for (int index = 0; index < firstObjectTypes.Count; index++)
         {
             int itemId = firstObjectTypes[index];
-            if (0 <= itemId && itemId < m_ItemList.Param.Length && itemId != -1002)
+            if (0 <= itemId && itemId < m_ItemList.Param.Length && itemId != MAP_ID.CATWALK)
             {
 
                 if (expectItemTypes.ContainsKey((ItemList)itemId))
@@ -1372,7 +1372,7 @@ public class GameController : MonoBehaviour
         for (int index = 0; index < tileTypes.Count; index++)
         {
             int itemId = tileTypes[index];
-            if (0 <= itemId && itemId < m_ItemList.Param.Length && itemId != -1002)
+            if (0 <= itemId && itemId < m_ItemList.Param.Length && itemId != MAP_ID.CATWALK)
             {
                 string itemName = m_ItemList.Param[itemId].ObjectName.ToString();
                 GameObject itemPrefab = GetItemPrefab(itemName);

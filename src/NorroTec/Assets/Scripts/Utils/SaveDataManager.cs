@@ -251,7 +251,7 @@ public class SaveDataManager
             bool extended = m_MapGrid.m_IsExtended;
 
             if (type == -1
-                || type == -1004)
+                || type == MAP_ID.RESERVE_REMOVED)
             {
                 continue;
             }
