@@ -83,10 +83,10 @@ public class RockTreeGenerator : MonoBehaviour {
 	private void CalculateMapIdToPos( int mapId, out int height, out int width )
 	{
 		int adjustId = mapId - m_StartIndex;
-		int mod = adjustId % 30;
-		int hoge = adjustId / 30;
-		width = mod * m_XWeight + hoge * m_XWeight + m_StartX;
-		height = mod * m_YWeight * -1 + hoge * m_YWeight + m_StartY;
+		int column = adjustId % 30;
+		int row = adjustId / 30;
+		width = column * m_XWeight + row * m_XWeight + m_StartX;
+		height = column * m_YWeight * -1 + row * m_YWeight + m_StartY;
 	}
 
 	private void Test()
