@@ -140,14 +140,14 @@ public class CharacterState_Decoparts_BalancoDouble : CharacterState_DecopartsBa
 		// ここから相乗りＯＫ
 
 		float angle             = (float)-0.001;
-		float maxAngularSpeed   = (float)m_Decoparts.maxAngularSpeed   * Random.Range((float)1.00, (float)1.15);
-		float angularSpeed      = (float)m_Decoparts.startAngularSpeed * Random.Range((float)0.80, (float)1.50);
-		float angularForce      = (float)m_Decoparts.angularForce      * Random.Range((float)1.00, (float)1.10);
-		float acceleForceMultipier = (float)m_Decoparts.acceleForceMultipier * Random.Range((float)1.00, (float)1.20);
-		float deceleForceMultipier = (float)m_Decoparts.deceleForceMultipier;
+		float maxAngularSpeed   = m_Decoparts.maxAngularSpeed   * Random.Range((float)1.00, (float)1.15);
+		float angularSpeed      = m_Decoparts.startAngularSpeed * Random.Range((float)0.80, (float)1.50);
+		float angularForce      = m_Decoparts.angularForce      * Random.Range((float)1.00, (float)1.10);
+		float acceleForceMultipier = m_Decoparts.acceleForceMultipier * Random.Range((float)1.00, (float)1.20);
+		float deceleForceMultipier = m_Decoparts.deceleForceMultipier;
 
-		float exitAngle = (float)m_Decoparts.exitAngular;
-		float exitAngularSpeed = (float)m_Decoparts.exitAngularSpeed;
+		float exitAngle = m_Decoparts.exitAngular;
+		float exitAngularSpeed = m_Decoparts.exitAngularSpeed;
 
 		Mode mode = CharacterState_Decoparts_BalancoDouble.Mode.Accelerate;
 
