@@ -215,7 +215,7 @@ public class ShopAkindo : ShopIconHelper {
 			{
 				maxReduction = m_IconTexture.width;
 			}
-			scale = (float)180 / maxReduction;
+			scale = 180 / maxReduction;
 			m_IconTexture.scale = new Vector2(scale,scale);
 			
 			switch(item)
@@ -380,7 +380,7 @@ public class ShopAkindo : ShopIconHelper {
 			{
 				maxReduction = m_IconTexture.width;
 			}
-				scale = (float)180 / maxReduction;
+				scale = 180 / maxReduction;
 			m_IconTexture.scale = new Vector2(scale,scale);
 
 			ItemIconOptionCheck(m_ItemOptions, m_IconTexture, item, this);
