@@ -189,7 +189,7 @@ public class FishDictionaryDetailDialog : DialogBase
 		FishingModel.FishRecord fishRecord = FishingController.GetFishRecord(fish);
 		this.m_NumberText.SetText("<size='28'>" + GameString.GetString("FISHNUMBER", false, true) + " </size>" + string.Format("{0:D3}", fishParam.Id));
 		string text = GameString.GetString((fishRecord == null) ? "SECRETTEXT1" : fishParam.Name.ToString(), false, true);
-		this.m_NameText.GetComponent<TextMesh>().characterSize = (float)((text.Length <= 10) ? 10 : 8);
+		this.m_NameText.GetComponent<TextMesh>().characterSize = (text.Length <= 10) ? 10 : 8;
 		this.m_NameText.SetText(text);
 		this.SetStarView(fishParam);
 		this.m_TipsText.SetText(GameString.GetString((fishRecord != null) ? (fishParam.Name.ToString() + "_TIPS") : "SECRETTEXT2", false, true));
