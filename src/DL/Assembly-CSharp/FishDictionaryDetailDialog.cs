@@ -228,10 +228,10 @@ public class FishDictionaryDetailDialog : DialogBase
 			this.m_FishShadowSprite.transform.localScale = Vector3.one * fishParam.DictionarySizeRate;
 			this.m_FishObject.gameObject.SetActive(fishRecord != null);
 			this.m_FishShadowSprite.gameObject.SetActive(fishRecord == null);
-			iTween component = this.m_FishObject.GetComponent<iTween>();
-			if (component != null)
+			iTween tween = this.m_FishObject.GetComponent<iTween>();
+			if (tween != null)
 			{
-				UnityEngine.Object.Destroy(component);
+				UnityEngine.Object.Destroy(tween);
 			}
 		}
 		this.m_Achieve1Text.SetText((fishRecord != null) ? FishingAchievement.GetAchievementText(fish, 1) : GameString.GetString("SECRETTEXT3", false, true));
@@ -333,9 +333,9 @@ public class FishDictionaryDetailDialog : DialogBase
 		foreach (Transform transform in this.m_Stars)
 		{
 			int starIndex = int.Parse(transform.name.Replace("star_", string.Empty));
-			exSprite component = transform.GetComponent<exSprite>();
-			component.SetSprite(component.atlas, component.atlas.GetIndexByName(name), false);
-			component.color = ((starIndex >= litStars) ? new Color(0.26f, 0.26f, 0.26f, 1f) : Color.white);
+			exSprite star = transform.GetComponent<exSprite>();
+			star.SetSprite(star.atlas, star.atlas.GetIndexByName(name), false);
+			star.color = ((starIndex >= litStars) ? new Color(0.26f, 0.26f, 0.26f, 1f) : Color.white);
 		}
 	}
 
