@@ -31,8 +31,8 @@ public class FishJump : MonoBehaviour
 		Vector3 position = base.transform.position;
 		for (int i = 0; i < this.rippleCount; i++)
 		{
-			Vector3 vector = UnityEngine.Random.insideUnitCircle * this.rippleRadius;
-			TouchController.CreateRipple(position + vector, false);
+			Vector3 offset = UnityEngine.Random.insideUnitCircle * this.rippleRadius;
+			TouchController.CreateRipple(position + offset, false);
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.FishSplashUp, -1);
 		}
 	}
