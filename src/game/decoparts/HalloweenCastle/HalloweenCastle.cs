@@ -188,7 +188,7 @@ public class HalloweenCastle : DecopartsManager
 
         int i = UnityEngine.Random.Range( 0, gimikObject.Length );
         Animation anim = gimikObject[i].animation;
-        if( anim != null && ! anim.isPlaying )  // @fix #17061
+        if( anim != null && ! anim.isPlaying )
         {
             anim.Play( defaultAnime[i].name );
         }

@@ -423,7 +423,6 @@ public class CharacterState_Decoparts_HalloweenCoffin : CharacterState_Decoparts
 
 		animeManager.PlayLoop(CharaAnime.Wait, false);
 
-		// GF#10387
 		{
 			var waitLimit = 1.0f;
 			var waitNow = 0.0f;

@@ -63,7 +63,7 @@ public class YesBackDialog: DialogBase {
 	/// </summary>
 	protected override void Open()
 	{
-		//#7593 サウンド修正 : ダイアログのオープンはコントローラー側で行う
+		// ダイアログのオープンはコントローラー側で行う
 
 	}
 

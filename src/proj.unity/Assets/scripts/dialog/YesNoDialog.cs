@@ -57,7 +57,7 @@ public class YesNoDialog : DialogBase
 	/// </summary>
 	protected override void Open()
 	{
-		//#7593 サウンド修正 : ダイアログのオープンはコントローラー側で行う
+		// ダイアログのオープンはコントローラー側で行う
 
 	}
 
