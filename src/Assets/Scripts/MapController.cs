@@ -277,8 +277,8 @@ public class MapController : MonoBehaviour
         }
         for (int i = 0; i < MapController.m_MaxMapColumn; i++)
         {
-            m_MapGrid[((30-1)-i) + MapController.m_MaxMapColumn * (57-1)].m_ObjectType = MAP_ID.NOT_GRID;
-            m_MapGrid[((30-1)-i) + MapController.m_MaxMapColumn * (57-1)].m_TileType = MAP_ID.NOT_TILE_GRID;
+            m_MapGrid[((MapController.m_MaxMapColumn-1)-i) + MapController.m_MaxMapColumn * (MapController.m_MaxMapRow-1)].m_ObjectType = MAP_ID.NOT_GRID;
+            m_MapGrid[((MapController.m_MaxMapColumn-1)-i) + MapController.m_MaxMapColumn * (MapController.m_MaxMapRow-1)].m_TileType = MAP_ID.NOT_TILE_GRID;
 
         }
     }
@@ -422,9 +422,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea0(int phase)
     {
-        int num = 9 - phase*2;
+        int num = EXTEND_BORDER_LEFT - phase*2;
         for (int y = 0; y < HEIGHT_TO_RIVER; y++) {
-            for (int x = 9; num < x; x--) {
+            for (int x = EXTEND_BORDER_LEFT; num < x; x--) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -435,9 +435,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea1(int phase)
     {
-        int num = 21 + phase * 2;
+        int num = EXTEND_BORDER_RIGHT + phase * 2;
         for (int y = 0; y < HEIGHT_TO_RIVER; y++) {
-            for (int x = 21; x < num; x++) {
+            for (int x = EXTEND_BORDER_RIGHT; x < num; x++) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -448,9 +448,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea2(int phase)
     {
-        int num = 9 - phase*2;
-        for (int y = 15; y < HEIGHT_TO_PRECIPICE; y++) {
-            for (int x = 9; num < x; x--) {
+        int num = EXTEND_BORDER_LEFT - phase*2;
+        for (int y = HEIGHT_TO_OTHER_SIDE; y < HEIGHT_TO_PRECIPICE; y++) {
+            for (int x = EXTEND_BORDER_LEFT; num < x; x--) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -461,9 +461,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea3(int phase)
     {
-        int num = 21 + phase * 2;
-        for (int y = 15; y < HEIGHT_TO_PRECIPICE; y++) {
-            for (int x = 21; x < num; x++) {
+        int num = EXTEND_BORDER_RIGHT + phase * 2;
+        for (int y = HEIGHT_TO_OTHER_SIDE; y < HEIGHT_TO_PRECIPICE; y++) {
+            for (int x = EXTEND_BORDER_RIGHT; x < num; x++) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -473,7 +473,7 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea4()
     {
-        for (int y = 15; y < HEIGHT_TO_PRECIPICE; y++) {
+        for (int y = HEIGHT_TO_OTHER_SIDE; y < HEIGHT_TO_PRECIPICE; y++) {
             for (int x = 10; x < EXTEND_BORDER_RIGHT; x++) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
@@ -626,9 +626,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea9(int phase)
     {
-        int num = 9 - phase * 2;
+        int num = EXTEND_BORDER_LEFT - phase * 2;
         for (int y = HEIGHT_ON_PRECIPICE; y < m_MaxMapRow - 1; y++) {
-            for (int x = 9; num < x; x--) {
+            for (int x = EXTEND_BORDER_LEFT; num < x; x--) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -639,9 +639,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea10(int phase)
     {
-        int num = 21 + phase * 2;
+        int num = EXTEND_BORDER_RIGHT + phase * 2;
         for (int y = HEIGHT_ON_PRECIPICE; y < m_MaxMapRow - 1; y++) {
-            for (int x = 21; x < num; x++) {
+            for (int x = EXTEND_BORDER_RIGHT; x < num; x++) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
