@@ -422,9 +422,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea0(int phase)
     {
-        int num = EXTEND_BORDER_LEFT - phase*2;
+        int limitX = EXTEND_BORDER_LEFT - phase*2;
         for (int y = 0; y < HEIGHT_TO_RIVER; y++) {
-            for (int x = EXTEND_BORDER_LEFT; num < x; x--) {
+            for (int x = EXTEND_BORDER_LEFT; limitX < x; x--) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -435,9 +435,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea1(int phase)
     {
-        int num = EXTEND_BORDER_RIGHT + phase * 2;
+        int limitX = EXTEND_BORDER_RIGHT + phase * 2;
         for (int y = 0; y < HEIGHT_TO_RIVER; y++) {
-            for (int x = EXTEND_BORDER_RIGHT; x < num; x++) {
+            for (int x = EXTEND_BORDER_RIGHT; x < limitX; x++) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -448,9 +448,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea2(int phase)
     {
-        int num = EXTEND_BORDER_LEFT - phase*2;
+        int limitX = EXTEND_BORDER_LEFT - phase*2;
         for (int y = HEIGHT_TO_OTHER_SIDE; y < HEIGHT_TO_PRECIPICE; y++) {
-            for (int x = EXTEND_BORDER_LEFT; num < x; x--) {
+            for (int x = EXTEND_BORDER_LEFT; limitX < x; x--) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -461,9 +461,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea3(int phase)
     {
-        int num = EXTEND_BORDER_RIGHT + phase * 2;
+        int limitX = EXTEND_BORDER_RIGHT + phase * 2;
         for (int y = HEIGHT_TO_OTHER_SIDE; y < HEIGHT_TO_PRECIPICE; y++) {
-            for (int x = EXTEND_BORDER_RIGHT; x < num; x++) {
+            for (int x = EXTEND_BORDER_RIGHT; x < limitX; x++) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -537,11 +537,11 @@ public class MapController : MonoBehaviour
         List<KeyValuePair<string, GameObject>> list = GameController.sInstance.GetItemPrefabList();
         foreach (KeyValuePair<string, GameObject> obj in list) {
             GameObject g = obj.Value;
-            int num = 0;
+            int objectType = 0;
             List<int> mapIdList = new List<int>();
             switch (g.transform.name) {
                 case "ROCK":
-                num = (int)ItemList.ROCK;
+                objectType = (int)ItemList.ROCK;
                 mapIdList.AddRange(new int[]{963, 969, 991, 994, 1025, 1088, 1116, 1171, 1179, 1266, 1299, 1353, 1380, 1384, 1387, 1471, 1503, 1506, 1530, 1534, 1562, 1599, 1625, 1651, 1658,
                 1009, 1032, 1124, 1187, 1190, 1211, 1271, 1309, 1362, 1395, 1399, 1451, 1458, 1513, 1575, 1632, 1637,
                 980, 986, 1014, 1048, 1102, 1135, 1138, 1164, 1227, 1281, 1314, 1348, 1376, 1402, 1434, 1438, 1496, 1522, 1527, 1554, 1585, 1588, 1641, 1644, 1677
@@ -549,30 +549,30 @@ public class MapController : MonoBehaviour
                 break;
 
                 case "TREE1":
-                num = (int)ItemList.TREE1;
+                objectType = (int)ItemList.TREE1;
                 mapIdList.AddRange(new int[]{984, 999, 1011, 1018, 1038, 1055, 1104, 1108, 1165, 1204, 1206, 
                     1389, 1391, 1397, 1436, 1459, 1462, 1528, 1551, 1569, 1572, 1610, 1634, 1636, 1650, 1661, 1671, 1676});
                 break;
 
                 case "TREE2":
-                num = (int)ItemList.TREE2;
+                objectType = (int)ItemList.TREE2;
                 mapIdList.AddRange(new int[]{961, 972, 993, 995, 1016, 1027, 1061, 1110, 1143, 1156, 1160, 1192, 1197, 1249, 1310, 
                     1378, 1382, 1385, 1404, 1424, 1507, 1524, 1535, 1548, 1556, 1617, 1652});
                 break;
 
                 case "TREE3":
-                num = (int)ItemList.TREE3;
+                objectType = (int)ItemList.TREE3;
                 mapIdList.AddRange(new int[]{1072, 1082, 1094, 1117, 1149, 1209, 1231, 1245, 1254, 1258, 1272, 1335, 1350, 1357, 1372, 1470, 1473, 1482, 1509, 1515, 1561, 1595, 1614, 1657});
                 break;
 
                 case "FLOWERPINK":
-                num = (int)ItemList.FLOWERPINK;
+                objectType = (int)ItemList.FLOWERPINK;
                 mapIdList.AddRange(new int[]{1004, 1033, 1035, 1064});
                 break;
             }
             for (int i = 0; i < mapIdList.Count; i++) {
                 MapGridController grid = m_MapGrid[mapIdList[i]];
-                grid.m_ObjectType = num;
+                grid.m_ObjectType = objectType;
                 grid.m_IsExtended = false;
             }
         }
@@ -626,9 +626,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea9(int phase)
     {
-        int num = EXTEND_BORDER_LEFT - phase * 2;
+        int limitX = EXTEND_BORDER_LEFT - phase * 2;
         for (int y = HEIGHT_ON_PRECIPICE; y < m_MaxMapRow - 1; y++) {
-            for (int x = EXTEND_BORDER_LEFT; num < x; x--) {
+            for (int x = EXTEND_BORDER_LEFT; limitX < x; x--) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
@@ -639,9 +639,9 @@ public class MapController : MonoBehaviour
     /// </summary>
     public static void OpenArea10(int phase)
     {
-        int num = EXTEND_BORDER_RIGHT + phase * 2;
+        int limitX = EXTEND_BORDER_RIGHT + phase * 2;
         for (int y = HEIGHT_ON_PRECIPICE; y < m_MaxMapRow - 1; y++) {
-            for (int x = EXTEND_BORDER_RIGHT; x < num; x++) {
+            for (int x = EXTEND_BORDER_RIGHT; x < limitX; x++) {
                 sInstance.OpenAreaCheck(GetMapId(y, x));
             }
         }
