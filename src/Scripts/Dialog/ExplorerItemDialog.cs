@@ -138,15 +138,15 @@ public class ExplorerItemDialog : DialogBase
 				m_ItemCount = 1;
 				if (m_ItemCount <= 1)
 				{
-					((UnityEngine.Component)m_ItemCountBgs[j]).gameObject.SetActive(false);
+					m_ItemCountBgs[j].gameObject.SetActive(false);
 				}
 				else
 				{
-					((UnityEngine.Component)m_ItemCountBgs[j]).gameObject.SetActive(true);
+					m_ItemCountBgs[j].gameObject.SetActive(true);
 					m_ItemCountFonts[j].SetText(m_ItemCount.ToString());
 					m_ItemCountBgs[j].width = 120 + (m_ItemCount.ToString().Length - 2) * 20;
 				}
-				((UnityEngine.Component)m_ItemSprites[j]).GetComponent<exSprite>().color = Color.white;
+				m_ItemSprites[j].GetComponent<exSprite>().color = Color.white;
 				Vector2? size = new Vector2(200f, 200f);
 				m_ItemSprites[j].SetSprite(item2, size);
 				m_Items.Remove(item2);
@@ -157,7 +157,7 @@ public class ExplorerItemDialog : DialogBase
 		m_ItemCount = ExplorerController.GetLotteryRubyCount();
 		m_SpecialPresentCountFont.SetText(m_ItemCount.ToString());
 		m_SpecialPresentCountBg.width = 120 + (m_ItemCount.ToString().Length - 2) * 20;
-		((UnityEngine.Component)m_SpecialPresentSprite).GetComponent<exSprite>().color = Color.white;
+		m_SpecialPresentSprite.GetComponent<exSprite>().color = Color.white;
 		Vector2? specialSize = new Vector2(220f, 220f);
 		m_SpecialPresentSprite.SetSprite(ItemList.RUBY, specialSize);
 		StartAnimation(base.transform);
