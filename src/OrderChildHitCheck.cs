@@ -87,7 +87,7 @@ public class OrderChildHitCheck : MonoBehaviour
         exSprite sImage = sprite.GetComponent<exSprite>();
         sprite.transform.parent = transform;
         SpriteUtility.SetItemSprite(sImage, m_Item);
-        ((exSpriteBase)sImage).scale = new Vector2(1, 1);
+        sImage.scale = new Vector2(1, 1);
         m_Dialog.m_UseItemObjList.Add(sprite);
     }
 
