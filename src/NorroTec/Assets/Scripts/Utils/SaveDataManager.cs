@@ -406,14 +406,14 @@ public class SaveDataManager
         }
         akindoshop.box_item_list3 = tmpBoxDict;
         akindoshop.unlocked_shop_item_list = new List<int>();
-        foreach (ItemList obj2 in PlayerController.GetUnlockedShopLineItemList())
+        foreach (ItemList unlockedItem in PlayerController.GetUnlockedShopLineItemList())
         {
-            akindoshop.unlocked_shop_item_list.Add((int)obj2);
+            akindoshop.unlocked_shop_item_list.Add((int)unlockedItem);
         }
         akindoshop.new_shop_item_list = new List<int>();
-        foreach (ItemList obj3 in PlayerController.GetNewShopItemList())
+        foreach (ItemList newItem in PlayerController.GetNewShopItemList())
         {
-            akindoshop.new_shop_item_list.Add((int)obj3);
+            akindoshop.new_shop_item_list.Add((int)newItem);
         }
 
         //FieldModel
