@@ -123,15 +123,15 @@ public class Spring : DecopartsManager
 			used |= checkBit;
 			RoutineParam routineParam = new RoutineParam();
 
-			bool flag0 = true;
-			bool flag1 = (i < sitPoints.Length && sitPoints[i] != Vector3.zero);
+			bool sit = true;
+			bool hasSitPoint = (i < sitPoints.Length && sitPoints[i] != Vector3.zero);
 			
-			if (flag1)
+			if (hasSitPoint)
 			{
-				flag0 = flag1;
+				sit = hasSitPoint;
 			}
 			
-			if (flag0)
+			if (sit)
 			{
 				routineParam.actionStartTiming = sitStartTimings[i];
 				routineParam.actionTime = sitTimes[i];
