@@ -1,5 +1,6 @@
 // The network part: a user created, its game backed up and restored through WebRequest/HTTPRequest2 against the
-// server stand-in (stubs/GameServer), server errors reaching the callers' error paths, SaveDataManager's save data.
+// server stand-in (stubs/GameServer), server errors reaching the callers' error paths, SaveDataManager's save data,
+// JSONSerializer's numbers.
 using System;
 using System.IO;
 using System.Linq;
@@ -117,5 +118,18 @@ public class NetworkTests : IDisposable
 		PlayerPrefs.SetString(SaveDataManager.BACKUP_SAVE_DATA_KEY, "{\"version\":1}");
 		SaveDataManager.SetDirty();
 		Assert.Equal("{\"version\":1}", SaveDataManager.GetSaveData());
+	}
+
+	public class Distance
+	{
+		public double meters;
+	}
+
+	[Fact]
+	public void JSONSerializerWritesAndReadsADoubleField()
+	{
+		Distance d = new Distance();
+		d.meters = 1234.5;
+		Assert.Equal(1234.5, Nyanko.JSONSerializer.Deserialize<Distance>(Nyanko.JSONSerializer.Serialize(d)).meters);
 	}
 }

@@ -29,6 +29,7 @@ public static class JSONSerializer
 	{
 		fixedSerializeType.Add(typeof(string), StringSerialize);
 		fixedSerializeType.Add(typeof(float), DefaultSerialize);
+		fixedSerializeType.Add(typeof(double), DefaultSerialize);
 		fixedSerializeType.Add(typeof(int), DefaultSerialize);
 		fixedSerializeType.Add(typeof(long), DefaultSerialize);
 		fixedSerializeType.Add(typeof(bool), ToLowerSerialize);
@@ -43,6 +44,7 @@ public static class JSONSerializer
 		
 		fixedDeserializeType.Add(typeof(string), StringDeserialize);
 		fixedDeserializeType.Add(typeof(float), SingleDeserialize);
+		fixedDeserializeType.Add(typeof(double), DoubleDeserialize);
 		fixedDeserializeType.Add(typeof(int), Int32Deserialize);
 		fixedDeserializeType.Add(typeof(long), Int64Deserialize);
 		fixedDeserializeType.Add(typeof(bool), BoolDeserialize);
@@ -411,6 +413,11 @@ public static class JSONSerializer
 	static object SingleDeserialize(Reader reader)
 	{
 		return Single.Parse(reader.ReadValue());
+	}
+	
+	static object DoubleDeserialize(Reader reader)
+	{
+		return Double.Parse(reader.ReadValue());
 	}
 	
 	static object Int32Deserialize(Reader reader)
