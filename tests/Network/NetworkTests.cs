@@ -1,6 +1,6 @@
 // The network part: a user created, its game backed up and restored through WebRequest/HTTPRequest2 against the
 // server stand-in (stubs/GameServer), server errors reaching the callers' error paths, SaveDataManager's save data,
-// JSONSerializer's numbers.
+// JSONSerializer's numbers and a missing asset bundle's error.
 using System;
 using System.IO;
 using System.Linq;
@@ -131,5 +131,15 @@ public class NetworkTests : IDisposable
 		Distance d = new Distance();
 		d.meters = 1234.5;
 		Assert.Equal(1234.5, Nyanko.JSONSerializer.Deserialize<Distance>(Nyanko.JSONSerializer.Serialize(d)).meters);
+	}
+
+	[Fact]
+	public void AMissingAssetBundleCompletesWithAnError()
+	{
+		ErrorCode? code = null;
+		LoadCommand command = new LoadCommand("NoSuchBundle", DynamicAtlas.ResourceLoader.PRIORITY.HIGH, 1);
+		HTTP.RequestAssetBundles2("http://localhost:8110/no/NoSuchBundle.android.unity3d", command, i => { }, p => { }, (list, error, c) => code = error, 10f);
+		RunUntil(() => code != null);
+		Assert.NotEqual(ErrorCode.NON_ERROR, code);
 	}
 }

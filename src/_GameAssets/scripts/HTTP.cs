@@ -198,7 +198,7 @@ public class HTTP : Singleton<HTTP> {
         // 一連のリクエストが終わったらまとめて通知
         if (completed != null)
         {
-            completed(succeededWWWs, ErrorCode.NON_ERROR, command);
+            completed(succeededWWWs, (succeededWWWs.Count > 0) ? ErrorCode.NON_ERROR : ErrorCode.ERR_UNKNOWN, command);
         }
     }
 
