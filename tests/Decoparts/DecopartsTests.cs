@@ -146,4 +146,32 @@ public class DecopartsTests : DecopartsIsland
 		Assert.True(RunUntil(() => first.State == CharacterState.Walk, 20));
 		Assert.False(bench.IsBusy());
 	}
+
+	// A ball toss game's counter while its referee counts down: the game stands in COUNTDOWN (BallTossGame.Update), and the counter
+	// shows the seconds left from 3.
+	[Fact]
+	public void BallTossCounterShowsTheCountdown()
+	{
+		GameObject referee = new GameObject("BallTossGameManager");
+		referee.SetActive(false);
+		Set(referee.AddComponent<BallTossGameManager>(), "m_Entered", new System.Collections.Generic.List<BallTossGame>());
+		referee.SetActive(true);
+		BallTossGameManager.I.m_State = BallTossGameManagerState.COUNTDOWN;
+		Set(BallTossGameManager.I, "m_StartCountDown", 2.5f);
+		GameObject game = new GameObject("BallTossGame");
+		game.SetActive(false);
+		BallTossGame part = game.AddComponent<BallTossGame>();
+		part.m_State = BallTossGameState.COUNTDOWN;
+		GameObject text = new GameObject("Counter");
+		text.SetActive(false);
+		text.AddComponent<TextMesh>();
+		text.AddComponent<Animation>();
+		BallTossGameBallCounter counter = text.AddComponent<BallTossGameBallCounter>();
+		Set(counter, "m_Decoparts", part);
+		Set(counter, "m_CounterMesh", text.GetComponent<TextMesh>());
+		Set(counter, "m_CounterHelper", text.AddComponent<TextMeshHelper>());
+		text.SetActive(true);
+		UnityEngine.Engine.RunFrames(1);
+		Assert.Equal("2", text.GetComponent<TextMesh>().text);
+	}
 }

@@ -14,7 +14,7 @@ public class BallTossGameBallCounter : MonoBehaviour {
 
 	private void Update() {
 		switch(m_Decoparts.m_State) {
-			case BallTossGameState.WAIT_READY:
+			case BallTossGameState.COUNTDOWN:
 				int cd = BallTossGameManager.I.GetCountDown();
 				if (cd == 1 || cd == 2 || cd == 3) {
 					if (m_CachedCounter != cd) {
