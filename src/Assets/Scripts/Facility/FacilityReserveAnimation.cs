@@ -9,7 +9,7 @@ public class FacilityReserveAnimation : MonoBehaviour {
     CLOSE,
   };
 
-  private UIState m_UIState;
+  private UIState m_UIState = UIState.NONE;
   private Vector3 m_ClosedPosition;
   private Vector3 m_OpenedPosition;
   private float m_DeltaTime;
