@@ -24,9 +24,9 @@ public class CharacterState_Decoparts_ChurchHouse : CharacterState_DecopartsBase
 		if( decoparts != null ) {
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler( Vector3.zero );
+			((ChurchHouse)decoparts).ResetDoor();
+			((ChurchHouse)decoparts).Finish();
 		}
-		((ChurchHouse)decoparts).ResetDoor();
-		((ChurchHouse)decoparts).Finish();
 		RunAsyncAndBlockedResume( base.OnDecopartsMoving() );
 
 		yield return null;
