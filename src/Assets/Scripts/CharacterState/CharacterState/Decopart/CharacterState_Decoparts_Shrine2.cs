@@ -26,10 +26,10 @@ public class CharacterState_Decoparts_Shrine2 : CharacterState_DecopartsBase
 		// 影を復帰
 		RestoreShadow();
 
-		m_Decoparts.Release( this, m_Param );
-
 		if ( m_Decoparts != null )
 		{
+			m_Decoparts.Release( this, m_Param );
+
 			m_Decoparts.Finish( m_Param.useMask, m_Param.characterIndex );
 		}
 	}
