@@ -19,9 +19,9 @@ public class CharacterState_Decoparts_NyankoCupidStatue : CharacterState_Decopar
 	{
 		base.OnFinished();
 		RestoreShadow();
-		m_Decoparts.Release(this, m_Param);
 		if (m_Decoparts != null)
 		{
+			m_Decoparts.Release(this, m_Param);
 			m_Decoparts.Finish(m_Param);
 		}
 	}
