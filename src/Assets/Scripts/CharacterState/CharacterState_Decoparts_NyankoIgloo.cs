@@ -28,8 +28,8 @@ public class CharacterState_Decoparts_NyankoIgloo : CharacterState_DecopartsBase
 		{
 			igloo.transform.localScale = Vector3.one;
 			igloo.transform.localRotation = Quaternion.Euler(Vector3.zero);
+			igloo.SetLightForce(false);
 		}
-		igloo.SetLightForce(false);
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		yield return null;
 	}
