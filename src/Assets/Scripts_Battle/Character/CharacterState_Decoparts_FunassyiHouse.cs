@@ -33,8 +33,8 @@ public class CharacterState_Decoparts_FunassyiHouse : CharacterState_DecopartsBa
     {
       decoparts.transform.localScale = Vector3.one;
       decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
+      ((FunassyiHouse)decoparts).ResetDoor();
     }
-    ((FunassyiHouse)decoparts).ResetDoor();
 
     RunAsyncAndBlockedResume(base.OnDecopartsMoving());
     yield return null;
