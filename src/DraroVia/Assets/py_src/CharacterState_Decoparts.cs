@@ -207,8 +207,8 @@ public class CharacterState_Decoparts_TreeHouse : CharacterState_DecopartsBase
         {
             decoparts.transform.localScale = Vector3.one;
             decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            ((TreeHouse)decoparts).ResetDoor();
         }
-        ((TreeHouse)decoparts).ResetDoor();
         RunAsyncAndBlockedResume(base.OnDecopartsMoving());
         animeManager.SetActiveShadow(true);
         yield return null;
