@@ -48,8 +48,8 @@ public class CharacterState_Decoparts_EasterEggHouse : CharacterState_DecopartsB
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler( Vector3.zero );
+			((EasterEggHouse)decoparts).ResetDoor();
 		}
-		((EasterEggHouse)decoparts).ResetDoor();
 
         RunAsyncAndBlockedResume( base.OnDecopartsMoving() );
 		animeManager.SetActiveShadow( true );
