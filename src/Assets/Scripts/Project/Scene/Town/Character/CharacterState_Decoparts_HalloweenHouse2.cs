@@ -50,10 +50,10 @@ public class CharacterState_Decoparts_HalloweenHouse2 : CharacterState_Decoparts
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
-		}
 
-		//扉の状態をリセット
-		((HalloweenHouse2)decoparts).ResetDoor();
+			//扉の状態をリセット
+			((HalloweenHouse2)decoparts).ResetDoor();
+		}
 
 		//すぐに終わらないように、再帰的にコルーチンを起動させる
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
