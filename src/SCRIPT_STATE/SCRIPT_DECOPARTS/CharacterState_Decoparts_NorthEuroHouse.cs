@@ -59,7 +59,7 @@ public class CharacterState_Decoparts_NorthEuroHouse : CharacterState_DecopartsB
                 SetPosition(basePosition + ((DecoHouseWithChimney.RoutineParam)m_Param).entryPoint);
             }
         }
-        else
+        else if (decoparts != null)
         {
             ((NorthEuroHouse)decoparts).ResetDoor();
         }
