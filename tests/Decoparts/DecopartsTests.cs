@@ -174,4 +174,24 @@ public class DecopartsTests : DecopartsIsland
 		UnityEngine.Engine.RunFrames(1);
 		Assert.Equal("2", text.GetComponent<TextMesh>().text);
 	}
+
+	// A part held up in the frame a cat starts to play on it: the cat leaves it before its routine has taken the part, and walks on.
+	[Fact]
+	public void CatWhosePartIsHeldUpAsItStartsLeavesIt()
+	{
+		Shrine2 shrine = Place<Shrine2>(857, ItemList.WHITEBENCH, ("m_Routes", new Shrine2.Route[0]));
+		NyankoCupidStatue statue = Place<NyankoCupidStatue>(917, ItemList.WHITEBENCH, ("m_EntryPoints", new Vector3[2]),
+			("m_HeartAnimation", new GameObject("Heart").AddComponent<Animation>()));
+		foreach (var (part, state, param) in new (DecopartsManager, CharacterState, object)[] {
+			(shrine, CharacterState.Decoparts_Shrine2, new Shrine2.RoutineParam()),
+			(statue, CharacterState.Decoparts_NyankoCupidStatue, new NyankoCupidStatue.RoutineParam()) })
+		{
+			Character cat = Cat(855);
+			UnityEngine.Engine.RunFrames(1);
+			ObjectManager.m_MovingObject = part.GetComponent<ObjectManager>();
+			cat.ChangeState(state, new DecopartsManager.Param(part, param, state));
+			Assert.True(RunUntil(() => cat.State == CharacterState.Walk, 20), part.name + " " + cat.State);
+			ObjectManager.m_MovingObject = null;
+		}
+	}
 }
