@@ -1052,8 +1052,8 @@ public class TutorialBase2<TutorialParts> : TutorialBase
 		{
 			return;
 		}
-		NextTutorial();
 		waitTapPopupItem = string.Empty;
+		NextTutorial();
 	}
 
 	// 注文を受け取った場合に先に進む
