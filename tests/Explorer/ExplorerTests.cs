@@ -126,12 +126,16 @@ public class ExplorerTests
 
 	// A question comes to the house's window: its panel offers four answers and the question, the right answer among them (at level 1, the apple tree's
 	// apple or the egg's chicken); once one is chosen, the panel closes from its background and the window waits for the next question.
-	// The first question comes 5 to 20 s of the clock after the island is up: the frames of a test run outrun the clock, so it waits a minute.
+	// The first question comes 5 to 20 s of the clock after the island is up: the frames of a test run outrun the clock, so the window is
+	// tapped each second until its panel opens.
 	[Fact]
 	public void QuizComesToTheWindowAndIsAnswered()
 	{
 		using (GameRun run = GameRun.Saved()) {
-			string log = run.Play(Play("wait 60", "tap 600 480", "wait 1", "tap 330 370", "wait 1", "tap 480 320", "wait 2", "tap 600 480", "wait 1"));
+			int taps = 0;
+			string log = run.Play(Play(), line => line.StartsWith("[start] window in front: QuizPanel")
+				? new[] { "wait 1", "tap 330 370", "wait 1", "tap 480 320", "wait 2", "tap 600 480", "wait 1" }
+				: line == "> wait 0" && ++taps < 600 ? new[] { "tap 600 480", "wait 1", "wait 0" } : null);
 			string panel = log.Split('\n').Single(l => l.StartsWith("[start] window in front: QuizPanel"));
 			string[] answers = panel.Substring(panel.IndexOf('(') + 1).TrimEnd(')', '\r').Split(" | ");
 			Assert.Equal(5, answers.Length);

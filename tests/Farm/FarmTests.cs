@@ -376,15 +376,16 @@ public class FarmTests
 	}
 
 	// A growing field's grow meter: its ShortageButton offers to finish the wheat for the rubies of its time left (DialogUseRuby), whose
-	// ButtonOK pays them to the server stand-in and ripens it, and the field is harvested (by a cat that walks to it: its wheat is awaited).
+	// ButtonOK pays them to the server stand-in and ripens it, and the field is harvested. The field ripens once a second of the clock has
+	// passed (GameController.GetDiffTime), which the frames of a test run outrun: it is tapped until its wheat comes.
 	[Fact]
 	public void GrowingFieldIsFinishedWithRubiesFromItsGrowMeter()
 	{
 		using (GameRun run = GameRun.Saved(save => save["field"]["time"][Field102] = DateTime.Now.Ticks.ToString())) {
 			ShopTests.Server(run, user => user["Gold"] = 10);
 			int waits = 0;
-			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 360 120", "wait 1", "tap 360 195", "wait 1", "tap 330 170", "wait 3", "tap 360 120" }).ToArray(),
-				line => line.StartsWith("[start] WHEAT: ") ? new[] { "pause" } : line == "> wait 0" && ++waits < 40 ? new[] { "wait 0.5", "wait 0" } : null);
+			string log = run.Play(GameRun.NextPlay.Concat(new[] { "tap 360 120", "wait 1", "tap 360 195", "wait 1", "tap 330 170", "wait 3" }).ToArray(),
+				line => line.StartsWith("[start] WHEAT: ") ? new[] { "pause" } : line == "> wait 0" && ++waits < 600 ? new[] { "tap 360 120", "wait 0.5", "wait 0" } : null);
 			Assert.Contains("[start] window in front: DialogUseRuby (ルビー1個ですぐにできあがります", log);
 			Assert.Contains("[start] ruby: 10 -> 9", log);
 			Assert.Contains("[start] WHEAT: 0 -> 2", log);
