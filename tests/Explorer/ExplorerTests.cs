@@ -208,7 +208,8 @@ public class ExplorerTests
 	public void FunassyiMoleTappedDropsAPearThatFliesToTheEventCounter()
 	{
 		using (GameRun run = GameRun.Saved(save => save["user"]["lv"] = 5)) {
-			int waits = 0;
+			int waits = 0, still = 0;
+			string seen = null;
 			string log = run.Play(Play("wait 150"), line => {
 				System.Text.RegularExpressions.Match at = System.Text.RegularExpressions.Regex.Match(line, @"^\[start\] the FunassyiMole is at (-?\d+) (-?\d+)$");
 				if (at.Success) {
@@ -216,8 +217,12 @@ public class ExplorerTests
 					if (Math.Abs(x - 480) < 300 && Math.Abs(y - 320) < 200) return new[] { $"tap {x} {y}", "wait 8" };
 					// A drag moves the island by seven eighths of its length; the mole is told again where the camera comes to rest.
 					int dx = Math.Clamp((int)((480 - x) / 0.88f), -700, 700), dy = Math.Clamp((int)((320 - y) / 0.88f), -400, 400);
+					seen = x > 40 && x < 920 && y > 40 && y < 600 ? $"tap {x} {y}" : null;
+					still = 0;
 					return new[] { $"drag {480 - dx / 2} {320 - dy / 2} {480 + dx / 2} {320 + dy / 2}", "wait 0" };
 				}
+				// A camera at the island's edge does not move: the mole, told on the screen and not again after a drag, is tapped there.
+				if (line == "> wait 0" && seen != null && ++still > 2) return new[] { seen, "wait 8" };
 				return line != "> wait 0" ? null : ++waits < 100 ? new[] { "wait 2", "wait 0" } : new string[0];
 			});
 			Assert.Contains("[start] the point is on Game/AnimalController/FunassyiMoleBox/FunassyiMole(Clone)", log);
