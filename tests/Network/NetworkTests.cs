@@ -140,6 +140,6 @@ public class NetworkTests : IDisposable
 		LoadCommand command = new LoadCommand("NoSuchBundle", DynamicAtlas.ResourceLoader.PRIORITY.HIGH, 1);
 		HTTP.RequestAssetBundles2("http://localhost:8110/no/NoSuchBundle.android.unity3d", command, i => { }, p => { }, (list, error, c) => code = error, 10f);
 		RunUntil(() => code != null);
-		Assert.NotEqual(ErrorCode.NON_ERROR, code);
+		Assert.Equal(ErrorCode.ERR_UNKNOWN, code);
 	}
 }
