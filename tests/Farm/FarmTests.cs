@@ -180,8 +180,8 @@ public class FarmTests
 
 	// The pink flowers on the cliff top stand in the island (Game/FLOWERPINK), where the staircase's end opens them: while the staircase
 	// is being restored a flower takes no tap; once its work is over in the same launch (the debug menu's days), a tap calls a cat to it.
-	// A tap calls only a cat that is free (CatController.GotoFreeCatToDecoparts), and one standing at the flower is in it (Rafflesia) within
-	// the frame: while the cats are all at parts, it is tapped again.
+	// A tap calls only a cat that is free (CatController.GotoFreeCatToDecoparts), and one standing at the flower is in it within the frame,
+	// unseen on its way: until a cat is seen going to it, it is tapped again.
 	[Fact]
 	public void PinkFlowerOnTheCliffTopTakesATapOnceTheStaircaseIsRestored()
 	{
@@ -191,14 +191,14 @@ public class FarmTests
 			string log = run.Play(GameRun.NextPlay.Concat(new[] { "drag 900 500 100 100", "wait 2", "drag 900 500 100 100", "wait 2", "drag 900 300 200 300",
 				"wait 2", "tap 550 360", "wait 2", "press DebugMenu", "press Time/+2d", "wait 5", "tap 550 360", "wait 2" }).ToArray(), line => {
 				since = line == "> tap 550 360" ? line : since.Contains("> wait") ? since : since + "\n" + line;
-				return line == "> wait 0" && !since.Contains(": GotoDecoparts") && !since.Contains(": Decoparts_Rafflesia") && ++taps < 30 ? new[] { "tap 550 360", "wait 2", "wait 0" } : null;
+				return line == "> wait 0" && !since.Contains(": GotoDecoparts") && ++taps < 30 ? new[] { "tap 550 360", "wait 2", "wait 0" } : null;
 			});
 			string closed = log.Substring(0, log.IndexOf("> press DebugMenu"));
 			string tapped = log.Substring(log.LastIndexOf("> tap 550 360"));
 			tapped = tapped.Substring(0, tapped.IndexOf("> wait"));
 			Assert.DoesNotContain("the point is on Game/FLOWERPINK", closed);
 			Assert.Contains("[start] the point is on Game/FLOWERPINK", tapped);
-			Assert.Matches(": (GotoDecoparts|Decoparts_Rafflesia)", tapped);
+			Assert.Contains(": GotoDecoparts", tapped);
 			Assert.Contains(21, run.SaveData()["map"]["extend_area"].AsArray().Select(a => (int)a));
 		}
 	}
